@@ -1,0 +1,7 @@
+namespace Reptile
+{
+	public interface ICollectionGenerator
+	{
+		void GenerateEnumDictionary();
+	}
+}

@@ -1,0 +1,5 @@
+namespace Reptile {
+    public interface IInitializableSceneObject {
+        void InitSceneObject();
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Reptile
+{
+    public static class SerializedLibraryUtility
+    {
+        // This method takes a dictionary with string keys and converts it to a dictionary with enum keys.
+        public static Dictionary<T, U> GenerateCollection<T, U>(IEqualityComparer<T> equalityComparer, Dictionary<string, U> copyFromDictionary) where T : struct
+        {
+            Dictionary<T, U> newDictionary = new Dictionary<T, U>(equalityComparer);
+            
+            foreach (var pair in copyFromDictionary)
+            {
+                // convert the key from string to the enum type
+                T key = default;
+                // When the string is not a name of T, TryParse leaves key at default(T), and a
+                // second such entry makes Add throw on the duplicate key.
+                System.Enum.TryParse<T>(pair.Key, out key);
+
+                newDictionary.Add(key, pair.Value);
+                
+                // generate the collection dictionaries for all collection objects
+                if (pair.Value is ICollectionGenerator)
+                    (pair.Value as ICollectionGenerator).GenerateEnumDictionary();
+            }
+
+            return newDictionary;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+
+namespace Reptile
+{
+	[Serializable]
+	public class StyleSwitchClip : PlayableAsset, ITimelineClipAsset
+	{
+		public ClipCaps clipCaps
+		{
+			get
+			{
+				// ClipCaps.None: these clips cannot blend, loop or be speed-scaled.
+				return ClipCaps.None;
+			}
+		}
+		public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+		{
+			// settings is the template for the behaviour the playable runs.
+			return ScriptPlayable<StyleSwitchBehaviour>.Create(graph, this.settings, 0);
+		}
+		public StyleSwitchBehaviour settings = new StyleSwitchBehaviour();
+	}
+}
