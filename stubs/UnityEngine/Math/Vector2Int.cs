@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine: Vector2Int.
+using System;
+
+namespace UnityEngine
+{
+    public struct Vector2Int : IEquatable<Vector2Int>
+    {
+        public int x;
+        public int y;
+
+        public Vector2Int(int x, int y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public static bool operator ==(Vector2Int lhs, Vector2Int rhs) => lhs.x == rhs.x && lhs.y == rhs.y;
+        public static bool operator !=(Vector2Int lhs, Vector2Int rhs) => !(lhs == rhs);
+
+        public bool Equals(Vector2Int other) => this == other;
+        public override bool Equals(object other) => other is Vector2Int v && this == v;
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override string ToString() => "(" + x + ", " + y + ")";
+    }
+}
