@@ -16,6 +16,7 @@ namespace UnityEngine
         internal Func<bool> Wait;
         internal Coroutines.Phase WaitPhase;
         internal int ResumeFrame;
+        internal readonly List<Coroutine> Continuations = new List<Coroutine>();
 
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
         {
@@ -49,7 +50,7 @@ namespace UnityEngine
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             Coroutine coroutine = new Coroutine(owner, routine, methodName);
-            if (!owner.isActiveAndEnabled)
+            if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 coroutine.Finished = true;
@@ -121,6 +122,14 @@ namespace UnityEngine
                     if (c.Stack.Count == 0)
                     {
                         Finish(c);
+                        // Whoever yielded this coroutine goes on at once, as in the engine.
+                        foreach (Coroutine waiting in c.Continuations)
+                        {
+                            if (!waiting.Finished && waiting.Wait != null && !waiting.Wait())
+                            {
+                                Advance(waiting);
+                            }
+                        }
                         return;
                     }
                     continue;
@@ -152,6 +161,11 @@ namespace UnityEngine
                     return true;
                 case WaitForFixedUpdate _:
                     c.WaitPhase = Phase.FixedUpdate;
+                    return true;
+                case Coroutine other when !other.Finished:
+                    other.Continuations.Add(c);
+                    c.ResumeFrame = Time.frameCount;
+                    c.Wait = () => !other.Finished;
                     return true;
                 case YieldInstruction instruction:
                     if (!instruction.KeepWaiting)
