@@ -97,7 +97,7 @@ namespace UnityEngine
             float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1f);
             float n11 = Grad(Hash(xi + 1, yi + 1), xf - 1f, yf - 1f);
             float n = LerpUnclamped(LerpUnclamped(n00, n10, u), LerpUnclamped(n01, n11, u), v);
-            return Clamp01(n * 0.7071f + 0.5f);
+            return Clamp01(n * 0.5f + 0.5f);
         }
 
         private static float Fade(float t) => t * t * t * (t * (t * 6f - 15f) + 10f);

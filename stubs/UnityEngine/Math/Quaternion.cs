@@ -65,7 +65,7 @@ namespace UnityEngine
             {
                 result += 360f;
             }
-            return result >= 360f ? 0f : result;
+            return result >= 360f ? 0f : result + 0f; // + 0f turns -0 into 0
         }
 
         public static Quaternion Euler(float x, float y, float z)
