@@ -1,0 +1,281 @@
+// Stand-in for the Unity engine: UnityEngine.Playables PlayableDirector, PlayableAsset, PlayableBinding, ExposedReference<T>, IExposedPropertyTable and their enums; plain: the director keeps its asset, bindings and references, and its time runs on Time while playing, without evaluating the graph.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>A name used as a key of exposed references.</summary>
+    public struct PropertyName : IEquatable<PropertyName>
+    {
+        private readonly string name;
+
+        public PropertyName(string name)
+        {
+            this.name = name ?? "";
+        }
+
+        public bool Equals(PropertyName other) => (name ?? "") == (other.name ?? "");
+
+        public override bool Equals(object obj) => obj is PropertyName other && Equals(other);
+
+        public override int GetHashCode() => (name ?? "").GetHashCode();
+
+        public override string ToString() => name ?? "";
+
+        public static implicit operator PropertyName(string name) => new PropertyName(name);
+    }
+
+    public interface IExposedPropertyTable
+    {
+        void SetReferenceValue(PropertyName id, Object value);
+        Object GetReferenceValue(PropertyName id, out bool idValid);
+        void ClearReferenceValue(PropertyName id);
+    }
+
+    public struct ExposedReference<T> where T : Object
+    {
+        public PropertyName exposedName;
+        public Object defaultValue;
+
+        /// <summary>The resolver's object for the name, else the default value.</summary>
+        public T Resolve(IExposedPropertyTable resolver)
+        {
+            if (resolver != null)
+            {
+                Object value = resolver.GetReferenceValue(exposedName, out bool valid);
+                if (valid)
+                {
+                    return value as T;
+                }
+            }
+            return defaultValue as T;
+        }
+    }
+}
+
+namespace UnityEngine.Playables
+{
+    public enum PlayState
+    {
+        Paused = 0,
+        Playing = 1,
+    }
+
+    public enum DirectorWrapMode
+    {
+        Hold = 0,
+        Loop = 1,
+        None = 2,
+    }
+
+    public enum DirectorUpdateMode
+    {
+        DSPClock = 0,
+        GameTime = 1,
+        UnscaledGameTime = 2,
+        Manual = 3,
+    }
+
+    public struct PlayableBinding
+    {
+        public const double DefaultDuration = double.PositiveInfinity;
+
+        public string streamName { get; set; }
+        public Object sourceObject { get; set; }
+        public Type outputTargetType { get; set; }
+    }
+
+    public interface IPlayableAsset
+    {
+        double duration { get; }
+        IEnumerable<PlayableBinding> outputs { get; }
+        Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+    }
+
+    public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
+    {
+        public virtual double duration => PlayableBinding.DefaultDuration;
+
+        public virtual IEnumerable<PlayableBinding> outputs => new PlayableBinding[0];
+
+        public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+    }
+
+    public class PlayableDirector : Behaviour, IExposedPropertyTable
+    {
+        private readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
+        private readonly Dictionary<PropertyName, Object> references = new Dictionary<PropertyName, Object>();
+        private double timeValue;
+        private PlayState stateValue = PlayState.Paused;
+        private float lastClock = float.NaN;
+
+        public event Action<PlayableDirector> played;
+        public event Action<PlayableDirector> paused;
+        public event Action<PlayableDirector> stopped;
+
+        public PlayableAsset playableAsset { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public DirectorWrapMode extrapolationMode { get; set; } = DirectorWrapMode.None;
+        public DirectorUpdateMode timeUpdateMode { get; set; } = DirectorUpdateMode.GameTime;
+        public double initialTime { get; set; }
+
+        /// <summary>Built by Play or Evaluate, destroyed by Stop; it holds one root playable whose speed scales the director's time.</summary>
+        public PlayableGraph playableGraph { get; private set; }
+
+        /// <summary>The asset's duration; 0 without an asset.</summary>
+        public double duration => playableAsset != null ? playableAsset.duration : 0.0;
+
+        public PlayState state
+        {
+            get
+            {
+                Advance();
+                return stateValue;
+            }
+        }
+
+        public double time
+        {
+            get
+            {
+                Advance();
+                return timeValue;
+            }
+            set
+            {
+                Advance();
+                timeValue = value;
+            }
+        }
+
+        public void Play(PlayableAsset asset)
+        {
+            playableAsset = asset;
+            Play();
+        }
+
+        public void Play()
+        {
+            Advance();
+            BuildGraph();
+            if (stateValue == PlayState.Playing)
+            {
+                return;
+            }
+            stateValue = PlayState.Playing;
+            lastClock = Clock();
+            played?.Invoke(this);
+        }
+
+        public void Pause()
+        {
+            Advance();
+            BuildGraph();
+            stateValue = PlayState.Paused;
+            paused?.Invoke(this);
+        }
+
+        public void Resume()
+        {
+            Advance();
+            if (stateValue != PlayState.Playing && playableGraph.IsValid())
+            {
+                stateValue = PlayState.Playing;
+                lastClock = Clock();
+                played?.Invoke(this);
+            }
+        }
+
+        /// <summary>Stops, goes back to the initial time and destroys the graph.</summary>
+        public void Stop()
+        {
+            bool wasBuilt = playableGraph.IsValid();
+            stateValue = PlayState.Paused;
+            timeValue = initialTime;
+            playableGraph.Destroy();
+            playableGraph = default;
+            if (wasBuilt)
+            {
+                stopped?.Invoke(this);
+            }
+        }
+
+        /// <summary>Builds the graph if needed; the graph itself is not run.</summary>
+        public void Evaluate()
+        {
+            Advance();
+            BuildGraph();
+        }
+
+        public void RebuildGraph()
+        {
+            playableGraph.Destroy();
+            playableGraph = default;
+            BuildGraph();
+        }
+
+        public void SetGenericBinding(Object key, Object value) => bindings[key] = value;
+
+        public Object GetGenericBinding(Object key) => key != null && bindings.TryGetValue(key, out Object value) ? value : null;
+
+        public void SetReferenceValue(PropertyName id, Object value) => references[id] = value;
+
+        public Object GetReferenceValue(PropertyName id, out bool idValid)
+        {
+            idValid = references.TryGetValue(id, out Object value);
+            return value;
+        }
+
+        public void ClearReferenceValue(PropertyName id) => references.Remove(id);
+
+        private void BuildGraph()
+        {
+            if (playableGraph.IsValid())
+            {
+                return;
+            }
+            PlayableGraph graph = PlayableGraph.Create(name);
+            graph.SetResolver(this);
+            Playable root = Playable.Create(graph);
+            root.SetDuration(duration);
+            graph.AddRoot(root);
+            playableGraph = graph;
+        }
+
+        private float Clock()
+        {
+            return timeUpdateMode == DirectorUpdateMode.UnscaledGameTime || timeUpdateMode == DirectorUpdateMode.DSPClock ? Time.unscaledTime : Time.time;
+        }
+
+        /// <summary>Moves the time on by the clock time passed since the last look, times the root playable's speed, and applies the wrap mode at the end.</summary>
+        private void Advance()
+        {
+            float now = Clock();
+            float since = float.IsNaN(lastClock) ? now : lastClock;
+            lastClock = now;
+            if (stateValue != PlayState.Playing || timeUpdateMode == DirectorUpdateMode.Manual || !playableGraph.IsValid())
+            {
+                return;
+            }
+            Playable root = playableGraph.GetRootPlayable(0);
+            timeValue += (now - since) * root.GetSpeed();
+            double end = duration;
+            if (timeValue < end)
+            {
+                return;
+            }
+            switch (extrapolationMode)
+            {
+                case DirectorWrapMode.Loop:
+                    timeValue = end > 0.0 ? timeValue % end : 0.0;
+                    break;
+                case DirectorWrapMode.Hold:
+                    timeValue = end;
+                    break;
+                default:
+                    Stop();
+                    break;
+            }
+        }
+    }
+}

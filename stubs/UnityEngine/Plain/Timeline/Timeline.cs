@@ -1,0 +1,170 @@
+// Stand-in for the Timeline package: UnityEngine.Timeline (TimelineAsset, TrackAsset, TimelineClip, AudioPlayableAsset, AnimationTrack, ClipCaps, ITimelineClipAsset, the track attributes); plain: a timeline keeps its tracks and clips and reports their bindings and duration, nothing plays them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Playables;
+
+namespace UnityEngine.Timeline
+{
+    [Flags]
+    public enum ClipCaps
+    {
+        None = 0,
+        Looping = 1,
+        Extrapolation = 2,
+        ClipIn = 4,
+        SpeedMultiplier = 8,
+        Blending = 16,
+        All = Looping | Extrapolation | ClipIn | SpeedMultiplier | Blending,
+    }
+
+    public interface ITimelineClipAsset
+    {
+        ClipCaps clipCaps { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TrackColorAttribute : Attribute
+    {
+        public TrackColorAttribute(float r, float g, float b)
+        {
+            color = new Color(r, g, b);
+        }
+
+        public Color color { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class TrackClipTypeAttribute : Attribute
+    {
+        public TrackClipTypeAttribute(Type clipClass, bool allowAutoCreate = true)
+        {
+            inspectedType = clipClass;
+            this.allowAutoCreate = allowAutoCreate;
+        }
+
+        public readonly Type inspectedType;
+        public readonly bool allowAutoCreate;
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TrackBindingTypeAttribute : Attribute
+    {
+        public TrackBindingTypeAttribute(Type type)
+        {
+            this.type = type;
+        }
+
+        public readonly Type type;
+    }
+
+    public class TimelineClip
+    {
+        internal TimelineClip(TrackAsset parentTrack, Object asset)
+        {
+            this.parentTrack = parentTrack;
+            this.asset = asset;
+            IPlayableAsset playable = asset as IPlayableAsset;
+            duration = playable != null && !double.IsInfinity(playable.duration) ? playable.duration : 5.0;
+        }
+
+        public Object asset { get; set; }
+        public TrackAsset parentTrack { get; }
+        public string displayName { get; set; } = "";
+        public double start { get; set; }
+        public double duration { get; set; }
+        public double end => start + duration;
+    }
+
+    public abstract class TrackAsset : PlayableAsset
+    {
+        private readonly List<TimelineClip> clips = new List<TimelineClip>();
+
+        public IEnumerable<TimelineClip> GetClips() => clips.ToArray();
+
+        /// <summary>Adds a clip holding a new T, starting where the last clip ends.</summary>
+        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            TimelineClip clip = new TimelineClip(this, asset) { start = duration, displayName = typeof(T).Name };
+            clips.Add(clip);
+            return clip;
+        }
+
+        /// <summary>The end of the last clip; 0 for an empty track.</summary>
+        public override double duration => clips.Select(c => c.end).DefaultIfEmpty(0.0).Max();
+
+        /// <summary>This track's one output, bound to what its TrackBindingType names.</summary>
+        public override IEnumerable<PlayableBinding> outputs
+        {
+            get
+            {
+                TrackBindingTypeAttribute binding = (TrackBindingTypeAttribute)Attribute.GetCustomAttribute(GetType(), typeof(TrackBindingTypeAttribute));
+                yield return new PlayableBinding { streamName = name, sourceObject = this, outputTargetType = binding?.type };
+            }
+        }
+
+        /// <summary>A mixer with one input per clip.</summary>
+        public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
+        {
+            return Playable.Create(graph, inputCount);
+        }
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+        {
+            return Playable.Null;
+        }
+    }
+
+    [TrackBindingType(typeof(Animator))]
+    public class AnimationTrack : TrackAsset
+    {
+    }
+
+    public class TimelineAsset : PlayableAsset
+    {
+        private readonly List<TrackAsset> tracks = new List<TrackAsset>();
+
+        public T CreateTrack<T>(string name) where T : TrackAsset
+        {
+            T track = ScriptableObject.CreateInstance<T>();
+            track.name = name;
+            tracks.Add(track);
+            return track;
+        }
+
+        public IEnumerable<TrackAsset> GetOutputTracks() => tracks.ToArray();
+
+        /// <summary>The end of the last clip on any track.</summary>
+        public override double duration => tracks.Select(t => t.duration).DefaultIfEmpty(0.0).Max();
+
+        public override IEnumerable<PlayableBinding> outputs => tracks.SelectMany(t => t.outputs).ToArray();
+
+        /// <summary>Nothing plays a timeline here: the graph gets a plain playable as long as the timeline.</summary>
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+        {
+            Playable playable = Playable.Create(graph);
+            playable.SetDuration(duration);
+            return playable;
+        }
+    }
+
+    public class AudioPlayableAsset : PlayableAsset, ITimelineClipAsset
+    {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+
+        public ClipCaps clipCaps => ClipCaps.ClipIn | ClipCaps.SpeedMultiplier | ClipCaps.Blending | (loop ? ClipCaps.Looping : ClipCaps.None);
+
+        /// <summary>The clip's length; the default without a clip.</summary>
+        public override double duration => clip != null ? clip.length : base.duration;
+
+        /// <summary>A plain playable as long as the clip; no sound is played.</summary>
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
+        {
+            Playable playable = Playable.Create(graph);
+            playable.SetDuration(duration);
+            return playable;
+        }
+    }
+}
