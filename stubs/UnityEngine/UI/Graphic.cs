@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine: Graphic and MaskableGraphic, the base of the UI's drawn elements (state only).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		[SerializeField] protected Material m_Material;
+		[SerializeField] private Color m_Color = Color.white;
+		[SerializeField] private bool m_RaycastTarget = true;
+
+		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+
+		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+
+		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+
+		public RectTransform rectTransform => transform as RectTransform;
+
+		/// <summary>The nearest enabled Canvas on this object or above it.</summary>
+		public Canvas canvas
+		{
+			get
+			{
+				for (Transform t = transform; t != null; t = t.parent)
+				{
+					Canvas found = t.GetComponent<Canvas>();
+					if (found != null && found.enabled)
+					{
+						return found;
+					}
+				}
+				return null;
+			}
+		}
+	}
+
+	public abstract class MaskableGraphic : Graphic
+	{
+		[SerializeField] private bool m_Maskable = true;
+
+		public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
+	}
+}
