@@ -1,5 +1,17 @@
-// Stand-in for the Unity engine: GridLayoutGroup and AspectRatioFitter (their settings as state; nothing is laid out).
+// Stand-in for the Unity engine: GridLayoutGroup, its RectOffset padding and AspectRatioFitter (their settings as state; nothing is laid out).
 using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+	[System.Serializable]
+	public class RectOffset
+	{
+		public int left { get; set; }
+		public int right { get; set; }
+		public int top { get; set; }
+		public int bottom { get; set; }
+	}
+}
 
 namespace UnityEngine.UI
 {

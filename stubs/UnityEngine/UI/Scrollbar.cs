@@ -77,37 +77,9 @@ namespace UnityEngine.UI
 		/// <summary>Along the bar's axis a move steps the value, unless the navigation names a neighbour there.</summary>
 		public override void OnMove(AxisEventData eventData)
 		{
-			if (!IsActive() || !IsInteractable())
+			if (!StepOnMove(eventData, horizontal, reverseValue, sign => Set(Mathf.Clamp01(value + sign * stepSize))))
 			{
 				base.OnMove(eventData);
-				return;
-			}
-			switch (eventData.moveDir)
-			{
-				case MoveDirection.Left:
-					if (horizontal && FindSelectableOnLeft() == null)
-						Set(Mathf.Clamp01(reverseValue ? value + stepSize : value - stepSize));
-					else
-						base.OnMove(eventData);
-					break;
-				case MoveDirection.Right:
-					if (horizontal && FindSelectableOnRight() == null)
-						Set(Mathf.Clamp01(reverseValue ? value - stepSize : value + stepSize));
-					else
-						base.OnMove(eventData);
-					break;
-				case MoveDirection.Up:
-					if (!horizontal && FindSelectableOnUp() == null)
-						Set(Mathf.Clamp01(reverseValue ? value - stepSize : value + stepSize));
-					else
-						base.OnMove(eventData);
-					break;
-				case MoveDirection.Down:
-					if (!horizontal && FindSelectableOnDown() == null)
-						Set(Mathf.Clamp01(reverseValue ? value + stepSize : value - stepSize));
-					else
-						base.OnMove(eventData);
-					break;
 			}
 		}
 

@@ -327,6 +327,51 @@ namespace UnityEngine.UI
 			}
 		}
 
+		/// <summary>
+		/// For the controls that step a value along one axis (Slider, Scrollbar): a move along that axis with no
+		/// neighbour there calls step with +1 or -1 (reversed when asked) and returns true.
+		/// </summary>
+		internal bool StepOnMove(AxisEventData eventData, bool horizontal, bool reverse, System.Action<float> step)
+		{
+			if (!IsActive() || !IsInteractable())
+			{
+				return false;
+			}
+			bool alongAxis = eventData.moveDir == MoveDirection.Left || eventData.moveDir == MoveDirection.Right ? horizontal
+				: eventData.moveDir != MoveDirection.None && !horizontal;
+			if (!alongAxis)
+			{
+				return false;
+			}
+			Selectable neighbour;
+			float sign;
+			switch (eventData.moveDir)
+			{
+				case MoveDirection.Left:
+					neighbour = FindSelectableOnLeft();
+					sign = -1f;
+					break;
+				case MoveDirection.Right:
+					neighbour = FindSelectableOnRight();
+					sign = 1f;
+					break;
+				case MoveDirection.Up:
+					neighbour = FindSelectableOnUp();
+					sign = 1f;
+					break;
+				default:
+					neighbour = FindSelectableOnDown();
+					sign = -1f;
+					break;
+			}
+			if (neighbour != null)
+			{
+				return false;
+			}
+			step(reverse ? -sign : sign);
+			return true;
+		}
+
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left)

@@ -173,74 +173,30 @@ namespace UnityEngine.UI
 		/// <summary>Along the slider's axis a move steps the value, unless the navigation names a neighbour there.</summary>
 		public override void OnMove(AxisEventData eventData)
 		{
-			if (!IsActive() || !IsInteractable())
+			if (!StepOnMove(eventData, axis == Axis.Horizontal, reverseValue, sign => Set(value + sign * stepSize)))
 			{
 				base.OnMove(eventData);
-				return;
-			}
-			switch (eventData.moveDir)
-			{
-				case MoveDirection.Left:
-					if (axis == Axis.Horizontal && FindSelectableOnLeft() == null)
-						Set(reverseValue ? value + stepSize : value - stepSize);
-					else
-						base.OnMove(eventData);
-					break;
-				case MoveDirection.Right:
-					if (axis == Axis.Horizontal && FindSelectableOnRight() == null)
-						Set(reverseValue ? value - stepSize : value + stepSize);
-					else
-						base.OnMove(eventData);
-					break;
-				case MoveDirection.Up:
-					if (axis == Axis.Vertical && FindSelectableOnUp() == null)
-						Set(reverseValue ? value - stepSize : value + stepSize);
-					else
-						base.OnMove(eventData);
-					break;
-				case MoveDirection.Down:
-					if (axis == Axis.Vertical && FindSelectableOnDown() == null)
-						Set(reverseValue ? value + stepSize : value - stepSize);
-					else
-						base.OnMove(eventData);
-					break;
 			}
 		}
 
 		public override Selectable FindSelectableOnLeft()
 		{
-			if (navigation.mode == Navigation.Mode.Automatic && axis == Axis.Horizontal)
-			{
-				return null;
-			}
-			return base.FindSelectableOnLeft();
+			return navigation.mode == Navigation.Mode.Automatic && axis == Axis.Horizontal ? null : base.FindSelectableOnLeft();
 		}
 
 		public override Selectable FindSelectableOnRight()
 		{
-			if (navigation.mode == Navigation.Mode.Automatic && axis == Axis.Horizontal)
-			{
-				return null;
-			}
-			return base.FindSelectableOnRight();
+			return navigation.mode == Navigation.Mode.Automatic && axis == Axis.Horizontal ? null : base.FindSelectableOnRight();
 		}
 
 		public override Selectable FindSelectableOnUp()
 		{
-			if (navigation.mode == Navigation.Mode.Automatic && axis == Axis.Vertical)
-			{
-				return null;
-			}
-			return base.FindSelectableOnUp();
+			return navigation.mode == Navigation.Mode.Automatic && axis == Axis.Vertical ? null : base.FindSelectableOnUp();
 		}
 
 		public override Selectable FindSelectableOnDown()
 		{
-			if (navigation.mode == Navigation.Mode.Automatic && axis == Axis.Vertical)
-			{
-				return null;
-			}
-			return base.FindSelectableOnDown();
+			return navigation.mode == Navigation.Mode.Automatic && axis == Axis.Vertical ? null : base.FindSelectableOnDown();
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
