@@ -7,141 +7,141 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-	public static class DOTween
-	{
-		/// <summary>Live tweens not nested in a sequence, in creation order.</summary>
-		private static readonly List<Tween> tweens = new List<Tween>();
-		private static DOTweenUpdater updater;
+    public static class DOTween
+    {
+        /// <summary>Live tweens not nested in a sequence, in creation order.</summary>
+        private static readonly List<Tween> tweens = new List<Tween>();
+        private static DOTweenUpdater updater;
 
-		/// <summary>Recycling and log settings change nothing here; safe mode (killing tweens whose target is destroyed) is always on.</summary>
-		public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
-		{
-		}
+        /// <summary>Recycling and log settings change nothing here; safe mode (killing tweens whose target is destroyed) is always on.</summary>
+        public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
+        {
+        }
 
-		/// <summary>Only a preallocation hint in the library: the list here grows as needed.</summary>
-		public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity)
-		{
-			tweens.Capacity = System.Math.Max(tweens.Capacity, tweenersCapacity + sequencesCapacity);
-		}
+        /// <summary>Only a preallocation hint in the library: the list here grows as needed.</summary>
+        public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity)
+        {
+            tweens.Capacity = System.Math.Max(tweens.Capacity, tweenersCapacity + sequencesCapacity);
+        }
 
-		public static Sequence Sequence()
-		{
-			return Add(new Sequence());
-		}
+        public static Sequence Sequence()
+        {
+            return Add(new Sequence());
+        }
 
-		public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-		{
-			return Add(new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, ValuePlugins.Float));
-		}
+        public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
+            return Add(new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, ValuePlugins.Float));
+        }
 
-		/// <summary>Advances the UpdateType.Manual tweens.</summary>
-		public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
-		{
-			Step(UpdateType.Manual, deltaTime);
-		}
+        /// <summary>Advances the UpdateType.Manual tweens.</summary>
+        public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
+        {
+            Step(UpdateType.Manual, deltaTime);
+        }
 
-		public static int PauseAll()
-		{
-			int count = 0;
-			foreach (Tween t in tweens.ToArray())
-			{
-				if (t.IsPlaying())
-				{
-					t.DoPause();
-					count++;
-				}
-			}
-			return count;
-		}
+        public static int PauseAll()
+        {
+            int count = 0;
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (t.IsPlaying())
+                {
+                    t.DoPause();
+                    count++;
+                }
+            }
+            return count;
+        }
 
-		/// <summary>The live tweens that are not playing, or null when there are none.</summary>
-		public static List<Tween> PausedTweens()
-		{
-			List<Tween> paused = tweens.FindAll(t => t.active && !t.IsPlaying());
-			return paused.Count > 0 ? paused : null;
-		}
+        /// <summary>The live tweens that are not playing, or null when there are none.</summary>
+        public static List<Tween> PausedTweens()
+        {
+            List<Tween> paused = tweens.FindAll(t => t.active && !t.IsPlaying());
+            return paused.Count > 0 ? paused : null;
+        }
 
-		/// <summary>Completes the live tweens on the given target; returns how many.</summary>
-		internal static int CompleteTarget(object target)
-		{
-			int count = 0;
-			foreach (Tween t in tweens.ToArray())
-			{
-				if (t.active && t.target == target && !t.isComplete)
-				{
-					t.Complete();
-					count++;
-				}
-			}
-			return count;
-		}
+        /// <summary>Completes the live tweens on the given target; returns how many.</summary>
+        internal static int CompleteTarget(object target)
+        {
+            int count = 0;
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (t.active && t.target == target && !t.isComplete)
+                {
+                    t.Complete();
+                    count++;
+                }
+            }
+            return count;
+        }
 
-		internal static T Add<T>(T t) where T : Tween
-		{
-			tweens.Add(t);
-			EnsureUpdater();
-			return t;
-		}
+        internal static T Add<T>(T t) where T : Tween
+        {
+            tweens.Add(t);
+            EnsureUpdater();
+            return t;
+        }
 
-		internal static TweenerCore<T, T, TOptions> Create<T, TOptions>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, ValuePlugins.Lerp<T> lerp) where TOptions : struct
-		{
-			TweenerCore<T, T, TOptions> t = new TweenerCore<T, T, TOptions>(getter, setter, endValue, duration, lerp);
-			t.target = target;
-			return Add(t);
-		}
+        internal static TweenerCore<T, T, TOptions> Create<T, TOptions>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, ValuePlugins.Lerp<T> lerp) where TOptions : struct
+        {
+            TweenerCore<T, T, TOptions> t = new TweenerCore<T, T, TOptions>(getter, setter, endValue, duration, lerp);
+            t.target = target;
+            return Add(t);
+        }
 
-		internal static void Remove(Tween t)
-		{
-			tweens.Remove(t);
-		}
+        internal static void Remove(Tween t)
+        {
+            tweens.Remove(t);
+        }
 
-		/// <summary>One update of the tweens of the given type; tweens added meanwhile wait for the next.</summary>
-		internal static void Step(UpdateType type, float dt)
-		{
-			if (tweens.Count > 0)
-			{
-				EnsureUpdater();
-			}
-			foreach (Tween t in tweens.ToArray())
-			{
-				if (t.updateType == type && t.parent == null)
-				{
-					t.Update(dt);
-				}
-			}
-		}
+        /// <summary>One update of the tweens of the given type; tweens added meanwhile wait for the next.</summary>
+        internal static void Step(UpdateType type, float dt)
+        {
+            if (tweens.Count > 0)
+            {
+                EnsureUpdater();
+            }
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (t.updateType == type && t.parent == null)
+                {
+                    t.Update(dt);
+                }
+            }
+        }
 
-		/// <summary>The hidden object whose Update advances the UpdateType.Normal tweens each frame.</summary>
-		private static void EnsureUpdater()
-		{
-			if (updater == null)
-			{
-				GameObject go = new GameObject("[DOTween]");
-				updater = go.AddComponent<DOTweenUpdater>();
-			}
-		}
+        /// <summary>The hidden object whose Update advances the UpdateType.Normal tweens each frame.</summary>
+        private static void EnsureUpdater()
+        {
+            if (updater == null)
+            {
+                GameObject go = new GameObject("[DOTween]");
+                updater = go.AddComponent<DOTweenUpdater>();
+            }
+        }
 
-		internal static YieldInstruction WaitFor(Tween t)
-		{
-			EnsureUpdater();
-			return updater.StartCoroutine(WaitRoutine(t));
-		}
+        internal static YieldInstruction WaitFor(Tween t)
+        {
+            EnsureUpdater();
+            return updater.StartCoroutine(WaitRoutine(t));
+        }
 
-		private static System.Collections.IEnumerator WaitRoutine(Tween t)
-		{
-			while (t.WaitingForCompletion)
-			{
-				yield return null;
-			}
-		}
-	}
+        private static System.Collections.IEnumerator WaitRoutine(Tween t)
+        {
+            while (t.WaitingForCompletion)
+            {
+                yield return null;
+            }
+        }
+    }
 
-	/// <summary>Created on first use; advances the UpdateType.Normal tweens in the engine's frame loop.</summary>
-	internal sealed class DOTweenUpdater : MonoBehaviour
-	{
-		private void Update()
-		{
-			DOTween.Step(UpdateType.Normal, Time.deltaTime);
-		}
-	}
+    /// <summary>Created on first use; advances the UpdateType.Normal tweens in the engine's frame loop.</summary>
+    internal sealed class DOTweenUpdater : MonoBehaviour
+    {
+        private void Update()
+        {
+            DOTween.Step(UpdateType.Normal, Time.deltaTime);
+        }
+    }
 }
