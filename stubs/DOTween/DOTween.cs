@@ -118,20 +118,7 @@ namespace DG.Tweening
             {
                 GameObject go = new GameObject("[DOTween]");
                 updater = go.AddComponent<DOTweenUpdater>();
-            }
-        }
-
-        internal static YieldInstruction WaitFor(Tween t)
-        {
-            EnsureUpdater();
-            return updater.StartCoroutine(WaitRoutine(t));
-        }
-
-        private static System.Collections.IEnumerator WaitRoutine(Tween t)
-        {
-            while (t.WaitingForCompletion)
-            {
-                yield return null;
+                Object.DontDestroyOnLoad(go);
             }
         }
     }
@@ -143,5 +130,18 @@ namespace DG.Tweening
         {
             DOTween.Step(UpdateType.Normal, Time.deltaTime);
         }
+    }
+
+    /// <summary>Keeps a coroutine waiting until the tween completes or is killed.</summary>
+    internal sealed class TweenCompletionWait : YieldInstruction
+    {
+        private readonly Tween tween;
+
+        internal TweenCompletionWait(Tween tween)
+        {
+            this.tween = tween;
+        }
+
+        protected internal override bool KeepWaiting => tween.active && !tween.isComplete;
     }
 }

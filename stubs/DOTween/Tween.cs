@@ -219,10 +219,8 @@ namespace DG.Tweening
         /// <summary>A yield instruction that lets a coroutine wait until this tween completes or is killed.</summary>
         public YieldInstruction WaitForCompletion()
         {
-            return DOTween.WaitFor(this);
+            return new TweenCompletionWait(this);
         }
-
-        internal bool WaitingForCompletion => active && !isComplete;
 
         /// <summary>One step of a tween that is not nested in a sequence.</summary>
         internal void Update(float dt)
