@@ -1,0 +1,9 @@
+namespace Reptile
+{
+    public enum AsyncState
+    {
+        None,
+        RunningTask,
+        TaskComplete
+    }
+}

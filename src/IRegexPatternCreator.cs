@@ -1,0 +1,7 @@
+namespace Reptile
+{
+    public interface IRegexPatternCreator
+    {
+        string CreateRegexPattern(params string[] symbols);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Reptile
+{
+    public interface ITextFormatter
+    {
+        string FormatText(string textToFormat, string textToInsert);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Reptile
+{
+    public interface ITextMatcher
+    {
+        bool IsMatch(String text);
+        String GetExactMatch(String text);
+        ITextFormatter GetFormatter();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Reptile
+{
+    [Serializable]
+    public struct LocalizationKeyValuePair
+    {
+        public string key;
+        public string value;
+    }
+}
