@@ -1,0 +1,8 @@
+namespace Reptile
+{
+    public enum MoverLOD
+    {
+        Near,
+        Far
+    }
+}

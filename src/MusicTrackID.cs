@@ -1,0 +1,10 @@
+namespace Reptile
+{
+    public enum MusicTrackID
+    {
+        Silence_Music,
+        MainMenu_Music,
+        Prelude_Music,
+        Hideout_Mixtape
+    }
+}

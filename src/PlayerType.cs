@@ -1,0 +1,9 @@
+namespace Reptile
+{
+    public enum PlayerType
+    {
+        HUMAN,
+        RACER_AI,
+        TEMP_RACER_AI
+    }
+}

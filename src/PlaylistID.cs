@@ -1,0 +1,7 @@
+namespace Reptile
+{
+    public enum PlaylistID
+    {
+        NONE
+    }
+}

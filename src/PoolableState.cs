@@ -1,0 +1,8 @@
+namespace Reptile
+{
+    public enum PoolableState
+    {
+        Pooled,
+        Active
+    }
+}
