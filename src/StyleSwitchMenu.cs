@@ -14,7 +14,7 @@ namespace Reptile
     /// previews that skin, and clicking an unlocked one saves it and applies it to the player's
     /// gear.
     /// </summary>
-    public class StyleSwitchMenu : MonoBehaviour, IUIMenuController
+    public class StyleSwitchMenu : MonoBehaviour, IUIMenuController, IMenuAnimationTransitionController
     {
         [SerializeField]
         private GameObject firstButton;

@@ -1,0 +1,9 @@
+namespace Reptile
+{
+    /// <summary>
+    /// Marks an object whose static meshes are combined.
+    /// </summary>
+    public interface IStaticMeshCombineTarget
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Reptile
+{
+    public interface ISubsystem
+    {
+        string GetSubSystemInformation();
+        void Dispose();
+    }
+}
