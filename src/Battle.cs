@@ -220,7 +220,7 @@ namespace Reptile
 							// Only living required enemies that are not standing down block
 							// success. Destroyed enemies read as null and count as cleared. An
 							// empty list succeeds on the first MAIN update.
-							if (spawnedEnemies[i].enemy != null && !spawnedEnemies[i].enemy.IsDead() && spawnedEnemies[i].enemy.BasicState != BasicEnemy.EnemyState.STAND_DOWN && spawnedEnemies[i].requiredForCompletion)
+							if (spawnedEnemies[i].enemy != null && !spawnedEnemies[i].enemy.IsDead() && spawnedEnemies[i].enemy.BasicState != BasicEnemy.BasicEnemyState.STAND_DOWN && spawnedEnemies[i].requiredForCompletion)
 							{
 								num++;
 							}
@@ -449,7 +449,7 @@ namespace Reptile
 			{
 				for (int i = 0; i < spawnedEnemies.Count; i++)
 				{
-					if (spawnedEnemies[i].enemy != null && spawnedEnemies[i].enemy.EnemyType == targetType && !spawnedEnemies[i].enemy.IsDead() && spawnedEnemies[i].enemy.BasicState != BasicEnemy.EnemyState.STAND_DOWN)
+					if (spawnedEnemies[i].enemy != null && spawnedEnemies[i].enemy.EnemyType == targetType && !spawnedEnemies[i].enemy.IsDead() && spawnedEnemies[i].enemy.BasicState != BasicEnemy.BasicEnemyState.STAND_DOWN)
 					{
 						num++;
 					}

@@ -10,6 +10,7 @@ namespace Reptile
         BOOSTING,
         GRIND_CORNERING,
         GRAFFITI,
-        AIRDASH
+        AIRDASH,
+        IDLE
     }
 }

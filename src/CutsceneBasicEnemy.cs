@@ -35,6 +35,9 @@ namespace Reptile
             UNACTIVE,
             SPAWNING,
             ACTIVE,
+            // A stood-down enemy, and a dormant turret, are UNACTIVE.
+            STAND_DOWN = UNACTIVE,
+            DORMANT = UNACTIVE,
         }
 
         protected BasicEnemyState basicState;

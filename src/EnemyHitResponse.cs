@@ -17,7 +17,8 @@ namespace Reptile
 			KNOCKBACK = 1,
 			KNOCKDOWN = 2,
 			LYINGDOWN = 3,
-			GETUP = 4
+			GETUP = 4,
+			SLIDEDOWN = 5
 		}
 
 		public enum HitType

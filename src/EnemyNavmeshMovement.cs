@@ -27,7 +27,11 @@ namespace Reptile
             BACK_OFF_PLAYER,
             KNOCK_BACK,
             FLY_BACK,
-            DROP_DOWN
+            DROP_DOWN,
+            // A move that came to rest, and a walker turning on the spot, are STATIONARY.
+            IDLE = STATIONARY,
+            TARGETREACHED = STATIONARY,
+            MOVE_ONSPOT = STATIONARY
         }
         public enum RotationMode
         {

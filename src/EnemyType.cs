@@ -13,6 +13,7 @@ namespace Reptile
         TANKWALKER, 
         BOSS_PRELUDE, 
         BOSS_TOWER, 
-        BOSS_PYRAMID
+        BOSS_PYRAMID,
+        SWAT_POLICE
     };
 }

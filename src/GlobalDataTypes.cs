@@ -10,7 +10,9 @@ namespace Reptile
     {
         Gameplay = 3,
         UI = 2,
-        Voices = 5
+        Voices = 5,
+        GameplaySfx = Gameplay,
+        UISfx = UI
     }
     public enum BoosterEvent
     {
@@ -42,7 +44,7 @@ namespace Reptile
         ROGUE
     }
 
-    public enum Dances
+    public enum DanceStyles
     {
         /// <summary>
         /// NONE is -1, so TOPROCK starts at 0 and MAX equals 6, the number of real dances.
@@ -77,14 +79,18 @@ namespace Reptile
         GRAFFITISPOT_SAMURAIS_CLAIMED,
         GRAFFITISPOT_FUTURES_CLAIMED,
         GRAFFITISPOT_ROGUES_CLAIMED,
-        COUNT
+        COUNT,
+        // A claimed spot is a completed graffiti; its stats also count it by size and crew.
+        COMPLETE = GRAFFITISPOT_CLAIMED
     }
     public enum GraffitiSize
     {
         S = 0,
         M,
         L,
-        XL
+        XL,
+        // The small tag, which has no target sequence.
+        SML = S
     }
     public enum GraffitiState
     {
@@ -95,6 +101,10 @@ namespace Reptile
         PAINTING,
         PAINTING_COMPLETE,
         FINISHED,
-        CANCEL
+        CANCEL,
+        // The enemies' spots name the painting state START, STARTED or PROGRESS.
+        START = PAINTING,
+        STARTED = PAINTING,
+        PROGRESS = PAINTING
     }
 }

@@ -9,6 +9,8 @@ namespace Reptile
         right,
         up,
         down,
-        forward
+        forward,
+        back,
+        any
     };
 }

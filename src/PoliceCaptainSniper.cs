@@ -259,7 +259,7 @@ namespace Reptile
 					{
 						return;
 					}
-					if (this.navmeshMovement.CurrentMovementState == NavmeshMovementState.TARGETREACHED)
+					if (this.navmeshMovement.CurrentMovementState == EnemyNavmeshMovement.MovementState.TARGETREACHED)
 					{
 						this.BackOffOrDefend();
 						return;

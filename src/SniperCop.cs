@@ -373,7 +373,7 @@ namespace Reptile
 
                     if (DoKnockBackIfHit()) break;
                     // Backing off is only reconsidered after the current move has come to rest.
-                    if(navmeshMovement.CurrentMovementState == EnemyNavmeshMovement.navMovementState.IDLE)
+                    if(navmeshMovement.CurrentMovementState == EnemyNavmeshMovement.MovementState.IDLE)
                     {
                         if (BackOfOrDefendIfNecessary()) break;
                     }

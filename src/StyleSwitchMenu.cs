@@ -240,7 +240,7 @@ namespace Reptile
             AUser user = Core.Instance.Platform.User;
             Player player = WorldHandler.instance.GetCurrentPlayer();
 
-            CharacterProgressSaveData characterSaveData = Core.Instance.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
+            CharacterProgress characterSaveData = Core.Instance.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
             int outfitIndex = characterSaveData.moveStyleSkin;
 
             #region Button setup
@@ -351,7 +351,7 @@ namespace Reptile
                     core.AudioManager.PlaySfxUI(SfxCollectionID.MenuSfx, AudioClipID.confirm);
 
                     Player player = WorldHandler.instance.GetCurrentPlayer();
-                    CharacterProgressSaveData characterSaveData = core.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
+                    CharacterProgress characterSaveData = core.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
                     // Writes the chosen skin index into the current save slot for this character.
                     characterSaveData.moveStyleSkin = skinIndex;
 

@@ -163,7 +163,7 @@ namespace Reptile.Phone
 			openAppSequence.AppendCallback(delegate
 			{
 				selectedButton = 0;
-				SaveSlot currentSaveSlot = Core.Instance.SaveManager.CurrentSaveSlot;
+				SaveSlotData currentSaveSlot = Core.Instance.SaveManager.CurrentSaveSlot;
 			});
 			openAppSequence.Append(base.transform.DOScaleY(1f, 0.15f));
 			closeAppSequence = DOTween.Sequence();
