@@ -14,7 +14,7 @@ namespace Reptile
     /// previews that skin, and clicking an unlocked one saves it and applies it to the player's
     /// gear.
     /// </summary>
-    public class StyleSwitchMenu : MonoBehaviour, IUIMenuController
+    public class StyleSwitchMenu : MonoBehaviour, IUIMenuController, IMenuAnimationTransitionController
     {
         [SerializeField]
         private GameObject firstButton;
@@ -240,7 +240,7 @@ namespace Reptile
             AUser user = Core.Instance.Platform.User;
             Player player = WorldHandler.instance.GetCurrentPlayer();
 
-            CharacterProgressSaveData characterSaveData = Core.Instance.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
+            CharacterProgress characterSaveData = Core.Instance.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
             int outfitIndex = characterSaveData.moveStyleSkin;
 
             #region Button setup
@@ -351,7 +351,7 @@ namespace Reptile
                     core.AudioManager.PlaySfxUI(SfxCollectionID.MenuSfx, AudioClipID.confirm);
 
                     Player player = WorldHandler.instance.GetCurrentPlayer();
-                    CharacterProgressSaveData characterSaveData = core.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
+                    CharacterProgress characterSaveData = core.SaveManager.CurrentSaveSlot.GetCharacterProgress(player.character);
                     // Writes the chosen skin index into the current save slot for this character.
                     characterSaveData.moveStyleSkin = skinIndex;
 
