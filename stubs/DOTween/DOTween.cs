@@ -78,8 +78,8 @@ namespace DG.Tweening
 
         internal static T Add<T>(T t) where T : Tween
         {
-            tweens.Add(t);
             EnsureUpdater();
+            tweens.Add(t);
             return t;
         }
 
@@ -98,10 +98,7 @@ namespace DG.Tweening
         /// <summary>One update of the tweens of the given type; tweens added meanwhile wait for the next.</summary>
         internal static void Step(UpdateType type, float dt)
         {
-            if (tweens.Count > 0)
-            {
-                EnsureUpdater();
-            }
+            EnsureUpdater();
             foreach (Tween t in tweens.ToArray())
             {
                 if (t.updateType == type && t.parent == null)
@@ -116,6 +113,15 @@ namespace DG.Tweening
         {
             if (updater == null)
             {
+                // A destroyed updater means the world it lived in was torn down: its tweens go with it.
+                if (!ReferenceEquals(updater, null))
+                {
+                    foreach (Tween t in tweens)
+                    {
+                        t.Deactivate();
+                    }
+                    tweens.Clear();
+                }
                 GameObject go = new GameObject("[DOTween]");
                 updater = go.AddComponent<DOTweenUpdater>();
                 Object.DontDestroyOnLoad(go);
