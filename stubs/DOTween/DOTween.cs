@@ -111,7 +111,7 @@ namespace DG.Tweening
         /// <summary>The hidden object whose Update advances the UpdateType.Normal tweens each frame.</summary>
         private static void EnsureUpdater()
         {
-            if (updater == null)
+            if (updater == null || updater.gameObject == null)
             {
                 // A destroyed updater means the world it lived in was torn down: its tweens go with it.
                 if (!ReferenceEquals(updater, null))
