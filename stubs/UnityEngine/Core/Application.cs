@@ -12,33 +12,17 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        public static event Action quitting;
-
         public static string persistentDataPath { get; internal set; } = "";
 
         public static string streamingAssetsPath { get; internal set; } = "";
 
-        public static string dataPath { get; internal set; } = "";
-
-        public static string temporaryCachePath { get; internal set; } = "";
-
         public static bool isPlaying => true;
 
-        public static bool isEditor => false;
-
         public static bool isFocused { get; internal set; } = true;
-
-        public static bool runInBackground { get; set; }
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
-
-        public static string version { get; internal set; } = "";
-
-        public static string productName { get; internal set; } = "";
-
-        public static string companyName { get; internal set; } = "";
 
         public static int targetFrameRate { get; set; } = -1;
 
@@ -46,8 +30,6 @@ namespace UnityEngine
         internal static bool quitRequested;
 
         internal static int exitCode;
-
-        public static void Quit() => Quit(0);
 
         /// <summary>Sends OnApplicationQuit to every live MonoBehaviour, then asks the host to stop.</summary>
         public static void Quit(int exitCode)
@@ -58,7 +40,6 @@ namespace UnityEngine
             }
             quitRequested = true;
             Application.exitCode = exitCode;
-            quitting?.Invoke();
             Lifecycle.SendToAll("OnApplicationQuit", null);
         }
 
@@ -95,7 +76,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             logMessageReceived = null;
-            quitting = null;
             stackTraceLogTypes.Clear();
             quitRequested = false;
             exitCode = 0;

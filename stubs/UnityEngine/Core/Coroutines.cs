@@ -35,7 +35,6 @@ namespace UnityEngine
         internal enum Phase
         {
             Update,
-            FixedUpdate,
             EndOfFrame
         }
 
@@ -158,9 +157,6 @@ namespace UnityEngine
                 case WaitForEndOfFrame _:
                     c.WaitPhase = Phase.EndOfFrame;
                     c.ResumeFrame = Time.frameCount;
-                    return true;
-                case WaitForFixedUpdate _:
-                    c.WaitPhase = Phase.FixedUpdate;
                     return true;
                 case Coroutine other when !other.Finished:
                     other.Continuations.Add(c);

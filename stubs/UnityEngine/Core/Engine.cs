@@ -49,6 +49,10 @@ namespace UnityEngine
             foreach (GameObject go in gameObjects)
             {
                 go.isDestroyed = true;
+                foreach (Component component in go.components)
+                {
+                    component.isDestroyed = true;
+                }
             }
             gameObjects.Clear();
             sceneEntries.Clear();
@@ -62,19 +66,16 @@ namespace UnityEngine
             SceneManager.Reset();
         }
 
-        /// <summary>Sets Application.persistentDataPath and streamingAssetsPath (and dataPath, their parent by default).</summary>
+        /// <summary>Sets Application.persistentDataPath and streamingAssetsPath.</summary>
         public static void SetDataPaths(string persistentDataPath, string streamingAssetsPath)
         {
             Application.persistentDataPath = persistentDataPath;
             Application.streamingAssetsPath = streamingAssetsPath;
-            Application.dataPath = System.IO.Path.GetDirectoryName(streamingAssetsPath) ?? "";
-            Application.temporaryCachePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cache");
         }
 
-        /// <summary>Sets the application's version, system language and the display's resolutions.</summary>
-        public static void SetPlayerSettings(string version, SystemLanguage systemLanguage, params Resolution[] resolutions)
+        /// <summary>Sets the system language and the display's resolutions.</summary>
+        public static void SetPlayerSettings(SystemLanguage systemLanguage, params Resolution[] resolutions)
         {
-            Application.version = version;
             Application.systemLanguage = systemLanguage;
             if (resolutions.Length > 0)
             {
@@ -146,8 +147,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
-            Time.unscaledTime += deltaTime;
             Time.realtimeSinceStartup += deltaTime;
             float scaled = Math.Min(deltaTime, Time.maximumDeltaTime) * Time.timeScale;
             float frameTime = Time.time + scaled;
@@ -161,11 +160,8 @@ namespace UnityEngine
                     Time.fixedTime += Time.fixedDeltaTime;
                     Time.time = Time.fixedTime;
                     Time.deltaTime = Time.fixedDeltaTime;
-                    Time.inFixedTimeStep = true;
                     Lifecycle.RunStarts();
                     Lifecycle.RunFrameMessage("FixedUpdate");
-                    Coroutines.Run(Coroutines.Phase.FixedUpdate);
-                    Time.inFixedTimeStep = false;
                 }
             }
 

@@ -16,19 +16,11 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, new Type[0])
-        {
-        }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             Engine.Register(this);
             AddComponent(typeof(Transform));
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform => (Transform)components[0];
@@ -55,8 +47,6 @@ namespace UnityEngine
                 return parent == null || parent.gameObject.activeInHierarchy;
             }
         }
-
-        public bool isStatic { get; set; }
 
         public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
 
@@ -141,12 +131,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
@@ -154,24 +138,13 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            Collect(type, false, true, result);
-            return result.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
-        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        public T GetComponentInChildren<T>(bool includeInactive)
         {
-            List<Component> result = new List<Component>();
-            Collect(type, true, includeInactive, result, true);
-            return result.Count > 0 ? result[0] : null;
+            List<T> result = new List<T>();
+            Collect(typeof(T), true, includeInactive, result, true);
+            return result.Count > 0 ? result[0] : default;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -183,44 +156,22 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> result = new List<Component>();
-            Collect(type, true, includeInactive, result);
-            return result.ToArray();
-        }
-
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
-        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
+        public T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
                 if (includeInactive || t.gameObject.activeInHierarchy)
                 {
-                    Component c = t.gameObject.GetComponent(type);
+                    T c = t.gameObject.GetComponent<T>();
                     if (c != null)
                     {
                         return c;
                     }
                 }
             }
-            return null;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> result = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                {
-                    t.gameObject.Collect(typeof(T), false, true, result);
-                }
-            }
-            return result.ToArray();
+            return default;
         }
 
         /// <summary>Adds this object's (and with children, its hierarchy's) components of the type, depth first.</summary>
@@ -283,14 +234,6 @@ namespace UnityEngine
                 t = t.parent;
             }
             return true;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] found = FindGameObjectsWithTag(tag);
-            return found.Length > 0 ? found[0] : null;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

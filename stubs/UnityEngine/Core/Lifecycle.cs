@@ -31,7 +31,9 @@ namespace UnityEngine
             {
                 foreach (MethodInfo method in t.GetMethods(flags))
                 {
-                    if (method.Name == message && method.GetParameters().Length <= 1 && !method.IsAbstract && !method.ContainsGenericParameters)
+                    ParameterInfo[] parameters = method.GetParameters();
+                    bool takesFlag = parameters.Length == 1 && parameters[0].ParameterType == typeof(bool);
+                    if (method.Name == message && (parameters.Length == 0 || takesFlag) && !method.IsAbstract && !method.ContainsGenericParameters)
                     {
                         found = method;
                         break;
@@ -56,7 +58,7 @@ namespace UnityEngine
             {
                 return;
             }
-            object[] args = method.GetParameters().Length == 0 ? null : new[] { argument };
+            object[] args = method.GetParameters().Length == 0 ? null : new[] { argument ?? false };
             try
             {
                 object result = method.Invoke(target, args);

@@ -16,9 +16,7 @@ namespace UnityEngine
         }
 
         /// <summary>Starts the IEnumerator method of that name on this behaviour.</summary>
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
             MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (method == null)
@@ -26,8 +24,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
-            return Coroutines.Start(this, (IEnumerator)method.Invoke(this, args), methodName);
+            return Coroutines.Start(this, (IEnumerator)method.Invoke(this, null), methodName);
         }
 
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => c == routine);
@@ -37,7 +34,5 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.MethodName == methodName);
 
         public void StopAllCoroutines() => Coroutines.Stop(this, c => true);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

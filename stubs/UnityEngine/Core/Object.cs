@@ -96,16 +96,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (obj)
-            {
-                obj.DestroyNow();
-            }
-        }
-
         /// <summary>Destroys this object now: sends OnDisable/OnDestroy and detaches it.</summary>
         internal virtual void DestroyNow()
         {
@@ -122,29 +112,16 @@ namespace UnityEngine
             }
         }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
+        /// <summary>The first active object of the type in the loaded scenes.</summary>
+        public static T FindObjectOfType<T>() where T : Object
         {
-            Object[] found = FindObjectsOfType(type, includeInactive);
-            return found.Length > 0 ? found[0] : null;
+            List<Object> found = Engine.FindObjects(typeof(T), false);
+            return found.Count > 0 ? (T)found[0] : null;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
-        {
-            Object[] found = FindObjectsOfType(typeof(T), includeInactive);
-            T[] result = new T[found.Length];
-            Array.Copy(found, result, found.Length);
-            return result;
-        }
-
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Engine.FindObjects(type, includeInactive).ToArray();
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.FindObjects(typeof(T), includeInactive).ConvertAll(o => (T)o).ToArray();
 
         public static void print(object message) => Debug.Log(message);
     }

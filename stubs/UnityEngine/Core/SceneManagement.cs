@@ -11,7 +11,7 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         private readonly int m_Handle;
 
@@ -26,15 +26,9 @@ namespace UnityEngine.SceneManagement
 
         public string name => Data?.Name;
 
-        public string path => Data?.Path;
-
         public int buildIndex => Data?.BuildIndex ?? -1;
 
         public bool isLoaded => Data?.IsLoaded ?? false;
-
-        public int rootCount => GetRootGameObjects().Length;
-
-        public bool IsValid() => Data != null;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -49,15 +43,6 @@ namespace UnityEngine.SceneManagement
             return roots.ToArray();
         }
 
-        public bool Equals(Scene other) => m_Handle == other.m_Handle;
-
-        public override bool Equals(object other) => other is Scene s && Equals(s);
-
-        public override int GetHashCode() => m_Handle;
-
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
     }
 
     public static class SceneManager
@@ -91,16 +76,9 @@ namespace UnityEngine.SceneManagement
         private static int nextHandle;
         private static int activeHandle;
 
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
         public static event UnityAction<Scene> sceneUnloaded;
 
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-
-        /// <summary>Loaded scenes (and those being loaded), not counting DontDestroyOnLoad.</summary>
-        public static int sceneCount => scenes.Count;
-
-        public static Scene GetSceneAt(int index) => new Scene(scenes[index].Handle);
 
         public static Scene GetActiveScene() => new Scene(activeHandle);
 
@@ -140,11 +118,7 @@ namespace UnityEngine.SceneManagement
         }
 
         /// <summary>Loads the scene on the next frame.</summary>
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
         public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         /// <summary>Starts loading the registered scene; it is built on a later frame once allowSceneActivation is true.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -163,20 +137,8 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
-        {
-            foreach (SceneData data in scenes)
-            {
-                if (data.BuildIndex == sceneBuildIndex)
-                {
-                    return UnloadSceneAsync(new Scene(data.Handle));
-                }
-            }
-            return UnloadSceneAsync(default(Scene));
-        }
-
         /// <summary>Unloads the scene on the next frame: its objects are destroyed, then sceneUnloaded is raised.</summary>
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        private static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             SceneData data = Find(scene.handle);
             if (data == null || data == dontDestroyOnLoad || !data.IsLoaded)
@@ -249,10 +211,8 @@ namespace UnityEngine.SceneManagement
             data.IsLoaded = true;
             if (operation.Mode == LoadSceneMode.Single || Find(activeHandle) == null)
             {
-                Time.levelLoadTime = Time.time;
                 ChangeActive(data.Handle);
             }
-            sceneLoaded?.Invoke(new Scene(data.Handle), operation.Mode);
         }
 
         private static void Unload(SceneData data)
@@ -287,7 +247,6 @@ namespace UnityEngine.SceneManagement
         {
             scenes.Clear();
             pending.Clear();
-            sceneLoaded = null;
             sceneUnloaded = null;
             activeSceneChanged = null;
             nextHandle = DontDestroyOnLoadHandle;

@@ -30,12 +30,6 @@ namespace UnityEngine
 
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
-
         /// <summary>The display's modes, smallest first (the host may set them).</summary>
         public static Resolution[] resolutions
         {

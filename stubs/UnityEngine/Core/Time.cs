@@ -9,22 +9,14 @@ namespace UnityEngine
 
         public static float deltaTime { get; internal set; }
 
-        public static float unscaledTime { get; internal set; }
-
-        public static float unscaledDeltaTime { get; internal set; }
-
-        public static float fixedTime { get; internal set; }
+        internal static float fixedTime { get; set; }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
+        internal static float maximumDeltaTime { get; set; } = 1f / 3f;
 
         /// <summary>The engine's clock: the unscaled time of the frames run so far.</summary>
         public static float realtimeSinceStartup { get; internal set; }
-
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-
-        internal static float levelLoadTime;
 
         public static int frameCount { get; internal set; }
 
@@ -34,11 +26,9 @@ namespace UnityEngine
             set => m_timeScale = value < 0f ? 0f : value;
         }
 
-        internal static bool inFixedTimeStep { get; set; }
-
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = levelLoadTime = 0f;
+            time = deltaTime = fixedTime = realtimeSinceStartup = 0f;
             fixedDeltaTime = 0.02f;
             maximumDeltaTime = 1f / 3f;
             frameCount = 0;

@@ -37,45 +37,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float waitUntil = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (waitUntil < 0f)
-                {
-                    waitUntil = Time.realtimeSinceStartup + waitTime;
-                }
-                if (Time.realtimeSinceStartup < waitUntil)
-                {
-                    return true;
-                }
-                Reset();
-                return false;
-            }
-        }
-
-        public override void Reset()
-        {
-            waitUntil = -1f;
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -107,36 +69,17 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         private bool m_isDone;
-        private Action<AsyncOperation> m_completed;
 
         public bool isDone => m_isDone;
 
         public float progress { get; internal set; }
 
-        public int priority { get; set; }
-
         /// <summary>While false, a scene load stops at 0.9 progress and does not finish.</summary>
         public bool allowSceneActivation { get; set; } = true;
 
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_completed += value;
-                }
-            }
-            remove => m_completed -= value;
-        }
-
         protected internal override bool KeepWaiting => !m_isDone;
 
-        /// <summary>Finishes the operation: isDone, progress 1, then the completed event.</summary>
+        /// <summary>Finishes the operation: isDone and progress 1.</summary>
         protected internal void Complete()
         {
             if (m_isDone)
@@ -145,7 +88,6 @@ namespace UnityEngine
             }
             m_isDone = true;
             progress = 1f;
-            m_completed?.Invoke(this);
         }
     }
 }
