@@ -147,6 +147,8 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
+            Time.unscaledDeltaTime = deltaTime;
+            Time.unscaledTime += deltaTime;
             Time.realtimeSinceStartup += deltaTime;
             float scaled = Math.Min(deltaTime, Time.maximumDeltaTime) * Time.timeScale;
             float frameTime = Time.time + scaled;

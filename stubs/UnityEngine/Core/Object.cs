@@ -96,6 +96,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Destroys the object at once, not at the end of the frame.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj)
+            {
+                obj.DestroyNow();
+            }
+        }
+
         /// <summary>Destroys this object now: sends OnDisable/OnDestroy and detaches it.</summary>
         internal virtual void DestroyNow()
         {

@@ -9,6 +9,10 @@ namespace UnityEngine
 
         public static float deltaTime { get; internal set; }
 
+        public static float unscaledTime { get; internal set; }
+
+        public static float unscaledDeltaTime { get; internal set; }
+
         internal static float fixedTime { get; set; }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -28,7 +32,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = fixedTime = realtimeSinceStartup = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = 0f;
             fixedDeltaTime = 0.02f;
             maximumDeltaTime = 1f / 3f;
             frameCount = 0;
