@@ -31,7 +31,7 @@ namespace UnityEngine
 
         internal static int exitCode;
 
-        /// <summary>Sends OnApplicationQuit to every live MonoBehaviour, then asks the host to stop.</summary>
+        /// <summary>Quits as the engine does: OnApplicationQuit to every behaviour and the objects torn down at the end of the frame; the host then stops.</summary>
         public static void Quit(int exitCode)
         {
             if (quitRequested)
@@ -40,7 +40,7 @@ namespace UnityEngine
             }
             quitRequested = true;
             Application.exitCode = exitCode;
-            Lifecycle.SendToAll("OnApplicationQuit", null);
+            Engine.QuitRequestedNow();
         }
 
         public static StackTraceLogType GetStackTraceLogType(LogType logType) =>

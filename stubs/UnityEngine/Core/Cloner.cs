@@ -37,7 +37,7 @@ namespace UnityEngine
             {
                 return CloneAsset(original);
             }
-            Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CreateHierarchy(source, map);
             root.name = source.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
@@ -115,7 +115,7 @@ namespace UnityEngine
             copy.name = original.name + "(Clone)";
             if (original is ScriptableObject)
             {
-                Dictionary<Object, Object> map = new Dictionary<Object, Object> { [original] = copy };
+                Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance) { [original] = copy };
                 CopyFields(original, copy, map);
                 Lifecycle.Created((ScriptableObject)copy);
             }

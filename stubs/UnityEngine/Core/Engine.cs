@@ -29,11 +29,8 @@ namespace UnityEngine
         private static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
         private static int targetScene = -1;
         private static bool buildingPrefab;
-
-        static Engine()
-        {
-            Reset();
-        }
+        private static bool inFrame;
+        private static bool shutDown;
 
         /// <summary>Whether Debug output is written to the console (it always reaches Application.logMessageReceived).</summary>
         public static bool LogToConsole { get; set; } = true;
@@ -59,6 +56,8 @@ namespace UnityEngine
             destroys.Clear();
             targetScene = -1;
             buildingPrefab = false;
+            inFrame = false;
+            shutDown = false;
             Lifecycle.Reset();
             Coroutines.Reset();
             Time.Reset();
@@ -146,6 +145,11 @@ namespace UnityEngine
         /// </summary>
         public static void Step(float deltaTime)
         {
+            if (shutDown)
+            {
+                return;
+            }
+            inFrame = true;
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
             Time.unscaledTime += deltaTime;
@@ -176,9 +180,41 @@ namespace UnityEngine
             Lifecycle.RunFrameMessage("LateUpdate");
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
+            inFrame = false;
+            if (Application.quitRequested)
+            {
+                ShutDown();
+            }
         }
 
         #region Inside the engine
+
+        /// <summary>Application.Quit: the engine shuts down at the end of the frame (at once outside a frame).</summary>
+        internal static void QuitRequestedNow()
+        {
+            if (!inFrame)
+            {
+                ShutDown();
+            }
+        }
+
+        /// <summary>OnApplicationQuit to every behaviour, then every object is destroyed (OnDisable, OnDestroy).</summary>
+        private static void ShutDown()
+        {
+            if (shutDown)
+            {
+                return;
+            }
+            shutDown = true;
+            Lifecycle.SendToAll("OnApplicationQuit", null);
+            foreach (GameObject go in LiveGameObjects())
+            {
+                if (go.transform.parent == null)
+                {
+                    go.DestroyNow();
+                }
+            }
+        }
 
         internal static void Register(GameObject go)
         {
@@ -240,7 +276,7 @@ namespace UnityEngine
                 }
                 foreach (Component component in go.components)
                 {
-                    if (type.IsInstanceOfType(component) && (includeInactive || !(component is Behaviour b) || b.enabled))
+                    if (type.IsInstanceOfType(component))
                     {
                         found.Add(component);
                     }

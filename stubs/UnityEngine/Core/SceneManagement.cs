@@ -76,6 +76,11 @@ namespace UnityEngine.SceneManagement
         private static int nextHandle;
         private static int activeHandle;
 
+        static SceneManager()
+        {
+            Reset();
+        }
+
         public static event UnityAction<Scene> sceneUnloaded;
 
         public static event UnityAction<Scene, Scene> activeSceneChanged;
