@@ -33,6 +33,7 @@ namespace UnityEngine
                 child.m_parent = this;
             }
             other.children.Clear();
+            other.isDestroyed = true;
         }
 
         #region Hierarchy
