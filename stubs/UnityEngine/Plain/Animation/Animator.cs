@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: Animator, AnimatorStateInfo, AvatarIKGoal and AnimatorCullingMode; plain: parameters, weights, IK goals and the state last played are kept, nothing is animated.
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -31,11 +32,18 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        // Runtime state, not serialized: a clone starts fresh, as the engine's does.
+        [NonSerialized]
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        [NonSerialized]
         private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        [NonSerialized]
         private readonly Dictionary<int, int> integers = new Dictionary<int, int>();
+        [NonSerialized]
         private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        [NonSerialized]
         private readonly Dictionary<int, PlayedState> playedStates = new Dictionary<int, PlayedState>();
+        [NonSerialized]
         private readonly Dictionary<AvatarIKGoal, Quaternion> ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
 
         public float speed { get; set; } = 1f;

@@ -17,10 +17,15 @@ namespace UnityEngine
     {
         private AudioClip clipValue;
         // Clip seconds played up to sinceTime; sinceTime is NaN while stopped, and later than now while a delayed start waits.
+        // Playback is runtime state, not serialized: a clone starts stopped.
+        [NonSerialized]
         private float playedTime;
+        [NonSerialized]
         private float sinceTime = float.NaN;
+        [NonSerialized]
         private bool paused;
         private float pitchValue = 1f;
+        [NonSerialized]
         private float oneShotsEnd = float.NegativeInfinity;
 
         /// <summary>Changing the clip stops the source, as the engine does.</summary>

@@ -30,12 +30,17 @@ namespace UnityEngine
         private float simulationSpeed = 1f;
         private MinMaxGradient startColor = new MinMaxGradient(Color.white);
         private float rateOverTime = 10f;
-        private readonly Dictionary<ParticleSystemCustomData, MinMaxGradient> customColors = new Dictionary<ParticleSystemCustomData, MinMaxGradient>();
+        // One colour per custom data stream, white until set.
+        private MinMaxGradient[] customColors = { new MinMaxGradient(Color.white), new MinMaxGradient(Color.white) };
 
-        // Play time up to sinceTime; sinceTime is NaN while not emitting.
+        // Play time up to sinceTime; sinceTime is NaN while not emitting. Runtime state, not serialized: a clone starts stopped.
+        [NonSerialized]
         private float playedTime;
+        [NonSerialized]
         private float sinceTime = float.NaN;
+        [NonSerialized]
         private bool paused;
+        [NonSerialized]
         private float particlesAliveUntil = float.NegativeInfinity;
 
         public MainModule main => new MainModule(this);
@@ -213,10 +218,9 @@ namespace UnityEngine
                 this.system = system;
             }
 
-            public void SetColor(ParticleSystemCustomData stream, MinMaxGradient gradient) => system.customColors[stream] = gradient;
+            public void SetColor(ParticleSystemCustomData stream, MinMaxGradient gradient) => system.customColors[(int)stream] = gradient;
 
-            /// <summary>White until set.</summary>
-            public MinMaxGradient GetColor(ParticleSystemCustomData stream) => system.customColors.TryGetValue(stream, out MinMaxGradient gradient) ? gradient : new MinMaxGradient(Color.white);
+            public MinMaxGradient GetColor(ParticleSystemCustomData stream) => system.customColors[(int)stream];
         }
 
         public struct MinMaxGradient

@@ -103,10 +103,17 @@ namespace UnityEngine.Playables
 
     public class PlayableDirector : Behaviour, IExposedPropertyTable
     {
-        private readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
-        private readonly Dictionary<PropertyName, Object> references = new Dictionary<PropertyName, Object>();
+        // Bindings and exposed references are kept as parallel lists, so a clone gets its own, re-pointed.
+        private readonly List<Object> bindingKeys = new List<Object>();
+        private readonly List<Object> bindingValues = new List<Object>();
+        private readonly List<PropertyName> referenceNames = new List<PropertyName>();
+        private readonly List<Object> referenceValues = new List<Object>();
+        // Playback is runtime state, not serialized: a clone starts stopped.
+        [NonSerialized]
         private double timeValue;
+        [NonSerialized]
         private PlayState stateValue = PlayState.Paused;
+        [NonSerialized]
         private float lastClock = float.NaN;
 
         public event Action<PlayableDirector> played;
@@ -120,6 +127,7 @@ namespace UnityEngine.Playables
         public double initialTime { get; set; }
 
         /// <summary>Built by Play or Evaluate, destroyed by Stop; it holds one root playable whose speed scales the director's time.</summary>
+        [field: NonSerialized]
         public PlayableGraph playableGraph { get; private set; }
 
         /// <summary>The asset's duration; 0 without an asset.</summary>
@@ -214,19 +222,46 @@ namespace UnityEngine.Playables
             BuildGraph();
         }
 
-        public void SetGenericBinding(Object key, Object value) => bindings[key] = value;
+        public void SetGenericBinding(Object key, Object value) => Set(bindingKeys, bindingValues, key, value);
 
-        public Object GetGenericBinding(Object key) => key != null && bindings.TryGetValue(key, out Object value) ? value : null;
+        public Object GetGenericBinding(Object key)
+        {
+            int index = bindingKeys.IndexOf(key);
+            return index >= 0 ? bindingValues[index] : null;
+        }
 
-        public void SetReferenceValue(PropertyName id, Object value) => references[id] = value;
+        public void SetReferenceValue(PropertyName id, Object value) => Set(referenceNames, referenceValues, id, value);
 
         public Object GetReferenceValue(PropertyName id, out bool idValid)
         {
-            idValid = references.TryGetValue(id, out Object value);
-            return value;
+            int index = referenceNames.IndexOf(id);
+            idValid = index >= 0;
+            return idValid ? referenceValues[index] : null;
         }
 
-        public void ClearReferenceValue(PropertyName id) => references.Remove(id);
+        public void ClearReferenceValue(PropertyName id)
+        {
+            int index = referenceNames.IndexOf(id);
+            if (index >= 0)
+            {
+                referenceNames.RemoveAt(index);
+                referenceValues.RemoveAt(index);
+            }
+        }
+
+        private static void Set<TKey>(List<TKey> keys, List<Object> values, TKey key, Object value)
+        {
+            int index = keys.IndexOf(key);
+            if (index >= 0)
+            {
+                values[index] = value;
+            }
+            else
+            {
+                keys.Add(key);
+                values.Add(value);
+            }
+        }
 
         private void BuildGraph()
         {

@@ -21,7 +21,10 @@ namespace UnityEngine
         /// <summary>Called by the engine after a camera renders; no camera ever renders here.</summary>
         public static CameraCallback onPostRender;
 
+        // Runtime only, as in the engine: a clone starts without command buffers and with the automatic aspect.
+        [NonSerialized]
         private readonly Dictionary<CameraEvent, List<CommandBuffer>> commandBuffers = new Dictionary<CameraEvent, List<CommandBuffer>>();
+        [NonSerialized]
         private float? aspectValue;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>

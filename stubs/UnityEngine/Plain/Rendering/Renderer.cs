@@ -6,6 +6,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material[] slots = new Material[0];
+        // Runtime only: a clone shares the materials and makes its own copies on its first read of material.
+        [System.NonSerialized]
         private bool slotsOwned;
 
         public bool enabled { get; set; } = true;

@@ -76,13 +76,15 @@ namespace UnityEngine
             {
                 throw new ArgumentException("LoadRawTextureData: not enough data provided (will result in overread).");
             }
-            Buffer.BlockCopy(rawData, 0, data, 0, data.Length);
+            data = rawData.AsSpan(0, data.Length).ToArray();
         }
 
         /// <summary>Copies from the active render texture (or the screen), where nothing is ever drawn: the area reads black.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             int bytesPerPixel = BytesPerPixel(format);
+            // Written into a new array, so an Instantiate copy never shares the change.
+            data = (byte[])data.Clone();
             int w = Math.Min((int)source.width, width - destX);
             int h = Math.Min((int)source.height, height - destY);
             for (int y = 0; y < h; y++)

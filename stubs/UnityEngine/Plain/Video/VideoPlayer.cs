@@ -17,8 +17,12 @@ namespace UnityEngine.Video
         public delegate void EventHandler(VideoPlayer source);
 
         // Video seconds played up to sinceTime; sinceTime is NaN while not playing.
+        // Runtime state, not serialized: a clone starts stopped.
+        [NonSerialized]
         private double playedTime;
+        [NonSerialized]
         private float sinceTime = float.NaN;
+        [NonSerialized]
         private bool prepared;
 
         /// <summary>Raised when the time reaches the clip's end.</summary>
