@@ -101,7 +101,7 @@ namespace UnityEngine.Playables
         public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 
-    public class PlayableDirector : Behaviour, IExposedPropertyTable
+    public class PlayableDirector : Behaviour, IExposedPropertyTable, ITimeDriven
     {
         // Bindings and exposed references are kept as parallel lists, so a clone gets its own, re-pointed.
         private readonly List<Object> bindingKeys = new List<Object>();
@@ -172,6 +172,7 @@ namespace UnityEngine.Playables
             }
             stateValue = PlayState.Playing;
             lastClock = Clock();
+            TimeDriven.Add(this);
             played?.Invoke(this);
         }
 
@@ -190,6 +191,7 @@ namespace UnityEngine.Playables
             {
                 stateValue = PlayState.Playing;
                 lastClock = Clock();
+                TimeDriven.Add(this);
                 played?.Invoke(this);
             }
         }
@@ -261,6 +263,12 @@ namespace UnityEngine.Playables
                 keys.Add(key);
                 values.Add(value);
             }
+        }
+
+        bool ITimeDriven.AdvanceToNow()
+        {
+            Advance();
+            return stateValue == PlayState.Playing;
         }
 
         private void BuildGraph()

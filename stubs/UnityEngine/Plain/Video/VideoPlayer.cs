@@ -12,7 +12,7 @@ namespace UnityEngine.Video
         public double length => frameRate > 0.0 ? frameCount / frameRate : 0.0;
     }
 
-    public class VideoPlayer : Behaviour
+    public class VideoPlayer : Behaviour, ITimeDriven
     {
         public delegate void EventHandler(VideoPlayer source);
 
@@ -77,6 +77,7 @@ namespace UnityEngine.Video
             if (float.IsNaN(sinceTime))
             {
                 sinceTime = Time.time;
+                TimeDriven.Add(this);
             }
         }
 
@@ -93,6 +94,12 @@ namespace UnityEngine.Video
             sinceTime = float.NaN;
             playedTime = 0.0;
             prepared = false;
+        }
+
+        bool ITimeDriven.AdvanceToNow()
+        {
+            Advance();
+            return !float.IsNaN(sinceTime);
         }
 
         /// <summary>Moves the time on by what has passed since the last look; at the end it loops or stops, raising loopPointReached.</summary>
