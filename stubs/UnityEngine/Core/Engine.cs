@@ -178,6 +178,7 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.Update);
             Lifecycle.RunStarts();
             Lifecycle.RunFrameMessage("LateUpdate");
+            TimeDriven.Tick();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
             inFrame = false;
