@@ -108,6 +108,6 @@ namespace Reptile
 			return moverHot;
 		}
 
-		protected readonly Vector3 vectorUpTenThousand = Vector3.up * 10000f;
+		protected static readonly Vector3 vectorUpTenThousand = Vector3.up * 10000f;
 	}
 }

@@ -20,6 +20,29 @@ namespace Reptile
         public const int NO_CATEGORY_ID = -1;
 
         /// <summary>
+        /// Action ids of the pause map's camera.
+        /// </summary>
+        public enum GameActions
+        {
+            PAUSE_ZOOM = 67,
+            PAUSE_ROTATE_X = 68,
+            PAUSE_ROTATE_Y = 69
+        }
+
+        /// <summary>
+        /// Whose controls to read: CurrentlyActive is the player playing (id 0).
+        /// </summary>
+        public enum ControlTypes
+        {
+            CurrentlyActive = 0
+        }
+
+        public enum PlayerNumber
+        {
+            ONE = 0
+        }
+
+        /// <summary>
         /// Records which map categories were enabled for a player, so they can be enabled again
         /// later. INVALID_COLLECTION has player -1 and an empty array, so passing it to
         /// EnableControllerMaps enables nothing.
@@ -221,6 +244,11 @@ namespace Reptile
             return rewiredPlayer.GetAxis(actionId);
         }
         
+        public float GetAxis(GameActions action, ControlTypes controlType)
+        {
+            return GetAxis((int)action, (int)controlType);
+        }
+
         public float GetAxisPreviousFrame(int action, int playerId = 0)
         {
             Player rewiredPlayer = GetRewiredPlayer(playerId);
@@ -356,6 +384,11 @@ namespace Reptile
             return GetCurrentControllerType(playerId) == ControllerType.Joystick;
         }
         
+        public bool IsPlayerControllerJoystick(PlayerNumber playerNumber)
+        {
+            return IsPlayerControllerJoystick((int)playerNumber);
+        }
+
         public bool IsPlayerControllerKeyboard(int playerId = 0)
         {
             ControllerType controllerType = GetCurrentControllerType(playerId);
@@ -535,7 +568,7 @@ namespace Reptile
             return rewiredPlayer.GetSaveData(userAssignableMapsOnly);
         }
 
-        public void SetVibrationOnCurrentController(float leftMotor, float rightMotor, float duration, int playerId = 0)
+        public void SetVibrationOnCurrentController(float leftMotor, float rightMotor, float duration = 0.1f, int playerId = 0)
         {
             Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)

@@ -59,17 +59,17 @@ namespace Reptile
 			}
 		}
 
-		public override void SetState(GraffitiSpot.GraffitiState setState)
+		public override void SetState(GraffitiState setState)
 		{
 			this.state = setState;
-			GraffitiSpot.GraffitiState graffitiState = this.state;
-			if (graffitiState != GraffitiSpot.GraffitiState.NONE && graffitiState != GraffitiSpot.GraffitiState.CANCEL)
+			GraffitiState graffitiState = this.state;
+			if (graffitiState != GraffitiState.NONE && graffitiState != GraffitiState.CANCEL)
 			{
-				if (graffitiState != GraffitiSpot.GraffitiState.PAINTING)
+				if (graffitiState != GraffitiState.PAINTING)
 				{
-					if (graffitiState != GraffitiSpot.GraffitiState.PAINTING_COMPLETE)
+					if (graffitiState != GraffitiState.PAINTING_COMPLETE)
 					{
-						if (graffitiState == GraffitiSpot.GraffitiState.FINISHED)
+						if (graffitiState == GraffitiState.FINISHED)
 						{
 							this.inGraffitiMode = false;
 							if (this.ClaimedByPlayableCrew(false))

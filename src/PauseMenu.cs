@@ -169,7 +169,7 @@ namespace Reptile
             // The cancel sound plays only when navigation events are enabled, but the resume runs
             // either way.
             if(UnityEngine.EventSystems.EventSystem.current.sendNavigationEvents)
-                audioManager.PlaySfxUI(SfxCollectionID.MenuSfx, AudioClipID.cancel);
+                mn.PlaySfxUI(SfxCollectionID.MenuSfx, AudioClipID.cancel);
             
             ResumeCurrentGame();
         }

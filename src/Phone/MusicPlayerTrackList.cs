@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.Audio;
 using UnityEngine;
 
 namespace Reptile.Phone
