@@ -118,7 +118,7 @@ namespace Reptile
 
 		public abstract IError HandleNoDiskSpaceSaveError(ATransaction saveTransaction, Overlay overlay);
 
-		public abstract IError HandleCorruptedDataLoadError(ATransaction loadTransaction, Overlay overlay, string dataObjectName, string customPopupMessage);
+		public abstract IError HandleCorruptedDataLoadError(ATransaction loadTransaction, Overlay overlay, string dataObjectName, string customPopupMessage = "");
 
 		public abstract IError HandleCorruptedSaveSlotLoadError(ATransaction loadTransaction, Overlay overlay, SaveManager saveManager);
 

@@ -354,6 +354,14 @@ namespace Reptile
         }
 
         /// <summary>
+        /// The pause of a hit that bounces the player off: the bounce's own pause plus 0.1 s.
+        /// </summary>
+        public void DoHitPause()
+        {
+            DoHitPause(player.hitBounceAbility.hitpauseDuration + 0.1f);
+        }
+
+        /// <summary>
         /// Crimes are reported only outside a battle. The coroutine is started by its string name,
         /// so renaming ReportCrimeImpl breaks this without a compile error.
         /// </summary>

@@ -161,7 +161,7 @@ namespace Reptile
 			return ShowBars(duration, BARS_HIDDEN_HEIGHT, updateType);
 		}
 
-		public Sequence ShowBars(float comeInDuration, float size, UpdateType updateType = UpdateType.Manual)
+		public Sequence ShowBars(float comeInDuration, float size = BARS_DEFAULT_HEIGHT, UpdateType updateType = UpdateType.Manual)
 		{
 			Sequence sequence = ShowBarsOfColor(niceBlack, comeInDuration, size, updateType);
 

@@ -71,9 +71,9 @@ namespace Reptile
 		/// <summary>
 		/// Tracks the last state played on each layer. Asking for the same state again does nothing
 		/// unless restart is set. offset is passed as fixed seconds to the crossfade but as
-		/// normalized time to Play.
+		/// normalized time to Play. fade false always plays instantly.
 		/// </summary>
-		public void PlayAnim(int anim, bool restart, float offset)
+		public void PlayAnim(int anim, bool restart = false, float offset = 0f, bool fade = true)
 		{
 			if (this.curAnims[this.animInfos[anim].layer] == anim && !restart)
 			{
@@ -87,7 +87,7 @@ namespace Reptile
 			}
 			// Blends only when the new state lists the layer's current state in crossFades.
 			// Otherwise it falls through to an instant Play.
-			if (this.animInfos.ContainsKey(anim) && this.animInfos[anim].crossFades.ContainsKey(this.curAnims[this.animInfos[anim].layer]) && this.curAnims[this.animInfos[anim].layer] != anim)
+			if (fade && this.animInfos.ContainsKey(anim) && this.animInfos[anim].crossFades.ContainsKey(this.curAnims[this.animInfos[anim].layer]) && this.curAnims[this.animInfos[anim].layer] != anim)
 			{
 				this.animator.CrossFadeInFixedTime(this.animInfos[anim].hashedName, this.animInfos[anim].crossFades[this.curAnims[this.animInfos[anim].layer]], this.animInfos[anim].layer, offset);
 				this.curAnims[this.animInfos[anim].layer] = anim;

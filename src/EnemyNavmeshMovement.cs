@@ -63,6 +63,7 @@ namespace Reptile
         MovementState movementState;
         RotationMode rotationMode;
         bool rotateInstant;
+        bool rotateFlat;
         bool rotationOppositeDirection;
         float movementSpeed;
         bool canUseOffMeshLinks;
@@ -194,15 +195,23 @@ namespace Reptile
             navMeshAgent.Warp(position);
         }
 
-        public void MoveToStaticTarget(Vector3 newTargetLocation, bool useOffMeshLinks = false)
+        /// <summary>
+        /// flat keeps the target at the enemy's own height.
+        /// </summary>
+        public void MoveToStaticTarget(Vector3 newTargetLocation, bool useOffMeshLinks = false, bool flat = false)
         {
             canUseOffMeshLinks = useOffMeshLinks;
             targetDistance = 0;
+            if (flat) newTargetLocation.y = tf.position.y;
             targetLocation = newTargetLocation;
             SetState(MovementState.STATIC_LOCATION);
         }
 
-        public void MoveToPlayer(float newTargetOffset, bool useOffMeshLinks = false)
+        /// <summary>
+        /// The agent always tracks the player's position, which is what usePhysicsTarget false
+        /// asks for.
+        /// </summary>
+        public void MoveToPlayer(float newTargetOffset, bool useOffMeshLinks = false, bool usePhysicsTarget = false)
         {
             canUseOffMeshLinks = useOffMeshLinks;
             targetDistance = newTargetOffset;
@@ -213,7 +222,7 @@ namespace Reptile
         /// Makes enemy go to set elevation, base offset says how high from the navMeshAgent it should hover.
         /// Speed says how fast it should descend
         /// </summary>
-        public void Descend(float speed)
+        public void Descend(float speed = 10f)
         {
             // Descends toward a hover height of 0 at up to the given speed.
             targetBaseOffset = 0;
@@ -223,7 +232,7 @@ namespace Reptile
         /// <summary>
         /// Makes the enemy go to set nav mesh elevation, based on the default base offset
         /// </summary>
-        public void Ascend(float speed)
+        public void Ascend(float speed = 4f)
         {
             targetBaseOffset = baseOffset;
             descendAscendTargetSpeed = speed;
@@ -246,14 +255,21 @@ namespace Reptile
             baseOffset = offset;
         }
 
-        public void LookAtPlayer(bool instant, bool oppositeDirection = false)
+        /// <summary>
+        /// The enemy turns toward the player from any angle, so ignoreAngle true is how it already
+        /// behaves.
+        /// </summary>
+        public void LookAtPlayer(bool instant = false, bool oppositeDirection = false, bool ignoreAngle = true)
         {
             rotationMode = RotationMode.ROTATE_TO_PLAYER;
             rotateInstant = instant;
             rotationOppositeDirection = oppositeDirection;
         }
 
-        public void LookAtPosition(Vector3 newRotationTargetPosition, bool instant)
+        /// <summary>
+        /// As with LookAtPlayer, any angle is turned, so ignoreAngle true is how it already behaves.
+        /// </summary>
+        public void LookAtPosition(Vector3 newRotationTargetPosition, bool instant = false, bool ignoreAngle = true)
         {
             rotationTargetPosition = newRotationTargetPosition;
             rotationMode = RotationMode.ROTATE_STATIC_LOCATION;
@@ -265,16 +281,23 @@ namespace Reptile
             LookAtMoveDir(false, instant);
         }
 
-        public void LookAtMoveDir(bool inverse, bool instant)
+        /// <summary>
+        /// flat faces the velocity without its up and down part.
+        /// </summary>
+        public void LookAtMoveDir(bool inverse = false, bool instant = false, bool flat = false)
         {
             rotationMode = inverse ? RotationMode.ROTATE_VELOCITY_INVERSE : RotationMode.ROTATE_VELOCITY;
             rotateInstant = instant;
+            rotateFlat = flat;
         }
 
-        public void LookAtCurrentDir(bool instant)
+        /// <summary>
+        /// flat levels the held facing.
+        /// </summary>
+        public void LookAtCurrentDir(bool instant = false, bool flat = false)
         {
             rotationMode = RotationMode.STATIC;
-            cachedForward = tf.forward;
+            cachedForward = flat ? Vector3.ProjectOnPlane(tf.forward, Vector3.up).normalized : tf.forward;
             rotateInstant = instant;
         }
 
@@ -431,7 +454,7 @@ namespace Reptile
         }
 
         public void CirclePlayer(float targetMinRepositionInterval, float targetMaxRepositionInterval, float targetCirclingRadius, float targetCirclingRange, 
-                                    float targetMinAngle, float targetMaxAngle, float backOffSpeedPerc = 0.5f, bool useOffMeshLinks = false)
+                                    float targetMinAngle, float targetMaxAngle, float backOffSpeedPerc = 0.5f, bool useOffMeshLinks = false, bool useDeltaTimeWhenNear = false)
         {
             canUseOffMeshLinks = useOffMeshLinks;
             minChangeDirInterval = targetMinRepositionInterval;
@@ -1004,7 +1027,8 @@ namespace Reptile
                         tf.rotation = Quaternion.Lerp(tf.rotation, Quaternion.LookRotation(lookTargetPosition - tf.position), rotateInstant ? 1f : 1f - Mathf.Exp(-rotationSpeed * Core.dt));
                         break;
                     case RotationMode.ROTATE_VELOCITY:
-                        tf.rotation = Quaternion.Lerp(tf.rotation, Quaternion.LookRotation(navMeshAgent.velocity.magnitude > 0 ? navMeshAgent.velocity.normalized : tf.forward), rotateInstant ? 1f : 1f - Mathf.Exp(-rotationSpeed * Core.dt));
+                        Vector3 moveDir = rotateFlat ? Vector3.ProjectOnPlane(navMeshAgent.velocity, Vector3.up) : navMeshAgent.velocity;
+                        tf.rotation = Quaternion.Lerp(tf.rotation, Quaternion.LookRotation(moveDir.magnitude > 0 ? moveDir.normalized : tf.forward), rotateInstant ? 1f : 1f - Mathf.Exp(-rotationSpeed * Core.dt));
                         break;
                     case RotationMode.ROTATE_VELOCITY_INVERSE:
 

@@ -47,7 +47,7 @@ namespace Reptile
         
         string GetUserInterfaceText(string localizationKey, params string[] textsToInsert);
         
-        string GetCreditsText(string localizationKey, int index);
+        string GetCreditsText(string localizationKey, int index = 0);
         
         void UpdateLocalization(SystemLanguage systemLanguage);
         bool ApplyNewLocalizationLanguage(string languageName);

@@ -51,7 +51,7 @@ namespace Reptile{
 	}
 
 	public class DefaultIndexQueue : AIndexQueue {
-		public DefaultIndexQueue(int noIndex) : base(noIndex) {}
+		public DefaultIndexQueue(int noIndex = -1) : base(noIndex) {}
 
 		public override int GetNextInQueue(int currentSongIndex, int nextPosition) {
 			int currentPosition = indexQueue.IndexOf(currentSongIndex);

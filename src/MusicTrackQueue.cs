@@ -16,7 +16,7 @@ namespace Reptile{
 		/// </summary>
 		private int currentTrackIndex = -1;
 
-		public MusicTrackQueue(AIndexQueue indexQueue, MusicPlayerBuffer musicPlayerBuffer, uint nPreviousTracksBuffered, uint nNextTracksBuffered) {
+		public MusicTrackQueue(AIndexQueue indexQueue, MusicPlayerBuffer musicPlayerBuffer, uint nPreviousTracksBuffered = 1, uint nNextTracksBuffered = 1) {
 			this.indexQueue = indexQueue;
 			this.musicPlayerBuffer = musicPlayerBuffer;
 			this.nPreviousTracksBuffered = nPreviousTracksBuffered;

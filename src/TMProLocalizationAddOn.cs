@@ -152,6 +152,14 @@ namespace Reptile
         }
 
         /// <summary>
+        /// Same, in the localization group the label already has.
+        /// </summary>
+        public void AssignAndUpdateText(string localizationKey)
+        {
+            AssignAndUpdateText(localizationKey, localizationGroup);
+        }
+
+        /// <summary>
         /// Changes the text Gameobject its component's text to the localised message,
         /// this localised message depends on the current set language of the game
         /// </summary>
@@ -173,7 +181,7 @@ namespace Reptile
         /// <param name="tagAtBegin">The tag you want at the start of the sentence</param>
         /// <param name="tagAtEnd">The tag you want at the end of the sentence</param>
         /// <param name="textsToInsert">All texts you want to replace wildcards in the message with</param>
-        public void AssignAndUpdateTextWithTags(string localizationKey, GroupOptions localizationGroup, string tagAtBegin, string tagAtEnd, params string[] textsToInsert)
+        public void AssignAndUpdateTextWithTags(string localizationKey, GroupOptions localizationGroup, string tagAtBegin, string tagAtEnd = null, params string[] textsToInsert)
         {
             AssignAndUpdateTextWithTags(localizationKey, localizationGroup, tmpComponent.fontStyle, tagAtBegin, tagAtEnd, textsToInsert);
         }

@@ -472,7 +472,7 @@ namespace Reptile
         /// example, "A:B;C" gives "B\nC" at index 1 and "A\nB\nC" at index 5. An index past the
         /// last column throws IndexOutOfRangeException.
         /// </summary>
-        public string GetCreditsText(string localizationKey, int index)
+        public string GetCreditsText(string localizationKey, int index = 0)
         {
             string rawValue = localizationLookupTable.GetLocalizationValueFromSubgroup(localizerData.localizationCreditsName, localizationKey);
             switch (index)

@@ -1051,7 +1051,7 @@ namespace Reptile
 			}
 		}
 
-		public void AddCombatBlocker(float duration)
+		public void AddCombatBlocker(float duration = 5f)
 		{
 			this.combatBlocked = true;
 			// A new blocker replaces the previous duration and start time rather than extending
