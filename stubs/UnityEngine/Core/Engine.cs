@@ -29,11 +29,8 @@ namespace UnityEngine
         private static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
         private static int targetScene = -1;
         private static bool buildingPrefab;
-
-        static Engine()
-        {
-            Reset();
-        }
+        private static bool inFrame;
+        private static bool shutDown;
 
         /// <summary>Whether Debug output is written to the console (it always reaches Application.logMessageReceived).</summary>
         public static bool LogToConsole { get; set; } = true;
@@ -49,12 +46,18 @@ namespace UnityEngine
             foreach (GameObject go in gameObjects)
             {
                 go.isDestroyed = true;
+                foreach (Component component in go.components)
+                {
+                    component.isDestroyed = true;
+                }
             }
             gameObjects.Clear();
             sceneEntries.Clear();
             destroys.Clear();
             targetScene = -1;
             buildingPrefab = false;
+            inFrame = false;
+            shutDown = false;
             Lifecycle.Reset();
             Coroutines.Reset();
             Time.Reset();
@@ -62,19 +65,16 @@ namespace UnityEngine
             SceneManager.Reset();
         }
 
-        /// <summary>Sets Application.persistentDataPath and streamingAssetsPath (and dataPath, their parent by default).</summary>
+        /// <summary>Sets Application.persistentDataPath and streamingAssetsPath.</summary>
         public static void SetDataPaths(string persistentDataPath, string streamingAssetsPath)
         {
             Application.persistentDataPath = persistentDataPath;
             Application.streamingAssetsPath = streamingAssetsPath;
-            Application.dataPath = System.IO.Path.GetDirectoryName(streamingAssetsPath) ?? "";
-            Application.temporaryCachePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cache");
         }
 
-        /// <summary>Sets the application's version, system language and the display's resolutions.</summary>
-        public static void SetPlayerSettings(string version, SystemLanguage systemLanguage, params Resolution[] resolutions)
+        /// <summary>Sets the system language and the display's resolutions.</summary>
+        public static void SetPlayerSettings(SystemLanguage systemLanguage, params Resolution[] resolutions)
         {
-            Application.version = version;
             Application.systemLanguage = systemLanguage;
             if (resolutions.Length > 0)
             {
@@ -145,6 +145,11 @@ namespace UnityEngine
         /// </summary>
         public static void Step(float deltaTime)
         {
+            if (shutDown)
+            {
+                return;
+            }
+            inFrame = true;
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
             Time.unscaledTime += deltaTime;
@@ -161,11 +166,8 @@ namespace UnityEngine
                     Time.fixedTime += Time.fixedDeltaTime;
                     Time.time = Time.fixedTime;
                     Time.deltaTime = Time.fixedDeltaTime;
-                    Time.inFixedTimeStep = true;
                     Lifecycle.RunStarts();
                     Lifecycle.RunFrameMessage("FixedUpdate");
-                    Coroutines.Run(Coroutines.Phase.FixedUpdate);
-                    Time.inFixedTimeStep = false;
                 }
             }
 
@@ -176,11 +178,44 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.Update);
             Lifecycle.RunStarts();
             Lifecycle.RunFrameMessage("LateUpdate");
+            TimeDriven.Tick();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
+            inFrame = false;
+            if (Application.quitRequested)
+            {
+                ShutDown();
+            }
         }
 
         #region Inside the engine
+
+        /// <summary>Application.Quit: the engine shuts down at the end of the frame (at once outside a frame).</summary>
+        internal static void QuitRequestedNow()
+        {
+            if (!inFrame)
+            {
+                ShutDown();
+            }
+        }
+
+        /// <summary>OnApplicationQuit to every behaviour, then every object is destroyed (OnDisable, OnDestroy).</summary>
+        private static void ShutDown()
+        {
+            if (shutDown)
+            {
+                return;
+            }
+            shutDown = true;
+            Lifecycle.SendToAll("OnApplicationQuit", null);
+            foreach (GameObject go in LiveGameObjects())
+            {
+                if (go.transform.parent == null)
+                {
+                    go.DestroyNow();
+                }
+            }
+        }
 
         internal static void Register(GameObject go)
         {
@@ -242,7 +277,7 @@ namespace UnityEngine
                 }
                 foreach (Component component in go.components)
                 {
-                    if (type.IsInstanceOfType(component) && (includeInactive || !(component is Behaviour b) || b.enabled))
+                    if (type.IsInstanceOfType(component))
                     {
                         found.Add(component);
                     }
