@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+
+namespace Reptile.Host
+{
+    /// <summary>
+    /// The core scene: a Core with the data sheets, audio sources and prefabs its fields hold.
+    /// </summary>
+    public static class CoreScene
+    {
+        /// <summary>The languages the platform offers; the localizer keeps those whose file ships.</summary>
+        public static readonly SystemLanguage[] Languages = { SystemLanguage.English, SystemLanguage.French, SystemLanguage.German, SystemLanguage.Japanese };
+
+        private static readonly string[] LanguageNames = { "English", "Français", "Deutsch", "日本語" };
+
+        /// <summary>The game's own clips each sound collection holds (the ids the code plays).</summary>
+        private static readonly AudioClipID[] PlayedClips = PlayedClipIds();
+
+        public static void Build(Data data)
+        {
+            GameObject go = new GameObject("Core");
+            Core core = go.AddComponent<Core>();
+            core.sceneLibrary = data.SceneLibrary;
+            core.sfxLibrary = data.SfxLibrary;
+            core.localizerData = data.LocalizationData;
+            core.platformData = data.PlatformData;
+            core.chapterMusic = data.ChapterMusic;
+            core.stageAmbience = Serialized.Set(Named<StageAmbience>("StageAmbience"), "stageAmbiences", new AudioClipID[(int)Stage.MAX]);
+            core.musicAudioSource = Source(go, "Music");
+            core.musicBlendingAudioSource = Source(go, "MusicBlending");
+            core.gameplaySfxAudioSource = Source(go, "GameplaySfx");
+            core.uiSfxAudioSource = Source(go, "UISfx");
+            core.voicesSfxAudioSource = Source(go, "VoicesSfx");
+            core.ambientAudioSources = new[] { Source(go, "Ambient0"), Source(go, "Ambient1") };
+            core.errorQueuePrefab = Engine.CreatePrefab(() =>
+            {
+                GameObject queue = new GameObject("ErrorQueue");
+                queue.AddComponent<ErrorQueue>();
+                return queue;
+            });
+            Serialized.Set(core,
+                "uiRootPrefab", Menus.UIRootPrefab(),
+                "baseModulePrefab", BaseModulePrefab(data),
+                "rewiredInputManagerPrefab", InputManagerPrefab(),
+                "musicLibrary", data.MusicLibrary,
+                "masterAudioMixer", data.Mixer,
+                "gameParameters", data.GameParameters,
+                "inputControllerGuidData", ControllerGuids(),
+                "achievementLibrary", Achievements(),
+                "downloadableContentLibrary", data.DownloadableContentLibrary);
+        }
+
+        private static AudioSource Source(GameObject core, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(core.transform, false);
+            return go.AddComponent<AudioSource>();
+        }
+
+        private static GameObject BaseModulePrefab(Data data)
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject go = new GameObject("BaseModule");
+                Serialized.Set(go.AddComponent<BaseModule>(), "characterDownloadableContent", data.CharacterDlc);
+                return go;
+            });
+        }
+
+        private static GameObject InputManagerPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject go = new GameObject("RewiredInputManager");
+                go.AddComponent<Rewired.InputManager>().userData = InputConfiguration.Create();
+                return go;
+            });
+        }
+
+        private static InputControllerGuidData ControllerGuids()
+        {
+            InputControllerGuidData guids = Named<InputControllerGuidData>("InputControllerGuidData");
+            guids.dualShock4Guid = "cd9718bf-a87a-44bc-8716-60a0def28a9f";
+            guids.dualSenseGuid = "5286706d-19b4-4a45-b635-207ce78d8394";
+            guids.xbox360Guid = "d74a350e-fe8b-4e9e-bbcd-efff16d34115";
+            guids.xboxOneGuid = "19002688-7406-4f4a-8340-8d25335406c8";
+            guids.steamControllerGuid = "bc043dba-df07-4135-929c-5b4398d29579";
+            guids.switchProControllerGuid = "7bf3154b-9db8-4d52-950f-cd0eed8a5819";
+            return guids;
+        }
+
+        /// <summary>One achievement per type, each with its Steam name.</summary>
+        private static AchievementLibrary Achievements()
+        {
+            List<Achievement> achievements = new List<Achievement>();
+            foreach (AchievementType type in Enum.GetValues(typeof(AchievementType)))
+            {
+                if ((int)type < 0)
+                {
+                    continue;
+                }
+                Achievement achievement = Named<Achievement>(type.ToString());
+                Serialized.Set(achievement, "achievementName", type.ToString(), "steamAPIName", "ACH_" + type.ToString().ToUpperInvariant());
+                achievements.Add(achievement);
+            }
+            return Serialized.Set(Named<AchievementLibrary>("AchievementLibrary"), "achievements", achievements.ToArray());
+        }
+
+        public static T Named<T>(string name) where T : ScriptableObject
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return asset;
+        }
+
+        /// <summary>The data assets the boot and core scenes share, made once per start.</summary>
+        public sealed class Data
+        {
+            public SceneLibrary SceneLibrary;
+            public SfxLibrary SfxLibrary;
+            public LocalizationData LocalizationData;
+            public PlatformData PlatformData;
+            public ChapterMusic ChapterMusic;
+            public MusicLibrary MusicLibrary;
+            public AudioMixer Mixer;
+            public GameParameters GameParameters;
+            public DownloadableContentLibrary DownloadableContentLibrary;
+            public DownloadableContentItem CharacterDlc;
+            public Dictionary<SfxCollectionID, SfxCollection> SfxCollections = new Dictionary<SfxCollectionID, SfxCollection>();
+
+            public static Data Create(SceneLibrary sceneLibrary)
+            {
+                Data data = new Data { SceneLibrary = sceneLibrary };
+                data.LocalizationData = Localization();
+                data.PlatformData = Platform();
+                data.Mixer = Mixer();
+                data.GameParameters = Named<GameParameters>("GameParameters");
+                data.GameParameters.startFromStage = Content.StartStage.ToString();
+                data.CharacterDlc = Named<DownloadableContentItem>("CharacterDlc");
+                Serialized.Set(data.CharacterDlc, "dlcName", "Characters", "steamAppID", 2203440u);
+                data.DownloadableContentLibrary = Serialized.Set(Named<DownloadableContentLibrary>("DownloadableContentLibrary"),
+                    "downloadableContentItems", new[] { data.CharacterDlc });
+                data.SfxLibrary = Named<SfxLibrary>("SfxLibrary");
+                foreach (SfxCollectionID id in Enum.GetValues(typeof(SfxCollectionID)))
+                {
+                    if (id != SfxCollectionID.NONE && id != SfxCollectionID.MAXID_RESERVED)
+                    {
+                        SfxCollection collection = Collection(id.ToString(), PlayedClips);
+                        data.SfxCollections[id] = collection;
+                        data.SfxLibrary.sfxCollectionDictionary.Add(id.ToString(), collection);
+                    }
+                }
+                Music(data);
+                return data;
+            }
+        }
+
+        private static LocalizationData Localization()
+        {
+            LocalizationData data = Named<LocalizationData>("LocalizationData");
+            data.localizationSubdirectory = "Localization";
+            data.localizationFileExtension = ".fods";
+            data.localizationTextName = "Text";
+            data.localizationButtonSizeName = "ButtonSize";
+            data.localizationDialoguesName = "Dialogue";
+            data.localizationCreditsName = "Credits";
+            data.localizationCharacterNamesName = "CharacterNames";
+            data.localizationStageNamesName = "StageNames";
+            data.localizationObjectiveTextName = "Objectives";
+            data.localizationEmailTextName = "Email";
+            data.localizationNotificationTextName = "Notifications";
+            data.localizationSkinTextName = "Skins";
+            // Markup in the sheets: {bold}, [button], (normal), <highlight>; * marks an inserted value.
+            DelimiterRegexFormatterData formatter = Named<DelimiterRegexFormatterData>("FormatterData");
+            formatter.replacementMarker = "*";
+            formatter.boldTextMarkupMarkers = "{}";
+            formatter.buttonTextMarkupMarkers = "[]";
+            formatter.normalTextMarkupMarkers = "()";
+            formatter.highlightTextMarkupMarkers = "<>";
+            formatter.delimiterRegexPattern = "[{0}][^{0}{1}]*[{1}]";
+            data.formatterData = formatter;
+            return data;
+        }
+
+        private static PlatformData Platform()
+        {
+            PlatformLanguages languages = Named<PlatformLanguages>("PlatformLanguages");
+            languages.availableLanguages = Languages;
+            languages.availableLanguagesNames = LanguageNames;
+            languages.availableLanguagesApplyText = Array.ConvertAll(Languages, l => "OPTIONS_APPLY");
+            PlatformData platform = Named<PlatformData>("PlatformDataSteam");
+            platform.languageData = languages;
+            platform.availableLanguages = Languages;
+            platform.availableLanguagesNames = LanguageNames;
+            platform.availableLanguagesApplyText = languages.availableLanguagesApplyText;
+            platform.defaultControllerGuid = "d74a350e-fe8b-4e9e-bbcd-efff16d34115";
+            platform.defaultControllerType = Rewired.ControllerType.Joystick;
+            platform.buttonSpriteData = Serialized.Fill(Named<ButtonSpriteData>("ButtonSpriteData"));
+            return platform;
+        }
+
+        private static AudioMixer Mixer()
+        {
+            AudioMixer mixer = new AudioMixer { name = "mastermixer" };
+            mixer.AddGroup("Master");
+            foreach (AudioChannelID channel in new[] { AudioChannelID.Music, AudioChannelID.Sfx, AudioChannelID.Voices, AudioChannelID.Ambience })
+            {
+                mixer.AddGroup("Master/" + channel);
+            }
+            mixer.AddGroup("Master/Sfx/UI");
+            mixer.AddGroup("Master/Sfx/Gameplay");
+            return mixer;
+        }
+
+        /// <summary>A sound collection with a blank clip for each id, placed where its lookup probes for it.</summary>
+        public static SfxCollection Collection(string name, AudioClipID[] ids)
+        {
+            SfxCollection collection = Named<SfxCollection>(name);
+            collection.collectionName = name;
+            SfxCollection.RandomAudioClipContainer[] containers = new SfxCollection.RandomAudioClipContainer[ids.Length];
+            foreach (AudioClipID id in ids)
+            {
+                int index = (int)id * 5387 % containers.Length;
+                while (containers[index] != null)
+                {
+                    index = (index + 1) % containers.Length;
+                }
+                containers[index] = new SfxCollection.RandomAudioClipContainer
+                {
+                    clipID = id,
+                    clips = new[] { AudioClip.Create(name + "/" + id, 22050, 2, 44100, false) }
+                };
+            }
+            collection.audioClipContainers = containers;
+            return collection;
+        }
+
+        /// <summary>The menu music, the chapter music and the hideout mixtape, each a blank clip.</summary>
+        private static void Music(Data data)
+        {
+            data.MusicLibrary = Named<MusicLibrary>("MusicLibrary");
+            data.ChapterMusic = Named<ChapterMusic>("ChapterMusic");
+            MusicTrackDictionary tracks = Serialized.Get<MusicTrackDictionary>(data.MusicLibrary, "musicTrackDictionary");
+            Dictionary<Story.Chapter, MusicTrack> chapters = Serialized.Get<SerializableDictionary<Story.Chapter, MusicTrack>>(data.ChapterMusic, "chapterMusicDictionary")
+                ?? new SerializableDictionary<Story.Chapter, MusicTrack>();
+            foreach (MusicTrackID id in Enum.GetValues(typeof(MusicTrackID)))
+            {
+                tracks.Add(id.ToString(), Track(id.ToString()));
+            }
+            foreach (Story.Chapter chapter in Enum.GetValues(typeof(Story.Chapter)))
+            {
+                if (chapter != Story.Chapter.NONE)
+                {
+                    chapters.Add(chapter, Track("Chapter_" + chapter));
+                }
+            }
+            Serialized.Set(data.ChapterMusic, "chapterMusicDictionary", chapters);
+        }
+
+        private static MusicTrack Track(string name)
+        {
+            MusicTrack track = Named<MusicTrack>(name);
+            track.Uid = name;
+            track.Title = name;
+            track.Artist = "";
+            track.AudioClip = AudioClip.Create(name, 44100 * 120, 2, 44100, false);
+            return track;
+        }
+
+        private static AudioClipID[] PlayedClipIds()
+        {
+            // Every clip id the game's code names outside the name table; a collection without the id
+            // plays nothing for it.
+            List<AudioClipID> ids = new List<AudioClipID>();
+            foreach (AudioClipID id in Enum.GetValues(typeof(AudioClipID)))
+            {
+                if (id != AudioClipID.NONE && !ids.Contains(id))
+                {
+                    ids.Add(id);
+                }
+            }
+            return ids.ToArray();
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace Reptile.Host
+{
+    /// <summary>
+    /// The engine's part: builds the world (boot scene, scene contents, asset bundles), starts the
+    /// boot scene and runs frames at 60 a second. Inputs are Rewired action names pressed for one
+    /// frame. The program and the tests both start the game here.
+    /// </summary>
+    public sealed class GameHost
+    {
+        public const float FrameTime = 1f / 60f;
+
+        /// <summary>The game's data next to the program, as a built game ships it.</summary>
+        public static string DefaultStreamingAssets => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+
+        /// <summary>The default save folder: under the user's home.</summary>
+        public static string DefaultDataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".reptile", "data");
+
+        private GameHost()
+        {
+        }
+
+        /// <summary>
+        /// Builds the world for the given save folder and loads the boot scene, whose Bootstrap
+        /// starts the game on the first frames.
+        /// </summary>
+        public static GameHost Start(string dataFolder, string streamingAssets = null, SystemLanguage systemLanguage = SystemLanguage.English)
+        {
+            Engine.Reset();
+            Directory.CreateDirectory(dataFolder);
+            Engine.SetDataPaths(Path.GetFullPath(dataFolder), Path.GetFullPath(streamingAssets ?? DefaultStreamingAssets));
+            Engine.SetPlayerSettings(systemLanguage,
+                new Resolution { width = 1280, height = 720, refreshRate = 60 },
+                new Resolution { width = 1920, height = 1080, refreshRate = 60 });
+            Application.targetFrameRate = 60;
+            Content.Register();
+            Engine.Start(Content.BootstrapScene);
+            return new GameHost();
+        }
+
+        public bool HasQuit => Engine.QuitRequested;
+
+        /// <summary>Runs frames of 1/60 s.</summary>
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+            {
+                Engine.Step(FrameTime);
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds or the time runs out; true if it holds.</summary>
+        public bool RunUntil(Func<bool> condition, float seconds = 30f)
+        {
+            for (int i = 0; i < seconds * 60f; i++)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                if (Engine.QuitRequested)
+                {
+                    return false;
+                }
+                Engine.Step(FrameTime);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// Presses the action for one frame, then lets the game settle: scene loads finish and menu
+        /// transitions end. False when no binding of the first player holds the action.
+        /// </summary>
+        public bool Press(string actionName)
+        {
+            Player player = ReInput.isReady ? ReInput.players.GetPlayer(0) : null;
+            if (player == null || !player.PressAction(actionName))
+            {
+                return false;
+            }
+            Step();
+            Settle();
+            return true;
+        }
+
+        /// <summary>Runs at least a quarter second, then until nothing loads, up to the given time.</summary>
+        public void Settle(float seconds = 20f)
+        {
+            Step(15);
+            RunUntil(IsSettled, seconds);
+        }
+
+        public static bool IsSettled()
+        {
+            Core core = Core.Instance;
+            if (core == null || !core.IsCoreInitialized)
+            {
+                return false;
+            }
+            return !core.BaseModule.IsLoading && !core.UIManager.Overlay.IsShowingLoadingScreen;
+        }
+
+        /// <summary>Application.Quit: OnApplicationQuit (the game saves), then the world is torn down.</summary>
+        public void Quit()
+        {
+            Application.Quit();
+            Step();
+        }
+
+        /// <summary>The screen's stand-in: the selected UI element's name and text, else the active scene.</summary>
+        public static string Screen()
+        {
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected == null)
+            {
+                return "[" + SceneManager.GetActiveScene().name + "] nothing selected";
+            }
+            TMP_Text label = selected.GetComponentInChildren<TMP_Text>();
+            string text = label != null ? label.text : string.Empty;
+            return "[" + SceneManager.GetActiveScene().name + "] " + selected.name + ": " + text;
+        }
+    }
+}

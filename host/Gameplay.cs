@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Reptile.Host
+{
+    /// <summary>
+    /// What the stage bundles hold: the gameplay prefabs (in_game_assets), the character models
+    /// (characters) and the graffiti art list (graffiti).
+    /// </summary>
+    public static class Gameplay
+    {
+        /// <summary>The bones a character model's rig has, under its "root" bone.</summary>
+        private static readonly string[] Bones = { "head", "hair", "jetpack", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "extraRing", "chain1" };
+
+        public static void RegisterBundles(CoreScene.Data data)
+        {
+            string prefabs = GamePrefabLoader.GAME_PREFABS_ASSETBUNDLE_NAME;
+            AssetBundle.Register(prefabs, "worldhandler", WorldHandlerPrefab());
+            AssetBundle.Register(prefabs, "wantedmanager", Engine.CreatePrefab(() => Filled<WantedManager>("WantedManager").gameObject));
+            AssetBundle.Register(prefabs, "gameplayui", GameplayUIPrefab());
+            AssetBundle.Register(prefabs, "mapcontroller", Engine.CreatePrefab(() => Filled<Mapcontroller>("MapController").gameObject));
+
+            foreach (Characters character in Enum.GetValues(typeof(Characters)))
+            {
+                if ((int)character >= 0)
+                {
+                    AssetBundle.Register(CharacterLoader.CHARACTER_BUNDLE_NAME, character.ToString(), CharacterModel(character.ToString()));
+                }
+            }
+
+            GraffitiArtInfo graffiti = CoreScene.Named<GraffitiArtInfo>("graffitiartinfo");
+            graffiti.graffitiArt = new List<GraffitiArt>();
+            AssetBundle.Register(GraffitiLoader.GRAFFITI_ART_BUNDLE_NAME, "graffitiartinfo", graffiti);
+        }
+
+        private static T Filled<T>(string name) where T : Component
+        {
+            return Serialized.Fill(new GameObject(name).AddComponent<T>());
+        }
+
+        /// <summary>The world handler with its sequence handler, and the player and camera prefabs it spawns.</summary>
+        private static GameObject WorldHandlerPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject go = new GameObject("WorldHandler");
+                go.AddComponent<SequenceHandler>();
+                WorldHandler worldHandler = go.AddComponent<WorldHandler>();
+                worldHandler.playerPrefab = Engine.CreatePrefab(() => Filled<Player>("Player").gameObject);
+                worldHandler.cameraPrefab = Engine.CreatePrefab(() =>
+                {
+                    GameObject camera = new GameObject("GameplayCamera");
+                    camera.AddComponent<Camera>();
+                    Serialized.Fill(camera.AddComponent<GameplayCamera>());
+                    return camera;
+                });
+                worldHandler.environmentalAudioSourcePrefab = Engine.CreatePrefab(() =>
+                {
+                    GameObject source = new GameObject("EnvironmentalAudioSource");
+                    source.AddComponent<AudioSource>();
+                    return source;
+                });
+                Serialized.Fill(worldHandler);
+                Serialized.Fill(go.GetComponent<SequenceHandler>());
+                return go;
+            });
+        }
+
+        /// <summary>A model with the rig the character visual looks up and a skinned mesh.</summary>
+        private static GameObject CharacterModel(string name)
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject model = new GameObject(name);
+                model.AddComponent<Animator>();
+                Transform root = new GameObject("root").transform;
+                root.SetParent(model.transform, false);
+                foreach (string bone in Bones)
+                {
+                    new GameObject(bone).transform.SetParent(bone == "hair" ? root.Find("head") : root, false);
+                }
+                new GameObject("handlIK").transform.SetParent(model.transform, false);
+                new GameObject("handrIK").transform.SetParent(model.transform, false);
+                GameObject mesh = new GameObject("mesh");
+                mesh.transform.SetParent(model.transform, false);
+                SkinnedMeshRenderer renderer = mesh.AddComponent<SkinnedMeshRenderer>();
+                renderer.sharedMesh = Art.Blank<Mesh>(name + "Mesh");
+                renderer.sharedMaterial = Art.Blank<Material>(name + "Mat0");
+                return model;
+            });
+        }
+
+        /// <summary>The stage's UI: every menu and HUD part the UIManager looks up in it.</summary>
+        private static GameObject GameplayUIPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = Ui.Canvas("GameplayUI");
+                Ui.Filled<GameplayUI>("HUD", root.transform);
+                Ui.Filled<EffectsUI>("Effects", root.transform);
+                Ui.Filled<DialogueUI>("Dialogue", root.transform);
+                Ui.Filled<TaxiUI>("Taxi", root.transform);
+                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform);
+                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform);
+                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform);
+                Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform);
+
+                GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);
+                notification.messageText = Ui.Label("Message", notification.transform, null);
+                Ui.Menu(notification, null, Menu.NONE);
+                Serialized.Fill(notification);
+                notification.gameObject.SetActive(false);
+
+                PauseMenu pause = Ui.Add<PauseMenu>("PauseMenu", root.transform);
+                TextMeshProMenuButton resume = Ui.MenuButton("ResumeButton", pause.transform, 0, "PAUSE_RESUME", pause.ResumeCurrentGame);
+                TextMeshProMenuButton options = Ui.MenuButton("OptionsButton", pause.transform, 1, "PAUSE_OPTIONS", pause.ShowOptionsMenu);
+                Ui.MenuButton("QuitButton", pause.transform, 2, "PAUSE_QUIT", pause.QuitCurrentGame);
+                Serialized.Set(pause, "optionsMenuButton", options.gameObject);
+                Ui.Menu(pause, resume.gameObject, Menu.NONE);
+                Serialized.Fill(pause);
+
+                DieMenu die = Ui.Add<DieMenu>("DieMenu", root.transform);
+                die.resumeBtn = Ui.MenuButton("RestartButton", die.transform, 0, "DIE_RESTART");
+                die.quitBtn = Ui.MenuButton("QuitButton", die.transform, 1, "DIE_QUIT");
+                Ui.Menu(die, die.resumeBtn.gameObject, Menu.NONE);
+                Serialized.Fill(die);
+                die.gameObject.SetActive(false);
+                return root;
+            });
+        }
+    }
+
+    /// <summary>A stage scene: what StageManager and WorldHandler look up there, the spawn point first.</summary>
+    public static class StageScenes
+    {
+        public static void Build(Stage stage)
+        {
+            GameObject spawn = new GameObject("PlayerSpawner");
+            PlayerSpawner spawner = spawn.AddComponent<PlayerSpawner>();
+            spawner.isDefaultSpawnPoint = true;
+            spawner.isRespawner = true;
+            Serialized.Fill(spawner);
+            GameObject floor = new GameObject(stage + "Floor");
+            floor.AddComponent<BoxCollider>();
+        }
+    }
+}

@@ -1,0 +1,191 @@
+using Rewired.Integration.UnityUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Reptile.Host
+{
+    /// <summary>
+    /// The UI prefabs the core scene's UIManager instantiates: the overlay (loading screen and
+    /// popup), the event system, the main menu, the options menu and the save slot menu.
+    /// </summary>
+    public static class Menus
+    {
+        /// <summary>The save slot buttons the menu shows; each button's index is its slot id.</summary>
+        public const int SaveSlotCount = 3;
+
+        /// <summary>The UI root: UIManager with its menu navigation controller and menu prefabs.</summary>
+        public static GameObject UIRootPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = Ui.Canvas("UIRoot");
+                root.AddComponent<MenuNavigationController>();
+                UIManager uiManager = root.AddComponent<UIManager>();
+                uiManager.overlayUIRootPrefab = OverlayPrefab();
+                uiManager.uiEventSystemPrefab = EventSystemPrefab();
+                uiManager.mainMenuUIPrefab = MainMenuPrefab();
+                uiManager.optionsMenuUIPrefab = OptionsMenuPrefab();
+                uiManager.saveSlotsMenuUIPrefab = SaveSlotsMenuPrefab();
+                Serialized.Fill(uiManager);
+                return root;
+            });
+        }
+
+        private static GameObject EventSystemPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = new GameObject("EventSystem");
+                root.AddComponent<EventSystem>();
+                root.AddComponent<RewiredStandaloneInputModule>();
+                return root;
+            });
+        }
+
+        private static GameObject OverlayPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = Ui.Canvas("OverlayUI");
+                Overlay overlay = Ui.Add<Overlay>("Overlay", root.transform);
+                LoadingScreenUI loading = Ui.Filled<LoadingScreenUI>("LoadingScreen", overlay.transform);
+                overlay.loadingScreen = loading.gameObject;
+                overlay.popup = Popup(overlay.transform);
+                return root;
+            });
+        }
+
+        private static UIPopup Popup(Transform parent)
+        {
+            UIPopup popup = Ui.Add<UIPopup>("Popup", parent);
+            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", popup.transform, 1, null);
+            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", popup.transform, 1, null);
+            Ui.Place(option2.transform, 1, 1);
+            TMProLocalizationAddOn message = Ui.Label("Message", popup.transform, null).gameObject.AddComponent<TMProLocalizationAddOn>();
+            Serialized.Set(message, "tmpComponent", message.GetComponent<TMPro.TextMeshProUGUI>());
+            Serialized.Set(popup,
+                "option1Button", option1, "option2Button", option2,
+                "option1TextAddOn", AddOn(option1), "option2TextAddOn", AddOn(option2), "messageTextAddOn", message,
+                "option1RectTransform", option1.GetComponent<RectTransform>());
+            Ui.Menu(popup, option1.gameObject, Menu.NONE);
+            Serialized.Fill(popup);
+            popup.gameObject.SetActive(false);
+            return popup;
+        }
+
+        /// <summary>The localization add-on on a button's label, made when the label had no key.</summary>
+        private static TMProLocalizationAddOn AddOn(Component button)
+        {
+            TMPro.TextMeshProUGUI text = button.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
+            TMProLocalizationAddOn addOn = text.GetComponent<TMProLocalizationAddOn>() ?? text.gameObject.AddComponent<TMProLocalizationAddOn>();
+            Serialized.Set(addOn, "tmpComponent", text);
+            return addOn;
+        }
+
+        private static GameObject MainMenuPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = Ui.Canvas("MainMenuUI");
+                MainMenuManager menu = root.AddComponent<MainMenuManager>();
+                TextMeshProMenuButton play = Ui.MenuButton("PlayButton", root.transform, 0, "MENU_PLAY", menu.ShowSaveSlotMenu);
+                Ui.MenuButton("OptionsButton", root.transform, 1, "MENU_OPTIONS", menu.ShowOptionsMenu);
+                TextMeshProMenuButton quit = Ui.MenuButton("QuitButton", root.transform, 2, "MENU_QUIT", menu.QuitGame);
+                Serialized.Set(menu, "quitBtn", quit);
+                Ui.Menu(menu, play.gameObject, Menu.NONE);
+                VersionUIHandler version = Ui.Add<VersionUIHandler>("Version", root.transform);
+                Serialized.Fill(version);
+                return root;
+            });
+        }
+
+        private static GameObject SaveSlotsMenuPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = Ui.Canvas("SaveSlotsMenuUI");
+                SaveSlotMenu menu = root.AddComponent<SaveSlotMenu>();
+                Button[] slots = new Button[SaveSlotCount];
+                for (int i = 0; i < SaveSlotCount; i++)
+                {
+                    int slotId = i;
+                    slots[i] = Ui.MenuButton("Slot" + i, root.transform, i, "SAVESLOT_EMPTY_SLOT", () => menu.OnPressedSlotButton(slotId));
+                }
+                TextMeshProMenuButton back = Ui.MenuButton("BackButton", root.transform, SaveSlotCount, "MENU_BACK", () => menu.BackButtonDelayedClick());
+                Serialized.Set(menu, "slotButtons", slots, "backButton", back);
+                Ui.Menu(menu, slots[0].gameObject, Menu.NONE);
+                return root;
+            });
+        }
+
+        private static GameObject OptionsMenuPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject root = Ui.Canvas("OptionsMenuUI");
+                OptionsMenu menu = Ui.Add<OptionsMenu>("OptionsMenu", root.transform);
+                GameObject headers = Ui.Node("TabHeaders", menu.transform);
+                AOptionsMenuTab game = Tab<OptionsMenuGameTab>(menu, headers.transform, 0, "OPTIONS_GAME");
+                AOptionsMenuTab audio = Tab<OptionsMenuAudioTab>(menu, headers.transform, 1, "OPTIONS_AUDIO");
+                AOptionsMenuTab video = Tab<OptionsMenuVideoTab>(menu, headers.transform, 2, "OPTIONS_VIDEO");
+                AOptionsMenuTab input = Tab<OptionsMenuInputTab>(menu, headers.transform, 3, "OPTIONS_INPUT");
+                AOptionsMenuTab[] tabs = { game, audio, video, input };
+                TextMeshProMenuButton back = Ui.MenuButton("BackButton", menu.transform, 12, "MENU_BACK", () => menu.BackButtonDelayedClick());
+                Serialized.Set(menu, "firstOptionsMenuTab", game, "videoSettingsOptionsMenuTab", video, "backButton", back,
+                    "tabActivationButtons", System.Array.ConvertAll(tabs, t => t.OpenTabButton.gameObject),
+                    "allTabs", tabs, "consoleTabs", new AOptionsMenuTab[0]);
+                Ui.Menu(menu, game.OpenTabButton.gameObject, Menu.NONE);
+                return root;
+            });
+        }
+
+        /// <summary>
+        /// A tab: its header button (which opens it) in the header row, and its settings, one row
+        /// each, in a container below.
+        /// </summary>
+        private static T Tab<T>(OptionsMenu menu, Transform headers, int column, string key) where T : AOptionsMenuTab
+        {
+            T tab = Ui.Add<T>(typeof(T).Name, menu.transform);
+            TextMeshProMenuButton open = Ui.MenuButton("OpenTab", headers, 0, key, () => menu.ShowTab(tab));
+            Ui.Place(open.transform, 0, column);
+            GameObject container = Ui.Node("Settings", tab.transform);
+            GameObject buttonContainer = Ui.Node("TabButton", tab.transform);
+            int row = 1;
+            GameObject first = null;
+            GameObject last = null;
+            foreach (System.Reflection.FieldInfo field in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsDefined(typeof(SerializeField), false) || !typeof(Selectable).IsAssignableFrom(field.FieldType))
+                {
+                    continue;
+                }
+                Selectable control = Setting(field.FieldType, field.Name, container.transform, row++);
+                field.SetValue(tab, control);
+                first = first ?? control.gameObject;
+                last = control.gameObject;
+            }
+            Serialized.Set(tab, "settingsContainer", container, "tabButtonContainer", buttonContainer, "openTabButton", open,
+                "optionsTabAnimation", Ui.Animation("TabAnimation", tab.transform), "firstSelectable", first, "lastSelectable", last);
+            Serialized.Fill(tab);
+            return tab;
+        }
+
+        /// <summary>One setting row: a multi-option button, a slider or a plain button, with its label.</summary>
+        private static Selectable Setting(System.Type type, string name, Transform parent, int row)
+        {
+            string key = "OPTIONS_" + name.ToUpperInvariant();
+            if (typeof(TextMeshProMenuButton).IsAssignableFrom(type))
+            {
+                System.Reflection.MethodInfo make = typeof(Ui).GetMethod(nameof(Ui.MenuButton), 1, new[] { typeof(string), typeof(Transform), typeof(int), typeof(string), typeof(UnityEngine.Events.UnityAction) });
+                return (Selectable)make.MakeGenericMethod(type).Invoke(null, new object[] { name, parent, row, key, null });
+            }
+            Selectable control = (Selectable)Ui.Node(name, parent).AddComponent(type);
+            Ui.Place(control.transform, row);
+            control.targetGraphic = control.gameObject.AddComponent<Image>();
+            Ui.Label("Label", control.transform, key);
+            Serialized.Fill(control);
+            return control;
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Reptile.Host
+{
+    /// <summary>Small builders for the UI objects the scenes and prefabs hold.</summary>
+    public static class Ui
+    {
+        /// <summary>Vertical distance between laid-out buttons, so automatic navigation finds up and down.</summary>
+        private const float RowHeight = 80f;
+
+        /// <summary>The fonts every host-built label uses: one per language the game ships, plus a default.</summary>
+        public static GameFontType Fonts { get; set; }
+
+        public static GameObject Node(string name, Transform parent = null)
+        {
+            GameObject go = new GameObject(name);
+            go.AddComponent<RectTransform>();
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        public static T Add<T>(string name, Transform parent) where T : Component
+        {
+            return Node(name, parent).AddComponent<T>();
+        }
+
+        /// <summary>A component on a new child, its unset fields filled.</summary>
+        public static T Filled<T>(string name, Transform parent) where T : Component
+        {
+            return Serialized.Fill(Add<T>(name, parent));
+        }
+
+        /// <summary>A root canvas, as each UI prefab has.</summary>
+        public static GameObject Canvas(string name)
+        {
+            GameObject root = Node(name);
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasGroup>();
+            return root;
+        }
+
+        /// <summary>A text label whose key the localization add-on turns into text.</summary>
+        public static TextMeshProUGUI Label(string name, Transform parent, string key, GroupOptions group = GroupOptions.Text)
+        {
+            TextMeshProUGUI text = Add<TextMeshProUGUI>(name, parent);
+            text.text = key;
+            if (key != null)
+            {
+                TMProLocalizationAddOn addOn = text.gameObject.AddComponent<TMProLocalizationAddOn>();
+                Serialized.Set(addOn, "localizationKey", key, "localizationGroup", group, "tmpComponent", text);
+            }
+            TMProFontLocalizer font = text.gameObject.AddComponent<TMProFontLocalizer>();
+            Serialized.Set(font, "textMesh", text, "gameFontType", Fonts);
+            return text;
+        }
+
+        /// <summary>
+        /// A menu button at row <paramref name="row"/> with a localized label; the action is what
+        /// the prefab wires to its delayed click.
+        /// </summary>
+        public static T MenuButton<T>(string name, Transform parent, int row, string key, UnityAction onClick = null) where T : TextMeshProMenuButton
+        {
+            T button = Add<T>(name, parent);
+            Place(button.transform, row);
+            button.targetGraphic = button.gameObject.AddComponent<Image>();
+            GameObject textObject = Label("Text", button.transform, key).gameObject;
+            TextMeshProMenuButtonFont font = textObject.AddComponent<TextMeshProMenuButtonFont>();
+            font.textMesh = textObject.GetComponent<TextMeshProUGUI>();
+            font.defaultGameFontType = Fonts;
+            font.highlightedPressedGameFontType = Fonts;
+            font.selectedColor = Color.white;
+            font.deselectedColor = Color.gray;
+            button.onDelayedButtonClick = new TextMeshProMenuButton.DelayedButtonClick();
+            if (onClick != null)
+            {
+                button.onDelayedButtonClick.AddListener(onClick);
+            }
+            Serialized.Fill(button);
+            return button;
+        }
+
+        public static TextMeshProMenuButton MenuButton(string name, Transform parent, int row, string key, UnityAction onClick = null)
+        {
+            return MenuButton<TextMeshProMenuButton>(name, parent, row, key, onClick);
+        }
+
+        /// <summary>A plain button with a label, its click wired.</summary>
+        public static Button Button(string name, Transform parent, int row, string key, UnityAction onClick = null)
+        {
+            Button button = Add<Button>(name, parent);
+            Place(button.transform, row);
+            button.targetGraphic = button.gameObject.AddComponent<Image>();
+            Label("Text", button.transform, key);
+            if (onClick != null)
+            {
+                button.onClick.AddListener(onClick);
+            }
+            return button;
+        }
+
+        /// <summary>Puts an element on a row of a vertical list.</summary>
+        public static void Place(Transform element, int row, int column = 0)
+        {
+            element.localPosition = new Vector3(column * 400f, -row * RowHeight, 0f);
+        }
+
+        /// <summary>A transition animation with no tweens: it ends as soon as it plays.</summary>
+        public static UIAnimationController Animation(string name, Transform parent)
+        {
+            GameObject go = Node(name, parent);
+            go.AddComponent<CanvasGroup>();
+            return go.AddComponent<UIAnimationController>();
+        }
+
+        /// <summary>The fields every menu controller has: its first button, type and default animation.</summary>
+        public static T Menu<T>(T menu, GameObject firstButton, Menu menuType, bool allowPauseMenu = false) where T : AMenuController
+        {
+            Serialized.Set(menu, "firstMenuButton", firstButton, "menuType", menuType, "allowPauseMenu", allowPauseMenu,
+                "defaultAnimation", Animation("DefaultAnimation", menu.transform), "menuAnimations", new UIAnimationController[0]);
+            return menu;
+        }
+
+        public static GameFontType MakeFonts(params SystemLanguage[] languages)
+        {
+            GameFontType fonts = ScriptableObject.CreateInstance<GameFontType>();
+            fonts.name = "GameFonts";
+            TextMeshProFont[] perLanguage = Array.ConvertAll(languages, Font);
+            Serialized.Set(fonts, "defaultFont", Font(SystemLanguage.English), "fonts", perLanguage);
+            return fonts;
+        }
+
+        private static TextMeshProFont Font(SystemLanguage language)
+        {
+            TextMeshProFont font = ScriptableObject.CreateInstance<TextMeshProFont>();
+            font.name = "Font" + language;
+            Serialized.Set(font, "language", language, "fontAsset", Art.Blank<TMP_FontAsset>("Font" + language),
+                "fontMaterial", Art.Blank<Material>("FontMaterial" + language));
+            return font;
+        }
+    }
+}
