@@ -662,8 +662,8 @@ namespace Reptile
 
             // Looks up one saved map per category the player has for this controller type. This
             // reads saveManager.Settings without a null check, so settings must already be loaded.
-            IEnumerable<ControllerMap> controllerMaps = rewiredPlayer.controllers.maps.GetAllMaps(controllerType);
-            foreach (ControllerMap controllerMap in controllerMaps)
+            IEnumerable<Rewired.ControllerMap> controllerMaps = rewiredPlayer.controllers.maps.GetAllMaps(controllerType);
+            foreach (Rewired.ControllerMap controllerMap in controllerMaps)
             {
                 ControllerSaveMap savedMap = saveManager.Settings.inputSettings.GetSavedControllerMap(controllerType,
                     controllerId, rewiredPlayer.id, controllerMap.categoryId);

@@ -189,7 +189,7 @@ namespace Reptile
             RemoveLastActiveControllerChangedListener(playerActiveControllerChangedDelegate, rewiredPlayer);
         }
 
-        public IEnumerable<ControllerMap> GetAllPlayerControllerMaps(int playerId = 0)
+        public IEnumerable<Rewired.ControllerMap> GetAllPlayerControllerMaps(int playerId = 0)
         {
             var rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
@@ -197,7 +197,7 @@ namespace Reptile
             return rewiredPlayer.controllers.maps.GetAllMaps();
         }
 
-        public ControllerMap GetControllerMap(int controllerMapCategoryId, Controller controller, int playerId = 0)
+        public Rewired.ControllerMap GetControllerMap(int controllerMapCategoryId, Controller controller, int playerId = 0)
         {
             var rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
@@ -205,7 +205,7 @@ namespace Reptile
             return rewiredPlayer.controllers.maps.GetFirstMapInCategory(controller, controllerMapCategoryId);
         }
 
-        public ControllerMap GetControllerMapByType(int controllerMapCategoryId, Controller controller,
+        public Rewired.ControllerMap GetControllerMapByType(int controllerMapCategoryId, Controller controller,
             ControllerType controllerType, int playerId = 0)
         {
             var rewiredPlayer = GetRewiredPlayer(playerId);

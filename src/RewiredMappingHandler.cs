@@ -335,7 +335,7 @@ namespace Reptile
             Player rewiredPlayer = GetRewiredPlayer(controllerSaveMap.playerId);
             if (rewiredPlayer == null) return;
             // Find relevant [ControllerMap], e.g for [Player] or [UI]
-            ControllerMap mapToUpdate = rewiredPlayer.controllers.maps.GetMap(controllerSaveMap.controllerType,
+            Rewired.ControllerMap mapToUpdate = rewiredPlayer.controllers.maps.GetMap(controllerSaveMap.controllerType,
                 controllerSaveMap.controllerId, controllerSaveMap.mapCategoryId, 0);
             // Only the map with layout id 0 is updated. If the player has no such map for this
             // controller and category, the save is ignored and nothing is created.
@@ -355,7 +355,7 @@ namespace Reptile
         /// <param name="controllerSaveMap"></param>
         /// <param name="controllerMap"></param>
         public void ApplySavedControllerMapToControllerMap(GameInput.ControllerSaveMap controllerSaveMap,
-            ControllerMap controllerMap)
+            Rewired.ControllerMap controllerMap)
         {
             // Checked again here because this method is public and can be called without going
             // through AddSavedControllerMapToPlayer.
@@ -384,7 +384,7 @@ namespace Reptile
         {
             Controller controller = rewiredControllerHandler.GetPlayerCurrentControllerByType(controllerType);
             if (controller == null) return;
-            ControllerMap controllerMap =
+            Rewired.ControllerMap controllerMap =
                 rewiredControllerHandler.GetControllerMap(controllerMapCategoryId, controller, playerId);
             if (controllerMap == null) return;
             // The id is the ActionElementMap's own id within this map, not an action id or an
@@ -392,7 +392,7 @@ namespace Reptile
             controllerMap.DeleteElementMap(actionElementMapId);
         }
 
-        private int[] ExtractCategoryIDsFromControllerMaps(List<ControllerMap> controllerMaps)
+        private int[] ExtractCategoryIDsFromControllerMaps(List<Rewired.ControllerMap> controllerMaps)
         {
             // Index i of the result holds the category of map i in the input list.
             if (controllerMaps == null) return new int[] { };
@@ -547,19 +547,19 @@ namespace Reptile
             return null;
         }
 
-        private List<ControllerMap> GetAllUniqueEnabledPlayerControllerMaps(Player rewiredPlayer)
+        private List<Rewired.ControllerMap> GetAllUniqueEnabledPlayerControllerMaps(Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
-            var uniqueEnabledPlayerControllerMaps = new List<ControllerMap>();
-            foreach (ControllerMap controllerMap in rewiredPlayer.controllers.maps.GetAllMaps())
+            var uniqueEnabledPlayerControllerMaps = new List<Rewired.ControllerMap>();
+            foreach (Rewired.ControllerMap controllerMap in rewiredPlayer.controllers.maps.GetAllMaps())
                 if (controllerMap.enabled)
                     AddPossibleUniqueEnabledPlayerControllerMap(uniqueEnabledPlayerControllerMaps, controllerMap);
 
             return uniqueEnabledPlayerControllerMaps;
         }
 
-        private void AddPossibleUniqueEnabledPlayerControllerMap(List<ControllerMap> uniqueEnabledPlayerControllerMaps,
-            ControllerMap candidate)
+        private void AddPossibleUniqueEnabledPlayerControllerMap(List<Rewired.ControllerMap> uniqueEnabledPlayerControllerMaps,
+            Rewired.ControllerMap candidate)
         {
             if (uniqueEnabledPlayerControllerMaps == null || candidate == null) return;
             // Uniqueness is by category id only. A second enabled map of the same category, for
@@ -584,7 +584,7 @@ namespace Reptile
         }
 
         private void ApplyJoystickSavedControllerMap(GameInput.ControllerSaveMap controllerSaveMap,
-            ControllerMap controllerMap)
+            Rewired.ControllerMap controllerMap)
         {
             // Skip when only one of the saved and the current hardware guids is empty
             Guid parsedControllerSaveTypeGuid;
@@ -602,7 +602,7 @@ namespace Reptile
         }
 
         private void ReplaceExistingActionElementMap(
-            GameInput.ControllerActionElementSaveMap controllerActionElementSaveMap, ControllerMap controllerMap,
+            GameInput.ControllerActionElementSaveMap controllerActionElementSaveMap, Rewired.ControllerMap controllerMap,
             ControllerType controllerType)
         {
             // Only button maps are searched, so an axis binding for the action is never reused and
@@ -628,7 +628,7 @@ namespace Reptile
         }
 
         private void CreateNewActionElementMap(GameInput.ControllerActionElementSaveMap controllerActionElementSaveMap,
-            ControllerMap controllerMap, ControllerType controllerType)
+            Rewired.ControllerMap controllerMap, ControllerType controllerType)
         {
             ElementAssignment newBindingElement =
                 RewiredStructUtility.CreateNewBindingElementAssignment(controllerActionElementSaveMap,

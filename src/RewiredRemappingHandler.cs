@@ -39,7 +39,7 @@ namespace Reptile
             updatedActionElementMap = null;
             if (controller == null || actionElementMapToUpdate == null) return false;
             rewiredControllerHandler.GetPlayerControllerHelper();
-            ControllerMap controllerMap =
+            Rewired.ControllerMap controllerMap =
                 rewiredControllerHandler.GetControllerMap(controllerMapCategoryId, controller);
             if (controllerMap == null) return false;
             // Reusing the id of actionElementMapToUpdate makes Rewired replace that binding; the
@@ -180,7 +180,7 @@ namespace Reptile
             Player rewiredPlayer = RewiredUtility.GetRewiredPlayerByPlayerId(playerId);
             for (var controllerMapIndex = 0; controllerMapIndex < controllerMapCategories.Length; controllerMapIndex++)
             {
-                ControllerMap controllerMap = rewiredControllerHandler.GetControllerMap(
+                Rewired.ControllerMap controllerMap = rewiredControllerHandler.GetControllerMap(
                     controllerMapCategories[controllerMapIndex], controller, playerId);
                 RetrieveConflictingActionIDsForControllerMap(actionIds, controller.type, controller.id,
                     rewiredPlayer, controllerMap);
@@ -198,10 +198,10 @@ namespace Reptile
             // de-duplicated, so one conflict can appear once per map.
             for (var controllerMapIndex = 0; controllerMapIndex < controllerMapCategories.Length; controllerMapIndex++)
             {
-                ControllerMap keyboardMap =
+                Rewired.ControllerMap keyboardMap =
                     rewiredControllerHandler.GetControllerMapByType(controllerMapCategories[controllerMapIndex],
                         controller, ControllerType.Keyboard, playerId);
-                ControllerMap mouseMap =
+                Rewired.ControllerMap mouseMap =
                     rewiredControllerHandler.GetControllerMapByType(controllerMapCategories[controllerMapIndex],
                         controller, ControllerType.Mouse, playerId);
                 // The same controller id is passed for both types, because keyboard and mouse are
@@ -218,7 +218,7 @@ namespace Reptile
         //  Retrieves any possible conflicts from the current controller
         private void RetrieveConflictingActionIDsForControllerMap(List<ConflictInfo> conflicts,
             ControllerType controllerType, int controllerId,
-            Player rewiredPlayer, ControllerMap controllerMap)
+            Player rewiredPlayer, Rewired.ControllerMap controllerMap)
         {
             // Each conflict records its action and axis pole, so the two halves of one axis (such
             // as Left and Right on a horizontal axis) stay distinct entries.

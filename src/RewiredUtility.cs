@@ -90,7 +90,7 @@ namespace Reptile
 			Debug.Log("Controller type: " + controller.id.ToString());
 			for (int i = 0; i < player.controllers.maps.GetMaps(controller.type, controller.id).Count; i++)
 			{
-				ControllerMap controllerMap = player.controllers.maps.GetMaps(controller.type, controller.id)[i];
+				Rewired.ControllerMap controllerMap = player.controllers.maps.GetMaps(controller.type, controller.id)[i];
 				Debug.Log(string.Concat(new string[]
 				{
 					"Controller Map:\nCategory = ",
@@ -104,7 +104,7 @@ namespace Reptile
 			}
 		}
 
-		public static void PrintAllRewiredPlayerControllerActionElementMaps(ControllerMap controllerMap)
+		public static void PrintAllRewiredPlayerControllerActionElementMaps(Rewired.ControllerMap controllerMap)
 		{
 			foreach (ActionElementMap actionElementMap in controllerMap.GetElementMaps())
 			{
