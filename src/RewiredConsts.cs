@@ -50,5 +50,8 @@ namespace RewiredConsts
         public const int SkipSequenceHold = 64;
         public const int Trick3 = 65;
         public const int DanceHold = 66;
+        public const int PauseZoom = 67;
+        public const int PauseRotateX = 68;
+        public const int PauseRotateY = 69;
     }
 }
