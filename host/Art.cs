@@ -1,8 +1,9 @@
 using System;
+using Reptile;
 using TMPro;
 using UnityEngine;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>Blank placeholders for the art the scenes and assets reference: nothing is drawn or heard.</summary>
     public static class Art

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Reptile;
 using Steamworks;
 using UnityEngine;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// Registers with the engine what each scene holds and what each asset bundle holds, and builds

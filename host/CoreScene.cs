@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Reptile;
 using UnityEngine;
 using UnityEngine.Audio;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// The core scene: a Core with the data sheets, audio sources and prefabs its fields hold.
@@ -15,8 +16,8 @@ namespace Reptile.Host
 
         private static readonly string[] LanguageNames = { "English", "Français", "Deutsch", "日本語" };
 
-        /// <summary>The game's own clips each sound collection holds (the ids the code plays).</summary>
-        private static readonly AudioClipID[] PlayedClips = PlayedClipIds();
+        /// <summary>Every clip id: each sound collection holds a blank clip for each.</summary>
+        private static readonly AudioClipID[] AllClips = AllClipIds();
 
         public static void Build(Data data)
         {
@@ -43,7 +44,7 @@ namespace Reptile.Host
             Serialized.Set(core,
                 "uiRootPrefab", Menus.UIRootPrefab(),
                 "baseModulePrefab", BaseModulePrefab(data),
-                "rewiredInputManagerPrefab", InputManagerPrefab(),
+                "rewiredInputManagerPrefab", InputConfiguration.CreateInputManagerPrefab(),
                 "musicLibrary", data.MusicLibrary,
                 "masterAudioMixer", data.Mixer,
                 "gameParameters", data.GameParameters,
@@ -69,15 +70,6 @@ namespace Reptile.Host
             });
         }
 
-        private static GameObject InputManagerPrefab()
-        {
-            return Engine.CreatePrefab(() =>
-            {
-                GameObject go = new GameObject("RewiredInputManager");
-                go.AddComponent<Rewired.InputManager>().userData = InputConfiguration.Create();
-                return go;
-            });
-        }
 
         private static InputControllerGuidData ControllerGuids()
         {
@@ -147,7 +139,7 @@ namespace Reptile.Host
                 {
                     if (id != SfxCollectionID.NONE && id != SfxCollectionID.MAXID_RESERVED)
                     {
-                        SfxCollection collection = Collection(id.ToString(), PlayedClips);
+                        SfxCollection collection = Collection(id.ToString(), AllClips);
                         data.SfxCollections[id] = collection;
                         data.SfxLibrary.sfxCollectionDictionary.Add(id.ToString(), collection);
                     }
@@ -269,10 +261,8 @@ namespace Reptile.Host
             return track;
         }
 
-        private static AudioClipID[] PlayedClipIds()
+        private static AudioClipID[] AllClipIds()
         {
-            // Every clip id the game's code names outside the name table; a collection without the id
-            // plays nothing for it.
             List<AudioClipID> ids = new List<AudioClipID>();
             foreach (AudioClipID id in Enum.GetValues(typeof(AudioClipID)))
             {

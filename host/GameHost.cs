@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using Reptile;
 using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// The engine's part: builds the world (boot scene, scene contents, asset bundles), starts the

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Reptile;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// What the stage bundles hold: the gameplay prefabs (in_game_assets), the character models

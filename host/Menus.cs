@@ -1,9 +1,10 @@
+using Reptile;
 using Rewired.Integration.UnityUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// The UI prefabs the core scene's UIManager instantiates: the overlay (loading screen and

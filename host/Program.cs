@@ -1,6 +1,7 @@
 using System;
+using Reptile;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// Starts the game in the console: each line is a Rewired action pressed for one frame (e.g.

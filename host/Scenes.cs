@@ -1,9 +1,10 @@
+using Reptile;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>The intro, main menu and credits scenes.</summary>
     public static class Scenes

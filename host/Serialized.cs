@@ -2,11 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using Reptile;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>
     /// Sets serialized fields the way the engine's deserializer does: by reflection, whatever their
@@ -40,6 +41,19 @@ namespace Reptile.Host
                 Set(target, (string)namesAndValues[i], namesAndValues[i + 1]);
             }
             return target;
+        }
+
+        private static FieldInfo Field(Type type, string fieldName)
+        {
+            for (Type declaring = type; declaring != null; declaring = declaring.BaseType)
+            {
+                FieldInfo field = declaring.GetField(fieldName, Instance);
+                if (field != null)
+                {
+                    return field;
+                }
+            }
+            throw new MissingFieldException(type.Name, fieldName);
         }
 
         /// <summary>

@@ -1,10 +1,11 @@
 using System;
+using Reptile;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-namespace Reptile.Host
+namespace Host
 {
     /// <summary>Small builders for the UI objects the scenes and prefabs hold.</summary>
     public static class Ui
