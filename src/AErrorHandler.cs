@@ -49,7 +49,7 @@ namespace Reptile
 		/// <summary>
 		/// Only CORRUPTED_DATA and NO_ACCESS produce an error. Every other status returns null.
 		/// </summary>
-		public IError HandleLoadTransactionError(ATransaction loadTransaction, Overlay overlay, SaveManager saveManager, string dataObjectName, string customPopupMessage)
+		public IError HandleLoadTransactionError(ATransaction loadTransaction, Overlay overlay, SaveManager saveManager, string dataObjectName, string customPopupMessage = "")
 		{
 			if (this.isStopped)
 			{

@@ -59,7 +59,7 @@ namespace Reptile
 		/// Returns the channel's linear volume divided by volume01Clamped. This is the inverse of
 		/// SetChannelVolumeScale.
 		/// </summary>
-		public float GetChannelVolumeScale(AudioChannelID audioChannelID, float volume01Clamped)
+		public float GetChannelVolumeScale(AudioChannelID audioChannelID, float volume01Clamped = 1f)
 		{
 			string audioChannelIDVolumeDescription = this.GetAudioChannelIDVolumeDescription(audioChannelID);
 			float volumeDecibel = 0f;

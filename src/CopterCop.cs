@@ -235,7 +235,7 @@ public class CopterCop : BasicEnemy
 		base.PauseImpl();
 		// audioPaused records that this method stopped the loop, so UnPause restarts only what it
 		// stopped; the crash loop while dying is never touched.
-		if (!audioPaused && State == BasicEnemyState.ACTIVE && copterCopState != CopterCopState.DIE && player.IsBusyWithSequence())
+		if (!audioPaused && BasicState == BasicEnemyState.ACTIVE && copterCopState != CopterCopState.DIE && player.IsBusyWithSequence())
 		{
 			audioPaused = true;
 			Core.Instance.AudioManager.StopLoopingSfx(audioSourceEngine);
@@ -245,7 +245,7 @@ public class CopterCop : BasicEnemy
 	protected override void UnPauseImpl()
 	{
 		base.UnPauseImpl();
-		if (audioPaused && State == BasicEnemyState.ACTIVE && copterCopState != CopterCopState.DIE)
+		if (audioPaused && BasicState == BasicEnemyState.ACTIVE && copterCopState != CopterCopState.DIE)
 		{
 			audioPaused = false;
 			Core.Instance.AudioManager.PlaySfxGameplayLooping(SfxCollectionID.CombatSfx, AudioClipID.CopterBlades, audioSourceEngine);

@@ -175,7 +175,7 @@ namespace Reptile
 			this.canShoot = (this.reloadTime <= 0f && this.timeBetweenshots <= 0f && this.equipped);
 		}
 
-		public virtual void Shoot(Vector3 shootDirection, float spread)
+		public virtual void Shoot(Vector3 shootDirection, float spread = 0f)
 		{
 			this.Shoot(this.muzzle.position, shootDirection, spread);
 		}
@@ -184,7 +184,15 @@ namespace Reptile
 		/// Does nothing unless canShoot. canShoot stays false after a shot until the next
 		/// UpdateFirearm, so at most one shot fires per update.
 		/// </summary>
-		public virtual void Shoot(Vector3 startPosition, Vector3 shootDirection, float spread)
+		/// <summary>
+		/// The target is not used: a shot flies along shootDirection.
+		/// </summary>
+		public void Shoot(Vector3 startPosition, Vector3 shootDirection, float spread, Transform target)
+		{
+			this.Shoot(startPosition, shootDirection, spread);
+		}
+
+		public virtual void Shoot(Vector3 startPosition, Vector3 shootDirection, float spread = 0f)
 		{
 			if (!this.canShoot)
 			{

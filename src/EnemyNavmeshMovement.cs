@@ -196,9 +196,10 @@ namespace Reptile
         }
 
         /// <summary>
-        /// flat keeps the target at the enemy's own height.
+        /// flat keeps the target at the enemy's own height. The agent always stops at a static
+        /// target, which is what stopAtEnd asks for.
         /// </summary>
-        public void MoveToStaticTarget(Vector3 newTargetLocation, bool useOffMeshLinks = false, bool flat = false)
+        public void MoveToStaticTarget(Vector3 newTargetLocation, bool useOffMeshLinks = false, bool flat = false, bool stopAtEnd = true)
         {
             canUseOffMeshLinks = useOffMeshLinks;
             targetDistance = 0;
@@ -401,7 +402,7 @@ namespace Reptile
         /// <summary>
         /// The height adds to the current hover offset and is floored at 0.
         /// </summary>
-        public void DoKnockBack(Vector3 direction, float distance, float height, float duration, bool lookAtMoveDir, bool forceKnockBack = false)
+        public void DoKnockBack(Vector3 direction, float distance, float height, float duration, bool lookAtMoveDir = false, bool forceKnockBack = false)
         {
             canUseOffMeshLinks = false;
             direction.y = 0;

@@ -342,7 +342,7 @@ namespace Reptile
             }
         }
 
-        public static void StartScreenShake(ScreenShakeType size, float duration, bool continuous = false)
+        public static void StartScreenShake(ScreenShakeType size, float duration = 0.3f, bool continuous = false)
         {
             // Requires a live instance. The direction is a random unit vector in the XY plane.
             GameplayCamera.StartScreenShake(instance.realTf, size, duration, UnityEngine.Random.insideUnitCircle.normalized, continuous);

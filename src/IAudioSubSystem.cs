@@ -13,6 +13,6 @@ namespace Reptile
         
         void SetChannelVolumeScale(AudioChannelID audioChannelID, float volumeScale, float volume01Clamped);
 
-        float GetChannelVolumeScale(AudioChannelID audioChannelID, float volume01Clamped);
+        float GetChannelVolumeScale(AudioChannelID audioChannelID, float volume01Clamped = 1f);
     }
 }

@@ -202,7 +202,7 @@ namespace Reptile
             player.sequenceState = SequenceState.PRE_ENTERING;
         }
 
-        public void StartEnteringSequence(PlayableDirector setSequence, GameplayEvent setGameplayEvent, bool setHidePlayer = true, bool setInterruptPlayer = true, bool instantly = false, bool setPausePlayer = false, bool setAllowPhoneOnAfterSequence = true, ProgressObject setProgressObject = null, bool skippable = true, bool lowerVolumeDuringSequence = false, Battle setBattle = null, bool disabledExitOnInput = false)
+        public void StartEnteringSequence(PlayableDirector setSequence, GameplayEvent setGameplayEvent = null, bool setHidePlayer = true, bool setInterruptPlayer = true, bool instantly = false, bool setPausePlayer = false, bool setAllowPhoneOnAfterSequence = true, ProgressObject setProgressObject = null, bool skippable = true, bool lowerVolumeDuringSequence = false, Battle setBattle = null, bool disabledExitOnInput = false)
         {
             sequenceOverwritten = false;
             // Starting over a running sequence stops the old timeline and sets
@@ -356,7 +356,7 @@ namespace Reptile
             bool usePhone = false;
             if (progressObject != null)
             {
-                usePhone = (progressObject.usePhone != SequenceUsePhone.NONE);
+                usePhone = (progressObject.usePhone != (int)SequenceUsePhone.NONE);
             }
 
             player.phone.SetAllCamerasForSequenceEnter(usePhone);

@@ -27,5 +27,44 @@ namespace Reptile
 
             return null;
         }
+
+        /// <summary>
+        /// The direct children, in sibling order.
+        /// </summary>
+        public static Transform[] GetAllChildren(this Transform parent)
+        {
+            Transform[] children = new Transform[parent.childCount];
+            for (int i = 0; i < children.Length; i++)
+            {
+                children[i] = parent.GetChild(i);
+            }
+
+            return children;
+        }
+
+        /// <summary>
+        /// Puts the transform at its parent's origin, unrotated and unscaled.
+        /// </summary>
+        public static void SetToIdentity(this Transform transform)
+        {
+            transform.localPosition = Vector3.zero;
+            transform.localRotation = Quaternion.identity;
+            transform.localScale = Vector3.one;
+        }
+
+        public static Vector3 left(this Transform transform)
+        {
+            return -transform.right;
+        }
+
+        public static Vector3 back(this Transform transform)
+        {
+            return -transform.forward;
+        }
+
+        public static RectTransform AsRectTransform(this Transform transform)
+        {
+            return transform as RectTransform;
+        }
     }
 }
