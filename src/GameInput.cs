@@ -110,7 +110,7 @@ namespace Reptile
         private IRewiredControllerGuidHandler rewiredControllerGuidHandler;
         private SaveManager saveManager;
 
-        private Player firstRewiredPlayer;
+        private Rewired.Player firstRewiredPlayer;
 
         private APlatform platform;
 
@@ -160,7 +160,7 @@ namespace Reptile
             get { return rewiredRemappingHandler; }
         }
 
-        public Player FirstRewiredPlayer
+        public Rewired.Player FirstRewiredPlayer
         {
             get { return firstRewiredPlayer; }
         }
@@ -212,7 +212,7 @@ namespace Reptile
 
         public float GetAxis(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return 0f;
@@ -223,7 +223,7 @@ namespace Reptile
         
         public float GetAxisPreviousFrame(int action, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return 0f;
@@ -234,7 +234,7 @@ namespace Reptile
 
         public bool GetButtonHeld(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -245,7 +245,7 @@ namespace Reptile
 
         public bool GetButtonHeldPrevFrame(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -260,7 +260,7 @@ namespace Reptile
         /// </summary>
         public bool GetButtonHeldForControllerType(ControllerType controllerType, int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -271,7 +271,7 @@ namespace Reptile
 
         public bool GetButtonNew(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -282,7 +282,7 @@ namespace Reptile
 
         public bool GetButtonNewForControllerType(ControllerType controllerType, int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -293,7 +293,7 @@ namespace Reptile
 
         public bool GetButtonNew(string actionName, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -304,7 +304,7 @@ namespace Reptile
 
         public bool GetButtonUp(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -315,7 +315,7 @@ namespace Reptile
 
         public bool GetAnyButtonNew(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -328,7 +328,7 @@ namespace Reptile
 
         public bool IsOnlyButtonNew(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -342,7 +342,7 @@ namespace Reptile
 
         public bool IsInputSourceForAction(ControllerType controllerType, int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -418,7 +418,7 @@ namespace Reptile
 
         public void EnableMouse(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -429,7 +429,7 @@ namespace Reptile
 
         public void DisableMouse(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -526,7 +526,7 @@ namespace Reptile
 
         public PlayerSaveData GetInputSaveData(bool userAssignableMapsOnly, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return default(PlayerSaveData);
@@ -537,7 +537,7 @@ namespace Reptile
 
         public void SetVibrationOnCurrentController(float leftMotor, float rightMotor, float duration, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -564,7 +564,7 @@ namespace Reptile
 
         public void StopVibrationOnCurrentController(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -580,7 +580,7 @@ namespace Reptile
 
         public void RestoreSavedInputMap(ControllerType controllerType, int controllerId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -591,7 +591,7 @@ namespace Reptile
 
         public void ApplyLayoutManagerRuleSet(string ruleSetTag, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -646,13 +646,13 @@ namespace Reptile
                 return;
             }
 
-            Player rewiredPlayer = GetRewiredPlayer(rewiredPlayerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(rewiredPlayerId);
 
             ApplySavedControllerMapsToController(rewiredPlayer, controllerStatusChangedEventArgs.controllerType,
                 controllerStatusChangedEventArgs.controllerId);
         }
 
-        private void ApplySavedControllerMapsToController(Player rewiredPlayer, ControllerType controllerType,
+        private void ApplySavedControllerMapsToController(Rewired.Player rewiredPlayer, ControllerType controllerType,
             int controllerId)
         {
             if (rewiredPlayer == null)
@@ -716,7 +716,7 @@ namespace Reptile
         // A playerId of -1 corresponds with the Rewired SystemPlayer which is not mapped.
         // A playerId of 0 corresponds with the first "mapped" player, further details can be read here.
         // https://guavaman.com/projects/rewired/docs/GettingStartedWithInput.html#understanding-the-player-object
-        private Player GetRewiredPlayer(int playerId = 0)
+        private Rewired.Player GetRewiredPlayer(int playerId = 0)
         {
             // Player 0 comes from the cache filled in the constructor.
             if (playerId == 0)

@@ -216,7 +216,7 @@ namespace Reptile
                 controllerMapCategoryId);
         }
 
-        public Player.ControllerHelper GetPlayerControllerHelper(int playerId = 0)
+        public Rewired.Player.ControllerHelper GetPlayerControllerHelper(int playerId = 0)
         {
             var rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
@@ -302,7 +302,7 @@ namespace Reptile
             rewiredPlayer.controllers.RemoveLastActiveControllerChangedDelegate(OnLastActiveControllerChanged);
         }
 
-        private Controller GetPlayerFirstJoystickController(Player rewiredPlayer)
+        private Controller GetPlayerFirstJoystickController(Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             if (rewiredPlayer.controllers.joystickCount > 0)
@@ -313,14 +313,14 @@ namespace Reptile
             return null;
         }
 
-        private Controller GetPlayerKeyboardController(Player rewiredPlayer)
+        private Controller GetPlayerKeyboardController(Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             if (!ReInput.configuration.nativeKeyboardSupport) return null;
             return rewiredPlayer.controllers.Keyboard;
         }
 
-        private Controller GetPlayerMouseController(Player rewiredPlayer)
+        private Controller GetPlayerMouseController(Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             if (!ReInput.configuration.nativeKeyboardSupport) return null;
@@ -372,7 +372,7 @@ namespace Reptile
         /// Forwards the change to subscribers. When the mouse takes over while something is
         /// selected, selection moves to whatever the pointer is over, or is cleared.
         /// </summary>
-        private void OnLastActiveControllerChanged(Player rewiredPlayer, Controller controller)
+        private void OnLastActiveControllerChanged(Rewired.Player rewiredPlayer, Controller controller)
         {
             if (rewiredPlayer == null || controller == null) return;
             if (OnGameInputLastActiveControllerChanged != null)
@@ -400,7 +400,7 @@ namespace Reptile
         }
 
         private void AddLastActiveControllerChangedListener(
-            GameInputLastActiveControllerChangedDelegate playerActiveControllerChangedDelegate, Player rewiredPlayer)
+            GameInputLastActiveControllerChangedDelegate playerActiveControllerChangedDelegate, Rewired.Player rewiredPlayer)
         {
             if (playerActiveControllerChangedDelegate == null || rewiredPlayer == null) return;
             // The delegate is added on every call, even for a player already tracked. Adding one
@@ -413,7 +413,7 @@ namespace Reptile
         }
 
         private void RemoveLastActiveControllerChangedListener(
-            GameInputLastActiveControllerChangedDelegate playerActiveControllerChangedDelegate, Player rewiredPlayer)
+            GameInputLastActiveControllerChangedDelegate playerActiveControllerChangedDelegate, Rewired.Player rewiredPlayer)
         {
             if (playerActiveControllerChangedDelegate == null || rewiredPlayer == null) return;
             OnGameInputLastActiveControllerChanged -= playerActiveControllerChangedDelegate;
@@ -425,7 +425,7 @@ namespace Reptile
             listeningForPlayers.Remove(rewiredPlayer.id);
         }
 
-        private Player GetRewiredPlayer(int playerId = 0)
+        private Rewired.Player GetRewiredPlayer(int playerId = 0)
         {
             // Player 0 skips the lookup and uses the player given to the constructor.
             if (playerId == 0) return firstRewiredPlayer;

@@ -16,11 +16,11 @@ namespace Reptile
         /// Player 0 is always served from this reference; other ids are looked up through
         /// RewiredUtility (see GetRewiredPlayer).
         /// </summary>
-        private Player firstRewiredPlayer;
+        private Rewired.Player firstRewiredPlayer;
         private IRewiredControllerGuidHandler rewiredControllerGuidHandler;
         private APlatform platform;
 
-        public RewiredMappingHandler(RewiredControllerHandler rewiredControllerHandler, Player firstRewiredPlayer,
+        public RewiredMappingHandler(RewiredControllerHandler rewiredControllerHandler, Rewired.Player firstRewiredPlayer,
             IRewiredControllerGuidHandler rewiredControllerGuidHandler, APlatform platform)
         {
             this.rewiredControllerHandler = rewiredControllerHandler;
@@ -37,7 +37,7 @@ namespace Reptile
         /// <param name="controllerMapCategoryID"></param>
         public void EnableControllerMap(int controllerMapCategoryID, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return;
             // Acts on every map of this category the player owns, across all controller types. An
             // unknown player id is a silent no-op.
@@ -50,7 +50,7 @@ namespace Reptile
         /// <param name="controllerMapCategoryID"></param>
         public void DisableControllerMap(int controllerMapCategoryID, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return;
             rewiredPlayer.controllers.maps.SetMapsEnabled(false, controllerMapCategoryID);
         }
@@ -60,7 +60,7 @@ namespace Reptile
         /// </summary>
         public void DisableAllControllerInputMaps(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return;
             // Every category is switched off, so the player gets no input until specific
             // categories are enabled again.
@@ -73,7 +73,7 @@ namespace Reptile
         /// </summary>
         /// <param name="ruleSetTag"></param>
         /// <param name="rewiredPlayer"></param>
-        public void ApplyLayoutManagerRuleSet(string ruleSetTag, Player rewiredPlayer)
+        public void ApplyLayoutManagerRuleSet(string ruleSetTag, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return;
             // Enables the first rule set whose tag equals ruleSetTag (case-sensitive). Other rule
@@ -94,7 +94,7 @@ namespace Reptile
         /// <returns></returns>
         public ActionElementMap GetCurrentControllerActionElementMap(string actionName, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
             Controller controller = rewiredControllerHandler.GetPlayerCurrentController(playerId);
             // With no current controller, the answer comes from the platform default type's stock
@@ -123,7 +123,7 @@ namespace Reptile
         public ActionElementMap GetCurrentControllerActionElementMap(int actionId, ControllerType controllerType,
             int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
             Controller controller = rewiredControllerHandler.GetPlayerCurrentControllerByType(controllerType, playerId);
             // The requested controller type is passed on, so the fallback can pick keyboard/mouse
@@ -149,7 +149,7 @@ namespace Reptile
         public int GetCurrentControllerActionElementId(int actionId, ControllerType controllerType,
             int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             // An action id of -1 means no action and returns -1, the same value as for a missing
             // player.
             if (rewiredPlayer == null || actionId == -1) return -1;
@@ -193,7 +193,7 @@ namespace Reptile
         public int GetCurrentControllerActionElementId(string action, ControllerType controllerType,
             int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return - 1;
             Controller controller =
                 rewiredControllerHandler.GetPlayerCurrentControllerByType(controllerType, playerId);
@@ -222,7 +222,7 @@ namespace Reptile
         {
             // Returns null, not an empty list, when the player can't be resolved; callers must
             // handle both.
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
             return GetAllPlayerControllersActionElementMaps(actionId, rewiredPlayer);
         }
@@ -239,7 +239,7 @@ namespace Reptile
         public List<ActionElementMap> GetAllControllerActionElementMaps(int actionId, int controllerId,
             ControllerType controllerType, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return null;
             return GetAllPlayerControllerActionElementMaps(actionId, controllerId, controllerType, rewiredPlayer);
         }
@@ -275,7 +275,7 @@ namespace Reptile
             ,int playerId = 0)
         {
             if (controller == null) return;
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null) return;
             // LoadMap replaces the player's map for this controller, category and layout with the
             // stored default, discarding custom bindings in it.
@@ -290,7 +290,7 @@ namespace Reptile
         /// <returns></returns>
         public int[] GetAllUniqueEnabledControllerMapCategoryIDs(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             // An empty array is returned rather than null, so callers can loop without a check.
             if (rewiredPlayer == null) return new int[0];
             // At most one map per category is kept (the first enabled one found), so the resulting
@@ -332,7 +332,7 @@ namespace Reptile
             if (controllerSaveMap.Equals(GameInput.ControllerSaveMap.INVALID_CONTROLLERMAP)) return;
             // The player id comes from the save, so a save for a player that can't be resolved is
             // dropped.
-            Player rewiredPlayer = GetRewiredPlayer(controllerSaveMap.playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(controllerSaveMap.playerId);
             if (rewiredPlayer == null) return;
             // Find relevant [ControllerMap], e.g for [Player] or [UI]
             ControllerMap mapToUpdate = rewiredPlayer.controllers.maps.GetMap(controllerSaveMap.controllerType,
@@ -402,7 +402,7 @@ namespace Reptile
             return enabledMapControllerMapCategoryIDs;
         }
 
-        private ActionElementMap GetPlayerKeyboardActionElementMap(string actionName, Player rewiredPlayer)
+        private ActionElementMap GetPlayerKeyboardActionElementMap(string actionName, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             // Returns null when no keyboard is assigned to the player, which lets callers fall
@@ -412,7 +412,7 @@ namespace Reptile
             return GetPlayerControllerActionElementMap(actionName, keyboardController, rewiredPlayer);
         }
 
-        private ActionElementMap GetPlayerKeyboardActionElementMap(int actionId, Player rewiredPlayer)
+        private ActionElementMap GetPlayerKeyboardActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             if (!rewiredPlayer.controllers.hasKeyboard) return null;
@@ -420,7 +420,7 @@ namespace Reptile
             return GetPlayerControllerActionElementMap(actionId, keyboardController, rewiredPlayer);
         }
 
-        private ActionElementMap GetPlayerMouseActionElementMap(string actionName, Player rewiredPlayer)
+        private ActionElementMap GetPlayerMouseActionElementMap(string actionName, Rewired.Player rewiredPlayer)
         {
             // Returns null when no mouse is assigned, so the keyboard/mouse lookups end with null.
             if (rewiredPlayer == null || !rewiredPlayer.controllers.hasMouse) return null;
@@ -428,14 +428,14 @@ namespace Reptile
             return GetPlayerControllerActionElementMap(actionName, mouseController, rewiredPlayer);
         }
 
-        private ActionElementMap GetPlayerMouseActionElementMap(int actionId, Player rewiredPlayer)
+        private ActionElementMap GetPlayerMouseActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null || !rewiredPlayer.controllers.hasMouse) return null;
             Controller mouseController = rewiredPlayer.controllers.Mouse;
             return GetPlayerControllerActionElementMap(actionId, mouseController, rewiredPlayer);
         }
 
-        private ActionElementMap GetPlayerKeyboardMouseActionElementMap(string actionName, Player rewiredPlayer)
+        private ActionElementMap GetPlayerKeyboardMouseActionElementMap(string actionName, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             ActionElementMap keyboardActionElementMap =
@@ -445,7 +445,7 @@ namespace Reptile
             return keyboardActionElementMap;
         }
 
-        private ActionElementMap GetPlayerKeyboardMouseActionElementMap(int actionId, Player rewiredPlayer)
+        private ActionElementMap GetPlayerKeyboardMouseActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             ActionElementMap keyboardActionElementMap =
@@ -456,7 +456,7 @@ namespace Reptile
         }
 
         private ActionElementMap GetPlayerControllerActionElementMap(string actionName, Controller controller,
-            Player rewiredPlayer)
+            Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
 
@@ -466,7 +466,7 @@ namespace Reptile
         }
 
         private ActionElementMap GetPlayerControllerActionElementMap(int actionId, Controller controller,
-            Player rewiredPlayer)
+            Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
 
@@ -474,7 +474,7 @@ namespace Reptile
             return rewiredPlayer.controllers.maps.GetFirstElementMapWithAction(controller, actionId, false);
         }
 
-        private List<ActionElementMap> GetAllPlayerControllersActionElementMaps(int actionId, Player rewiredPlayer)
+        private List<ActionElementMap> GetAllPlayerControllersActionElementMaps(int actionId, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             List<ActionElementMap> actionElementMaps = new List<ActionElementMap>();
@@ -485,7 +485,7 @@ namespace Reptile
         }
 
         private List<ActionElementMap> GetAllPlayerControllerActionElementMaps(int actionId, int controllerId,
-            ControllerType controllerType, Player rewiredPlayer)
+            ControllerType controllerType, Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             List<ActionElementMap> actionElementMaps = new List<ActionElementMap>();
@@ -495,14 +495,14 @@ namespace Reptile
             return actionElementMaps;
         }
 
-        private JoystickMap GetJoystickInstanceFirstActionElementMap(string actionName, Controller controller, Player rewiredPlayer)
+        private JoystickMap GetJoystickInstanceFirstActionElementMap(string actionName, Controller controller, Rewired.Player rewiredPlayer)
         {
             if (controller.type != ControllerType.Joystick) return null;
             var controllerGuid = rewiredControllerGuidHandler.GetControllerGuid(controller);
             return GetJoystickInstanceFirstActionElementMapByGUID(actionName, controllerGuid, rewiredPlayer);
         }
 
-        private JoystickMap GetJoystickInstanceFirstActionElementMap(int actionId, Controller controller, Player rewiredPlayer)
+        private JoystickMap GetJoystickInstanceFirstActionElementMap(int actionId, Controller controller, Rewired.Player rewiredPlayer)
         {
             if (controller.type != ControllerType.Joystick) return null;
             var controllerGuid = rewiredControllerGuidHandler.GetControllerGuid(controller);
@@ -521,7 +521,7 @@ namespace Reptile
 
         // Cycle through all map categories to attempt to identify JoystickMap if the categoryId is not known
         private JoystickMap GetJoystickInstanceFirstActionElementMapByGUID(string actionName, Guid controllerGuid,
-            Player rewiredPlayer)
+            Rewired.Player rewiredPlayer)
         {
             foreach (var mapCategory in ReInput.mapping.MapCategories)
             {
@@ -535,7 +535,7 @@ namespace Reptile
         }
 
         private JoystickMap GetJoystickInstanceFirstActionElementMapByGUID(int actionId, Guid controllerGuid,
-            Player rewiredPlayer)
+            Rewired.Player rewiredPlayer)
         {
             foreach (var mapCategory in ReInput.mapping.MapCategories)
             {
@@ -547,7 +547,7 @@ namespace Reptile
             return null;
         }
 
-        private List<ControllerMap> GetAllUniqueEnabledPlayerControllerMaps(Player rewiredPlayer)
+        private List<ControllerMap> GetAllUniqueEnabledPlayerControllerMaps(Rewired.Player rewiredPlayer)
         {
             if (rewiredPlayer == null) return null;
             var uniqueEnabledPlayerControllerMaps = new List<ControllerMap>();
@@ -575,7 +575,7 @@ namespace Reptile
         ///     first [Player] 1, then it will be retrieved dynamically.
         /// </summary>
         /// <param name="playerId"></param>
-        private Player GetRewiredPlayer(int playerId = 0)
+        private Rewired.Player GetRewiredPlayer(int playerId = 0)
         {
             // Player 0 uses the cached reference. Any other id is resolved on every call and may
             // be null, which each public entry point treats as a no-op.
@@ -636,7 +636,7 @@ namespace Reptile
             controllerMap.CreateElementMap(newBindingElement);
         }
 
-        private ActionElementMap GetDefaultActionElementMap(string actionName, Player rewiredPlayer)
+        private ActionElementMap GetDefaultActionElementMap(string actionName, Rewired.Player rewiredPlayer)
         {
             // The fallback is chosen by the platform's default controller type, not by what the
             // player has connected.
@@ -646,7 +646,7 @@ namespace Reptile
         }
 
         private ActionElementMap GetDefaultActionElementMap(int actionId, ControllerType controllerType,
-            Player rewiredPlayer)
+            Rewired.Player rewiredPlayer)
         {
             // The keyboard/mouse default is used only when the platform default is keyboard and
             // the requested type is keyboard or mouse. Every other case, including a keyboard
@@ -660,7 +660,7 @@ namespace Reptile
             return GetDefaultJoystickActionElementMap(actionId, rewiredPlayer);
         }
 
-        private ActionElementMap GetDefaultActionElementMap(int actionId, Player rewiredPlayer)
+        private ActionElementMap GetDefaultActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             if (platform.PlatformDefaultControllerType == ControllerType.Keyboard)
                 return GetDefaultKeyboardMouseActionElementMap(actionId, rewiredPlayer);
@@ -669,7 +669,7 @@ namespace Reptile
 
 
         // Utilize Keyboard and Mouse together as a "Keyboard Type" Controller
-        private ActionElementMap GetDefaultKeyboardMouseActionElementMap(string actionName, Player rewiredPlayer)
+        private ActionElementMap GetDefaultKeyboardMouseActionElementMap(string actionName, Rewired.Player rewiredPlayer)
         {
             // Keyboard and mouse act together as one keyboard-type controller: keyboard first,
             // mouse only when the keyboard has no binding.
@@ -679,7 +679,7 @@ namespace Reptile
             return defaultActionElementMap;
         }
 
-        private ActionElementMap GetDefaultKeyboardMouseActionElementMap(int actionId, Player rewiredPlayer)
+        private ActionElementMap GetDefaultKeyboardMouseActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             var defaultActionElementMap = GetPlayerKeyboardActionElementMap(actionId, rewiredPlayer);
             if (defaultActionElementMap == null)
@@ -688,7 +688,7 @@ namespace Reptile
         }
 
         private ActionElementMap GetDefaultJoystickActionElementMap(string actionName,
-            Player rewiredPlayer)
+            Rewired.Player rewiredPlayer)
         {
             var defaultJoystickGuid = rewiredControllerGuidHandler.GetDefaultControllerGuid();
             // Resolved from the stock map of the default controller guid, in the first category
@@ -697,7 +697,7 @@ namespace Reptile
                 .GetFirstElementMapWithAction(actionName);
         }
 
-        private ActionElementMap GetDefaultJoystickActionElementMap(int actionId, Player rewiredPlayer)
+        private ActionElementMap GetDefaultJoystickActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             var defaultJoystickGuid = rewiredControllerGuidHandler.GetDefaultControllerGuid();
             return GetJoystickInstanceFirstActionElementMapByGUID(actionId, defaultJoystickGuid, rewiredPlayer)

@@ -177,7 +177,7 @@ namespace Reptile
         {
             // Resolved through RewiredUtility even for player 0, unlike the mapping handler's
             // cached first player.
-            Player rewiredPlayer = RewiredUtility.GetRewiredPlayerByPlayerId(playerId);
+            Rewired.Player rewiredPlayer = RewiredUtility.GetRewiredPlayerByPlayerId(playerId);
             for (var controllerMapIndex = 0; controllerMapIndex < controllerMapCategories.Length; controllerMapIndex++)
             {
                 ControllerMap controllerMap = rewiredControllerHandler.GetControllerMap(
@@ -193,7 +193,7 @@ namespace Reptile
         private void RetrieveConflictingActionIDsKeyboardMouse(Controller controller, int[] controllerMapCategories,
             List<ConflictInfo> actionIds, int playerId)
         {
-            Player rewiredPlayer = RewiredUtility.GetRewiredPlayerByPlayerId(playerId);
+            Rewired.Player rewiredPlayer = RewiredUtility.GetRewiredPlayerByPlayerId(playerId);
             // For every category both the keyboard and the mouse map are checked. The list is not
             // de-duplicated, so one conflict can appear once per map.
             for (var controllerMapIndex = 0; controllerMapIndex < controllerMapCategories.Length; controllerMapIndex++)
@@ -218,7 +218,7 @@ namespace Reptile
         //  Retrieves any possible conflicts from the current controller
         private void RetrieveConflictingActionIDsForControllerMap(List<ConflictInfo> conflicts,
             ControllerType controllerType, int controllerId,
-            Player rewiredPlayer, ControllerMap controllerMap)
+            Rewired.Player rewiredPlayer, ControllerMap controllerMap)
         {
             // Each conflict records its action and axis pole, so the two halves of one axis (such
             // as Left and Right on a horizontal axis) stay distinct entries.

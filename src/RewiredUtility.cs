@@ -7,7 +7,7 @@ namespace Reptile
 {
 	public static class RewiredUtility
 	{
-		public static Player GetRewiredPlayerByPlayerId(int playerId)
+		public static Rewired.Player GetRewiredPlayerByPlayerId(int playerId)
 		{
 			if (!ReInput.isReady)
 			{
@@ -67,7 +67,7 @@ namespace Reptile
 		{
 			for (int i = 0; i < ReInput.players.Players.Count; i++)
 			{
-				Player player = ReInput.players.Players[i];
+				Rewired.Player player = ReInput.players.Players[i];
 				Debug.Log("PlayerId = " + player.id.ToString() + " is assigned " + player.controllers.joystickCount.ToString() + " joysticks.");
 				for (int j = 0; j < player.controllers.Joysticks.Count; j++)
 				{
@@ -84,7 +84,7 @@ namespace Reptile
 			}
 		}
 
-		public static void PrintAllRewiredPlayerControllerMaps(Player player, Controller controller)
+		public static void PrintAllRewiredPlayerControllerMaps(Rewired.Player player, Controller controller)
 		{
 			Debug.Log("Controller type: " + controller.type.ToString());
 			Debug.Log("Controller type: " + controller.id.ToString());
