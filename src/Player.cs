@@ -245,6 +245,33 @@ namespace Reptile
 			boostAbility.locked = set;
 		}
 
+		/// <summary>Without the boost pack there is no boost and no boost pack effect.</summary>
+		public void LockBoostpack(bool set)
+		{
+			LockBoostAbility(set);
+			if (characterVisual != null)
+			{
+				characterVisual.hasBoostPack = !set;
+			}
+		}
+
+		public void LockCharacterSelect(bool set)
+		{
+			characterSelectAbility.locked = set;
+		}
+
+		public void LockCameraApp(bool set)
+		{
+			cameraAppLocked = set;
+		}
+
+		public bool cameraAppLocked;
+
+		public void LockSwitchToEquippedMoveStyle(bool set)
+		{
+			switchToEquippedMovestyleLocked = set;
+		}
+
 		/// <summary>The story's prelude: on foot, no boost, no phone, no spray can, no switching.</summary>
 		public void PreludeAbilitySetup()
 		{
@@ -532,7 +559,7 @@ namespace Reptile
 
 		public void SwitchCharacterForTests(int step)
 		{
-			int count = (int)Characters.MAX;
+			int count = (int)Characters.Size;
 			SetCharacter((Characters)((((int)character + step) % count + count) % count), 0);
 		}
 
@@ -611,7 +638,11 @@ namespace Reptile
 			trick1ButtonHeld = b.trick1ButtonHeld;
 			trick2ButtonHeld = b.trick2ButtonHeld;
 			trick3ButtonHeld = b.trick3ButtonHeld;
-			moveInputPlain = Vector2.ClampMagnitude(new Vector2(b.moveAxisX, b.moveAxisY), 1f);
+			moveInputPlain = new Vector2(b.moveAxisX, b.moveAxisY);
+			if (moveInputPlain.sqrMagnitude > 1f)
+			{
+				moveInputPlain = moveInputPlain.normalized;
+			}
 			Vector3 forwardAxis = Vector3.forward;
 			Vector3 rightAxis = Vector3.right;
 			if (!isAI && cam != null && cam.realTf != null)
@@ -798,6 +829,17 @@ namespace Reptile
 			}
 			dir = newDir;
 			tf.rotation = Quaternion.LookRotation(newDir, Vector3.up);
+		}
+
+		/// <summary>Sets the whole rotation at once (tilt included); the heading follows its flat forward.</summary>
+		public void SetRotHard(Quaternion rotation)
+		{
+			tf.rotation = rotation;
+			Vector3 flat = Vector3.ProjectOnPlane(rotation * Vector3.forward, Vector3.up).normalized;
+			if (flat != Vector3.zero)
+			{
+				dir = flat;
+			}
 		}
 
 		/// <summary>Turns the player to face forwardDir; with an up vector the body is tilted to it.</summary>
@@ -1179,29 +1221,27 @@ namespace Reptile
 		private bool blink;
 		private float blinkDuration = 0.2f;
 
+		private static readonly int blinkProperty = Shader.PropertyToID("_Blink");
+
 		/// <summary>
-		/// Blinks by setting the first blend shape: shut for blinkDuration once blinkTimer has run
-		/// out, then open again with the next blink 2 to 6 seconds away.
+		/// Blinks through the renderer's material (its _Blink value): shut for blinkDuration once
+		/// blinkTimer has run out, then open again with the next blink 2 to 6 seconds away. Only
+		/// while the renderer still shows the given mesh.
 		/// </summary>
 		public static void UpdateBlinkAnimation(SkinnedMeshRenderer renderer, Mesh mesh, ref float blinkTimer, ref bool blink, ref float blinkDuration, float dt)
 		{
-			if (renderer == null || mesh == null || mesh.blendShapeCount == 0)
+			if (renderer == null || mesh == null || renderer.sharedMesh != mesh)
 			{
 				return;
 			}
 			blinkTimer -= dt;
-			if (!blink && blinkTimer <= 0f)
+			if (blinkTimer > 0f)
 			{
-				blink = true;
-				renderer.SetBlendShapeWeight(0, 100f);
-				blinkTimer = blinkDuration;
+				return;
 			}
-			else if (blink && blinkTimer <= 0f)
-			{
-				blink = false;
-				renderer.SetBlendShapeWeight(0, 0f);
-				blinkTimer = UnityEngine.Random.Range(2f, 6f);
-			}
+			blink = !blink;
+			renderer.material.SetFloat(blinkProperty, blink ? 1f : 0f);
+			blinkTimer = blink ? blinkDuration : UnityEngine.Random.Range(2f, 6f);
 		}
 
 		private void UpdateGroundAnim()
@@ -1531,7 +1571,7 @@ namespace Reptile
 				{
 					CuffMissileEnemy cuff = attachedCuffs[i];
 					attachedCuffs[i] = null;
-					cuff.Detach();
+					cuff.SetState(CuffMissileEnemy.CuffMissileState.UNGUIDED);
 					return;
 				}
 			}
@@ -1542,11 +1582,11 @@ namespace Reptile
 		{
 			for (int i = 0; i < attachedCuffs.Length; i++)
 			{
-				if (attachedCuffs[i] != null && (launcher == null || attachedCuffs[i].launcher == launcher))
+				if (attachedCuffs[i] != null && (launcher == null || attachedCuffs[i].owner == launcher))
 				{
 					CuffMissileEnemy cuff = attachedCuffs[i];
 					attachedCuffs[i] = null;
-					cuff.Detach();
+					cuff.SetState(CuffMissileEnemy.CuffMissileState.UNGUIDED);
 				}
 			}
 		}
