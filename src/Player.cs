@@ -111,13 +111,11 @@ namespace Reptile
 		public Vector3 lastNavMeshPosition;
 
 		public bool phoneLocked;
-		public bool spraycanLocked;
 		public bool switchToEquippedMovestyleLocked;
 
 		private bool initialized;
 		private float hitpauseTimer;
 		private bool pausedForSequence;
-		private GameplayUI wantedUI;
 
 		/// <summary>
 		/// Starts the given ability: the current one stops first (unless it is the same one and
@@ -170,7 +168,7 @@ namespace Reptile
 
 		public bool IsNotInCutsceneOrGettingCalled()
 		{
-			return !IsBusyWithSequence() && (phone == null || !phone.IsOn || phone.dynamicGameplayScreen == null || !IsBusyWithSequence());
+			return !IsBusyWithSequence() && (phone == null || !phone.IsBeingCalled);
 		}
 
 		public bool IsGrinding()
@@ -236,7 +234,6 @@ namespace Reptile
 
 		public void LockSpraycan(bool set)
 		{
-			spraycanLocked = set;
 			pseudoGraffitiAbility.locked = set;
 		}
 
@@ -587,15 +584,10 @@ namespace Reptile
 		public bool boostButtonHeld;
 		public bool danceButtonNew;
 		public bool switchStyleButtonNew;
-		public bool sprayButtonNew;
-		public bool sprayButtonHeld;
 		public bool walkButtonHeld;
 		public bool trick1ButtonNew;
 		public bool trick2ButtonNew;
 		public bool trick3ButtonNew;
-		public bool trick1ButtonHeld;
-		public bool trick2ButtonHeld;
-		public bool trick3ButtonHeld;
 		public Vector2 PhoneHand;
 
 		private UserInputHandler.InputBuffer inputBuffer;
@@ -629,15 +621,10 @@ namespace Reptile
 			boostButtonHeld = b.boostButtonHeld;
 			danceButtonNew = b.danceButtonNew;
 			switchStyleButtonNew = b.switchStyleButtonNew;
-			sprayButtonNew = b.sprayButtonNew;
-			sprayButtonHeld = b.sprayButtonHeld;
 			walkButtonHeld = b.walkButtonHeld;
 			trick1ButtonNew = b.trick1ButtonNew;
 			trick2ButtonNew = b.trick2ButtonNew;
 			trick3ButtonNew = b.trick3ButtonNew;
-			trick1ButtonHeld = b.trick1ButtonHeld;
-			trick2ButtonHeld = b.trick2ButtonHeld;
-			trick3ButtonHeld = b.trick3ButtonHeld;
 			moveInputPlain = new Vector2(b.moveAxisX, b.moveAxisY);
 			if (moveInputPlain.sqrMagnitude > 1f)
 			{
@@ -672,9 +659,8 @@ namespace Reptile
 			moveTap = Vector3.zero;
 			jumpButtonNew = jumpButtonHeld = slideButtonNew = slideButtonHeld = false;
 			boostButtonNew = boostButtonHeld = danceButtonNew = switchStyleButtonNew = false;
-			sprayButtonNew = sprayButtonHeld = walkButtonHeld = false;
+			walkButtonHeld = false;
 			trick1ButtonNew = trick2ButtonNew = trick3ButtonNew = false;
-			trick1ButtonHeld = trick2ButtonHeld = trick3ButtonHeld = false;
 			jumpRequested = false;
 		}
 
@@ -904,7 +890,8 @@ namespace Reptile
 
 		public bool CanJump()
 		{
-			return (IsGrounded() || timeSinceLastAbleToJump < 0.15f || (ability != null && ability.allowNormalJump && !IsGrounded() && false)) && !jumpConsumed;
+			// A short grace time after leaving the ground still allows the jump.
+			return (IsGrounded() || timeSinceLastAbleToJump < 0.15f) && !jumpConsumed;
 		}
 
 		public bool JumpIsAllowed()
@@ -1108,15 +1095,8 @@ namespace Reptile
 			{
 				return;
 			}
-			if (sprayButtonNew && !spraycanLocked && IsGrounded())
-			{
-				TrySpray();
-			}
 		}
 
-		private void TrySpray()
-		{
-		}
 
 		private void TryNormalJump()
 		{
