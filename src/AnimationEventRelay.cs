@@ -39,7 +39,7 @@ namespace Reptile
 			}
 			AudioClipID clipID = (AudioClipID)System.Enum.Parse(typeof(AudioClipID), animationEvent.stringParameter, true);
 			int soundIndex = Mathf.Max(0, animationEvent.intParameter - 1);
-			SfxCollectionID collection = player.moveStyle;
+			SfxCollectionID collection = (SfxCollectionID)(8 + (int)player.moveStyle);
 			player.AudioManager.PlaySfxGameplayByindex(collection, clipID, player.playerOneShotAudioSource, soundIndex, 0f);
 		}
 
@@ -77,7 +77,7 @@ namespace Reptile
 				return;
 			}
 			AudioClipID clipID = (AudioClipID)System.Enum.Parse(typeof(AudioClipID), soundName, true);
-			SfxCollectionID collection = player.moveStyle;
+			SfxCollectionID collection = (SfxCollectionID)(8 + (int)player.moveStyle);
 			player.AudioManager.PlaySfxGameplay(collection, clipID, player.playerOneShotAudioSource, 0f);
 		}
 

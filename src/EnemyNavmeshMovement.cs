@@ -197,9 +197,9 @@ namespace Reptile
 
         /// <summary>
         /// flat keeps the target at the enemy's own height. The agent always stops at a static
-        /// target, which is what stopAtEnd asks for.
+        /// target and moves at its own speed, which is what stopAtEnd and usePlayerVelocity ask for.
         /// </summary>
-        public void MoveToStaticTarget(Vector3 newTargetLocation, bool useOffMeshLinks = false, bool flat = false, bool stopAtEnd = true)
+        public void MoveToStaticTarget(Vector3 newTargetLocation, bool useOffMeshLinks = false, bool flat = false, bool stopAtEnd = true, bool usePlayerVelocity = false)
         {
             canUseOffMeshLinks = useOffMeshLinks;
             targetDistance = 0;

@@ -183,7 +183,7 @@ public class HitBounceAbility : Ability
 		return result;
 	}
 
-	public void Trigger(Vector3 targetPos, float radius, HitBounceAbility.BounceType bounceType = HitBounceAbility.BounceType.PLAIN_BOUNCE)
+	public void Trigger(Vector3 targetPos, float radius = 0.5f, HitBounceAbility.BounceType bounceType = HitBounceAbility.BounceType.PLAIN_BOUNCE)
 	{
 		Vector3 normal = (p.transform.position - targetPos).normalized;
 		Trigger(targetPos, radius, normal, bounceType);

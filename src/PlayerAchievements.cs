@@ -361,7 +361,7 @@ namespace Reptile
 		{
 			int totalPhotoSpotCount = 0;
 			int totalPhotographedSpotCount = 0;
-			List<StageProgress> allStageProgress = Core.Instance.SaveManager.CurrentSaveSlot.GetAllStageProgress();
+			StageProgress[] allStageProgress = Core.Instance.SaveManager.CurrentSaveSlot.GetAllStageProgress();
 			foreach (StageProgress stageProgress in allStageProgress)
 			{
 				ProgressableData[] allPhotoSpotProgressInStage = stageProgress.GetProgressablesOfType(typeof(PhotoObjectProgress));
