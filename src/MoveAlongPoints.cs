@@ -35,6 +35,11 @@ namespace Reptile
 			return moverHot;
 		}
 
+		private void OnTriggerStay(Collider other)
+		{
+			TriggerDetectLayer(other.gameObject.layer);
+		}
+
 		/// <summary>
 		/// Something on the given layer touches the mover; the handler decides from the stop flags
 		/// whether it halts. Ignored before a handler has taken the mover on.
