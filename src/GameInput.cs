@@ -133,7 +133,7 @@ namespace Reptile
         private IRewiredControllerGuidHandler rewiredControllerGuidHandler;
         private SaveManager saveManager;
 
-        private Player firstRewiredPlayer;
+        private Rewired.Player firstRewiredPlayer;
 
         private APlatform platform;
 
@@ -183,7 +183,7 @@ namespace Reptile
             get { return rewiredRemappingHandler; }
         }
 
-        public Player FirstRewiredPlayer
+        public Rewired.Player FirstRewiredPlayer
         {
             get { return firstRewiredPlayer; }
         }
@@ -235,7 +235,7 @@ namespace Reptile
 
         public float GetAxis(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return 0f;
@@ -251,7 +251,7 @@ namespace Reptile
 
         public float GetAxisPreviousFrame(int action, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return 0f;
@@ -262,7 +262,7 @@ namespace Reptile
 
         public bool GetButtonHeld(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -273,7 +273,7 @@ namespace Reptile
 
         public bool GetButtonHeldPrevFrame(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -288,7 +288,7 @@ namespace Reptile
         /// </summary>
         public bool GetButtonHeldForControllerType(ControllerType controllerType, int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -299,7 +299,7 @@ namespace Reptile
 
         public bool GetButtonNew(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -310,7 +310,7 @@ namespace Reptile
 
         public bool GetButtonNewForControllerType(ControllerType controllerType, int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -321,7 +321,7 @@ namespace Reptile
 
         public bool GetButtonNew(string actionName, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -332,7 +332,7 @@ namespace Reptile
 
         public bool GetButtonUp(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -343,7 +343,7 @@ namespace Reptile
 
         public bool GetAnyButtonNew(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -356,7 +356,7 @@ namespace Reptile
 
         public bool IsOnlyButtonNew(int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -370,7 +370,7 @@ namespace Reptile
 
         public bool IsInputSourceForAction(ControllerType controllerType, int actionId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return false;
@@ -451,7 +451,7 @@ namespace Reptile
 
         public void EnableMouse(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -462,7 +462,7 @@ namespace Reptile
 
         public void DisableMouse(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -559,7 +559,7 @@ namespace Reptile
 
         public PlayerSaveData GetInputSaveData(bool userAssignableMapsOnly, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return default(PlayerSaveData);
@@ -570,7 +570,7 @@ namespace Reptile
 
         public void SetVibrationOnCurrentController(float leftMotor, float rightMotor, float duration = 0.1f, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -597,7 +597,7 @@ namespace Reptile
 
         public void StopVibrationOnCurrentController(int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -613,7 +613,7 @@ namespace Reptile
 
         public void RestoreSavedInputMap(ControllerType controllerType, int controllerId, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -624,7 +624,7 @@ namespace Reptile
 
         public void ApplyLayoutManagerRuleSet(string ruleSetTag, int playerId = 0)
         {
-            Player rewiredPlayer = GetRewiredPlayer(playerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(playerId);
             if (rewiredPlayer == null)
             {
                 return;
@@ -679,13 +679,13 @@ namespace Reptile
                 return;
             }
 
-            Player rewiredPlayer = GetRewiredPlayer(rewiredPlayerId);
+            Rewired.Player rewiredPlayer = GetRewiredPlayer(rewiredPlayerId);
 
             ApplySavedControllerMapsToController(rewiredPlayer, controllerStatusChangedEventArgs.controllerType,
                 controllerStatusChangedEventArgs.controllerId);
         }
 
-        private void ApplySavedControllerMapsToController(Player rewiredPlayer, ControllerType controllerType,
+        private void ApplySavedControllerMapsToController(Rewired.Player rewiredPlayer, ControllerType controllerType,
             int controllerId)
         {
             if (rewiredPlayer == null)
@@ -749,7 +749,7 @@ namespace Reptile
         // A playerId of -1 corresponds with the Rewired SystemPlayer which is not mapped.
         // A playerId of 0 corresponds with the first "mapped" player, further details can be read here.
         // https://guavaman.com/projects/rewired/docs/GettingStartedWithInput.html#understanding-the-player-object
-        private Player GetRewiredPlayer(int playerId = 0)
+        private Rewired.Player GetRewiredPlayer(int playerId = 0)
         {
             // Player 0 comes from the cache filled in the constructor.
             if (playerId == 0)
