@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Reptile;
 using Rewired;
@@ -6,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using Player = Rewired.Player;
 
 namespace Host
 {
@@ -76,18 +78,37 @@ namespace Host
         }
 
         /// <summary>
-        /// Presses the action for one frame, then lets the game settle: scene loads finish and menu
+        /// Presses the action for one frame ("-Action" for its negative direction), then lets the game settle: scene loads finish and menu
         /// transitions end. False when no binding of the first player holds the action.
         /// </summary>
         public bool Press(string actionName)
         {
             Player player = ReInput.isReady ? ReInput.players.GetPlayer(0) : null;
-            if (player == null || !player.PressAction(actionName))
+            bool pressed = player != null && (actionName.StartsWith("-") ? PressNegative(player, actionName.Substring(1)) : player.PressAction(actionName));
+            if (!pressed)
             {
                 return false;
             }
             Step();
             Settle();
+            return true;
+        }
+
+        /// <summary>"-UIVertical": the key that pushes the axis action the negative way (down, left).</summary>
+        private static bool PressNegative(Player player, string actionName)
+        {
+            InputAction action = ReInput.mapping.GetAction(actionName);
+            List<ActionElementMap> bindings = new List<ActionElementMap>();
+            if (action == null || player.controllers.maps.GetElementMapsWithAction(action.id, false, bindings) == 0)
+            {
+                return false;
+            }
+            ActionElementMap binding = bindings.Find(b => b.axisContribution == Pole.Negative && b.controllerMap.controllerType == ControllerType.Keyboard);
+            if (binding == null)
+            {
+                return false;
+            }
+            ReInput.controllers.Keyboard.Press(binding.elementIdentifierId);
             return true;
         }
 
