@@ -42,7 +42,7 @@ namespace Reptile
 		/// </summary>
 		public float GetPlaneLimitExtent()
 		{
-			return box.size.z * box.transform.lossyScale.z * 0.5f;
+			return box.size.z * box.transform.localScale.z * 0.5f;
 		}
 
 		public void SetCameraZoneStageLocalization(Stage stage)

@@ -38,6 +38,25 @@ namespace Reptile
 		{
 		}
 
+		#region Progress
+
+		/// <summary>
+		/// An event without saved state keeps these empty.
+		/// </summary>
+		public override void SetDefaultData(StageProgress stageProgress)
+		{
+		}
+
+		public override void ReadFromData()
+		{
+		}
+
+		public override void WriteToData()
+		{
+		}
+
+		#endregion
+
 		public virtual void UpdateGameplayEvent()
 		{
 		}

@@ -277,7 +277,7 @@ namespace Reptile
 
 		public void CreatePins()
 		{
-			GraffitiSpot[] grafSpots = WorldHandler.instance.SceneObjectsRegister.grafSpots;
+			GraffitiSpot[] grafSpots = WorldHandler.instance.SceneObjectsRegister.grafSpots.ToArray();
 			foreach (GraffitiSpot graffitiSpot in grafSpots)
 			{
 				MapPin mapPin = CreatePin(MapPin.PinType.GraffitiPin);

@@ -317,11 +317,11 @@ public class ScoreEncounter : Encounter
             PlayerAIPath pathFromPathID = WorldHandler.instance.GetPathFromPathID(contestants[i].pathID);
             if (pathFromPathID != null)
             {
-                contestants[i].player.AI.SetPath(pathFromPathID, forceTowards: true);
+                contestants[i].player.AI.SetPath(pathFromPathID, setWaypointAlso: true);
             }
             else
             {
-                contestants[i].player.AI.SetPath(contestants[i].path, forceTowards: true);
+                contestants[i].player.AI.SetPath(contestants[i].path, setWaypointAlso: true);
             }
             // Racers are held still through the intro and released in MainStateContestants when
             // MAIN_EVENT begins.
