@@ -7,7 +7,7 @@ namespace Reptile
 {
 	public static class RewiredUtility
 	{
-		public static Player GetRewiredPlayerByPlayerId(int playerId)
+		public static Rewired.Player GetRewiredPlayerByPlayerId(int playerId)
 		{
 			if (!ReInput.isReady)
 			{
@@ -67,7 +67,7 @@ namespace Reptile
 		{
 			for (int i = 0; i < ReInput.players.Players.Count; i++)
 			{
-				Player player = ReInput.players.Players[i];
+				Rewired.Player player = ReInput.players.Players[i];
 				Debug.Log("PlayerId = " + player.id.ToString() + " is assigned " + player.controllers.joystickCount.ToString() + " joysticks.");
 				for (int j = 0; j < player.controllers.Joysticks.Count; j++)
 				{
@@ -84,13 +84,13 @@ namespace Reptile
 			}
 		}
 
-		public static void PrintAllRewiredPlayerControllerMaps(Player player, Controller controller)
+		public static void PrintAllRewiredPlayerControllerMaps(Rewired.Player player, Controller controller)
 		{
 			Debug.Log("Controller type: " + controller.type.ToString());
 			Debug.Log("Controller type: " + controller.id.ToString());
 			for (int i = 0; i < player.controllers.maps.GetMaps(controller.type, controller.id).Count; i++)
 			{
-				ControllerMap controllerMap = player.controllers.maps.GetMaps(controller.type, controller.id)[i];
+				Rewired.ControllerMap controllerMap = player.controllers.maps.GetMaps(controller.type, controller.id)[i];
 				Debug.Log(string.Concat(new string[]
 				{
 					"Controller Map:\nCategory = ",
@@ -104,7 +104,7 @@ namespace Reptile
 			}
 		}
 
-		public static void PrintAllRewiredPlayerControllerActionElementMaps(ControllerMap controllerMap)
+		public static void PrintAllRewiredPlayerControllerActionElementMaps(Rewired.ControllerMap controllerMap)
 		{
 			foreach (ActionElementMap actionElementMap in controllerMap.GetElementMaps())
 			{
