@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Reptile
@@ -26,6 +27,25 @@ namespace Reptile
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Every descendant named name, depth first; the parent itself is not a candidate.
+        /// </summary>
+        public static List<Transform> FindChilden(this Transform parent, string name)
+        {
+            List<Transform> found = new List<Transform>();
+            for (int i = 0; i < parent.childCount; i++)
+            {
+                Transform child = parent.GetChild(i);
+                if (child.name == name)
+                {
+                    found.Add(child);
+                }
+                found.AddRange(FindChilden(child, name));
+            }
+
+            return found;
         }
 
         /// <summary>
