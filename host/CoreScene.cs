@@ -184,9 +184,6 @@ namespace Host
             languages.availableLanguagesApplyText = Array.ConvertAll(Languages, l => "OPTIONS_APPLY");
             PlatformData platform = Named<PlatformData>("PlatformDataSteam");
             platform.languageData = languages;
-            platform.availableLanguages = Languages;
-            platform.availableLanguagesNames = LanguageNames;
-            platform.availableLanguagesApplyText = languages.availableLanguagesApplyText;
             platform.defaultControllerGuid = "d74a350e-fe8b-4e9e-bbcd-efff16d34115";
             platform.defaultControllerType = Rewired.ControllerType.Joystick;
             platform.buttonSpriteData = Serialized.Fill(Named<ButtonSpriteData>("ButtonSpriteData"));

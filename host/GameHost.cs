@@ -132,7 +132,7 @@ namespace Host
         /// <summary>Application.Quit: OnApplicationQuit (the game saves), then the world is torn down.</summary>
         public void Quit()
         {
-            Application.Quit();
+            Application.Quit(0);
             Step();
         }
 

@@ -77,7 +77,7 @@ namespace Host
             font.defaultGameFontType = Fonts;
             font.highlightedPressedGameFontType = Fonts;
             font.selectedColor = Color.white;
-            font.deselectedColor = Color.gray;
+            font.deselectedColor = new Color(0.5f, 0.5f, 0.5f, 1f);
             button.onDelayedButtonClick = new TextMeshProMenuButton.DelayedButtonClick();
             if (onClick != null)
             {
