@@ -68,6 +68,10 @@ namespace UnityEngine
                 else
                 {
                     Console.Error.WriteLine(type + ": " + text);
+                    if (type == LogType.Exception)
+                    {
+                        Console.Error.WriteLine(stackTrace);
+                    }
                 }
             }
             logMessageReceived?.Invoke(text, stackTrace, type);

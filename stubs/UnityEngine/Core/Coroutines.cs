@@ -35,7 +35,9 @@ namespace UnityEngine
         internal enum Phase
         {
             Update,
-            EndOfFrame
+            EndOfFrame,
+            /// <summary>Right after the frame's scene loads finish, before Start: as the engine resumes a wait on a load.</summary>
+            AsyncOperation
         }
 
         private static readonly List<Coroutine> running = new List<Coroutine>();
@@ -162,6 +164,11 @@ namespace UnityEngine
                     other.Continuations.Add(c);
                     c.ResumeFrame = Time.frameCount;
                     c.Wait = () => !other.Finished;
+                    return true;
+                case AsyncOperation operation when !operation.isDone:
+                    c.WaitPhase = Phase.AsyncOperation;
+                    c.ResumeFrame = Time.frameCount;
+                    c.Wait = () => !operation.isDone;
                     return true;
                 case YieldInstruction instruction:
                     if (!instruction.KeepWaiting)

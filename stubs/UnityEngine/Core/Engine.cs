@@ -158,6 +158,7 @@ namespace UnityEngine
             float frameTime = Time.time + scaled;
 
             SceneManager.ProcessPending();
+            Coroutines.Run(Coroutines.Phase.AsyncOperation);
 
             if (Time.fixedDeltaTime > 0f)
             {

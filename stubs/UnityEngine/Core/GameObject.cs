@@ -177,7 +177,8 @@ namespace UnityEngine
         /// <summary>Adds this object's (and with children, its hierarchy's) components of the type, depth first.</summary>
         private void Collect<T>(Type type, bool children, bool includeInactive, List<T> result, bool firstOnly = false)
         {
-            if (!includeInactive && !activeInHierarchy)
+            // A prefab is in no scene: its components are found along its own active flags.
+            if (!includeInactive && !(isPrefab ? m_activeSelf && !isDestroyed : activeInHierarchy))
             {
                 return;
             }
