@@ -1,0 +1,109 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Host;
+using Reptile;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    public class SaveManagerTests
+    {
+        private string data = Directory.CreateTempSubdirectory().FullName;
+        private GameHost host;
+
+        private static SaveManager Saves => Core.Instance.SaveManager;
+        private static AStorage Storage => Core.Instance.Platform.Storage;
+        private string LocalFile(string name) => Path.Combine(data, "SaveData", name);
+        private string CloudFile(string name) => Path.Combine(Directory.GetDirectories(Path.Combine(data, "SteamCloud"))[0], name);
+
+        /// <summary>Starts the game as the host does and runs it to the title.</summary>
+        private void Boot(SystemLanguage language = SystemLanguage.English)
+        {
+            string streaming = Path.Combine(data, "StreamingAssets");
+            if (!Directory.Exists(streaming))
+            {
+                // The game's data, with a second language to switch to.
+                CopyFolder(GameHost.DefaultStreamingAssets, streaming);
+                File.Copy(Path.Combine(streaming, "Localization", "English.fods"), Path.Combine(streaming, "Localization", "German.fods"));
+            }
+            host = GameHost.Start(data, streaming, language);
+            host.Settle();
+            Assert.True(Core.Instance.IsCoreInitialized);
+        }
+
+        private static void CopyFolder(string from, string to)
+        {
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds; the storage thread works in real time.</summary>
+        private bool Wait(Func<bool> condition, double seconds = 20)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+            {
+                host.Step();
+                Thread.Sleep(2);
+            }
+            return condition();
+        }
+
+        /// <summary>Waits until every queued transaction and every save has finished.</summary>
+        private void Flush()
+        {
+            Assert.True(Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving));
+        }
+
+        /// <summary>The login as BaseModule runs it: the platform login, then the five user-data loaders.</summary>
+        private void Login()
+        {
+            bool done = false;
+            Core.Instance.StartCoroutine(Login(Core.Instance.Platform.User, () => done = true));
+            Assert.True(Wait(() => done));
+            Flush();
+        }
+
+        private static IEnumerator Login(AUser user, Action done)
+        {
+            yield return user.LoginASync();
+            yield return user.LoadUserSaveData();
+            done();
+        }
+
+        [Fact]
+        public void FirstLoginCreatesTheUserDataAndTheNextLoginReadsItBack()
+        {
+            Boot(SystemLanguage.German);
+            Login();
+            Assert.True(Core.Instance.Platform.User.IsLoggedIn);
+            Assert.True(File.Exists(LocalFile(SaveManager.SETTINGS_FILE_NAME)));
+            Assert.True(File.Exists(CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
+            Assert.True(File.Exists(CloudFile(SaveManager.ACHIEVEMENTS_CACHE_FILE_NAME)));
+            Assert.False(Saves.HasCurrentSaveSlot);
+            SystemLanguage created = Saves.Settings.gameplaySettings.currentLanguage;
+            Assert.Equal(SystemLanguage.German, created);
+
+            Saves.PlayerStats.photoStats.Notify(PhotoEvent.PHOTO_TAKEN, null, 3);
+            Core.Instance.Platform.Achievements.UnlockAchievement((AchievementType)2);
+            Saves.SavePlayerStats();
+            Saves.SaveAchievementsCache();
+            Flush();
+
+            Boot(SystemLanguage.French);
+            Login();
+            Assert.Equal(created, Saves.Settings.gameplaySettings.currentLanguage);
+            Assert.Equal(3, Saves.PlayerStats.photoStats.RetrieveStatValue(PhotoEvent.PHOTO_TAKEN));
+            Assert.True(Core.Instance.Platform.Achievements.HasUnlockedAchievement((AchievementType)2));
+        }
+    }
+}
