@@ -175,7 +175,7 @@ namespace Reptile{
 				SteamRemoteStorage.GetQuota(out totalQuotaBytes, out remainingQuotaBytes);
 
 				WriteToStream(memoryStream, saveTransaction);
-				byte[] memoryBuffer = memoryStream.GetBuffer();
+				byte[] memoryBuffer = memoryStream.ToArray();
 
 				// The write is issued only if it fits strictly under the remaining quota;
 				// otherwise the save ends as NO_STORAGE without contacting Steam. After the write

@@ -104,6 +104,12 @@ namespace Reptile.Tests
             Assert.Equal(created, Saves.Settings.gameplaySettings.currentLanguage);
             Assert.Equal(3, Saves.PlayerStats.photoStats.RetrieveStatValue(PhotoEvent.PHOTO_TAKEN));
             Assert.True(Core.Instance.Platform.Achievements.HasUnlockedAchievement((AchievementType)2));
+
+            // The cloud file holds exactly what the serializer wrote, no more.
+            MemoryStream written = new MemoryStream();
+            DataSerializerFactory.CreateFormatSerializer(DataSerializerFactory.FormatType.RAW_DATA)
+                .Write(written, new SaveTransaction<PlayerStats>(Saves.PlayerStats, "", "", false, DataSerializerFactory.FormatType.RAW_DATA));
+            Assert.Equal(written.ToArray(), File.ReadAllBytes(CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
         }
     }
 }
