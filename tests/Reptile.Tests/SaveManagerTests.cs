@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Reptile.Tests
 {
-    public class SaveManagerTests
+    public class SaveManagerTests : IDisposable
     {
         private string data = Directory.CreateTempSubdirectory().FullName;
         private GameHost host;
@@ -21,9 +21,16 @@ namespace Reptile.Tests
         private string LocalFile(string name) => Path.Combine(data, "SaveData", name);
         private string CloudFile(string name) => Path.Combine(Directory.GetDirectories(Path.Combine(data, "SteamCloud"))[0], name);
 
-        /// <summary>Starts the game as the host does and runs it to the title.</summary>
+        /// <summary>The game quits as the engine quits it: OnApplicationQuit saves, then the world is destroyed.</summary>
+        public void Dispose()
+        {
+            host?.Quit();
+        }
+
+        /// <summary>Starts the game as the host does (after quitting the one running) and runs it to the title.</summary>
         private void Boot(SystemLanguage language = SystemLanguage.English)
         {
+            Dispose();
             string streaming = Path.Combine(data, "StreamingAssets");
             if (!Directory.Exists(streaming))
             {
@@ -61,7 +68,9 @@ namespace Reptile.Tests
         /// <summary>Waits until every queued transaction and every save has finished.</summary>
         private void Flush()
         {
-            Assert.True(Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving));
+            bool ok = Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving);
+            if (!ok) Console.WriteLine(Storage.GetSubSystemInformation() + " saving " + Saves.IsSaving + " alive " + Storage.IsAllowedToDoFileOperations);
+            Assert.True(ok);
         }
 
         /// <summary>The login as BaseModule runs it: the platform login, then the five user-data loaders.</summary>
@@ -110,6 +119,42 @@ namespace Reptile.Tests
             DataSerializerFactory.CreateFormatSerializer(DataSerializerFactory.FormatType.RAW_DATA)
                 .Write(written, new SaveTransaction<PlayerStats>(Saves.PlayerStats, "", "", false, DataSerializerFactory.FormatType.RAW_DATA));
             Assert.Equal(written.ToArray(), File.ReadAllBytes(CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
+        }
+    
+        [Fact]
+        public void ASlotIsCreatedPlayedSavedBackedUpFoundAsLastPlayedAndDeleted()
+        {
+            Boot();
+            Login();
+            Saves.CreateNewSaveSlot(0);
+            Flush();
+            Saves.CreateNewSaveSlot(1);
+            SaveSlotData slot = Saves.CurrentSaveSlot;
+            slot.CurrentStage = Stage.square;
+            slot.currentCharacter = Characters.metalHead;
+            slot.GetStageProgress(Stage.square).AddRep(40);
+            Saves.SaveCurrentSaveSlot();
+            Saves.SaveCurrentSaveSlotBackup();
+            Flush();
+            Assert.True(File.Exists(CloudFile("GameProgress0.brp")));
+            Assert.True(File.Exists(CloudFile("GameProgress1_backup.brp")));
+
+            Boot();
+            Login();
+            Assert.Equal(1, Saves.FindLastPlayedSaveSlot().saveSlotId);
+            slot = Saves.CurrentSaveSlot;
+            Assert.Equal(1, slot.saveSlotId);
+            Assert.Equal(Stage.square, slot.CurrentStage);
+            Assert.Equal(Characters.metalHead, slot.currentCharacter);
+            Assert.Equal(40, slot.GetStageProgress(Stage.square).reputation);
+
+            Saves.DeleteSaveSlot(1);
+            Flush();
+            Assert.False(Saves.HasCurrentSaveSlot);
+            Assert.False(Saves.IsSaveSlotOccupied(1));
+            Assert.False(File.Exists(CloudFile("GameProgress1.brp")));
+            Assert.False(File.Exists(CloudFile("GameProgress1_backup.brp")));
+            Assert.Equal(0, Saves.FindLastPlayedSaveSlot().saveSlotId);
         }
     }
 }
