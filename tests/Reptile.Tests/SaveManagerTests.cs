@@ -1,11 +1,7 @@
 using System;
-using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
-using Host;
 using Reptile;
-using Steamworks;
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -13,91 +9,23 @@ namespace Reptile.Tests
 {
     public class SaveManagerTests : IDisposable
     {
-        private string data = Directory.CreateTempSubdirectory().FullName;
-        private GameHost host;
+        private readonly GameSession game = new GameSession();
+        private static SaveManager Saves => GameSession.Saves;
 
-        private static SaveManager Saves => Core.Instance.SaveManager;
-        private static AStorage Storage => Core.Instance.Platform.Storage;
-        private string LocalFile(string name) => Path.Combine(data, "SaveData", name);
-        private string CloudFile(string name) => Path.Combine(Directory.GetDirectories(Path.Combine(data, "SteamCloud"))[0], name);
-
-        /// <summary>The game quits as the engine quits it: OnApplicationQuit saves, then the world is destroyed.</summary>
         public void Dispose()
         {
-            host?.Quit();
-        }
-
-        /// <summary>Starts the game as the host does (after quitting the one running) and runs it to the title.</summary>
-        private void Boot(SystemLanguage language = SystemLanguage.English)
-        {
-            Dispose();
-            string streaming = Path.Combine(data, "StreamingAssets");
-            if (!Directory.Exists(streaming))
-            {
-                // The game's data, with a second language to switch to.
-                CopyFolder(GameHost.DefaultStreamingAssets, streaming);
-                File.Copy(Path.Combine(streaming, "Localization", "English.fods"), Path.Combine(streaming, "Localization", "German.fods"));
-            }
-            host = GameHost.Start(data, streaming, language);
-            host.Settle();
-            Assert.True(Core.Instance.IsCoreInitialized);
-        }
-
-        private static void CopyFolder(string from, string to)
-        {
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(to, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-        }
-
-        /// <summary>Runs frames until the condition holds; the storage thread works in real time.</summary>
-        private bool Wait(Func<bool> condition, double seconds = 20)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-            {
-                host.Step();
-                Thread.Sleep(2);
-            }
-            return condition();
-        }
-
-        /// <summary>Waits until every queued transaction and every save has finished.</summary>
-        private void Flush()
-        {
-            bool ok = Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving);
-            if (!ok) Console.WriteLine(Storage.GetSubSystemInformation() + " saving " + Saves.IsSaving + " alive " + Storage.IsAllowedToDoFileOperations);
-            Assert.True(ok);
-        }
-
-        /// <summary>The login as BaseModule runs it: the platform login, then the five user-data loaders.</summary>
-        private void Login()
-        {
-            bool done = false;
-            Core.Instance.StartCoroutine(Login(Core.Instance.Platform.User, () => done = true));
-            Assert.True(Wait(() => done));
-            Flush();
-        }
-
-        private static IEnumerator Login(AUser user, Action done)
-        {
-            yield return user.LoginASync();
-            yield return user.LoadUserSaveData();
-            done();
+            game.Dispose();
         }
 
         [Fact]
         public void FirstLoginCreatesTheUserDataAndTheNextLoginReadsItBack()
         {
-            Boot(SystemLanguage.German);
-            Login();
+            game.Boot(SystemLanguage.German);
+            game.Login();
             Assert.True(Core.Instance.Platform.User.IsLoggedIn);
-            Assert.True(File.Exists(LocalFile(SaveManager.SETTINGS_FILE_NAME)));
-            Assert.True(File.Exists(CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
-            Assert.True(File.Exists(CloudFile(SaveManager.ACHIEVEMENTS_CACHE_FILE_NAME)));
+            Assert.True(File.Exists(game.LocalFile(SaveManager.SETTINGS_FILE_NAME)));
+            Assert.True(File.Exists(game.CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
+            Assert.True(File.Exists(game.CloudFile(SaveManager.ACHIEVEMENTS_CACHE_FILE_NAME)));
             Assert.False(Saves.HasCurrentSaveSlot);
             SystemLanguage created = Saves.Settings.gameplaySettings.currentLanguage;
             Assert.Equal(SystemLanguage.German, created);
@@ -106,10 +34,10 @@ namespace Reptile.Tests
             Core.Instance.Platform.Achievements.UnlockAchievement((AchievementType)2);
             Saves.SavePlayerStats();
             Saves.SaveAchievementsCache();
-            Flush();
+            game.Flush();
 
-            Boot(SystemLanguage.French);
-            Login();
+            game.Boot(SystemLanguage.French);
+            game.Login();
             Assert.Equal(created, Saves.Settings.gameplaySettings.currentLanguage);
             Assert.Equal(3, Saves.PlayerStats.photoStats.RetrieveStatValue(PhotoEvent.PHOTO_TAKEN));
             Assert.True(Core.Instance.Platform.Achievements.HasUnlockedAchievement((AchievementType)2));
@@ -118,16 +46,16 @@ namespace Reptile.Tests
             MemoryStream written = new MemoryStream();
             DataSerializerFactory.CreateFormatSerializer(DataSerializerFactory.FormatType.RAW_DATA)
                 .Write(written, new SaveTransaction<PlayerStats>(Saves.PlayerStats, "", "", false, DataSerializerFactory.FormatType.RAW_DATA));
-            Assert.Equal(written.ToArray(), File.ReadAllBytes(CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
+            Assert.Equal(written.ToArray(), File.ReadAllBytes(game.CloudFile(SaveManager.PLAYER_STATS_FILE_NAME)));
         }
     
         [Fact]
         public void ASlotIsCreatedPlayedSavedBackedUpFoundAsLastPlayedAndDeleted()
         {
-            Boot();
-            Login();
+            game.Boot();
+            game.Login();
             Saves.CreateNewSaveSlot(0);
-            Flush();
+            game.Flush();
             Saves.CreateNewSaveSlot(1);
             SaveSlotData slot = Saves.CurrentSaveSlot;
             slot.CurrentStage = Stage.square;
@@ -135,12 +63,12 @@ namespace Reptile.Tests
             slot.GetStageProgress(Stage.square).AddRep(40);
             Saves.SaveCurrentSaveSlot();
             Saves.SaveCurrentSaveSlotBackup();
-            Flush();
-            Assert.True(File.Exists(CloudFile("GameProgress0.brp")));
-            Assert.True(File.Exists(CloudFile("GameProgress1_backup.brp")));
+            game.Flush();
+            Assert.True(File.Exists(game.CloudFile("GameProgress0.brp")));
+            Assert.True(File.Exists(game.CloudFile("GameProgress1_backup.brp")));
 
-            Boot();
-            Login();
+            game.Boot();
+            game.Login();
             Assert.Equal(1, Saves.FindLastPlayedSaveSlot().saveSlotId);
             slot = Saves.CurrentSaveSlot;
             Assert.Equal(1, slot.saveSlotId);
@@ -149,12 +77,41 @@ namespace Reptile.Tests
             Assert.Equal(40, slot.GetStageProgress(Stage.square).reputation);
 
             Saves.DeleteSaveSlot(1);
-            Flush();
+            game.Flush();
             Assert.False(Saves.HasCurrentSaveSlot);
             Assert.False(Saves.IsSaveSlotOccupied(1));
-            Assert.False(File.Exists(CloudFile("GameProgress1.brp")));
-            Assert.False(File.Exists(CloudFile("GameProgress1_backup.brp")));
+            Assert.False(File.Exists(game.CloudFile("GameProgress1.brp")));
+            Assert.False(File.Exists(game.CloudFile("GameProgress1_backup.brp")));
             Assert.Equal(0, Saves.FindLastPlayedSaveSlot().saveSlotId);
+        }
+    
+        private static Rewired.ControllerMap InGameKeyboardMap()
+        {
+            return ReInput.players.GetPlayer(0).controllers.maps.GetMap(ControllerType.Keyboard, 0, (int)ControllerMapID.InGame, 0);
+        }
+
+        [Fact]
+        public void SettingsChangedAreSavedReadBackAtTheNextLoginAndApplied()
+        {
+            game.Boot();
+            game.Login();
+            Saves.Settings.audioSettings.masterVolume = 0.2f;
+            Saves.Settings.gameplaySettings.currentLanguage = SystemLanguage.German;
+            Rewired.ControllerMap map = InGameKeyboardMap();
+            map.DeleteElementMap(map.GetFirstElementMapWithAction(RewiredConsts.Action.Jump).id);
+            map.CreateElementMap(ElementAssignment.KeyboardKeyAssignment(KeyCode.K, ModifierKeyFlags.None, RewiredConsts.Action.Jump, Pole.Positive));
+            Saves.SaveSettings();
+            game.Flush();
+
+            game.Boot();
+            Assert.Equal(SystemLanguage.English, Core.Instance.Localizer.Language);
+            Assert.Equal(KeyCode.Space, InGameKeyboardMap().GetFirstElementMapWithAction(RewiredConsts.Action.Jump).keyCode);
+            game.Login();
+            Assert.Equal(0.2f, Saves.Settings.audioSettings.masterVolume);
+            Core.Instance.AudioSubSystem.GetAudioChannel(AudioChannelID.Master).audioMixer.GetFloat("MasterVolume", out float decibel);
+            Assert.Equal(20f * MathF.Log10(0.2f), decibel, 3);
+            Assert.Equal(SystemLanguage.German, Core.Instance.Localizer.Language);
+            Assert.Equal(KeyCode.K, InGameKeyboardMap().GetFirstElementMapWithAction(RewiredConsts.Action.Jump).keyCode);
         }
     }
 }

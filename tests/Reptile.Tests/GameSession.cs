@@ -1,0 +1,94 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Host;
+using Reptile;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>
+    /// The game started through the host in its own data folder, logged in as BaseModule logs in,
+    /// and quit as the engine quits it (OnApplicationQuit saves, then the world is destroyed).
+    /// </summary>
+    public sealed class GameSession : IDisposable
+    {
+        public readonly string Data = Directory.CreateTempSubdirectory().FullName;
+        public GameHost Host;
+
+        public static SaveManager Saves => Core.Instance.SaveManager;
+        public static AStorage Storage => Core.Instance.Platform.Storage;
+        public string LocalFile(string name) => Path.Combine(Data, SaveManager.SAVE_DATA_DIRECTORY, name);
+        public string CloudFile(string name) => Path.Combine(Directory.GetDirectories(Path.Combine(Data, "SteamCloud"))[0], name);
+
+        public void Dispose()
+        {
+            Host?.Quit();
+        }
+
+        /// <summary>Quits the running game, starts it again on the same folder and runs it to the title.</summary>
+        public void Boot(SystemLanguage language = SystemLanguage.English)
+        {
+            Dispose();
+            string streaming = Path.Combine(Data, "StreamingAssets");
+            if (!Directory.Exists(streaming))
+            {
+                // The game's data, with a second language to switch to.
+                foreach (string file in Directory.GetFiles(GameHost.DefaultStreamingAssets, "*", SearchOption.AllDirectories))
+                {
+                    string target = Path.Combine(streaming, Path.GetRelativePath(GameHost.DefaultStreamingAssets, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
+                File.Copy(Path.Combine(streaming, "Localization", "English.fods"), Path.Combine(streaming, "Localization", "German.fods"));
+            }
+            Host = GameHost.Start(Data, streaming, language);
+            Host.Settle();
+            Assert.True(Core.Instance.IsCoreInitialized);
+        }
+
+        /// <summary>Runs frames until the condition holds; the storage thread works in real time.</summary>
+        public bool Wait(Func<bool> condition, double seconds = 20)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+            {
+                Host.Step();
+                Thread.Sleep(2);
+            }
+            return condition();
+        }
+
+        /// <summary>Waits until every queued transaction and every save has finished.</summary>
+        public void Flush()
+        {
+            Assert.True(Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving));
+        }
+
+        /// <summary>Runs a coroutine on Core to its end.</summary>
+        public void Run(IEnumerator routine)
+        {
+            bool done = false;
+            Core.Instance.StartCoroutine(RunToEnd(routine, () => done = true));
+            Assert.True(Wait(() => done));
+        }
+
+        private static IEnumerator RunToEnd(IEnumerator routine, Action done)
+        {
+            yield return routine;
+            done();
+        }
+
+        /// <summary>The login as BaseModule runs it: the platform login, then the five user-data loaders.</summary>
+        public void Login()
+        {
+            AUser user = Core.Instance.Platform.User;
+            Run(user.LoginASync());
+            Run(user.LoadUserSaveData());
+            Flush();
+        }
+    }
+}
