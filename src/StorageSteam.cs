@@ -269,6 +269,10 @@ namespace Reptile{
 				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
 			}catch(ArgumentException){
 				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
+			}catch(IncorrectFormatException){
+				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
+			}catch(InvalidDataException){
+				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
 			}catch(IOException exception){
 				HandleLoadTransactionException(loadTransaction, exception);
 			}catch(System.Collections.Generic.KeyNotFoundException){

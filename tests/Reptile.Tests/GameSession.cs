@@ -6,6 +6,7 @@ using System.Threading;
 using Host;
 using Reptile;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Reptile.Tests
@@ -68,12 +69,18 @@ namespace Reptile.Tests
             Assert.True(Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving));
         }
 
-        /// <summary>Runs a coroutine on Core to its end.</summary>
-        public void Run(IEnumerator routine)
+        /// <summary>Starts a coroutine on Core; the result tells when it has ended.</summary>
+        public Func<bool> Start(IEnumerator routine)
         {
             bool done = false;
             Core.Instance.StartCoroutine(RunToEnd(routine, () => done = true));
-            Assert.True(Wait(() => done));
+            return () => done;
+        }
+
+        /// <summary>Runs a coroutine on Core to its end.</summary>
+        public void Run(IEnumerator routine)
+        {
+            Assert.True(Wait(Start(routine)));
         }
 
         private static IEnumerator RunToEnd(IEnumerator routine, Action done)
@@ -85,10 +92,24 @@ namespace Reptile.Tests
         /// <summary>The login as BaseModule runs it: the platform login, then the five user-data loaders.</summary>
         public void Login()
         {
-            AUser user = Core.Instance.Platform.User;
-            Run(user.LoginASync());
-            Run(user.LoadUserSaveData());
+            Run(LoginRoutine());
             Flush();
+        }
+
+        public static IEnumerator LoginRoutine()
+        {
+            AUser user = Core.Instance.Platform.User;
+            yield return user.LoginASync();
+            yield return user.LoadUserSaveData();
+        }
+
+        /// <summary>Waits for the popup the Overlay shows and clicks its first (OK) or second (Cancel) button.</summary>
+        public void AnswerPopup(int option)
+        {
+            UIPopup popup = Core.Instance.UIManager.Overlay.popup;
+            Assert.True(Wait(() => popup.IsEnabled));
+            Button[] buttons = popup.GetComponentsInChildren<Button>();
+            buttons[option - 1].onClick.Invoke();
         }
     }
 }

@@ -113,5 +113,31 @@ namespace Reptile.Tests
             Assert.Equal(SystemLanguage.German, Core.Instance.Localizer.Language);
             Assert.Equal(KeyCode.K, InGameKeyboardMap().GetFirstElementMapWithAction(RewiredConsts.Action.Jump).keyCode);
         }
+    
+        [Fact]
+        public void ACorruptedSlotFallsBackToItsBackupAndACorruptedSettingsFileIsSetAside()
+        {
+            game.Boot();
+            game.Login();
+            Saves.CreateNewSaveSlot(0);
+            Saves.CurrentSaveSlot.currentCharacter = Characters.metalHead;
+            Saves.SaveCurrentSaveSlot();
+            Saves.SaveCurrentSaveSlotBackup();
+            game.Flush();
+            game.Boot();
+            File.WriteAllText(game.CloudFile("GameProgress0.brp"), "not a save");
+            File.WriteAllText(game.CloudFile(SaveManager.SETTINGS_FILE_NAME), "not settings");
+
+            Func<bool> loggedIn = game.Start(GameSession.LoginRoutine());
+            game.AnswerPopup(2);
+            Assert.True(game.Wait(loggedIn));
+            game.Flush();
+
+            Assert.True(Core.Instance.Platform.User.IsLoggedIn);
+            Assert.Equal(Characters.metalHead, Saves.GetSaveSlotData(0).currentCharacter);
+            Assert.True(File.Exists(game.CloudFile("GameSettingsCorrupted.brcc")));
+            Assert.False(File.Exists(game.CloudFile(SaveManager.SETTINGS_FILE_NAME)));
+            Assert.True(File.Exists(game.LocalFile(SaveManager.SETTINGS_FILE_NAME)));
+        }
     }
 }
