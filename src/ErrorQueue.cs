@@ -37,7 +37,7 @@ namespace Reptile
 		{
 			// Rejects an error whose type is already pending or being handled, so the same popup
 			// is never queued twice.
-			if (this.errorQueue.Contains(error) || (this.IsHandlingError && this.currentError.ErrorType == error.ErrorType))
+			if (this.errorQueue.Contains(error) || (this.IsHandlingError && !this.currentError.IsDone && this.currentError.ErrorType == error.ErrorType))
 			{
 				return false;
 			}

@@ -48,6 +48,8 @@ namespace Reptile.Tests
             }
             Host = GameHost.Start(Data, streaming, language);
             Host.Settle();
+            // The title's menus finish their transitions, as they do before a player presses on.
+            Host.Step(120);
             Assert.True(Core.Instance.IsCoreInitialized);
         }
 

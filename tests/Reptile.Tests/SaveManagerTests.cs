@@ -115,17 +115,21 @@ namespace Reptile.Tests
         }
     
         [Fact]
-        public void ACorruptedSlotFallsBackToItsBackupAndACorruptedSettingsFileIsSetAside()
+        public void CorruptedSlotsFallBackToTheirBackupsAndACorruptedSettingsFileIsSetAside()
         {
             game.Boot();
             game.Login();
             Saves.CreateNewSaveSlot(0);
             Saves.CurrentSaveSlot.currentCharacter = Characters.metalHead;
-            Saves.SaveCurrentSaveSlot();
+            Saves.SaveCurrentSaveSlotBackup();
+            Saves.CreateNewSaveSlot(1);
+            Saves.CurrentSaveSlot.currentCharacter = Characters.beat;
             Saves.SaveCurrentSaveSlotBackup();
             game.Flush();
             game.Boot();
+            // Slot 0 in another format; slot 1 with the right format byte but no valid compressed data.
             File.WriteAllText(game.CloudFile("GameProgress0.brp"), "not a save");
+            File.WriteAllBytes(game.CloudFile("GameProgress1.brp"), new byte[] { (byte)DataSerializerFactory.FormatType.COMPRESSED_GAME_DATA, 1, 2, 3 });
             File.WriteAllText(game.CloudFile(SaveManager.SETTINGS_FILE_NAME), "not settings");
 
             Func<bool> loggedIn = game.Start(GameSession.LoginRoutine());
@@ -135,6 +139,7 @@ namespace Reptile.Tests
 
             Assert.True(Core.Instance.Platform.User.IsLoggedIn);
             Assert.Equal(Characters.metalHead, Saves.GetSaveSlotData(0).currentCharacter);
+            Assert.Equal(Characters.beat, Saves.GetSaveSlotData(1).currentCharacter);
             Assert.True(File.Exists(game.CloudFile("GameSettingsCorrupted.brcc")));
             Assert.False(File.Exists(game.CloudFile(SaveManager.SETTINGS_FILE_NAME)));
             Assert.True(File.Exists(game.LocalFile(SaveManager.SETTINGS_FILE_NAME)));
