@@ -144,5 +144,35 @@ namespace Reptile.Tests
             Assert.False(File.Exists(game.CloudFile(SaveManager.SETTINGS_FILE_NAME)));
             Assert.True(File.Exists(game.LocalFile(SaveManager.SETTINGS_FILE_NAME)));
         }
+    
+        private PhotosManager ListPhotos()
+        {
+            PhotosManager photos = new PhotosManager();
+            photos.Init(GameSession.Storage, Core.Instance.Platform.ErrorHandler, Core.Instance.UIManager, Saves, Core.Instance.Localizer);
+            Assert.True(game.Wait(photos.ArePhotosLoaded));
+            game.Flush();
+            return photos;
+        }
+
+        [Fact]
+        public void PhotosAreSavedAndListedUpToFifty()
+        {
+            game.Boot();
+            game.Login();
+            for (int i = 0; i < PhotosManager.MaxPhotoCount - 1; i++)
+            {
+                File.WriteAllBytes(game.CloudFile("2000010100" + i.ToString("0000") + ".png"), new byte[] { 1 });
+            }
+            PhotosManager photos = ListPhotos();
+            Assert.False(photos.IsPhotoStorageFull());
+
+            Assert.True(photos.SavePhoto(new RenderTexture(8, 8, 24, RenderTextureFormat.ARGB32), new Vector2Int(8, 8), out Texture2D saved));
+            Assert.True(photos.IsPhotoStorageFull());
+            Assert.False(photos.SavePhoto(new RenderTexture(8, 8, 24, RenderTextureFormat.ARGB32), new Vector2Int(8, 8), out saved));
+            game.Flush();
+
+            Assert.Equal(PhotosManager.MaxPhotoCount, Directory.GetFiles(Path.GetDirectoryName(game.CloudFile("x")), "*.png").Length);
+            Assert.True(ListPhotos().IsPhotoStorageFull());
+        }
     }
 }
