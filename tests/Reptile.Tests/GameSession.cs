@@ -34,6 +34,16 @@ namespace Reptile.Tests
         public void Boot(SystemLanguage language = SystemLanguage.English)
         {
             Dispose();
+            Host = GameHost.Start(Data, CopyStreamingAssets(), language);
+            Host.Settle();
+            // The title's menus finish their transitions, as they do before a player presses on.
+            Host.Step(120);
+            Assert.True(Core.Instance.IsCoreInitialized);
+        }
+
+        /// <summary>The game's data in the session's folder (once), with a second language to switch to.</summary>
+        public string CopyStreamingAssets()
+        {
             string streaming = Path.Combine(Data, "StreamingAssets");
             if (!Directory.Exists(streaming))
             {
@@ -46,11 +56,7 @@ namespace Reptile.Tests
                 }
                 File.Copy(Path.Combine(streaming, "Localization", "English.fods"), Path.Combine(streaming, "Localization", "German.fods"));
             }
-            Host = GameHost.Start(Data, streaming, language);
-            Host.Settle();
-            // The title's menus finish their transitions, as they do before a player presses on.
-            Host.Step(120);
-            Assert.True(Core.Instance.IsCoreInitialized);
+            return streaming;
         }
 
         /// <summary>Runs frames until the condition holds; the storage thread works in real time.</summary>
