@@ -26,6 +26,9 @@ namespace Host
         /// <summary>The default save folder: under the user's home.</summary>
         public static string DefaultDataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".reptile", "data");
 
+        /// <summary>Wall-clock time of the last frame's end: the game's storage thread and save waits run on real time, so frames do too.</summary>
+        private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
         private GameHost()
         {
         }
@@ -55,8 +58,20 @@ namespace Host
         {
             for (int i = 0; i < frames && !Engine.QuitRequested; i++)
             {
-                Engine.Step(FrameTime);
+                Frame();
             }
+        }
+
+        /// <summary>One frame of 1/60 s, lasting at least that long on the wall clock, as the engine's frames at 60 a second do.</summary>
+        private void Frame()
+        {
+            Engine.Step(FrameTime);
+            double wait = FrameTime * 1000.0 - clock.Elapsed.TotalMilliseconds;
+            if (wait > 0)
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
+            }
+            clock.Restart();
         }
 
         /// <summary>Runs frames until the condition holds or the time runs out; true if it holds.</summary>
@@ -72,7 +87,7 @@ namespace Host
                 {
                     return false;
                 }
-                Engine.Step(FrameTime);
+                Frame();
             }
             return condition();
         }

@@ -20,11 +20,11 @@ namespace Host
             GameObject logos = Ui.Node("Logos", root.transform);
             GameObject container = Ui.Node("Splash", root.transform);
             GameObject textContainer = Ui.Node("IntroText", container.transform);
-            TextMeshProUGUI text = Ui.Label("PressAnyKey", textContainer.transform, null);
-            // SplashScreen localizes the key it finds in the text.
-            text.text = "SPLASH_PRESS_ANY_KEY";
+            // SplashScreen localizes the key it finds in the text; the label's add-on holds the same key.
+            TextMeshProUGUI text = Ui.Label("PressAnyKey", textContainer.transform, "SPLASH_PRESS_ANY_KEY");
             Serialized.Set(splash,
                 "introTextField", text,
+                "introTextFieldLocalization", text.GetComponent<TMProLocalizationAddOn>(),
                 "introTextContainer", textContainer,
                 "logoContainer", logos,
                 "splashScreenContainer", container,

@@ -75,6 +75,7 @@ namespace Host
             TextMeshProMenuButtonFont font = textObject.AddComponent<TextMeshProMenuButtonFont>();
             font.textMesh = textObject.GetComponent<TextMeshProUGUI>();
             font.defaultGameFontType = Fonts;
+            font.highlightedGameFontType = Fonts;
             font.highlightedPressedGameFontType = Fonts;
             font.selectedColor = Color.white;
             font.deselectedColor = new Color(0.5f, 0.5f, 0.5f, 1f);

@@ -22,8 +22,8 @@ namespace Reptile{
 		/// SaveTransaction&lt;T&gt; or LoadTransaction&lt;T&gt;; a non-generic subclass of either
 		/// would not count.
 		/// </summary>
-		public bool IsSaving => IsBusy && activeTransaction.GetType().IsGenericType && activeTransaction.GetType().GetGenericTypeDefinition() == typeof(SaveTransaction<>);
-		public bool IsLoading => IsBusy && activeTransaction.GetType().IsGenericType && activeTransaction.GetType().GetGenericTypeDefinition() == typeof(LoadTransaction<>);
+		public bool IsSaving => activeTransaction is ATransaction active && active.GetType().IsGenericType && active.GetType().GetGenericTypeDefinition() == typeof(SaveTransaction<>);
+		public bool IsLoading => activeTransaction is ATransaction active && active.GetType().IsGenericType && active.GetType().GetGenericTypeDefinition() == typeof(LoadTransaction<>);
 		/// <summary>
 		/// True only while the worker thread runs; once Dispose lets the loop end, this turns
 		/// false.

@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e);
+                Debug.LogException(e.InnerException ?? e, target);
             }
         }
 
