@@ -141,7 +141,13 @@ namespace Host
             {
                 return false;
             }
-            return !core.BaseModule.IsLoading && !core.UIManager.Overlay.IsShowingLoadingScreen;
+            if (core.BaseModule.IsLoading || core.UIManager.Overlay.IsShowingLoadingScreen)
+            {
+                return false;
+            }
+            // A pressed menu button holds navigation off through its press delay; menus animate in and out.
+            MenuNavigationController menus = core.UIManager.GetComponent<MenuNavigationController>();
+            return (EventSystem.current == null || EventSystem.current.sendNavigationEvents) && (menus == null || !menus.IsTransitioning);
         }
 
         /// <summary>Application.Quit: OnApplicationQuit (the game saves), then the world is torn down.</summary>

@@ -115,9 +115,9 @@ namespace Host
                 notification.gameObject.SetActive(false);
 
                 PauseMenu pause = Ui.Add<PauseMenu>("PauseMenu", root.transform);
-                TextMeshProMenuButton resume = Ui.MenuButton("ResumeButton", pause.transform, 0, "PAUSE_RESUME", pause.ResumeCurrentGame);
-                TextMeshProMenuButton options = Ui.MenuButton("OptionsButton", pause.transform, 1, "PAUSE_OPTIONS", pause.ShowOptionsMenu);
-                Ui.MenuButton("QuitButton", pause.transform, 2, "PAUSE_QUIT", pause.QuitCurrentGame);
+                TextMeshProMenuButton resume = Ui.MenuButton("ResumeButton", pause.transform, 0, "PAUSE_RESUME", pause, nameof(PauseMenu.ResumeCurrentGame));
+                TextMeshProMenuButton options = Ui.MenuButton("OptionsButton", pause.transform, 1, "PAUSE_OPTIONS", pause, nameof(PauseMenu.ShowOptionsMenu));
+                Ui.MenuButton("QuitButton", pause.transform, 2, "PAUSE_QUIT", pause, nameof(PauseMenu.QuitCurrentGame));
                 Serialized.Set(pause, "optionsMenuButton", options.gameObject);
                 Ui.Menu(pause, resume.gameObject, Menu.NONE);
                 Serialized.Fill(pause);

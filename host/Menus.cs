@@ -90,9 +90,9 @@ namespace Host
             {
                 GameObject root = Ui.Canvas("MainMenuUI");
                 MainMenuManager menu = root.AddComponent<MainMenuManager>();
-                TextMeshProMenuButton play = Ui.MenuButton("PlayButton", root.transform, 0, "MENU_PLAY", menu.ShowSaveSlotMenu);
-                Ui.MenuButton("OptionsButton", root.transform, 1, "MENU_OPTIONS", menu.ShowOptionsMenu);
-                TextMeshProMenuButton quit = Ui.MenuButton("QuitButton", root.transform, 2, "MENU_QUIT", menu.QuitGame);
+                TextMeshProMenuButton play = Ui.MenuButton("PlayButton", root.transform, 0, "MENU_PLAY", menu, nameof(MainMenuManager.ShowSaveSlotMenu));
+                Ui.MenuButton("OptionsButton", root.transform, 1, "MENU_OPTIONS", menu, nameof(MainMenuManager.ShowOptionsMenu));
+                TextMeshProMenuButton quit = Ui.MenuButton("QuitButton", root.transform, 2, "MENU_QUIT", menu, nameof(MainMenuManager.QuitGame));
                 Serialized.Set(menu, "quitBtn", quit);
                 Ui.Menu(menu, play.gameObject, Menu.NONE);
                 VersionUIHandler version = Ui.Add<VersionUIHandler>("Version", root.transform);
@@ -110,10 +110,9 @@ namespace Host
                 Button[] slots = new Button[SaveSlotCount];
                 for (int i = 0; i < SaveSlotCount; i++)
                 {
-                    int slotId = i;
-                    slots[i] = Ui.MenuButton("Slot" + i, root.transform, i, "SAVESLOT_EMPTY_SLOT", () => menu.OnPressedSlotButton(slotId));
+                    slots[i] = Ui.MenuButton("Slot" + i, root.transform, i, "SAVESLOT_EMPTY_SLOT", menu, nameof(SaveSlotMenu.OnPressedSlotButton), i);
                 }
-                TextMeshProMenuButton back = Ui.MenuButton("BackButton", root.transform, SaveSlotCount, "MENU_BACK", () => menu.BackButtonDelayedClick());
+                TextMeshProMenuButton back = Ui.MenuButton("BackButton", root.transform, SaveSlotCount, "MENU_BACK", menu, nameof(SaveSlotMenu.BackButtonDelayedClick), false);
                 Serialized.Set(menu, "slotButtons", slots, "backButton", back);
                 Ui.Menu(menu, slots[0].gameObject, Menu.NONE);
                 return root;
@@ -132,7 +131,7 @@ namespace Host
                 AOptionsMenuTab video = Tab<OptionsMenuVideoTab>(menu, headers.transform, 2, "OPTIONS_VIDEO");
                 AOptionsMenuTab input = Tab<OptionsMenuInputTab>(menu, headers.transform, 3, "OPTIONS_INPUT");
                 AOptionsMenuTab[] tabs = { game, audio, video, input };
-                TextMeshProMenuButton back = Ui.MenuButton("BackButton", menu.transform, 12, "MENU_BACK", () => menu.BackButtonDelayedClick());
+                TextMeshProMenuButton back = Ui.MenuButton("BackButton", menu.transform, 12, "MENU_BACK", menu, nameof(OptionsMenu.BackButtonDelayedClick), false);
                 Serialized.Set(menu, "firstOptionsMenuTab", game, "videoSettingsOptionsMenuTab", video, "backButton", back,
                     "tabActivationButtons", System.Array.ConvertAll(tabs, t => t.OpenTabButton.gameObject),
                     "allTabs", tabs, "consoleTabs", new AOptionsMenuTab[0]);
@@ -148,7 +147,7 @@ namespace Host
         private static T Tab<T>(OptionsMenu menu, Transform headers, int column, string key) where T : AOptionsMenuTab
         {
             T tab = Ui.Add<T>(typeof(T).Name, menu.transform);
-            TextMeshProMenuButton open = Ui.MenuButton("OpenTab", headers, 0, key, () => menu.ShowTab(tab));
+            TextMeshProMenuButton open = Ui.MenuButton("OpenTab", headers, 0, key, menu, nameof(OptionsMenu.ShowTab), tab);
             Ui.Place(open.transform, 0, column);
             GameObject container = Ui.Node("Settings", tab.transform);
             GameObject buttonContainer = Ui.Node("TabButton", tab.transform);
@@ -161,7 +160,7 @@ namespace Host
                 {
                     continue;
                 }
-                Selectable control = Setting(field.FieldType, field.Name, container.transform, row++);
+                Selectable control = Ui.Control(field.FieldType, field.Name, container.transform, row++, "OPTIONS_" + field.Name.ToUpperInvariant());
                 field.SetValue(tab, control);
                 first = first ?? control.gameObject;
                 last = control.gameObject;
@@ -170,23 +169,6 @@ namespace Host
                 "optionsTabAnimation", Ui.Animation("TabAnimation", tab.transform), "firstSelectable", first, "lastSelectable", last);
             Serialized.Fill(tab);
             return tab;
-        }
-
-        /// <summary>One setting row: a multi-option button, a slider or a plain button, with its label.</summary>
-        private static Selectable Setting(System.Type type, string name, Transform parent, int row)
-        {
-            string key = "OPTIONS_" + name.ToUpperInvariant();
-            if (typeof(TextMeshProMenuButton).IsAssignableFrom(type))
-            {
-                System.Reflection.MethodInfo make = typeof(Ui).GetMethod(nameof(Ui.MenuButton), 1, new[] { typeof(string), typeof(Transform), typeof(int), typeof(string), typeof(UnityEngine.Events.UnityAction) });
-                return (Selectable)make.MakeGenericMethod(type).Invoke(null, new object[] { name, parent, row, key, null });
-            }
-            Selectable control = (Selectable)Ui.Node(name, parent).AddComponent(type);
-            Ui.Place(control.transform, row);
-            control.targetGraphic = control.gameObject.AddComponent<Image>();
-            Ui.Label("Label", control.transform, key);
-            Serialized.Fill(control);
-            return control;
         }
     }
 }

@@ -158,6 +158,13 @@ namespace Host
             {
                 return null;
             }
+            if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type))
+            {
+                // Buttons and the like come with their graphic and label.
+                Component control = Ui.Control(type, name, owner.transform, 0, name, false);
+                Fill(control, depth - 1);
+                return control;
+            }
             GameObject child = new GameObject(name);
             child.transform.SetParent(owner.transform, false);
             if (type == typeof(GameObject))

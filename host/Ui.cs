@@ -63,48 +63,59 @@ namespace Host
         }
 
         /// <summary>
-        /// A menu button at row <paramref name="row"/> with a localized label; the action is what
-        /// the prefab wires to its delayed click.
+        /// A menu button at row <paramref name="row"/> with a localized label; the method (on the
+        /// target, with the argument if given) is what the prefab wires to its delayed click.
         /// </summary>
-        public static T MenuButton<T>(string name, Transform parent, int row, string key, UnityAction onClick = null) where T : TextMeshProMenuButton
+        public static T MenuButton<T>(string name, Transform parent, int row, string key, UnityEngine.Object target = null, string method = null, object argument = null) where T : TextMeshProMenuButton
         {
-            T button = Add<T>(name, parent);
-            Place(button.transform, row);
-            button.targetGraphic = button.gameObject.AddComponent<Image>();
-            GameObject textObject = Label("Text", button.transform, key).gameObject;
-            TextMeshProMenuButtonFont font = textObject.AddComponent<TextMeshProMenuButtonFont>();
-            font.textMesh = textObject.GetComponent<TextMeshProUGUI>();
-            font.defaultGameFontType = Fonts;
-            font.highlightedGameFontType = Fonts;
-            font.highlightedPressedGameFontType = Fonts;
-            font.selectedColor = Color.white;
-            font.deselectedColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-            button.onDelayedButtonClick = new TextMeshProMenuButton.DelayedButtonClick();
-            if (onClick != null)
+            T button = (T)Control(typeof(T), name, parent, row, key);
+            if (target != null)
             {
-                button.onDelayedButtonClick.AddListener(onClick);
+                Listen(button.onDelayedButtonClick, target, method, argument);
             }
-            Serialized.Fill(button);
             return button;
         }
 
-        public static TextMeshProMenuButton MenuButton(string name, Transform parent, int row, string key, UnityAction onClick = null)
+        /// <summary>
+        /// A control (button, slider, option button...) at row <paramref name="row"/> with its
+        /// graphic and a localized label; a menu button's label also has its menu fonts.
+        /// </summary>
+        public static Selectable Control(Type type, string name, Transform parent, int row, string key, bool fill = true)
         {
-            return MenuButton<TextMeshProMenuButton>(name, parent, row, key, onClick);
+            Selectable control = (Selectable)Node(name, parent).AddComponent(type);
+            Place(control.transform, row);
+            control.targetGraphic = control.gameObject.AddComponent<Image>();
+            GameObject textObject = Label("Text", control.transform, key).gameObject;
+            if (control is TextMeshProMenuButton button)
+            {
+                TextMeshProMenuButtonFont font = textObject.AddComponent<TextMeshProMenuButtonFont>();
+                font.textMesh = textObject.GetComponent<TextMeshProUGUI>();
+                font.defaultGameFontType = Fonts;
+                font.highlightedGameFontType = Fonts;
+                font.highlightedPressedGameFontType = Fonts;
+                font.selectedColor = Color.white;
+                font.deselectedColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+                button.onDelayedButtonClick = new TextMeshProMenuButton.DelayedButtonClick();
+            }
+            if (fill)
+            {
+                Serialized.Fill(control);
+            }
+            return control;
         }
 
-        /// <summary>A plain button with a label, its click wired.</summary>
-        public static Button Button(string name, Transform parent, int row, string key, UnityAction onClick = null)
+        public static TextMeshProMenuButton MenuButton(string name, Transform parent, int row, string key, UnityEngine.Object target = null, string method = null, object argument = null)
         {
-            Button button = Add<Button>(name, parent);
-            Place(button.transform, row);
-            button.targetGraphic = button.gameObject.AddComponent<Image>();
-            Label("Text", button.transform, key);
-            if (onClick != null)
-            {
-                button.onClick.AddListener(onClick);
-            }
-            return button;
+            return MenuButton<TextMeshProMenuButton>(name, parent, row, key, target, method, argument);
+        }
+
+        /// <summary>
+        /// A listener as the editor saves it: a target and a method name (and argument), which an
+        /// instantiated copy calls on its own copy of the target.
+        /// </summary>
+        public static void Listen(UnityEventBase unityEvent, UnityEngine.Object target, string method, object argument = null)
+        {
+            Serialized.Get<System.Collections.Generic.List<PersistentCall>>(unityEvent, "m_PersistentCalls").Add(new PersistentCall(target, method, argument));
         }
 
         /// <summary>Puts an element on a row of a vertical list.</summary>

@@ -9,12 +9,13 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-	/// <summary>A listener set in the editor: a target object and the name of a method on it.</summary>
+	/// <summary>A listener set in the editor: a target object, the name of a method on it and, if set, the one argument the editor gives it.</summary>
 	[Serializable]
 	public class PersistentCall
 	{
 		[SerializeField] private Object m_Target;
 		[SerializeField] private string m_MethodName;
+		[SerializeField] private object m_Argument;
 
 		public PersistentCall()
 		{
@@ -26,6 +27,11 @@ namespace UnityEngine.Events
 			m_MethodName = methodName;
 		}
 
+		public PersistentCall(Object target, string methodName, object argument) : this(target, methodName)
+		{
+			m_Argument = argument;
+		}
+
 		public Object target => m_Target;
 		public string methodName => m_MethodName;
 
@@ -34,6 +40,11 @@ namespace UnityEngine.Events
 			if (m_Target == null || string.IsNullOrEmpty(m_MethodName))
 			{
 				return;
+			}
+			if (m_Argument != null)
+			{
+				// The editor's argument replaces the event's own.
+				args = new[] { m_Argument };
 			}
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 			for (Type type = m_Target.GetType(); type != null; type = type.BaseType)
@@ -44,8 +55,9 @@ namespace UnityEngine.Events
 					{
 						continue;
 					}
-					int count = method.GetParameters().Length;
-					if (count == args.Length)
+					ParameterInfo[] parameters = method.GetParameters();
+					int count = parameters.Length;
+					if (count == args.Length && (m_Argument == null || parameters[0].ParameterType.IsInstanceOfType(m_Argument)))
 					{
 						method.Invoke(m_Target, args);
 						return;
