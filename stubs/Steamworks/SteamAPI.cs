@@ -25,13 +25,14 @@ namespace Steamworks
 			CallbackDispatcher.Run();
 		}
 
-		/// <summary>Signs out; drops the handlers, pending callbacks, stats and DLC marks of the session.</summary>
+		/// <summary>Signs out; drops the handlers, pending callbacks, stats, DLC marks and Steam Input controllers of the session.</summary>
 		public static void Shutdown()
 		{
 			SteamSession.Stop();
 			CallbackDispatcher.Clear();
 			SteamUserStats.Clear();
 			SteamApps.Clear();
+			SteamInput.Clear();
 		}
 
 		/// <summary>The stand-in keeps no per-thread memory, so there is nothing to release.</summary>
