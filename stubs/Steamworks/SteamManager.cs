@@ -11,8 +11,11 @@ public class SteamManager : MonoBehaviour
 
 	public void Initialize()
 	{
-		if (initialized)
+		if (initialized && instance != null)
 			return;
+		// The manager that started Steam is gone without OnDestroy (the engine's world was reset): start afresh.
+		if (initialized)
+			SteamAPI.Shutdown();
 		instance = this;
 		initialized = SteamAPI.Init();
 		if (!initialized)
