@@ -150,5 +150,40 @@ namespace Reptile.Tests
             new TextMeshProButtonSpriteHandler(sprites, input).SetCurrentControllerUITextButtonSpriteAsset(label);
             Assert.Same(dualSenseGlyphs, label.spriteAsset);
         }
+
+        [Fact]
+        public void APadsSavedRebindIsAppliedWhenThePadConnectsInALaterRun()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "reptile-tests", Guid.NewGuid().ToString("N"));
+            Guid hardware = Guid.NewGuid();
+            GameHost game = GameHost.Start(folder);
+            game.Settle();
+            Joystick pad = ReInput.controllers.ConnectJoystick("Pad", hardware);
+            ActionElementMap jump = Core.Instance.GameInput.RewiredMappingHandler
+                .GetAllControllerActionElementMaps(Action.Jump, pad.id, ControllerType.Joystick)[0];
+            pad.Press(7);
+            game.Step();
+            RewiredRemappingHandler remapping = Core.Instance.GameInput.RewiredRemappingHandler;
+            Assert.True(remapping.DetectPollForButton(pad, out ControllerPollingInfo info));
+            Assert.True(remapping.AttemptElementReassignment(pad, info, Action.Jump, InGame, Pole.Positive, jump, out _));
+            Core.Instance.SaveManager.SaveSettings();
+            Wait(game, () => !Core.Instance.SaveManager.IsSaving);
+
+            // The next run loads the settings before any pad is plugged in.
+            game = GameHost.Start(folder);
+            game.Settle();
+            GameInput input = Core.Instance.GameInput;
+            ATransaction load = Core.Instance.SaveManager.LoadSettingsLocal();
+            Wait(game, () => load.IsDone);
+            input.ApplyInputSettings(Core.Instance.SaveManager.Settings.inputSettings);
+            input.EnableControllerMap(InGame);
+            pad = ReInput.controllers.ConnectJoystick("Pad", hardware);
+            pad.Press(7);
+            game.Step();
+            Assert.True(input.GetButtonNew(Action.Jump));
+            pad.Press(4);
+            game.Step();
+            Assert.False(input.GetButtonNew(Action.Jump));
+        }
     }
 }

@@ -99,5 +99,38 @@ namespace Reptile.Tests
             SteamApps.MarkDlcOwnedForTest(new AppId_t(characterDlc.SteamAppID));
             Assert.Equal(Characters.skate, playerCharacter());
         }
+
+        [Fact]
+        public void AnEmptyCloudFileIsCorruptedAndIsKeptUnderANewNameWhenRenamed()
+        {
+            GameHost game = StartGame();
+            AStorage storage = Core.Instance.Platform.Storage;
+            SteamRemoteStorage.FileWriteAsync("square.brs", new byte[0], 0);
+
+            LoadTransaction<StageProgress> load = Done(game, storage.LoadDataFromStorage(new StageProgress(), "square.brs", "SaveData", false, Format));
+            Assert.Equal(ATransaction.TransactionStatus.CORRUPTED_DATA, load.Status);
+            // What the corrupted-data error does when the player keeps the file.
+            Assert.True(Done(game, storage.RenameFile(load.FullPath, Path.Combine("SaveData", "squareCorrupted.brcc"))).IsSuccess);
+            Assert.Equal(new[] { "squareCorrupted.brcc" }, Done(game, storage.GetDirectoryInfoFromStorage("SaveData")).DirectoryFileNames);
+
+            Assert.Equal(ATransaction.TransactionStatus.FILE_NOT_FOUND, Done(game, storage.DeleteDataFromStorage("square.brs", "SaveData", false)).Status);
+        }
+
+        [Fact]
+        public void AtLoginSteamAndTheLocalAchievementsAreReconciledBothWays()
+        {
+            GameHost game = StartGame();
+            Achievements achievements = Core.Instance.Platform.Achievements;
+            achievements.AchievementsInit(Core.Instance.Platform.User);
+            game.Step();
+            // Nice was unlocked on Steam only (another machine); InTheFlow only in the local cache.
+            SteamUserStats.SetAchievement("ACH_NICE");
+            Serialized.Get<AchievementLibrary>(Core.Instance, "achievementLibrary").UnlockAchievement((int)AchievementType.InTheFlow);
+
+            achievements.AchievementsInit(Core.Instance.Platform.User);
+            game.Step(2);
+            Assert.True(achievements.HasUnlockedAchievement(AchievementType.Nice));
+            Assert.True(SteamUserStats.GetAchievement("ACH_INTHEFLOW", out bool onSteam) && onSteam);
+        }
     }
 }
