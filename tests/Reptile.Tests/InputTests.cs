@@ -19,9 +19,9 @@ namespace Reptile.Tests
         private const int InGame = (int)ControllerMapID.InGame;
 
         /// <summary>Starts the game in its own temp data folder and runs it up to the title.</summary>
-        internal static GameHost StartGame()
+        internal static GameHost StartGame(string dataFolder = null)
         {
-            GameHost game = GameHost.Start(Path.Combine(Path.GetTempPath(), "reptile-tests", Guid.NewGuid().ToString("N")));
+            GameHost game = GameHost.Start(dataFolder ?? Path.Combine(Path.GetTempPath(), "reptile-tests", Guid.NewGuid().ToString("N")));
             game.Settle();
             Assert.True(GameHost.IsSettled());
             return game;
@@ -45,17 +45,22 @@ namespace Reptile.Tests
             Assert.True(done());
         }
 
-        /// <summary>The options' rebinding: poll the key pressed, then reassign the action's keyboard binding to it.</summary>
-        private static ActionElementMap Rebind(GameHost game, int actionId, KeyCode key)
+        /// <summary>The options' rebinding: poll the element pressed, then reassign the action's binding on that controller to it.</summary>
+        private static ActionElementMap Rebind(GameHost game, Controller controller, int actionId, System.Action press)
         {
             RewiredRemappingHandler remapping = Core.Instance.GameInput.RewiredRemappingHandler;
-            Keyboard keyboard = ReInput.controllers.Keyboard;
             ActionElementMap binding = Core.Instance.GameInput.RewiredMappingHandler
-                .GetAllControllerActionElementMaps(actionId, keyboard.id, ControllerType.Keyboard)[0];
-            Press(game, key);
-            Assert.True(remapping.DetectPollForButton(keyboard, out ControllerPollingInfo info));
-            Assert.True(remapping.AttemptElementReassignment(keyboard, info, actionId, InGame, Pole.Positive, binding, out ActionElementMap updated));
+                .GetAllControllerActionElementMaps(actionId, controller.id, controller.type)[0];
+            press();
+            game.Step();
+            Assert.True(remapping.DetectPollForButton(controller, out ControllerPollingInfo info));
+            Assert.True(remapping.AttemptElementReassignment(controller, info, actionId, InGame, Pole.Positive, binding, out ActionElementMap updated));
             return updated;
+        }
+
+        private static ActionElementMap Rebind(GameHost game, int actionId, KeyCode key)
+        {
+            return Rebind(game, ReInput.controllers.Keyboard, actionId, () => ReInput.controllers.Keyboard.Press(key));
         }
 
         [Fact]
@@ -156,22 +161,14 @@ namespace Reptile.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "reptile-tests", Guid.NewGuid().ToString("N"));
             Guid hardware = Guid.NewGuid();
-            GameHost game = GameHost.Start(folder);
-            game.Settle();
+            GameHost game = StartGame(folder);
             Joystick pad = ReInput.controllers.ConnectJoystick("Pad", hardware);
-            ActionElementMap jump = Core.Instance.GameInput.RewiredMappingHandler
-                .GetAllControllerActionElementMaps(Action.Jump, pad.id, ControllerType.Joystick)[0];
-            pad.Press(7);
-            game.Step();
-            RewiredRemappingHandler remapping = Core.Instance.GameInput.RewiredRemappingHandler;
-            Assert.True(remapping.DetectPollForButton(pad, out ControllerPollingInfo info));
-            Assert.True(remapping.AttemptElementReassignment(pad, info, Action.Jump, InGame, Pole.Positive, jump, out _));
+            Rebind(game, pad, Action.Jump, () => pad.Press(7));
             Core.Instance.SaveManager.SaveSettings();
             Wait(game, () => !Core.Instance.SaveManager.IsSaving);
 
             // The next run loads the settings before any pad is plugged in.
-            game = GameHost.Start(folder);
-            game.Settle();
+            game = StartGame(folder);
             GameInput input = Core.Instance.GameInput;
             ATransaction load = Core.Instance.SaveManager.LoadSettingsLocal();
             Wait(game, () => load.IsDone);
