@@ -43,6 +43,17 @@ namespace UnityEngine
         /// <summary>Starts a fresh world: no objects, scenes, coroutines or registered builders; time at zero; settings back to their defaults.</summary>
         public static void Reset()
         {
+            // The old world is torn down as a scene unload would, so its behaviours get OnDisable and OnDestroy.
+            if (!shutDown)
+            {
+                foreach (GameObject go in LiveGameObjects())
+                {
+                    if (go.transform.parent == null)
+                    {
+                        go.DestroyNow();
+                    }
+                }
+            }
             foreach (GameObject go in gameObjects)
             {
                 go.isDestroyed = true;
