@@ -13,7 +13,8 @@ namespace Host
     public static class Gameplay
     {
         /// <summary>The bones a character model's rig has, under its "root" bone.</summary>
-        private static readonly string[] Bones = { "head", "hair", "jetpack", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "extraRing", "chain1" };
+        private static readonly string[] Bones = { "head", "hair", "jetpack", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "extraRing", "chain1",
+            "skateboard", "bmxFrame", "bmxHandlebars", "bmxWheelF", "bmxWheelR", "bmxGear", "bmxPedalL", "bmxPedalR" };
 
         public static void RegisterBundles(CoreScene.Data data)
         {
@@ -49,12 +50,19 @@ namespace Host
                 GameObject go = new GameObject("WorldHandler");
                 go.AddComponent<SequenceHandler>();
                 WorldHandler worldHandler = go.AddComponent<WorldHandler>();
-                worldHandler.playerPrefab = Engine.CreatePrefab(() => Filled<Player>("Player").gameObject);
+                // The player builds its parts itself when it wakes.
+                worldHandler.playerPrefab = Engine.CreatePrefab(() =>
+                {
+                    Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
+                    Blanks(player.moveStylePropsPrefabs);
+                    return player.gameObject;
+                });
                 worldHandler.cameraPrefab = Engine.CreatePrefab(() =>
                 {
                     GameObject camera = new GameObject("GameplayCamera");
                     camera.AddComponent<Camera>();
-                    Serialized.Fill(camera.AddComponent<GameplayCamera>());
+                    camera.AddComponent<AudioListener>();
+                    Serialized.FillData(camera.AddComponent<GameplayCamera>());
                     return camera;
                 });
                 worldHandler.environmentalAudioSourcePrefab = Engine.CreatePrefab(() =>
@@ -63,10 +71,43 @@ namespace Host
                     source.AddComponent<AudioSource>();
                     return source;
                 });
-                Serialized.Fill(worldHandler);
+                Serialized.FillData(worldHandler);
                 Serialized.Fill(go.GetComponent<SequenceHandler>());
                 return go;
             });
+        }
+
+        /// <summary>
+        /// The taxi menu: one hidden stage button (Init copies it per stage, Activate shows them)
+        /// and the cancel button. It wakes shown; its Init hides it.
+        /// </summary>
+        private static void Taxi(Transform parent)
+        {
+            TaxiUI taxi = Ui.Add<TaxiUI>("Taxi", parent);
+            GameObject stages = Ui.Node("Stages", taxi.transform);
+            GameObject first = Ui.Control(typeof(MenuTimelineButton), "StageButton", stages.transform, 0, "???").gameObject;
+            first.SetActive(false);
+            Serialized.Set(taxi, "firstButton", first, "cancelButton", Ui.Control(typeof(MenuTimelineButton), "CancelButton", taxi.transform, 8, "MENU_BACK"),
+                "normalGameFontType", Ui.Fonts, "selectedGameFontType", Ui.Fonts);
+            Serialized.Fill(taxi);
+        }
+
+        /// <summary>Every prefab the holder's fields name: a blank model.</summary>
+        private static void Blanks(object holder)
+        {
+            foreach (System.Reflection.FieldInfo field in holder.GetType().GetFields())
+            {
+                if (field.FieldType == typeof(GameObject))
+                {
+                    string name = field.Name;
+                    field.SetValue(holder, Engine.CreatePrefab(() =>
+                    {
+                        GameObject prop = new GameObject(name);
+                        prop.AddComponent<MeshRenderer>().sharedMaterial = Art.Blank<Material>(name);
+                        return prop;
+                    }));
+                }
+            }
         }
 
         /// <summary>A model with the rig the character visual looks up and a skinned mesh.</summary>
@@ -102,11 +143,12 @@ namespace Host
                 Ui.Filled<GameplayUI>("HUD", root.transform);
                 Ui.Filled<EffectsUI>("Effects", root.transform);
                 Ui.Filled<DialogueUI>("Dialogue", root.transform);
-                Ui.Filled<TaxiUI>("Taxi", root.transform);
-                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform);
-                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform);
-                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform);
-                Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform);
+                // The menus a stage opens on demand start hidden; their Init sets them up while hidden.
+                Taxi(root.transform);
+                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform).gameObject.SetActive(false);
+                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform).gameObject.SetActive(false);
+                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform).gameObject.SetActive(false);
+                Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform).gameObject.SetActive(false);
 
                 GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);
                 notification.messageText = Ui.Label("Message", notification.transform, null);
@@ -145,6 +187,12 @@ namespace Host
             Serialized.Fill(spawner);
             GameObject floor = new GameObject(stage + "Floor");
             floor.AddComponent<BoxCollider>();
+            // The gameplay camera follows the sun flare's camera.
+            GameObject sun = new GameObject("SunFlare");
+            sun.AddComponent<SunFlareGPU>();
+            GameObject sunCamera = new GameObject("SunCamera");
+            sunCamera.transform.SetParent(sun.transform, false);
+            sunCamera.AddComponent<Camera>();
         }
     }
 }

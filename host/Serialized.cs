@@ -67,7 +67,17 @@ namespace Host
             return target;
         }
 
-        private static void Fill(object target, int depth)
+        /// <summary>
+        /// As <see cref="Fill"/>, but leaves references to objects in the hierarchy unset: for
+        /// components that find or build their parts themselves when they wake.
+        /// </summary>
+        public static T FillData<T>(T target) where T : class
+        {
+            Fill(target, FillDepth, false);
+            return target;
+        }
+
+        private static void Fill(object target, int depth, bool children = true)
         {
             for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(ScriptableObject) && type != typeof(object); type = type.BaseType)
             {
@@ -79,6 +89,10 @@ namespace Host
                 foreach (FieldInfo field in type.GetFields(Instance))
                 {
                     if (!IsSerialized(field) || !IsUnset(field.GetValue(target)))
+                    {
+                        continue;
+                    }
+                    if (!children && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
                     {
                         continue;
                     }

@@ -175,10 +175,12 @@ namespace UnityEngine
         }
 
         /// <summary>Adds this object's (and with children, its hierarchy's) components of the type, depth first.</summary>
-        private void Collect<T>(Type type, bool children, bool includeInactive, List<T> result, bool firstOnly = false)
+        private void Collect<T>(Type type, bool children, bool includeInactive, List<T> result, bool firstOnly = false, bool from = true)
         {
-            // A prefab is in no scene: its components are found along its own active flags.
-            if (!includeInactive && !(isPrefab ? m_activeSelf && !isDestroyed : activeInHierarchy))
+            // The object searched from always counts; below it, objects count along their own
+            // active flags (a prefab is in no scene; a menu or a model copy sets itself up while
+            // it is hidden).
+            if (!includeInactive && !from && !(m_activeSelf && !isDestroyed))
             {
                 return;
             }
@@ -197,7 +199,7 @@ namespace UnityEngine
             {
                 foreach (Transform child in transform.children)
                 {
-                    child.gameObject.Collect(type, true, includeInactive, result, firstOnly);
+                    child.gameObject.Collect(type, true, includeInactive, result, firstOnly, false);
                     if (firstOnly && result.Count > 0)
                     {
                         return;

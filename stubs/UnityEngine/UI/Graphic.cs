@@ -13,7 +13,12 @@ namespace UnityEngine.UI
 
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 
-		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+		private static Material s_DefaultGraphicMaterial;
+
+		/// <summary>The material set, else the default UI material every graphic shares.</summary>
+		public virtual Material material { get { return m_Material != null ? m_Material : defaultGraphicMaterial; } set { m_Material = value; } }
+
+		public static Material defaultGraphicMaterial => s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" });
 
 		public RectTransform rectTransform => transform as RectTransform;
 
