@@ -161,7 +161,7 @@ namespace Host
         public static string Screen()
         {
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
-            if (selected == null)
+            if (selected == null || !selected.activeInHierarchy)
             {
                 return "[" + SceneManager.GetActiveScene().name + "] nothing selected";
             }

@@ -22,7 +22,7 @@ namespace Host
             AssetBundle.Register(prefabs, "worldhandler", WorldHandlerPrefab());
             AssetBundle.Register(prefabs, "wantedmanager", Engine.CreatePrefab(() => Filled<WantedManager>("WantedManager").gameObject));
             AssetBundle.Register(prefabs, "gameplayui", GameplayUIPrefab());
-            AssetBundle.Register(prefabs, "mapcontroller", Engine.CreatePrefab(() => Filled<Mapcontroller>("MapController").gameObject));
+            AssetBundle.Register(prefabs, "mapcontroller", MapControllerPrefab());
 
             foreach (Characters character in Enum.GetValues(typeof(Characters)))
             {
@@ -90,6 +90,26 @@ namespace Host
             Serialized.Set(taxi, "firstButton", first, "cancelButton", Ui.Control(typeof(MenuTimelineButton), "CancelButton", taxi.transform, 8, "MENU_BACK"),
                 "normalGameFontType", Ui.Fonts, "selectedGameFontType", Ui.Fonts);
             Serialized.Fill(taxi);
+        }
+
+        /// <summary>The minimap: its camera, anchor and a pin prefab for each kind of pin.</summary>
+        private static GameObject MapControllerPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                Mapcontroller map = new GameObject("MapController").AddComponent<Mapcontroller>();
+                foreach (string pin in new[] { "m_GraffitiPinPrefab", "m_StoryObjectivePin", "m_TaxiPin", "m_ToiletPin", "m_CypherPin" })
+                {
+                    Serialized.Set(map, pin, Engine.CreatePrefab(() =>
+                    {
+                        GameObject go = new GameObject(pin);
+                        go.AddComponent<LineRenderer>();
+                        Serialized.FillData(go.AddComponent<MapPin>());
+                        return go;
+                    }));
+                }
+                return Serialized.Fill(map).gameObject;
+            });
         }
 
         /// <summary>Every prefab the holder's fields name: a blank model.</summary>
@@ -187,6 +207,10 @@ namespace Host
             Serialized.Fill(spawner);
             GameObject floor = new GameObject(stage + "Floor");
             floor.AddComponent<BoxCollider>();
+            // The scene's lighting names its sun, which carries the ambient manager.
+            GameObject sunLight = new GameObject("Sun");
+            RenderSettings.sun = sunLight.AddComponent<Light>();
+            Serialized.FillData(sunLight.AddComponent<AmbientManager>());
             // The gameplay camera follows the sun flare's camera.
             GameObject sun = new GameObject("SunFlare");
             sun.AddComponent<SunFlareGPU>();

@@ -168,9 +168,23 @@ namespace Host
 
         private static object MakeChild(Type type, string name, Component owner, int depth)
         {
-            if (owner == null || type.IsAbstract || type.IsInterface || depth <= 0)
+            if (type.IsAbstract || type.IsInterface || depth <= 0)
             {
                 return null;
+            }
+            if (owner == null)
+            {
+                // An asset (or a plain class in one) references prefabs, not scene objects.
+                GameObject prefab = Engine.CreatePrefab(() =>
+                {
+                    GameObject blank = new GameObject(name);
+                    if (type != typeof(GameObject) && type != typeof(Transform))
+                    {
+                        FillData(blank.AddComponent(type));
+                    }
+                    return blank;
+                });
+                return type == typeof(GameObject) ? prefab : (object)prefab.GetComponent(type);
             }
             if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type))
             {
