@@ -175,7 +175,7 @@ namespace Reptile{
 				SteamRemoteStorage.GetQuota(out totalQuotaBytes, out remainingQuotaBytes);
 
 				WriteToStream(memoryStream, saveTransaction);
-				byte[] memoryBuffer = memoryStream.GetBuffer();
+				byte[] memoryBuffer = memoryStream.ToArray();
 
 				// The write is issued only if it fits strictly under the remaining quota;
 				// otherwise the save ends as NO_STORAGE without contacting Steam. After the write
@@ -268,6 +268,10 @@ namespace Reptile{
 			}catch(EndOfStreamException){
 				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
 			}catch(ArgumentException){
+				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
+			}catch(IncorrectFormatException){
+				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
+			}catch(InvalidDataException){
 				loadTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
 			}catch(IOException exception){
 				HandleLoadTransactionException(loadTransaction, exception);
