@@ -40,6 +40,7 @@ namespace Host
         public static GameHost Start(string dataFolder, string streamingAssets = null, SystemLanguage systemLanguage = SystemLanguage.English)
         {
             Engine.Reset();
+            ReloadGameStatics();
             Directory.CreateDirectory(dataFolder);
             Engine.SetDataPaths(Path.GetFullPath(dataFolder), Path.GetFullPath(streamingAssets ?? DefaultStreamingAssets));
             Engine.SetPlayerSettings(systemLanguage,
@@ -49,6 +50,29 @@ namespace Host
             Content.Register();
             Engine.Start(Content.BootstrapScene);
             return new GameHost();
+        }
+
+        /// <summary>
+        /// As the engine reloads the scripting domain on each start: the game's static fields are cleared and
+        /// their initializers run again, so a game started in the same process begins like a new one.
+        /// </summary>
+        private static void ReloadGameStatics()
+        {
+            foreach (Type type in typeof(Core).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+                type.TypeInitializer?.Invoke(null, null);
+            }
         }
 
         public bool HasQuit => Engine.QuitRequested;
