@@ -53,12 +53,13 @@ namespace Host
         }
 
         /// <summary>
-        /// As the engine reloads the scripting domain on each start: the game's static fields are cleared and
-        /// their initializers run again, so a game started in the same process begins like a new one.
+        /// A game started again in the same process begins as in a new one: the game's static
+        /// references to an earlier game's objects, singletons and event handlers are cleared.
         /// </summary>
         private static void ReloadGameStatics()
         {
-            foreach (Type type in typeof(Core).Assembly.GetTypes())
+            System.Reflection.Assembly game = typeof(Core).Assembly;
+            foreach (Type type in game.GetTypes())
             {
                 if (type.ContainsGenericParameters)
                 {
@@ -66,12 +67,12 @@ namespace Host
                 }
                 foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsLiteral && !field.IsInitOnly)
+                    object value = field.IsLiteral || field.IsInitOnly || field.FieldType.IsValueType ? null : field.GetValue(null);
+                    if (value is Delegate || value is UnityEngine.Object || (value != null && value.GetType().Assembly == game))
                     {
                         field.SetValue(null, null);
                     }
                 }
-                type.TypeInitializer?.Invoke(null, null);
             }
         }
 
