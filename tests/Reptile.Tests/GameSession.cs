@@ -103,6 +103,17 @@ namespace Reptile.Tests
             yield return user.LoadUserSaveData();
         }
 
+        /// <summary>Boots, logs in and starts a new game in the slot, as the save-slot menu does; returns once the start stage is set up with the player spawned.</summary>
+        public Player NewGame(int slot = 0)
+        {
+            Boot();
+            Login();
+            Core.Instance.BaseModule.StartNewGameForSaveSlot(slot);
+            Assert.True(Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.IsPlayingInStage
+                && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
+            return WorldHandler.instance.GetCurrentPlayer();
+        }
+
         /// <summary>Waits for the popup the Overlay shows and clicks its first (OK) or second (Cancel) button.</summary>
         public void AnswerPopup(int option)
         {
