@@ -55,6 +55,7 @@ namespace Host
                 {
                     Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
                     Blanks(player.moveStylePropsPrefabs);
+                    PhonePrefab.Build(player.transform);
                     return player.gameObject;
                 });
                 worldHandler.cameraPrefab = Engine.CreatePrefab(() =>

@@ -1195,6 +1195,10 @@ namespace Reptile
 			{
 				cam.UpdateCamera();
 			}
+			if (!isAI && phone != null)
+			{
+				phone.PhoneUpdate();
+			}
 		}
 
 		private float blinkTimer = 4f;

@@ -1,0 +1,72 @@
+using System;
+using Reptile.Phone;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>The phone the player carries in a new game, driven by the arrow keys as the player drives it.</summary>
+    public class PhoneTests
+    {
+        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude.</summary>
+        private static Phone.Phone Start(GameSession game)
+        {
+            Player player = game.NewGame();
+            player.LockPhone(false);
+            // The phone starts by closing: it takes input once its screen is off.
+            Assert.True(game.Wait(() => !Screen(player.phone).activeSelf));
+            return player.phone;
+        }
+
+        private static GameObject Screen(Phone.Phone phone) => phone.GetAppInstance<AppHomeScreen>().transform.parent.gameObject;
+
+        /// <summary>Presses the arrow key for one frame; the phone reads its release on the next.</summary>
+        private static void Tap(GameSession game, KeyCode key)
+        {
+            ReInput.controllers.Keyboard.Press(key);
+            game.Host.Step(3);
+        }
+
+        /// <summary>Holds the arrow key down for the given frames, then lets go.</summary>
+        private static void Hold(GameSession game, KeyCode key, int frames)
+        {
+            ReInput.controllers.Keyboard.SetKey(key, true);
+            game.Host.Step(frames);
+            ReInput.controllers.Keyboard.SetKey(key, false);
+            game.Host.Step(2);
+        }
+
+        private static T Open<T>(GameSession game, Phone.Phone phone) where T : App
+        {
+            Tap(game, KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsOn));
+            phone.OpenApp(typeof(T));
+            return phone.GetAppInstance<T>();
+        }
+
+        [Fact]
+        public void ThePhoneOpensToTheHomeScreenOpensTheChosenAppAndCloses()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            Assert.False(phone.IsOn);
+
+            Tap(game, KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsOn));
+            Assert.True(phone.IsUsingMinimap);
+
+            // The second icon is the music player: down picks it, releasing right opens it.
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(phone.GetAppInstance<AppMusicPlayer>().gameObject.activeSelf);
+            Assert.False(phone.IsUsingMinimap);
+
+            // Left goes back home; holding it a quarter second closes the phone.
+            Tap(game, KeyCode.LeftArrow);
+            Assert.True(phone.IsUsingMinimap);
+            Hold(game, KeyCode.LeftArrow, 20);
+            Assert.True(game.Wait(() => !phone.IsOn && !Screen(phone).activeSelf));
+        }
+    }
+}
