@@ -55,7 +55,7 @@ namespace Reptile.Phone
             // the normal per-step handling runs.
             if (index >= m_ButtonAssignStartIndex && index < m_ButtonAssignStartIndex + SCROLL_RANGE)
             {
-                var jumps = index - m_SelectorPos;
+                var jumps = index - GetContentIndex();
                 // A sign of zero never moves anything, because the loop then runs zero times.
                 var direction = (ScrollDirection)Mathf.Sign(jumps);
                 for (int i = 0, r = Mathf.Abs(jumps); i < r; i++)

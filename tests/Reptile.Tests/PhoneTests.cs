@@ -68,5 +68,52 @@ namespace Reptile.Tests
             Hold(game, KeyCode.LeftArrow, 20);
             Assert.True(game.Wait(() => !phone.IsOn && !Screen(phone).activeSelf));
         }
+
+        [Fact]
+        public void TheMusicPlayerListsTheUnlockedTracksPlaysTheChosenOneShufflesAndSkips()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppMusicPlayer app = phone.GetAppInstance<AppMusicPlayer>();
+            for (int i = 0; i < 6; i++)
+            {
+                Core.Instance.Platform.User.GetUnlockableSaveDataFor(app.Unlockables[i]).IsUnlocked = true;
+            }
+            // A stage's music queues its chapter track, then every unlocked one.
+            IMusicPlayer music = app.GameMusicPlayer;
+            Assert.True(game.Wait(() => music.IsPlaying));
+            music.RefreshMusicQueueForStage(Core.Instance.chapterMusic, null, Stage.square);
+            Assert.Equal(7, music.AmountOfTracks);
+            Open<AppMusicPlayer>(game, phone);
+
+            // Five rows down the list has scrolled by one; releasing right plays the sixth track.
+            for (int i = 0; i < 5; i++)
+            {
+                Tap(game, KeyCode.DownArrow);
+            }
+            Tap(game, KeyCode.RightArrow);
+            Assert.Equal(5, music.CurrentTrackIndex);
+            Assert.Same(app.Unlockables[4], music.GetMusicTrack(5));
+            Assert.True(Core.Instance.Platform.User.GetUnlockableSaveDataFor(app.Unlockables[4]).HasSeen);
+            Assert.True(game.Wait(() => Core.Instance.musicAudioSource.isPlaying && Core.Instance.musicAudioSource.clip == ((MusicTrack)app.Unlockables[4]).AudioClip));
+
+            // A notification of the track in row four moves the scrolled list there.
+            app.OpenContent(music.GetMusicTrack(3), true);
+            Tap(game, KeyCode.RightArrow);
+            Assert.Equal(3, music.CurrentTrackIndex);
+
+            // Up to the top row and once more: the shuffle control, which right turns on.
+            for (int i = 0; i < 4; i++)
+            {
+                Tap(game, KeyCode.UpArrow);
+            }
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(music.GetShuffle());
+
+            // At the end of the track the player goes on to another one.
+            Assert.True(game.Wait(() => Core.Instance.musicAudioSource.clip == music.GetMusicTrack(3).AudioClip));
+            Core.Instance.musicAudioSource.time = music.GetMusicTrack(3).AudioClip.length - 0.05f;
+            Assert.True(game.Wait(() => music.CurrentTrackIndex != 3 && Core.Instance.musicAudioSource.isPlaying));
+        }
     }
 }

@@ -60,7 +60,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>True, unless paused, until the clip has run its length (for ever when looping; also while a delayed start waits), and while a one-shot lasts.</summary>
+        /// <summary>True, unless paused or the clip's data is unloaded, until the clip has run its length (for ever when looping; also while a delayed start waits), and while a one-shot lasts.</summary>
         public bool isPlaying
         {
             get
@@ -69,7 +69,7 @@ namespace UnityEngine
                 {
                     return true;
                 }
-                if (float.IsNaN(sinceTime) || paused || clipValue == null)
+                if (float.IsNaN(sinceTime) || paused || clipValue == null || clipValue.loadState != AudioDataLoadState.Loaded)
                 {
                     return false;
                 }
