@@ -297,6 +297,11 @@ namespace Reptile.Phone
                 unlockable.IsUnlocked = true;
             }
 
+            SaveSlotData saveSlot = Core.Instance.SaveManager.CurrentSaveSlot;
+            saveSlot.fortuneLastCrack = now;
+            saveSlot.lastFortune = rndIndex;
+            saveSlot.lastFortuneWasRare = isFortuneRare;
+            Core.Instance.SaveManager.SaveCurrentSaveSlot();
             StartCoroutine(RevealFortune(pickedFortune));
         }
 

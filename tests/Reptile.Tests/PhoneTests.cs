@@ -115,5 +115,75 @@ namespace Reptile.Tests
             Core.Instance.musicAudioSource.time = music.GetMusicTrack(3).AudioClip.length - 0.05f;
             Assert.True(game.Wait(() => music.CurrentTrackIndex != 3 && Core.Instance.musicAudioSource.isPlaying));
         }
+
+        private static UnlockableSaveData SaveData(AUnlockable unlockable) => Core.Instance.Platform.User.GetUnlockableSaveDataFor(unlockable);
+
+        [Fact]
+        public void TheGraffitiAppListsTheUnlockedGraffitiAndMovesToOne()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppGraffiti app = phone.GetAppInstance<AppGraffiti>();
+            for (int i = 0; i < 7; i++)
+            {
+                SaveData(app.Unlockables[i]).IsUnlocked = true;
+            }
+            Open<AppGraffiti>(game, phone);
+            Assert.Equal(7, app.GraffitiArt.Count);
+            Assert.DoesNotContain(app.Unlockables[7], app.GraffitiArt);
+
+            // Two rows down, releasing right opens the third graffiti and marks it seen.
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(SaveData(app.GraffitiArt[2]).HasSeen);
+            Assert.False(SaveData(app.GraffitiArt[1]).HasSeen);
+
+            // A notification of the last one moves the list to it, past the rows shown.
+            Tap(game, KeyCode.LeftArrow);
+            app.OpenContent(app.GraffitiArt[6], true);
+            Assert.True(SaveData(app.GraffitiArt[6]).HasSeen);
+            Assert.False(SaveData(app.GraffitiArt[5]).HasSeen);
+        }
+
+        [Fact]
+        public void ANewEmailIsShownUnreadThenReadWhenItsNotificationIsOpened()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppEmail app = phone.GetAppInstance<AppEmail>();
+            EmailMessage email = (EmailMessage)app.Unlockables[0];
+            SaveData(email).IsUnlocked = true;
+
+            // The story sends the mail; the closed phone pops up and right opens it.
+            app.PushNotification(email);
+            game.Host.Step(60);
+            Assert.False(SaveData(email).HasSeen);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(game.Wait(() => phone.IsOn && SaveData(email).HasSeen));
+            Assert.Same(email, Assert.Single(app.Emails));
+            Assert.True(app.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void TheFortuneAppCracksOneCookieADayAndKeepsIt()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppFortune app = Open<AppFortune>(game, phone);
+
+            // The first button cracks the cookie: the day and the fortune are kept in the slot.
+            game.Host.Step(15);
+            Tap(game, KeyCode.RightArrow);
+            SaveSlotData slot = Core.Instance.SaveManager.CurrentSaveSlot;
+            Assert.True(game.Wait(() => slot.fortuneLastCrack.Date == DateTime.Now.Date));
+            Assert.Equal(!slot.lastFortuneWasRare, SaveData(app.Unlockables[slot.lastFortune]).IsUnlocked);
+
+            // A second cookie the same day is refused.
+            Array.ForEach(app.Unlockables, f => SaveData(f).IsUnlocked = false);
+            app.ShowFortune();
+            game.Host.Step(5);
+            Assert.DoesNotContain(app.Unlockables, f => SaveData(f).IsUnlocked);
+        }
     }
 }
