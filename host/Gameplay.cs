@@ -124,6 +124,8 @@ namespace Host
                     {
                         GameObject prop = new GameObject(name);
                         prop.AddComponent<MeshRenderer>().sharedMaterial = Art.Blank<Material>(name);
+                        // The gear's equip effect.
+                        prop.AddComponent<ParticleSystem>();
                         return prop;
                     }));
                 }

@@ -1,0 +1,130 @@
+using System;
+using Host;
+using Reptile;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>
+    /// The start stage loaded as the engine loads it, holding the objects a test puts in its scene
+    /// (built before the stage's objects wake, so the scene objects register as in a real stage).
+    /// </summary>
+    internal static class TestStage
+    {
+        /// <summary>Boots, logs in and starts slot 0 (a new game, or the saved one) in the start stage holding what build makes.</summary>
+        public static Player Play(GameSession session, Action build, bool newGame = true)
+        {
+            session.Boot();
+            session.Login();
+            string stage = Content.StartStage.ToString();
+            Engine.RegisterScene(stage, () =>
+            {
+                StageScenes.Build(Content.StartStage);
+                // The graffiti bundle's art the player paints with.
+                GraffitiArtInfo art = Core.Instance.Assets.GetAssetsLoader<GraffitiLoader>().GraffitiArtInfo;
+                art.graffitiArt.Add(new GraffitiArt { title = "Red", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("playersGraf_S0") });
+                art.graffitiArt.Add(new GraffitiArt { title = "Faux", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("headManGraf_S") });
+                build();
+            });
+            if (newGame)
+            {
+                Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
+            }
+            else
+            {
+                Core.Instance.BaseModule.StartGameFromSaveSlot(0);
+            }
+            Assert.True(session.Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.IsPlayingInStage
+                && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
+            return WorldHandler.instance.GetCurrentPlayer();
+        }
+
+        /// <summary>A scene object with its serialized fields as a saved scene holds them, under the given save uid.</summary>
+        public static T Add<T>(string uid, Vector3 position, Transform parent = null) where T : Component
+        {
+            GameObject go = new GameObject(uid);
+            go.transform.SetParent(parent, false);
+            go.transform.position = position;
+            T component = Serialized.FillData(go.AddComponent<T>());
+            if (component is AProgressable)
+            {
+                Serialized.Set(component, "uid", uid);
+            }
+            return component;
+        }
+
+        public static T Find<T>(string name) where T : Component
+        {
+            return GameObject.Find(name).GetComponent<T>();
+        }
+
+        public static StageProgress Progress => Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress();
+    }
+
+    /// <summary>The stage's world: scene objects set up with their saved progress, graffiti spots, the police.</summary>
+    public class WorldTests
+    {
+        [Fact]
+        public void StageSetupRegistersSceneObjectsAndRestoresTheirSavedProgress()
+        {
+            using GameSession session = new GameSession();
+            Action build = () =>
+            {
+                TestStage.Add<GraffitiSpot>("Spot", new Vector3(5f, 0f, 0f));
+                TestStage.Add<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f)).targetScore = 0;
+            };
+            TestStage.Play(session, build);
+            GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
+            ScoreEncounter fight = TestStage.Find<ScoreEncounter>("Fight");
+            SceneObjectsRegister register = WorldHandler.instance.SceneObjectsRegister;
+            Assert.Contains(spot, register.grafSpots);
+            Assert.Contains(fight, register.gameplayEvents);
+            Assert.True(TestStage.Progress.HasProgressableData("Spot") && TestStage.Progress.HasProgressableData("Fight"));
+            Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.OPEN));
+
+            // The spot is claimed and the encounter won (its target is met at once).
+            spot.SetToPlayerGraffiti();
+            fight.TriggerDetectPlayer(null, WorldHandler.instance.GetCurrentPlayer());
+            Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.CLOSED));
+            session.Flush();
+
+            TestStage.Play(session, build, false);
+            spot = TestStage.Find<GraffitiSpot>("Spot");
+            fight = TestStage.Find<ScoreEncounter>("Fight");
+            Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
+            Assert.True(fight.CompletedEncounter());
+            Assert.Equal(Encounter.EncounterState.CLOSED, fight.state);
+        }
+
+        [Fact]
+        public void GraffitiSpotPaintedByThePlayerChangesCrewGivesRepAndIsSaved()
+        {
+            using GameSession session = new GameSession();
+            Player player = TestStage.Play(session, () =>
+            {
+                GraffitiSpot rival = TestStage.Add<GraffitiSpot>("Spot", new Vector3(0f, 1f, 2f));
+                rival.size = GraffitiSize.S;
+            });
+            GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
+            int rep = TestStage.Progress.reputation;
+
+            // The spray at the spot: the small-spot slash.
+            player.pseudoGraffitiAbility.graffitiSpot = spot;
+            player.ActivateAbility(player.pseudoGraffitiAbility);
+            Assert.True(session.Wait(() => spot.IsFinished() && !player.inGraffitiGame));
+
+            Assert.True(spot.ClaimedByPlayableCrew());
+            Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
+            GraffitiSpotProgress saved = (GraffitiSpotProgress)TestStage.Progress.GetProgressableData("Spot");
+            Assert.Equal(Crew.PLAYERS, saved.bottomCrew);
+            Assert.Equal(spot.GraffitiArtInfo.FindByCharacter(player.character).title, saved.bottomGraffitiArt);
+
+            // Painted again by the player's crew, it gives no more REP.
+            spot.allowRedo = true;
+            player.ActivateAbility(player.pseudoGraffitiAbility);
+            Assert.True(session.Wait(() => spot.IsFinished() && !player.inGraffitiGame));
+            Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
+        }
+    }
+}
