@@ -126,5 +126,66 @@ namespace Reptile.Tests
             Assert.True(session.Wait(() => spot.IsFinished() && !player.inGraffitiGame));
             Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
         }
+
+        /// <summary>A cop as its prefab holds him: his parts, a sprayed look and one material set.</summary>
+        private static GameObject CopPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject go = new GameObject("Cop");
+                SkinnedMeshRenderer sprayed = new GameObject("Sprayed").AddComponent<SkinnedMeshRenderer>();
+                sprayed.transform.SetParent(go.transform, false);
+                Animator animator = go.AddComponent<Animator>();
+                animator.runtimeAnimatorController = new RuntimeAnimatorController();
+                EnemyAnimations animations = go.AddComponent<EnemyAnimations>();
+                Serialized.Set(animations, "animator", animator, "enemyAnimationInfos", go.AddComponent<BasicCopAnimInfo>());
+                BasicCop cop = go.AddComponent<BasicCop>();
+                Serialized.Set(cop, "enemyType", EnemyType.BASICCOP, "sprayedVisual", sprayed, "animations", animations,
+                    "materialSets", new[] { new BasicCop.MaterialSet { normalMat = Art.Blank<Material>("Cop"), corruptMat = Art.Blank<Material>("CopCorrupt") } });
+                Serialized.Fill(cop);
+                return go;
+            });
+        }
+
+        [Fact]
+        public void WantedLevelRisesWithCrimesPoliceSpawnFromTheTubeAndFallsBackInAnEncounter()
+        {
+            using GameSession session = new GameSession();
+            TestStage.Play(session, () =>
+            {
+                PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
+                Serialized.Set(tube, "spawnableEnemies", new[] { CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
+                    "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
+                TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f)).targetScore = 1000;
+            });
+            WantedManager wanted = WantedManager.instance;
+            PoliceTubeSpawner tube = TestStage.Find<PoliceTubeSpawner>("Tube");
+
+            // Until the story lets the police into the stage, crimes count for nothing.
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_LARGE);
+            Assert.Equal(0, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
+            TestStage.Progress.policeAllowed = true;
+            session.Host.Step();
+
+            // Two small vandalisms stay under the first star; the third makes the player wanted.
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            Assert.False(wanted.Wanted);
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            Assert.True(wanted.Wanted);
+            Assert.Equal(1, wanted.WantedStars);
+            Assert.Equal(11, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
+
+            // The next heat tick sends a cop up the tube.
+            Assert.True(session.Wait(() => tube.SpawnedEnemy != null));
+            Assert.Equal(PoliceTubeSpawner.TubeState.UPTOSPAWN, tube.State);
+            Assert.Equal(tube.transform.position, tube.SpawnedEnemy.transform.position);
+
+            // A challenge started ends the chase: stars and the saved count go back to zero.
+            TestStage.Find<ScoreEncounter>("Challenge").TriggerDetectPlayer(null, WorldHandler.instance.GetCurrentPlayer());
+            Assert.True(session.Wait(() => !wanted.Wanted));
+            Assert.Equal(0, wanted.WantedStars);
+            Assert.Equal(0, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
+        }
     }
 }
