@@ -282,9 +282,15 @@ namespace Reptile
 
 		/// <summary>
 		/// The piece claims the spot for the crew; the player is null when the graffiti game
-		/// painted it.
+		/// painted it. A finisher tells its encounter who painted it.
 		/// </summary>
 		public void Paint(Crew crew, GraffitiArt art, Player player)
+		{
+			ShowPaint(crew, art, player);
+			SetState(GraffitiState.PAINTING_COMPLETE);
+		}
+
+		private void ShowPaint(Crew crew, GraffitiArt art, Player player)
 		{
 			topCrew = bottomCrew = crew;
 			topGraffitiArt = bottomGraffitiArt = art;
@@ -298,7 +304,7 @@ namespace Reptile
 
 		public void SetToPlayerGraffiti()
 		{
-			Paint(Crew.PLAYERS, GraffitiArtInfo.FindCrewArt(Crew.PLAYERS, size), null);
+			ShowPaint(Crew.PLAYERS, GraffitiArtInfo.FindCrewArt(Crew.PLAYERS, size), null);
 			WriteToData();
 		}
 

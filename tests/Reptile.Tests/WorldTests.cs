@@ -59,6 +59,34 @@ namespace Reptile.Tests
             return GameObject.Find(name).GetComponent<T>();
         }
 
+        /// <summary>A cop as its prefab holds him: his parts, a sprayed look and one material set.</summary>
+        public static GameObject CopPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject go = new GameObject("Cop");
+                SkinnedMeshRenderer sprayed = new GameObject("Sprayed").AddComponent<SkinnedMeshRenderer>();
+                sprayed.transform.SetParent(go.transform, false);
+                Animator animator = go.AddComponent<Animator>();
+                animator.runtimeAnimatorController = new RuntimeAnimatorController();
+                EnemyAnimations animations = go.AddComponent<EnemyAnimations>();
+                Serialized.Set(animations, "animator", animator, "enemyAnimationInfos", go.AddComponent<BasicCopAnimInfo>());
+                BasicCop cop = go.AddComponent<BasicCop>();
+                Serialized.Set(cop, "enemyType", EnemyType.BASICCOP, "sprayedVisual", sprayed, "animations", animations,
+                    "materialSets", new[] { new BasicCop.MaterialSet { normalMat = Art.Blank<Material>("Cop"), corruptMat = Art.Blank<Material>("CopCorrupt") } });
+                Serialized.Fill(cop);
+                return go;
+            });
+        }
+
+        /// <summary>The player sprays the spot with the small-spot slash, as at the spot's trigger, and waits until it is done.</summary>
+        public static void Paint(GameSession session, Player player, GraffitiSpot spot)
+        {
+            player.pseudoGraffitiAbility.graffitiSpot = spot;
+            player.ActivateAbility(player.pseudoGraffitiAbility);
+            Assert.True(session.Wait(() => player.ability != player.pseudoGraffitiAbility));
+        }
+
         public static StageProgress Progress => Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress();
     }
 
@@ -109,12 +137,9 @@ namespace Reptile.Tests
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
             int rep = TestStage.Progress.reputation;
 
-            // The spray at the spot: the small-spot slash.
-            player.pseudoGraffitiAbility.graffitiSpot = spot;
-            player.ActivateAbility(player.pseudoGraffitiAbility);
-            Assert.True(session.Wait(() => spot.IsFinished() && !player.inGraffitiGame));
+            TestStage.Paint(session, player, spot);
 
-            Assert.True(spot.ClaimedByPlayableCrew());
+            Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
             Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
             GraffitiSpotProgress saved = (GraffitiSpotProgress)TestStage.Progress.GetProgressableData("Spot");
             Assert.Equal(Crew.PLAYERS, saved.bottomCrew);
@@ -122,29 +147,8 @@ namespace Reptile.Tests
 
             // Painted again by the player's crew, it gives no more REP.
             spot.allowRedo = true;
-            player.ActivateAbility(player.pseudoGraffitiAbility);
-            Assert.True(session.Wait(() => spot.IsFinished() && !player.inGraffitiGame));
+            TestStage.Paint(session, player, spot);
             Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
-        }
-
-        /// <summary>A cop as its prefab holds him: his parts, a sprayed look and one material set.</summary>
-        private static GameObject CopPrefab()
-        {
-            return Engine.CreatePrefab(() =>
-            {
-                GameObject go = new GameObject("Cop");
-                SkinnedMeshRenderer sprayed = new GameObject("Sprayed").AddComponent<SkinnedMeshRenderer>();
-                sprayed.transform.SetParent(go.transform, false);
-                Animator animator = go.AddComponent<Animator>();
-                animator.runtimeAnimatorController = new RuntimeAnimatorController();
-                EnemyAnimations animations = go.AddComponent<EnemyAnimations>();
-                Serialized.Set(animations, "animator", animator, "enemyAnimationInfos", go.AddComponent<BasicCopAnimInfo>());
-                BasicCop cop = go.AddComponent<BasicCop>();
-                Serialized.Set(cop, "enemyType", EnemyType.BASICCOP, "sprayedVisual", sprayed, "animations", animations,
-                    "materialSets", new[] { new BasicCop.MaterialSet { normalMat = Art.Blank<Material>("Cop"), corruptMat = Art.Blank<Material>("CopCorrupt") } });
-                Serialized.Fill(cop);
-                return go;
-            });
         }
 
         [Fact]
@@ -154,7 +158,7 @@ namespace Reptile.Tests
             TestStage.Play(session, () =>
             {
                 PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
-                Serialized.Set(tube, "spawnableEnemies", new[] { CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
+                Serialized.Set(tube, "spawnableEnemies", new[] { TestStage.CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
                     "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
                 TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f)).targetScore = 1000;
             });

@@ -1,0 +1,250 @@
+using Host;
+using Reptile;
+using UnityEngine;
+using Xunit;
+using State = Reptile.Encounter.EncounterState;
+
+namespace Reptile.Tests
+{
+    /// <summary>Each encounter kind from its start to success and to failure, through its state machine in the stage.</summary>
+    public sealed class EncounterTests : System.IDisposable
+    {
+        private readonly GameSession session = new GameSession();
+        private Player player;
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private void Reach(Encounter encounter, State state)
+        {
+            Assert.True(session.Wait(() => encounter.state == state), encounter.name + " is " + encounter.state + ", not " + state);
+        }
+
+        /// <summary>The player walks into the encounter's start trigger once it is open.</summary>
+        private void Enter(Encounter encounter)
+        {
+            Reach(encounter, State.OPEN);
+            encounter.TriggerDetectPlayer(null, player);
+            Reach(encounter, State.MAIN_EVENT);
+        }
+
+        /// <summary>A failed encounter gives the stage back and opens for another try; a won one closes for good.</summary>
+        private void AssertFailed(Encounter encounter)
+        {
+            Reach(encounter, State.OPEN);
+            Assert.False(encounter.CompletedEncounter());
+        }
+
+        private void AssertWon(Encounter encounter)
+        {
+            Reach(encounter, State.CLOSED);
+            Assert.True(((EncounterProgress)TestStage.Progress.GetProgressableData(encounter.Uid)).completed);
+        }
+
+        private static GameObject Child(string name, Transform parent, Vector3 position)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = position;
+            return go;
+        }
+
+        private static GraffitiSpotFinisher Finisher(string name)
+        {
+            GraffitiSpotFinisher spot = TestStage.Add<GraffitiSpotFinisher>(name, new Vector3(0f, 1f, 10f));
+            spot.size = GraffitiSize.S;
+            spot.marker = Child("Marker", spot.transform, Vector3.up);
+            return spot;
+        }
+
+        private CombatEncounter StartFight()
+        {
+            player = TestStage.Play(session, () =>
+            {
+                Battle battle = TestStage.Add<Battle>("Battle", Vector3.zero);
+                Child("CopSpot", Child("Cops", battle.transform, Vector3.zero).transform, new Vector3(0f, 0f, 8f));
+                Serialized.Set(battle, "enemySpawnSets", new[] { new Battle.EnemySpawnSet { spawnHolder = battle.transform.Find("Cops"), enemyType = TestStage.CopPrefab().GetComponent<BasicEnemy>() } });
+                CombatEncounter fight = TestStage.Add<CombatEncounter>("Fight", Vector3.zero);
+                Serialized.Set(fight, "battle", battle, "instantOutro", true);
+            });
+            CombatEncounter encounter = TestStage.Find<CombatEncounter>("Fight");
+            Enter(encounter);
+            return encounter;
+        }
+
+        [Fact]
+        public void CombatEncounterIsWonWhenItsBattleIsCleared()
+        {
+            CombatEncounter fight = StartFight();
+            BasicEnemy cop = GameObject.Find("Battle").GetComponentInChildren<BasicEnemy>();
+            Assert.Equal(State.MAIN_EVENT, fight.state);
+            cop.ReceiveDamage(3);
+            AssertWon(fight);
+        }
+
+        [Fact]
+        public void EncounterIsFailedWhenThePlayerDiesAndItsEnemiesAreCleared()
+        {
+            CombatEncounter fight = StartFight();
+            player.ChangeHP(player.maxHP);
+            AssertFailed(fight);
+            Assert.Null(GameObject.Find("Battle").GetComponentInChildren<BasicEnemy>());
+            Assert.False(((EncounterProgress)TestStage.Progress.GetProgressableData("Fight")).currentlyActive);
+        }
+
+        [Fact]
+        public void RaceIsWonByThePlayersFinishingGraffitiAndLostToARivals()
+        {
+            player = TestStage.Play(session, () =>
+            {
+                RaceEncounter race = TestStage.Add<RaceEncounter>("Race", Vector3.zero);
+                race.graffitiSpot = Finisher("Finish");
+                race.checkpoints = new Collider[] { Child("Checkpoint", race.transform, new Vector3(0f, 0f, 5f)).AddComponent<BoxCollider>() };
+                race.mustHitAllCheckpoints = true;
+                race.outroDelay = 0.2f;
+            });
+            RaceEncounter race = TestStage.Find<RaceEncounter>("Race");
+            GraffitiSpotFinisher finish = race.graffitiSpot;
+
+            // A rival's piece on the finish loses the race.
+            Enter(race);
+            finish.Paint(Crew.FRANKS, null, null);
+            Assert.Equal(State.MAIN_EVENT_FAILED_DECAY, race.state);
+            AssertFailed(race);
+
+            // Passing the checkpoint (the player now respawns there) and painting the finish wins.
+            Enter(race);
+            race.CheckpointReached(race.checkpoints[0]);
+            Assert.Equal(race.checkpoints[0].transform, race.GetRespawner());
+            TestStage.Paint(session, player, finish);
+            AssertWon(race);
+        }
+
+        [Fact]
+        public void ScoreEncounterIsLostWhenTimeRunsOutAndWonAtTheTargetScore()
+        {
+            player = TestStage.Play(session, () =>
+            {
+                ScoreEncounter challenge = TestStage.Add<ScoreEncounter>("Challenge", Vector3.zero);
+                challenge.timeLimit = 1f;
+                challenge.targetScore = 500;
+            });
+            ScoreEncounter challenge = TestStage.Find<ScoreEncounter>("Challenge");
+            Enter(challenge);
+            Assert.True(Object.FindObjectOfType<GameplayUI>().challengeGroup.activeSelf);
+            AssertFailed(challenge);
+            Assert.False(Object.FindObjectOfType<GameplayUI>().challengeGroup.activeSelf);
+
+            Enter(challenge);
+            player.DoTrick(Player.TrickType.GROUND_BOOST);
+            AssertWon(challenge);
+        }
+
+        [Fact]
+        public void ComboEncounterIsLostAtAFailTriggerAndWonByAComboMeetingItsRequirements()
+        {
+            player = TestStage.Play(session, () =>
+            {
+                ComboEncounter combo = TestStage.Add<ComboEncounter>("Combo", Vector3.zero);
+                combo.trackSetup = Child("Track", null, Vector3.zero);
+                foreach (string trigger in new[] { "startTrigger", "checkpointTrigger", "failTrigger" })
+                {
+                    Child(trigger, combo.trackSetup.transform, Vector3.zero).AddComponent<BoxCollider>();
+                }
+                Child("spawner", combo.trackSetup.transform, new Vector3(0f, 0f, 3f));
+                combo.scoreRequired = 300;
+                combo.tricksRequired = 2;
+                combo.cornersRequired = 1;
+            });
+            ComboEncounter combo = TestStage.Find<ComboEncounter>("Combo");
+            Collider checkpoint = combo.trackSetup.transform.Find("checkpointTrigger").GetComponent<Collider>();
+            Reach(combo, State.OPEN);
+            Assert.False(combo.trackSetup.activeSelf);
+
+            combo.ActivateEncounter();
+            Reach(combo, State.MAIN_EVENT);
+            Assert.True(combo.trackSetup.activeSelf);
+            Assert.Equal(new Vector3(0f, 0f, 3f), player.transform.position);
+            combo.TriggerDetectPlayer(combo.trackSetup.transform.Find("failTrigger").GetComponent<Collider>(), player);
+            AssertFailed(combo);
+
+            combo.ActivateEncounter();
+            Reach(combo, State.MAIN_EVENT);
+            combo.TriggerDetectPlayer(checkpoint, player);
+            player.DoTrick(Player.TrickType.SOFT_CORNER);
+            player.DoTrick(Player.TrickType.GRIND_START);
+            player.LandCombo();
+            AssertWon(combo);
+        }
+
+        [Fact]
+        public void DreamEncounterPlaysItsMusicAndIsWonByPaintingItsSpot()
+        {
+            player = TestStage.Play(session, () =>
+            {
+                DreamEncounter dream = TestStage.Add<DreamEncounter>("Dream", Vector3.zero);
+                dream.graffitiSpot = Finisher("DreamSpot");
+                // The scene wires the spot's finish to the dream's end.
+                dream.graffitiSpot.onFinish.AddListener(() => dream.SetEncounterState(State.MAIN_EVENT_SUCCES_DECAY));
+            });
+            DreamEncounter dream = TestStage.Find<DreamEncounter>("Dream");
+            GraffitiSpotFinisher spot = dream.graffitiSpot;
+            Reach(dream, State.OPEN);
+            Assert.False(spot.gameObject.activeSelf);
+            float farClip = player.cam.GetComponent<Camera>().farClipPlane;
+
+            Enter(dream);
+            Assert.True(spot.gameObject.activeSelf);
+            Assert.Equal(1500f, player.cam.GetComponent<Camera>().farClipPlane);
+            TestStage.Paint(session, player, spot);
+            AssertWon(dream);
+            Assert.Equal(farClip, player.cam.GetComponent<Camera>().farClipPlane);
+            Assert.False(spot.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FloorIsLavaSendsThePlayerBackOnTheFloorAndIsWonAtTheLastTracksSpot()
+        {
+            player = TestStage.Play(session, () =>
+            {
+                FloorIsLavaEncounter lava = TestStage.Add<FloorIsLavaEncounter>("Lava", Vector3.zero);
+                lava.trackSetups = new GameObject[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    lava.trackSetups[i] = Child("Track" + i, null, new Vector3(0f, 5f, 20f * i));
+                    Child("spawner", lava.trackSetups[i].transform, Vector3.zero);
+                    TestStage.Add<GraffitiSpot>("LavaSpot" + i, Vector3.zero, lava.trackSetups[i].transform).size = GraffitiSize.S;
+                }
+            });
+            FloorIsLavaEncounter lava = TestStage.Find<FloorIsLavaEncounter>("Lava");
+            Reach(lava, State.OPEN);
+            lava.ActivateEncounter();
+            Reach(lava, State.MAIN_EVENT);
+            Assert.True(lava.trackSetups[0].activeSelf && !lava.trackSetups[1].activeSelf);
+            Assert.Equal(new Vector3(0f, 5f, 0f), player.transform.position);
+
+            TestStage.Paint(session, player, lava.trackSetups[0].GetComponentInChildren<GraffitiSpot>());
+            Assert.True(session.Wait(() => lava.trackSetups[1].activeSelf));
+            Assert.False(lava.trackSetups[0].activeSelf);
+            Assert.Equal(new Vector3(0f, 5f, 20f), player.transform.position);
+
+            TestStage.Paint(session, player, lava.trackSetups[1].GetComponentInChildren<GraffitiSpot>());
+            AssertWon(lava);
+        }
+
+        [Fact]
+        public void EncounterSavedWhileRunningStartsAgainWhenTheGameIsLoaded()
+        {
+            System.Action build = () => TestStage.Add<ScoreEncounter>("Challenge", Vector3.zero).timeLimit = 60f;
+            player = TestStage.Play(session, build);
+            Enter(TestStage.Find<ScoreEncounter>("Challenge"));
+            session.Flush();
+
+            player = TestStage.Play(session, build, false);
+            ScoreEncounter challenge = TestStage.Find<ScoreEncounter>("Challenge");
+            Assert.True(challenge.state == State.INTRO || challenge.state == State.MAIN_EVENT, challenge.state.ToString());
+        }
+    }
+}
