@@ -55,6 +55,7 @@ namespace Host
                 {
                     Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
                     Blanks(player.moveStylePropsPrefabs);
+                    Phone(player.transform);
                     return player.gameObject;
                 });
                 worldHandler.cameraPrefab = Engine.CreatePrefab(() =>
@@ -110,6 +111,27 @@ namespace Host
                 }
                 return Serialized.Fill(map).gameObject;
             });
+        }
+
+        /// <summary>
+        /// The player's phone: its screen (with the overlay it looks up), the call app, and the home
+        /// screen listing the photos app; each app named after its class as the phone finds them.
+        /// </summary>
+        private static void Phone(Transform player)
+        {
+            GameObject root = Ui.Canvas("PhoneCanvas");
+            root.transform.SetParent(player, false);
+            Reptile.Phone.Phone phone = Ui.Add<Reptile.Phone.Phone>("Phone", root.transform);
+            RectTransform screen = Ui.Node("Screen", phone.transform).GetComponent<RectTransform>();
+            Ui.Add<Image>("ScreenOverlay", screen);
+            Serialized.Set(phone, "m_Screen", screen);
+            Serialized.Fill(Ui.Add<Reptile.Phone.AppCall>(nameof(Reptile.Phone.AppCall), screen));
+            Serialized.Fill(Ui.Add<Reptile.Phone.AppPhotos>(nameof(Reptile.Phone.AppPhotos), screen));
+            Reptile.Phone.AppHomeScreen home = Ui.Add<Reptile.Phone.AppHomeScreen>(nameof(Reptile.Phone.AppHomeScreen), screen);
+            HomeScreenApp photos = Serialized.Set(CoreScene.Named<HomeScreenApp>("PhotosApp"), "m_AppName", nameof(Reptile.Phone.AppPhotos), "m_DisplayName", "Photos");
+            Serialized.Set(home, "m_Apps", new[] { photos }, "m_AppIcons", new[] { Ui.Add<Image>("PhotosIcon", home.transform) });
+            Serialized.Fill(home);
+            Serialized.Fill(phone);
         }
 
         /// <summary>Every prefab the holder's fields name: a blank model.</summary>

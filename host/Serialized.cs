@@ -189,7 +189,9 @@ namespace Host
             if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type))
             {
                 // Buttons and the like come with their graphic and label.
-                Component control = Ui.Control(type, name, owner.transform, 0, name, false);
+                // Out of the way of arrow-key navigation, which the host's menus lay out themselves.
+                UnityEngine.UI.Selectable control = Ui.Control(type, name, owner.transform, 0, name, false);
+                control.navigation = new UnityEngine.UI.Navigation { mode = UnityEngine.UI.Navigation.Mode.None };
                 Fill(control, depth - 1);
                 return control;
             }

@@ -32,6 +32,11 @@ namespace Host
             return Node(name, parent).AddComponent<T>();
         }
 
+        public static Component Add(Type type, string name, Transform parent)
+        {
+            return Node(name, parent).AddComponent(type);
+        }
+
         /// <summary>A component on a new child, its unset fields filled.</summary>
         public static T Filled<T>(string name, Transform parent) where T : Component
         {

@@ -234,8 +234,8 @@ namespace Reptile
                 return;
             }
 
-            menuNavigationController.PushNewMenu(pauseMenu);
             pauseMenu.PauseFromGame();
+            menuNavigationController.PushNewMenu(pauseMenu);
 
 			// force focus since first menu that is pushed with a controller sometimes gets stuck, because the menu is pushed within the same frame
 			menuNavigationController.ForceFocusOnTopMenu();
