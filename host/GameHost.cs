@@ -145,9 +145,13 @@ namespace Host
             {
                 return false;
             }
-            // A pressed menu button holds navigation off through its press delay; menus animate in and out.
+            // Menus animate in and out; a pressed menu button holds navigation off through its press delay.
             MenuNavigationController menus = core.UIManager.GetComponent<MenuNavigationController>();
-            return (EventSystem.current == null || EventSystem.current.sendNavigationEvents) && (menus == null || !menus.IsTransitioning);
+            if (menus.IsTransitioning)
+            {
+                return false;
+            }
+            return !menus.IsShowingAnyMenu || EventSystem.current == null || EventSystem.current.sendNavigationEvents;
         }
 
         /// <summary>Application.Quit: OnApplicationQuit (the game saves), then the world is torn down.</summary>
