@@ -127,10 +127,10 @@ namespace Host
             return true;
         }
 
-        /// <summary>Runs at least a quarter second, then until nothing loads, up to the given time.</summary>
+        /// <summary>Runs at least half a second (the title blinks its text that long before it logs in), then until nothing loads and no menu moves, up to the given time.</summary>
         public void Settle(float seconds = 20f)
         {
-            Step(15);
+            Step(30);
             RunUntil(IsSettled, seconds);
         }
 
