@@ -40,6 +40,7 @@ namespace Host
         public static GameHost Start(string dataFolder, string streamingAssets = null, SystemLanguage systemLanguage = SystemLanguage.English)
         {
             Engine.Reset();
+            ReloadGameStatics();
             Directory.CreateDirectory(dataFolder);
             Engine.SetDataPaths(Path.GetFullPath(dataFolder), Path.GetFullPath(streamingAssets ?? DefaultStreamingAssets));
             Engine.SetPlayerSettings(systemLanguage,
@@ -49,6 +50,30 @@ namespace Host
             Content.Register();
             Engine.Start(Content.BootstrapScene);
             return new GameHost();
+        }
+
+        /// <summary>
+        /// A game started again in the same process begins as in a new one: the game's static
+        /// references to an earlier game's objects, singletons and event handlers are cleared.
+        /// </summary>
+        private static void ReloadGameStatics()
+        {
+            System.Reflection.Assembly game = typeof(Core).Assembly;
+            foreach (Type type in game.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    object value = field.IsLiteral || field.IsInitOnly || field.FieldType.IsValueType ? null : field.GetValue(null);
+                    if (value is Delegate || value is UnityEngine.Object || (value != null && value.GetType().Assembly == game))
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
         }
 
         public bool HasQuit => Engine.QuitRequested;
