@@ -152,10 +152,10 @@ namespace Host
             return true;
         }
 
-        /// <summary>Runs at least a quarter second, then until nothing loads, up to the given time.</summary>
+        /// <summary>Runs at least half a second (the title blinks its text that long before it logs in), then until nothing loads and no menu moves, up to the given time.</summary>
         public void Settle(float seconds = 20f)
         {
-            Step(15);
+            Step(30);
             RunUntil(IsSettled, seconds);
         }
 
@@ -170,9 +170,13 @@ namespace Host
             {
                 return false;
             }
-            // A pressed menu button holds navigation off through its press delay; menus animate in and out.
+            // Menus animate in and out; a pressed menu button holds navigation off through its press delay.
             MenuNavigationController menus = core.UIManager.GetComponent<MenuNavigationController>();
-            return (EventSystem.current == null || EventSystem.current.sendNavigationEvents) && (menus == null || !menus.IsTransitioning);
+            if (menus.IsTransitioning)
+            {
+                return false;
+            }
+            return !menus.IsShowingAnyMenu || EventSystem.current == null || EventSystem.current.sendNavigationEvents;
         }
 
         /// <summary>Application.Quit: OnApplicationQuit (the game saves), then the world is torn down.</summary>
