@@ -699,7 +699,7 @@ namespace Reptile
             // a null id, or whose string id contains "Animation_", are not killed but stay paused.
             DOTween.PauseAll();
             
-            List<Tween> tweens = DOTween.PausedTweens();
+            List<Tween> tweens = DOTween.PausedTweens() ?? new List<Tween>();
 
             for (int i = 0; i < tweens.Count; i++)
             {
