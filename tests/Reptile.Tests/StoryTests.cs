@@ -1,0 +1,126 @@
+using System;
+using System.Reflection;
+using Host;
+using Reptile;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>The story's world events: exits, talks, collectables, photos, character and outfit choice.</summary>
+    public class StoryTests
+    {
+        /// <summary>
+        /// Starts a new game as <see cref="GameSession.NewGame"/> does, with the stage scenes also holding
+        /// what the test builds in them as their scene objects (built before the stage wakes, as the engine loads a scene).
+        /// </summary>
+        private static Player NewGameWith(GameSession game, Action<Stage> build)
+        {
+            game.Boot();
+            foreach (Stage stage in Content.Stages)
+            {
+                Stage built = stage;
+                Engine.RegisterScene(stage.ToString(), () =>
+                {
+                    StageScenes.Build(built);
+                    build(built);
+                });
+            }
+            game.Login();
+            Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
+            return WaitForStage(game, Content.StartStage);
+        }
+
+        private static Player WaitForStage(GameSession game, Stage stage)
+        {
+            Assert.True(game.Wait(() => GameHost.IsSettled() && Core.Instance.BaseModule.IsPlayingInStage
+                && Core.Instance.BaseModule.CurrentStage == stage && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
+            return WorldHandler.instance.GetCurrentPlayer();
+        }
+
+        /// <summary>What the engine does when the player's collider enters a trigger: the player's OnTriggerEnter.</summary>
+        private static void Touch(Player player, Component trigger)
+        {
+            typeof(Player).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, new object[] { trigger.GetComponent<Collider>() });
+        }
+
+        /// <summary>A level exit to the stage, with the spawner it brings players in at.</summary>
+        private static StageTransition Exit(Stage to, Vector3 at, bool allowEntry = true)
+        {
+            GameObject go = new GameObject("ExitTo" + to);
+            go.transform.position = at;
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            go.AddComponent<Teleport>();
+            PlayerSpawner spawner = new GameObject("SpawnFrom" + to).AddComponent<PlayerSpawner>();
+            spawner.transform.position = at + Vector3.back * 5f;
+            StageTransition exit = go.AddComponent<StageTransition>();
+            exit.allowEntry = allowEntry;
+            return Serialized.Set(exit, "uid", "exit-" + to, "sceneToLoad", to.ToString(), "playerSpawner", spawner);
+        }
+
+        [Fact]
+        public void AStageExitSendsThePlayerBackWhileEntryIsRefusedAndOnceAllowedLoadsTheNextStageAtItsWayBack()
+        {
+            using GameSession game = new GameSession();
+            Player player = NewGameWith(game, stage =>
+            {
+                if (stage == Stage.Prelude)
+                {
+                    Exit(Stage.hideout, new Vector3(50f, 0f, 0f), false);
+                }
+                else if (stage == Stage.hideout)
+                {
+                    Exit(Stage.Prelude, new Vector3(-20f, 0f, 30f));
+                }
+            });
+            StageTransition exit = UnityEngine.Object.FindObjectOfType<StageTransition>();
+            player.transform.position = new Vector3(49f, 0f, 0f);
+            Touch(player, exit);
+            Assert.Equal(new Vector3(50f, 0f, -5f), player.transform.position);
+            Assert.Equal(Stage.Prelude, Core.Instance.BaseModule.CurrentStage);
+
+            exit.AllowEntry();
+            Touch(player, exit);
+            // (The stage's music then starts from the phone's music app, which the start's phone lacks: the loading screen is not awaited.)
+            Assert.True(game.Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.CurrentStage == Stage.hideout && WorldHandler.instance?.GetCurrentPlayer() != null));
+            player = WorldHandler.instance.GetCurrentPlayer();
+            Assert.Equal(new Vector3(-20f, 0f, 25f), player.transform.position);
+            Assert.Equal(Stage.hideout, GameSession.Saves.CurrentSaveSlot.CurrentStage);
+        }
+
+        /// <summary>What the phone's camera app does when its shutter closes: tells every photo objective.</summary>
+        private static void TakePhoto(Camera camera)
+        {
+            Delegate taken = (Delegate)typeof(Reptile.Phone.AppCamera).GetField("OnTakenPhoto", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            taken?.DynamicInvoke(camera);
+            for (int i = 0; i < 70; i++)
+            {
+                Engine.Step(1f / 60f);
+            }
+        }
+
+        [Fact]
+        public void APhotoObjectiveCountsAPhotoOfItsTargetInFrameAndInRangeOnly()
+        {
+            Engine.Reset();
+            GameObject target = new GameObject("Target");
+            target.transform.position = new Vector3(0f, 1f, 10f);
+            BoxCollider box = target.AddComponent<BoxCollider>();
+            box.size = new Vector3(1f, 2f, 1f);
+            MissionPhotoObjective objective = target.AddComponent<MissionPhotoObjective>();
+            objective.InitPhotoObjective(box, null);
+            Camera camera = new GameObject("PhoneCamera").AddComponent<Camera>();
+
+            TakePhoto(camera);
+            Assert.Equal(1, objective.SuccesfulPhotoCount);
+
+            // Looking away, or from beyond the objective's reach, the photo does not count.
+            camera.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            TakePhoto(camera);
+            camera.transform.rotation = Quaternion.identity;
+            camera.transform.position = new Vector3(0f, 1f, -20f);
+            TakePhoto(camera);
+            Assert.Equal(1, objective.SuccesfulPhotoCount);
+        }
+    }
+}
