@@ -3,6 +3,8 @@ using System.Reflection;
 using Host;
 using Reptile;
 using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
 using Xunit;
 
 namespace Reptile.Tests
@@ -121,6 +123,77 @@ namespace Reptile.Tests
             camera.transform.position = new Vector3(0f, 1f, -20f);
             TakePhoto(camera);
             Assert.Equal(1, objective.SuccesfulPhotoCount);
+        }
+
+        [Fact]
+        public void ACollectablePickedUpUnlocksItsItemOnceAndStaysGone()
+        {
+            using GameSession game = new GameSession();
+            OutfitUnlockable outfit = ScriptableObject.CreateInstance<OutfitUnlockable>();
+            outfit.Uid = "outfit-spring";
+            outfit.outfitName = "Spring";
+            Player player = NewGameWith(game, stage =>
+            {
+                if (stage == Stage.Prelude)
+                {
+                    GameObject go = new GameObject("OutfitCollectable");
+                    Serialized.Set(go.AddComponent<Collectable>(), "uid", "collectable-spring").unlock = outfit;
+                }
+            });
+            Collectable collectable = UnityEngine.Object.FindObjectOfType<Collectable>();
+            UnlockableSaveData saved = GameSession.Saves.CurrentSaveSlot.GetUnlockableDataByUid(outfit.Uid);
+            Assert.False(saved.IsUnlocked);
+
+            collectable.PickupCollectable(player);
+            Assert.True(saved.IsUnlocked);
+            Assert.False(collectable.gameObject.activeSelf);
+            Assert.True(((CollectableProgress)GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().GetProgressableData("collectable-spring")).pickedUp);
+            Assert.True(Core.Instance.UIManager.IsShowingNotification);
+
+            // Taken again (another copy of the item), nothing more is announced.
+            Core.Instance.UIManager.PopAllMenusInstant();
+            collectable.PickupCollectable(player);
+            Assert.False(Core.Instance.UIManager.IsShowingNotification);
+        }
+
+        [Fact]
+        public void TalkingToAnNPCPlaysItsDialogueThenMovesItsLevelAndTheStoryObjectiveOn()
+        {
+            using GameSession game = new GameSession();
+            Player player = NewGameWith(game, stage =>
+            {
+                if (stage != Stage.Prelude)
+                {
+                    return;
+                }
+                TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+                timeline.CreateTrack<DialogueTrack>("Dialogue").CreateClip<DialogueClip>().duration = 2.0;
+                PlayableDirector talk = new GameObject("Talk").AddComponent<PlayableDirector>();
+                talk.playableAsset = timeline;
+                talk.playOnAwake = false;
+                NPC npc = Serialized.Set(new GameObject("Frank").AddComponent<NPC>(), "uid", "npc-frank");
+                npc.dialogues = new[] { new NPC.Dialogue { sequence = talk } };
+                npc.highestDialogLevel = 1;
+                ProgressObject next = Serialized.Set(new GameObject("NextObjective").AddComponent<ProgressObject>(), "uid", "progress-next");
+                Serialized.Set(next, "specifiedStoryObjectiveToAdvanceTo", Story.ObjectiveID.museumPt2);
+                npc.dialogues[0].OnEndSequence.AddListener(next.AdvanceStoryObjective);
+                GraffitiSpot target = Serialized.Set(Serialized.FillData(new GameObject("NextTarget").AddComponent<GraffitiSpot>()), "uid", "spot-next");
+                target.beTargetForObjective = Story.ObjectiveID.museumPt2;
+            });
+            NPC frank = UnityEngine.Object.FindObjectOfType<NPC>();
+            Assert.Equal(Story.ObjectiveID.museumPt1, GameSession.Saves.CurrentSaveSlot.CurrentStoryObjective);
+
+            frank.StartDialogueByNumber(frank.dialogueLevel);
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.IN_SEQUENCE));
+            Assert.Equal(PlayState.Playing, GameObject.Find("Talk").GetComponent<PlayableDirector>().state);
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+
+            Assert.Equal(1, frank.dialogueLevel);
+            Assert.Equal(1, ((NPCProgress)GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().GetProgressableData("npc-frank")).dialogueLVL);
+            Assert.Equal(Story.ObjectiveID.museumPt2, GameSession.Saves.CurrentSaveSlot.CurrentStoryObjective);
+            GameObject[] targets = WorldHandler.instance.StoryManager.GetCurrentObjectivesObjects(out int count);
+            Assert.Equal(new[] { GameObject.Find("NextTarget") }, targets[..count]);
+            Assert.NotSame(player.talkAbility, player.ability);
         }
     }
 }
