@@ -62,7 +62,9 @@ namespace Host
                     GameObject camera = new GameObject("GameplayCamera");
                     camera.AddComponent<Camera>();
                     camera.AddComponent<AudioListener>();
-                    Serialized.FillData(camera.AddComponent<GameplayCamera>());
+                    GameplayCamera gameplayCamera = Serialized.FillData(camera.AddComponent<GameplayCamera>());
+                    // The drag arm the prefab sets: distances behind the player and the height band around it.
+                    Serialized.Set(gameplayCamera, "dragDistanceDefault", 4f, "dragDistanceMax", 5.5f, "maxBelowPlayer", 1f, "maxAbovePlayer", 3f);
                     return camera;
                 });
                 worldHandler.environmentalAudioSourcePrefab = Engine.CreatePrefab(() =>

@@ -132,6 +132,8 @@ namespace Reptile
 			}
 			ability = a;
 			abilityTimer = 0f;
+			// Each ability use scores its own trick once.
+			didAbilityTrick = false;
 			a.OnStartAbility();
 		}
 
@@ -604,15 +606,14 @@ namespace Reptile
 			{
 				inputBuffer = AI.UpdatePlayerAI();
 			}
-			else if (userInputEnabled && userInputHandler != null && !IsBusyWithSequence())
-			{
-				userInputHandler.PollInputs(ref inputBuffer);
-			}
-			else
+			else if (!userInputEnabled || userInputHandler == null || IsBusyWithSequence())
 			{
 				inputBuffer = default(UserInputHandler.InputBuffer);
 			}
 			UserInputHandler.InputBuffer b = inputBuffer;
+			// The presses polled since the last step are spent by this one.
+			inputBuffer.jumpButtonNew = inputBuffer.slideButtonNew = inputBuffer.boostButtonNew = inputBuffer.danceButtonNew = false;
+			inputBuffer.switchStyleButtonNew = inputBuffer.trick1ButtonNew = inputBuffer.trick2ButtonNew = inputBuffer.trick3ButtonNew = false;
 			jumpButtonNew = b.jumpButtonNew;
 			jumpButtonHeld = b.jumpButtonHeld;
 			slideButtonNew = b.slideButtonNew;
@@ -649,6 +650,30 @@ namespace Reptile
 				jumpRequested = true;
 				jumpRequestTimer = 0.15f;
 			}
+		}
+
+		/// <summary>
+		/// The human's input is polled once a frame (the input updates per frame, fixed steps do
+		/// not come every frame): a press polled in a frame without a fixed step is kept until the
+		/// next step reads it.
+		/// </summary>
+		private void PollUserInput()
+		{
+			if (isAI || userInputHandler == null || !userInputEnabled || IsBusyWithSequence())
+			{
+				return;
+			}
+			UserInputHandler.InputBuffer pending = inputBuffer;
+			userInputHandler.PollInputs(ref inputBuffer);
+			inputBuffer.frame = Time.frameCount;
+			inputBuffer.jumpButtonNew |= pending.jumpButtonNew;
+			inputBuffer.slideButtonNew |= pending.slideButtonNew;
+			inputBuffer.boostButtonNew |= pending.boostButtonNew;
+			inputBuffer.danceButtonNew |= pending.danceButtonNew;
+			inputBuffer.switchStyleButtonNew |= pending.switchStyleButtonNew;
+			inputBuffer.trick1ButtonNew |= pending.trick1ButtonNew;
+			inputBuffer.trick2ButtonNew |= pending.trick2ButtonNew;
+			inputBuffer.trick3ButtonNew |= pending.trick3ButtonNew;
 		}
 
 		public void FlushInput()
@@ -1167,6 +1192,7 @@ namespace Reptile
 				return;
 			}
 			float dt = Core.dt;
+			PollUserInput();
 			if (ability != null && !pausedForSequence)
 			{
 				ability.UpdateAbility();
@@ -1777,7 +1803,7 @@ namespace Reptile
 
 		public void SetDustEmission(int rate)
 		{
-			if (characterVisual != null)
+			if (characterVisual != null && characterVisual.hasEffects)
 			{
 				characterVisual.SetDustEmission(rate);
 			}
@@ -1785,7 +1811,7 @@ namespace Reptile
 
 		public void SetDustSize(float size)
 		{
-			if (characterVisual != null && characterVisual.dustParticles != null)
+			if (characterVisual != null && characterVisual.hasEffects && characterVisual.dustParticles != null)
 			{
 				characterVisual.dustParticles.transform.localScale = Vector3.one * size;
 			}

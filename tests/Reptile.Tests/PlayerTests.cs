@@ -1,0 +1,90 @@
+using System;
+using Host;
+using Reptile;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>The player as WorldHandler and StageManager set it up in the start stage, driven by its input and abilities.</summary>
+    public class PlayerTests
+    {
+        /// <summary>A new game's player standing on flat ground (no physics world: the ground probe never hits).</summary>
+        private static Player Spawn(GameSession game)
+        {
+            game.Boot();
+            // A key on the splash screen logs in and loads the main menu; the new game starts there, as the save-slot menu starts it.
+            ReInput.controllers.Keyboard.Press(KeyCode.Space);
+            Assert.True(game.Wait(() => SceneManager.GetActiveScene().name == "mainMenu" && GameHost.IsSettled(), 60));
+            Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
+            Assert.True(game.Wait(() => GameHost.IsSettled() && WorldHandler.instance?.GetCurrentPlayer() != null, 60));
+            Player player = WorldHandler.instance.GetCurrentPlayer();
+            player.motor.SetGrounded(Vector3.up);
+            return player;
+        }
+
+        private static void Hold(GameSession game, KeyCode key, int frames)
+        {
+            ReInput.controllers.Keyboard.SetKey(key, true);
+            game.Host.Step(frames);
+            ReInput.controllers.Keyboard.SetKey(key, false);
+        }
+
+        private static void Press(GameSession game, KeyCode key)
+        {
+            // Polled in the frame, read by the next fixed step (one frame in six has none).
+            ReInput.controllers.Keyboard.Press(key);
+            game.Host.Step(3);
+        }
+
+        [Fact]
+        public void AirTricksBuildACombo_LandingScoresIt_AndBoostSpendsCharge()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Press(game, KeyCode.Space);
+            Press(game, KeyCode.Q);
+            Assert.Same(player.airTrickAbility, player.ability);
+            game.Host.Step(60);
+            Press(game, KeyCode.E);
+            game.Host.Step(60);
+            Assert.Equal(2, player.tricksInCombo);
+            Assert.Equal(2f, player.scoreMultiplier);
+            Assert.Equal(0f, player.score);
+
+            // Landed: outside any trick the combo runs out and is banked as base score times multiplier.
+            player.motor.SetGrounded(Vector3.up);
+            game.Host.Step(60);
+            Assert.False(player.IsComboing());
+            Assert.Equal((200 + 200) * 2, player.score);
+            Assert.Equal(2, player.tricksInLastCombo);
+
+            float charge = player.boostCharge;
+            Hold(game, KeyCode.LeftShift, 60);
+            Assert.Same(player.boostAbility, player.ability);
+            Assert.Equal(player.boostSpeed, player.GetForwardSpeed(), 3);
+            Assert.InRange(player.boostCharge, charge - player.boostChargeUsePerSecond, charge - player.boostChargeUsePerSecond * 0.5f);
+        }
+
+        [Fact]
+        public void HeldMoveInputRunsThePlayerAlongTheCameraAndTheCameraFollowsBehind()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Hold(game, KeyCode.W, 60);
+            Assert.Equal(player.stats.runSpeed, player.GetForwardSpeed(), 3);
+            Transform cam = player.cam.transform;
+            Vector3 behind = player.transform.position - cam.position;
+            Assert.True(Vector3.Dot(Vector3.ProjectOnPlane(behind, Vector3.up).normalized, player.dir) > 0.99f);
+            Assert.InRange(Vector3.ProjectOnPlane(behind, Vector3.up).magnitude, player.cam.dragDistanceDefault, player.cam.dragDistanceMax + 0.01f);
+
+            // Right turns the player toward the camera's right; the camera is dragged along at its distance.
+            Vector3 right = Vector3.ProjectOnPlane(cam.right, Vector3.up).normalized;
+            Hold(game, KeyCode.D, 30);
+            Assert.True(Vector3.Dot(player.dir, right) > 0.9f);
+            Assert.InRange(Vector3.ProjectOnPlane(player.transform.position - cam.position, Vector3.up).magnitude, player.cam.dragDistanceDefault, player.cam.dragDistanceMax + 0.01f);
+        }
+    }
+}
