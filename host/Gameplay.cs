@@ -95,6 +95,22 @@ namespace Host
             Serialized.Fill(taxi);
         }
 
+        /// <summary>The dance wheel: six dance buttons in equal arcs clockwise from the top, dance i in arc i.</summary>
+        private static void DanceWheel(Transform parent)
+        {
+            DanceAbilityUI wheel = Ui.Add<DanceAbilityUI>("DanceAbility", parent);
+            DanceAbilityUIButton[] icons = Serialized.Get<DanceAbilityUIButton[]>(wheel, "optionIcons");
+            for (int i = 0; i < icons.Length; i++)
+            {
+                GameObject icon = Ui.Node("Dance" + i, wheel.transform);
+                icon.AddComponent<Image>();
+                icons[i] = Serialized.Set(icon.AddComponent<DanceAbilityUIButton>(), "circleArcMin", ((i - 0.5f) / icons.Length + 1f) % 1f,
+                    "circleArcMax", (i + 0.5f) / icons.Length, "danceSaveId", i, "danceNameLocalizationKey", ((Dances)i).ToString());
+            }
+            Serialized.Fill(wheel);
+            wheel.gameObject.SetActive(false);
+        }
+
         /// <summary>The minimap: its camera, anchor and a pin prefab for each kind of pin.</summary>
         private static GameObject MapControllerPrefab()
         {
@@ -194,7 +210,7 @@ namespace Host
                 Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform).gameObject.SetActive(false);
                 Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform).gameObject.SetActive(false);
                 Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform).gameObject.SetActive(false);
-                Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform).gameObject.SetActive(false);
+                DanceWheel(root.transform);
 
                 GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);
                 notification.messageText = Ui.Label("Message", notification.transform, null);

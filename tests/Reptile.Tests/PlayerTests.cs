@@ -19,7 +19,9 @@ namespace Reptile.Tests
             ReInput.controllers.Keyboard.Press(KeyCode.Space);
             Assert.True(game.Wait(() => SceneManager.GetActiveScene().name == "mainMenu" && GameHost.IsSettled(), 60));
             Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
-            Assert.True(game.Wait(() => GameHost.IsSettled() && WorldHandler.instance?.GetCurrentPlayer() != null, 60));
+            // Loaded once the loading screen's extended time is over: then the player's input is on.
+            Assert.True(game.Wait(() => Core.Instance.BaseModule.StageManager?.IsExtendingLoadingScreen == true, 60));
+            Assert.True(game.Wait(() => !Core.Instance.BaseModule.StageManager.IsExtendingLoadingScreen && GameHost.IsSettled()));
             Player player = WorldHandler.instance.GetCurrentPlayer();
             player.motor.SetGrounded(Vector3.up);
             return player;
@@ -85,6 +87,78 @@ namespace Reptile.Tests
             Hold(game, KeyCode.D, 30);
             Assert.True(Vector3.Dot(player.dir, right) > 0.9f);
             Assert.InRange(Vector3.ProjectOnPlane(player.transform.position - cam.position, Vector3.up).magnitude, player.cam.dragDistanceDefault, player.cam.dragDistanceMax + 0.01f);
+        }
+
+        /// <summary>Runs, then slides; the slide's loop sound comes from the current move style's sound collection.</summary>
+        private static AudioClip SlideLoop(GameSession game, Player player)
+        {
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            Hold(game, KeyCode.LeftControl, 40);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
+            Assert.Same(player.slideAbility, player.ability);
+            AudioClip clip = player.playerMovementLoopAudioSource.clip;
+            game.Host.Step(90);
+            return clip;
+        }
+
+        [Fact]
+        public void SwitchingMoveStyleShowsTheGearAndPlaysItsSounds()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            // A new slot's gear: inline skates, carried on the back while on foot.
+            Assert.Equal(MoveStyle.INLINE, player.moveStyleEquipped);
+            GameObject skate = player.characterVisual.moveStyleProps.skateR;
+            Assert.False(skate.activeSelf);
+            Assert.Equal("MoveStyle_0_Default/slideLoop", SlideLoop(game, player).name);
+
+            Press(game, KeyCode.C);
+            Assert.Same(player.switchMoveStyleAbility, player.ability);
+            Assert.Equal(MoveStyle.INLINE, player.moveStyle);
+            Assert.True(skate.activeSelf);
+            game.Host.Step(90);
+            Assert.Equal("MoveStyle_3_Inline/slideLoop", SlideLoop(game, player).name);
+        }
+
+        [Fact]
+        public void AHitCostsHpAndKnocksBack_AtZeroTheDieAbilityBringsUpTheDieMenu()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            player.GetHit(1, Vector3.forward, KnockbackAbility.KnockbackType.FAR);
+            Assert.Equal(player.maxHP - 1, player.HP);
+            Assert.Same(player.knockbackAbility, player.ability);
+            game.Host.Step(120);
+            Assert.Null(player.ability);
+
+            player.GetHit(player.HP, Vector3.forward, KnockbackAbility.KnockbackType.FAR);
+            Assert.Equal(0, player.HP);
+            Assert.Same(player.dieAbility, player.ability);
+            game.Host.Step(400);
+            Assert.True(UnityEngine.Object.FindObjectOfType<DieMenu>().IsEnabled);
+            Assert.StartsWith("[Prelude] RestartButton", GameHost.Screen());
+        }
+
+        [Fact]
+        public void TheDanceWheelPlaysTheUnlockedDanceItPointsAt()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Assert.True(Core.Instance.SaveManager.CurrentSaveSlot.dancesUnlocked[0]);
+            Press(game, KeyCode.G);
+            Assert.Same(player.danceAbility, player.ability);
+            game.Host.Step(40);
+
+            // The mouse points up, at the first dance; confirming plays it.
+            DanceAbilityUI wheel = Serialized.Get<DanceAbilityUI>(player.danceAbility, "danceUI");
+            ReInput.controllers.Mouse.MoveTo(Serialized.Get<Vector2>(wheel, "middleOfScreen") + Vector2.up * 300f);
+            game.Host.Step(2);
+            Assert.True(game.Host.Press("AcceptMenu"));
+            Assert.Equal(DanceAbility.State.DANCE, player.danceAbility.state);
+            Assert.Equal(0, player.danceAbility.danceNumber);
+            Assert.Equal(Animator.StringToHash(((Dances)0).ToString().ToLowerInvariant()), player.curAnim);
+            game.Host.Step(150);
+            Assert.Null(player.ability);
         }
     }
 }
