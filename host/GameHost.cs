@@ -26,6 +26,9 @@ namespace Host
         /// <summary>The default save folder: under the user's home.</summary>
         public static string DefaultDataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".reptile", "data");
 
+        /// <summary>Wall-clock time of the last frame's end: the game's storage thread and save waits run on real time, so frames do too.</summary>
+        private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
         private GameHost()
         {
         }
@@ -37,6 +40,7 @@ namespace Host
         public static GameHost Start(string dataFolder, string streamingAssets = null, SystemLanguage systemLanguage = SystemLanguage.English)
         {
             Engine.Reset();
+            ReloadGameStatics();
             Directory.CreateDirectory(dataFolder);
             Engine.SetDataPaths(Path.GetFullPath(dataFolder), Path.GetFullPath(streamingAssets ?? DefaultStreamingAssets));
             Engine.SetPlayerSettings(systemLanguage,
@@ -48,6 +52,30 @@ namespace Host
             return new GameHost();
         }
 
+        /// <summary>
+        /// A game started again in the same process begins as in a new one: the game's static
+        /// references to an earlier game's objects, singletons and event handlers are cleared.
+        /// </summary>
+        private static void ReloadGameStatics()
+        {
+            System.Reflection.Assembly game = typeof(Core).Assembly;
+            foreach (Type type in game.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    object value = field.IsLiteral || field.IsInitOnly || field.FieldType.IsValueType ? null : field.GetValue(null);
+                    if (value is Delegate || value is UnityEngine.Object || (value != null && value.GetType().Assembly == game))
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+        }
+
         public bool HasQuit => Engine.QuitRequested;
 
         /// <summary>Runs frames of 1/60 s.</summary>
@@ -55,8 +83,20 @@ namespace Host
         {
             for (int i = 0; i < frames && !Engine.QuitRequested; i++)
             {
-                Engine.Step(FrameTime);
+                Frame();
             }
+        }
+
+        /// <summary>One frame of 1/60 s, lasting at least that long on the wall clock, as the engine's frames at 60 a second do.</summary>
+        private void Frame()
+        {
+            Engine.Step(FrameTime);
+            double wait = FrameTime * 1000.0 - clock.Elapsed.TotalMilliseconds;
+            if (wait > 0)
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
+            }
+            clock.Restart();
         }
 
         /// <summary>Runs frames until the condition holds or the time runs out; true if it holds.</summary>
@@ -72,7 +112,7 @@ namespace Host
                 {
                     return false;
                 }
-                Engine.Step(FrameTime);
+                Frame();
             }
             return condition();
         }
@@ -112,10 +152,10 @@ namespace Host
             return true;
         }
 
-        /// <summary>Runs at least a quarter second, then until nothing loads, up to the given time.</summary>
+        /// <summary>Runs at least half a second (the title blinks its text that long before it logs in), then until nothing loads and no menu moves, up to the given time.</summary>
         public void Settle(float seconds = 20f)
         {
-            Step(15);
+            Step(30);
             RunUntil(IsSettled, seconds);
         }
 
@@ -126,7 +166,17 @@ namespace Host
             {
                 return false;
             }
-            return !core.BaseModule.IsLoading && !core.UIManager.Overlay.IsShowingLoadingScreen;
+            if (core.BaseModule.IsLoading || core.UIManager.Overlay.IsShowingLoadingScreen)
+            {
+                return false;
+            }
+            // Menus animate in and out; a pressed menu button holds navigation off through its press delay.
+            MenuNavigationController menus = core.UIManager.GetComponent<MenuNavigationController>();
+            if (menus.IsTransitioning)
+            {
+                return false;
+            }
+            return !menus.IsShowingAnyMenu || EventSystem.current == null || EventSystem.current.sendNavigationEvents;
         }
 
         /// <summary>Application.Quit: OnApplicationQuit (the game saves), then the world is torn down.</summary>
@@ -140,7 +190,7 @@ namespace Host
         public static string Screen()
         {
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
-            if (selected == null)
+            if (selected == null || !selected.activeInHierarchy)
             {
                 return "[" + SceneManager.GetActiveScene().name + "] nothing selected";
             }

@@ -13,7 +13,8 @@ namespace Host
     public static class Gameplay
     {
         /// <summary>The bones a character model's rig has, under its "root" bone.</summary>
-        private static readonly string[] Bones = { "head", "hair", "jetpack", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "extraRing", "chain1" };
+        private static readonly string[] Bones = { "head", "hair", "jetpack", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "extraRing", "chain1",
+            "skateboard", "bmxFrame", "bmxHandlebars", "bmxWheelF", "bmxWheelR", "bmxGear", "bmxPedalL", "bmxPedalR" };
 
         public static void RegisterBundles(CoreScene.Data data)
         {
@@ -21,7 +22,7 @@ namespace Host
             AssetBundle.Register(prefabs, "worldhandler", WorldHandlerPrefab());
             AssetBundle.Register(prefabs, "wantedmanager", Engine.CreatePrefab(() => Filled<WantedManager>("WantedManager").gameObject));
             AssetBundle.Register(prefabs, "gameplayui", GameplayUIPrefab());
-            AssetBundle.Register(prefabs, "mapcontroller", Engine.CreatePrefab(() => Filled<Mapcontroller>("MapController").gameObject));
+            AssetBundle.Register(prefabs, "mapcontroller", MapControllerPrefab());
 
             foreach (Characters character in Enum.GetValues(typeof(Characters)))
             {
@@ -49,12 +50,22 @@ namespace Host
                 GameObject go = new GameObject("WorldHandler");
                 go.AddComponent<SequenceHandler>();
                 WorldHandler worldHandler = go.AddComponent<WorldHandler>();
-                worldHandler.playerPrefab = Engine.CreatePrefab(() => Filled<Player>("Player").gameObject);
+                // The player builds its parts itself when it wakes.
+                worldHandler.playerPrefab = Engine.CreatePrefab(() =>
+                {
+                    Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
+                    Blanks(player.moveStylePropsPrefabs);
+                    PhonePrefab.Build(player.transform);
+                    return player.gameObject;
+                });
                 worldHandler.cameraPrefab = Engine.CreatePrefab(() =>
                 {
                     GameObject camera = new GameObject("GameplayCamera");
                     camera.AddComponent<Camera>();
-                    Serialized.Fill(camera.AddComponent<GameplayCamera>());
+                    camera.AddComponent<AudioListener>();
+                    GameplayCamera gameplayCamera = Serialized.FillData(camera.AddComponent<GameplayCamera>());
+                    // The drag arm the prefab sets: distances behind the player and the height band around it.
+                    Serialized.Set(gameplayCamera, "dragDistanceDefault", 4f, "dragDistanceMax", 5.5f, "maxBelowPlayer", 1f, "maxAbovePlayer", 3f);
                     return camera;
                 });
                 worldHandler.environmentalAudioSourcePrefab = Engine.CreatePrefab(() =>
@@ -63,10 +74,81 @@ namespace Host
                     source.AddComponent<AudioSource>();
                     return source;
                 });
-                Serialized.Fill(worldHandler);
+                Serialized.FillData(worldHandler);
                 Serialized.Fill(go.GetComponent<SequenceHandler>());
                 return go;
             });
+        }
+
+        /// <summary>
+        /// The taxi menu: one hidden stage button (Init copies it per stage, Activate shows them)
+        /// and the cancel button. It wakes shown; its Init hides it.
+        /// </summary>
+        private static void Taxi(Transform parent)
+        {
+            TaxiUI taxi = Ui.Add<TaxiUI>("Taxi", parent);
+            GameObject stages = Ui.Node("Stages", taxi.transform);
+            GameObject first = Ui.Control(typeof(MenuTimelineButton), "StageButton", stages.transform, 0, "???").gameObject;
+            first.SetActive(false);
+            Serialized.Set(taxi, "firstButton", first, "cancelButton", Ui.Control(typeof(MenuTimelineButton), "CancelButton", taxi.transform, 8, "MENU_BACK"),
+                "normalGameFontType", Ui.Fonts, "selectedGameFontType", Ui.Fonts);
+            Serialized.Fill(taxi);
+        }
+
+        /// <summary>The dance wheel: six dance buttons in equal arcs clockwise from the top, dance i in arc i.</summary>
+        private static void DanceWheel(Transform parent)
+        {
+            DanceAbilityUI wheel = Ui.Add<DanceAbilityUI>("DanceAbility", parent);
+            DanceAbilityUIButton[] icons = Serialized.Get<DanceAbilityUIButton[]>(wheel, "optionIcons");
+            for (int i = 0; i < icons.Length; i++)
+            {
+                GameObject icon = Ui.Node("Dance" + i, wheel.transform);
+                icon.AddComponent<Image>();
+                icons[i] = Serialized.Set(icon.AddComponent<DanceAbilityUIButton>(), "circleArcMin", ((i - 0.5f) / icons.Length + 1f) % 1f,
+                    "circleArcMax", (i + 0.5f) / icons.Length, "danceSaveId", i, "danceNameLocalizationKey", ((Dances)i).ToString());
+            }
+            Serialized.Fill(wheel);
+            wheel.gameObject.SetActive(false);
+        }
+
+        /// <summary>The minimap: its camera, anchor and a pin prefab for each kind of pin.</summary>
+        private static GameObject MapControllerPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                Mapcontroller map = new GameObject("MapController").AddComponent<Mapcontroller>();
+                foreach (string pin in new[] { "m_GraffitiPinPrefab", "m_StoryObjectivePin", "m_TaxiPin", "m_ToiletPin", "m_CypherPin" })
+                {
+                    Serialized.Set(map, pin, Engine.CreatePrefab(() =>
+                    {
+                        GameObject go = new GameObject(pin);
+                        go.AddComponent<LineRenderer>();
+                        Serialized.FillData(go.AddComponent<MapPin>());
+                        return go;
+                    }));
+                }
+                return Serialized.Fill(map).gameObject;
+            });
+        }
+
+        /// <summary>Every prefab the holder's fields name: a blank model.</summary>
+        private static void Blanks(object holder)
+        {
+            foreach (System.Reflection.FieldInfo field in holder.GetType().GetFields())
+            {
+                if (field.FieldType == typeof(GameObject))
+                {
+                    string name = field.Name;
+                    field.SetValue(holder, Engine.CreatePrefab(() =>
+                    {
+                        GameObject prop = new GameObject(name);
+                        prop.AddComponent<MeshRenderer>().sharedMaterial = Art.Blank<Material>(name);
+                        // The gear's equip effect.
+                        prop.AddComponent<ParticleSystem>();
+                        return prop;
+                    }));
+                }
+            }
         }
 
         /// <summary>A model with the rig the character visual looks up and a skinned mesh.</summary>
@@ -102,11 +184,12 @@ namespace Host
                 Ui.Filled<GameplayUI>("HUD", root.transform);
                 Ui.Filled<EffectsUI>("Effects", root.transform);
                 Ui.Filled<DialogueUI>("Dialogue", root.transform);
-                Ui.Filled<TaxiUI>("Taxi", root.transform);
-                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform);
-                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform);
-                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform);
-                Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform);
+                // The menus a stage opens on demand start hidden; their Init sets them up while hidden.
+                Taxi(root.transform);
+                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform).gameObject.SetActive(false);
+                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform).gameObject.SetActive(false);
+                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform).gameObject.SetActive(false);
+                DanceWheel(root.transform);
 
                 GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);
                 notification.messageText = Ui.Label("Message", notification.transform, null);
@@ -115,9 +198,9 @@ namespace Host
                 notification.gameObject.SetActive(false);
 
                 PauseMenu pause = Ui.Add<PauseMenu>("PauseMenu", root.transform);
-                TextMeshProMenuButton resume = Ui.MenuButton("ResumeButton", pause.transform, 0, "PAUSE_RESUME", pause.ResumeCurrentGame);
-                TextMeshProMenuButton options = Ui.MenuButton("OptionsButton", pause.transform, 1, "PAUSE_OPTIONS", pause.ShowOptionsMenu);
-                Ui.MenuButton("QuitButton", pause.transform, 2, "PAUSE_QUIT", pause.QuitCurrentGame);
+                TextMeshProMenuButton resume = Ui.MenuButton("ResumeButton", pause.transform, 0, "PAUSE_RESUME", pause, nameof(PauseMenu.ResumeCurrentGame));
+                TextMeshProMenuButton options = Ui.MenuButton("OptionsButton", pause.transform, 1, "PAUSE_OPTIONS", pause, nameof(PauseMenu.ShowOptionsMenu));
+                Ui.MenuButton("QuitButton", pause.transform, 2, "PAUSE_QUIT", pause, nameof(PauseMenu.QuitCurrentGame));
                 Serialized.Set(pause, "optionsMenuButton", options.gameObject);
                 Ui.Menu(pause, resume.gameObject, Menu.NONE);
                 Serialized.Fill(pause);
@@ -145,6 +228,16 @@ namespace Host
             Serialized.Fill(spawner);
             GameObject floor = new GameObject(stage + "Floor");
             floor.AddComponent<BoxCollider>();
+            // The scene's lighting names its sun, which carries the ambient manager.
+            GameObject sunLight = new GameObject("Sun");
+            RenderSettings.sun = sunLight.AddComponent<Light>();
+            Serialized.FillData(sunLight.AddComponent<AmbientManager>());
+            // The gameplay camera follows the sun flare's camera.
+            GameObject sun = new GameObject("SunFlare");
+            sun.AddComponent<SunFlareGPU>();
+            GameObject sunCamera = new GameObject("SunCamera");
+            sunCamera.transform.SetParent(sun.transform, false);
+            sunCamera.AddComponent<Camera>();
         }
     }
 }

@@ -67,7 +67,17 @@ namespace Host
             return target;
         }
 
-        private static void Fill(object target, int depth)
+        /// <summary>
+        /// As <see cref="Fill"/>, but leaves references to objects in the hierarchy unset: for
+        /// components that find or build their parts themselves when they wake.
+        /// </summary>
+        public static T FillData<T>(T target) where T : class
+        {
+            Fill(target, FillDepth, false);
+            return target;
+        }
+
+        private static void Fill(object target, int depth, bool children = true)
         {
             for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(ScriptableObject) && type != typeof(object); type = type.BaseType)
             {
@@ -79,6 +89,10 @@ namespace Host
                 foreach (FieldInfo field in type.GetFields(Instance))
                 {
                     if (!IsSerialized(field) || !IsUnset(field.GetValue(target)))
+                    {
+                        continue;
+                    }
+                    if (!children && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
                     {
                         continue;
                     }
@@ -154,9 +168,32 @@ namespace Host
 
         private static object MakeChild(Type type, string name, Component owner, int depth)
         {
-            if (owner == null || type.IsAbstract || type.IsInterface || depth <= 0)
+            if (type.IsAbstract || type.IsInterface || depth <= 0)
             {
                 return null;
+            }
+            if (owner == null)
+            {
+                // An asset (or a plain class in one) references prefabs, not scene objects.
+                GameObject prefab = Engine.CreatePrefab(() =>
+                {
+                    GameObject blank = new GameObject(name);
+                    if (type != typeof(GameObject) && type != typeof(Transform))
+                    {
+                        FillData(blank.AddComponent(type));
+                    }
+                    return blank;
+                });
+                return type == typeof(GameObject) ? prefab : (object)prefab.GetComponent(type);
+            }
+            if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type))
+            {
+                // Buttons and the like come with their graphic and label.
+                // Out of the way of arrow-key navigation, which the host's menus lay out themselves.
+                UnityEngine.UI.Selectable control = Ui.Control(type, name, owner.transform, 0, name, false);
+                control.navigation = new UnityEngine.UI.Navigation { mode = UnityEngine.UI.Navigation.Mode.None };
+                Fill(control, depth - 1);
+                return control;
             }
             GameObject child = new GameObject(name);
             child.transform.SetParent(owner.transform, false);

@@ -1,0 +1,195 @@
+using System;
+using Host;
+using Reptile;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>
+    /// The start stage loaded as the engine loads it, holding the objects a test puts in its scene
+    /// (built before the stage's objects wake, so the scene objects register as in a real stage).
+    /// </summary>
+    internal static class TestStage
+    {
+        /// <summary>Boots, logs in and starts slot 0 (a new game, or the saved one) in the start stage holding what build makes.</summary>
+        public static Player Play(GameSession session, Action build, bool newGame = true)
+        {
+            session.Boot();
+            session.Login();
+            string stage = Content.StartStage.ToString();
+            Engine.RegisterScene(stage, () =>
+            {
+                StageScenes.Build(Content.StartStage);
+                // The graffiti bundle's art the player paints with.
+                GraffitiArtInfo art = Core.Instance.Assets.GetAssetsLoader<GraffitiLoader>().GraffitiArtInfo;
+                art.graffitiArt.Add(new GraffitiArt { title = "Red", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("playersGraf_S0") });
+                art.graffitiArt.Add(new GraffitiArt { title = "Faux", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("headManGraf_S") });
+                build();
+            });
+            if (newGame)
+            {
+                Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
+            }
+            else
+            {
+                Core.Instance.BaseModule.StartGameFromSaveSlot(0);
+            }
+            Assert.True(session.Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.IsPlayingInStage
+                && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
+            return WorldHandler.instance.GetCurrentPlayer();
+        }
+
+        /// <summary>A scene object with its serialized fields as a saved scene holds them, under the given save uid.</summary>
+        public static T Add<T>(string uid, Vector3 position, Transform parent = null) where T : Component
+        {
+            GameObject go = new GameObject(uid);
+            go.transform.SetParent(parent, false);
+            go.transform.position = position;
+            T component = Serialized.FillData(go.AddComponent<T>());
+            if (component is AProgressable)
+            {
+                Serialized.Set(component, "uid", uid);
+            }
+            return component;
+        }
+
+        public static T Find<T>(string name) where T : Component
+        {
+            return GameObject.Find(name).GetComponent<T>();
+        }
+
+        /// <summary>A cop as its prefab holds him: his parts, a sprayed look and one material set.</summary>
+        public static GameObject CopPrefab()
+        {
+            return Engine.CreatePrefab(() =>
+            {
+                GameObject go = new GameObject("Cop");
+                SkinnedMeshRenderer sprayed = new GameObject("Sprayed").AddComponent<SkinnedMeshRenderer>();
+                sprayed.transform.SetParent(go.transform, false);
+                Animator animator = go.AddComponent<Animator>();
+                animator.runtimeAnimatorController = new RuntimeAnimatorController();
+                EnemyAnimations animations = go.AddComponent<EnemyAnimations>();
+                Serialized.Set(animations, "animator", animator, "enemyAnimationInfos", go.AddComponent<BasicCopAnimInfo>());
+                BasicCop cop = go.AddComponent<BasicCop>();
+                Serialized.Set(cop, "enemyType", EnemyType.BASICCOP, "sprayedVisual", sprayed, "animations", animations,
+                    "materialSets", new[] { new BasicCop.MaterialSet { normalMat = Art.Blank<Material>("Cop"), corruptMat = Art.Blank<Material>("CopCorrupt") } });
+                Serialized.Fill(cop);
+                return go;
+            });
+        }
+
+        /// <summary>The player sprays the spot with the small-spot slash, as at the spot's trigger, and waits until it is done.</summary>
+        public static void Paint(GameSession session, Player player, GraffitiSpot spot)
+        {
+            player.pseudoGraffitiAbility.graffitiSpot = spot;
+            player.ActivateAbility(player.pseudoGraffitiAbility);
+            Assert.True(session.Wait(() => player.ability != player.pseudoGraffitiAbility));
+        }
+
+        public static StageProgress Progress => Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress();
+    }
+
+    /// <summary>The stage's world: scene objects set up with their saved progress, graffiti spots, the police.</summary>
+    public class WorldTests
+    {
+        [Fact]
+        public void StageSetupRegistersSceneObjectsAndRestoresTheirSavedProgress()
+        {
+            using GameSession session = new GameSession();
+            Action build = () =>
+            {
+                TestStage.Add<GraffitiSpot>("Spot", new Vector3(5f, 0f, 0f));
+                TestStage.Add<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f)).targetScore = 0;
+            };
+            TestStage.Play(session, build);
+            GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
+            ScoreEncounter fight = TestStage.Find<ScoreEncounter>("Fight");
+            SceneObjectsRegister register = WorldHandler.instance.SceneObjectsRegister;
+            Assert.Contains(spot, register.grafSpots);
+            Assert.Contains(fight, register.gameplayEvents);
+            Assert.True(TestStage.Progress.HasProgressableData("Spot") && TestStage.Progress.HasProgressableData("Fight"));
+            Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.OPEN));
+
+            // The spot is claimed and the encounter won (its target is met at once).
+            spot.SetToPlayerGraffiti();
+            fight.TriggerDetectPlayer(null, WorldHandler.instance.GetCurrentPlayer());
+            Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.CLOSED));
+            session.Flush();
+
+            TestStage.Play(session, build, false);
+            spot = TestStage.Find<GraffitiSpot>("Spot");
+            fight = TestStage.Find<ScoreEncounter>("Fight");
+            Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
+            Assert.True(fight.CompletedEncounter());
+            Assert.Equal(Encounter.EncounterState.CLOSED, fight.state);
+        }
+
+        [Fact]
+        public void GraffitiSpotPaintedByThePlayerChangesCrewGivesRepAndIsSaved()
+        {
+            using GameSession session = new GameSession();
+            Player player = TestStage.Play(session, () =>
+            {
+                GraffitiSpot rival = TestStage.Add<GraffitiSpot>("Spot", new Vector3(0f, 1f, 2f));
+                rival.size = GraffitiSize.S;
+            });
+            GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
+            int rep = TestStage.Progress.reputation;
+
+            TestStage.Paint(session, player, spot);
+
+            Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
+            Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
+            GraffitiSpotProgress saved = (GraffitiSpotProgress)TestStage.Progress.GetProgressableData("Spot");
+            Assert.Equal(Crew.PLAYERS, saved.bottomCrew);
+            Assert.Equal(spot.GraffitiArtInfo.FindByCharacter(player.character).title, saved.bottomGraffitiArt);
+
+            // Painted again by the player's crew, it gives no more REP.
+            spot.allowRedo = true;
+            TestStage.Paint(session, player, spot);
+            Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
+        }
+
+        [Fact]
+        public void WantedLevelRisesWithCrimesPoliceSpawnFromTheTubeAndFallsBackInAnEncounter()
+        {
+            using GameSession session = new GameSession();
+            TestStage.Play(session, () =>
+            {
+                PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
+                Serialized.Set(tube, "spawnableEnemies", new[] { TestStage.CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
+                    "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
+                TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f)).targetScore = 1000;
+            });
+            WantedManager wanted = WantedManager.instance;
+            PoliceTubeSpawner tube = TestStage.Find<PoliceTubeSpawner>("Tube");
+
+            // Until the story lets the police into the stage, crimes count for nothing.
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_LARGE);
+            Assert.Equal(0, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
+            TestStage.Progress.policeAllowed = true;
+            session.Host.Step();
+
+            // Two small vandalisms stay under the first star; the third makes the player wanted.
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            Assert.False(wanted.Wanted);
+            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            Assert.True(wanted.Wanted);
+            Assert.Equal(1, wanted.WantedStars);
+            Assert.Equal(11, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
+
+            // The next heat tick sends a cop up the tube.
+            Assert.True(session.Wait(() => tube.SpawnedEnemy != null));
+            Assert.Equal(PoliceTubeSpawner.TubeState.UPTOSPAWN, tube.State);
+            Assert.Equal(tube.transform.position, tube.SpawnedEnemy.transform.position);
+
+            // A challenge started ends the chase: stars and the saved count go back to zero.
+            TestStage.Find<ScoreEncounter>("Challenge").TriggerDetectPlayer(null, WorldHandler.instance.GetCurrentPlayer());
+            Assert.True(session.Wait(() => !wanted.Wanted));
+            Assert.Equal(0, wanted.WantedStars);
+            Assert.Equal(0, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
+        }
+    }
+}
