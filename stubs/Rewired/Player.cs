@@ -71,7 +71,7 @@ namespace Rewired
 
 		public bool GetButtonDown(string actionName)
 		{
-			InputAction action = data.actions.Find(a => a.name == actionName);
+			InputAction action = data.actions.Find(a => string.Equals(a.name, actionName, System.StringComparison.OrdinalIgnoreCase));
 			return action != null && GetButtonDown(action.id);
 		}
 
@@ -128,7 +128,7 @@ namespace Rewired
 		/// </summary>
 		public bool PressAction(string actionName)
 		{
-			InputAction action = data.actions.Find(a => a.name == actionName);
+			InputAction action = data.actions.Find(a => string.Equals(a.name, actionName, System.StringComparison.OrdinalIgnoreCase));
 			if (action == null)
 			{
 				return false;
@@ -493,7 +493,7 @@ namespace Rewired
 
 				public ActionElementMap GetFirstElementMapWithAction(Controller controller, string actionName, bool skipDisabledMaps)
 				{
-					InputAction action = data.actions.Find(a => a.name == actionName);
+					InputAction action = data.actions.Find(a => string.Equals(a.name, actionName, System.StringComparison.OrdinalIgnoreCase));
 					return action == null ? null : GetFirstElementMapWithAction(controller, action.id, skipDisabledMaps);
 				}
 

@@ -208,7 +208,7 @@ namespace Rewired
 
 			public InputAction GetAction(string actionName)
 			{
-				return data.actions.Find(a => a.name == actionName);
+				return data.actions.Find(a => string.Equals(a.name, actionName, System.StringComparison.OrdinalIgnoreCase));
 			}
 
 			public InputMapCategory GetMapCategory(int categoryId)
