@@ -61,14 +61,14 @@ namespace Reptile.Tests
 
         private CombatEncounter StartFight()
         {
-            player = TestStage.Play(session, () =>
+            player = session.NewGame(TestStage.Start(() =>
             {
                 Battle battle = TestStage.Add<Battle>("Battle", Vector3.zero);
                 Child("CopSpot", Child("Cops", battle.transform, Vector3.zero).transform, new Vector3(0f, 0f, 8f));
                 Serialized.Set(battle, "enemySpawnSets", new[] { new Battle.EnemySpawnSet { spawnHolder = battle.transform.Find("Cops"), enemyType = TestStage.CopPrefab().GetComponent<BasicEnemy>() } });
                 CombatEncounter fight = TestStage.Add<CombatEncounter>("Fight", Vector3.zero);
                 Serialized.Set(fight, "battle", battle, "instantOutro", true);
-            });
+            }));
             CombatEncounter encounter = TestStage.Find<CombatEncounter>("Fight");
             Enter(encounter);
             return encounter;
@@ -97,14 +97,14 @@ namespace Reptile.Tests
         [Fact]
         public void RaceIsWonByThePlayersFinishingGraffitiAndLostToARivals()
         {
-            player = TestStage.Play(session, () =>
+            player = session.NewGame(TestStage.Start(() =>
             {
                 RaceEncounter race = TestStage.Add<RaceEncounter>("Race", Vector3.zero);
                 race.graffitiSpot = Finisher("Finish");
                 race.checkpoints = new Collider[] { Child("Checkpoint", race.transform, new Vector3(0f, 0f, 5f)).AddComponent<BoxCollider>() };
                 race.mustHitAllCheckpoints = true;
                 race.outroDelay = 0.2f;
-            });
+            }));
             RaceEncounter race = TestStage.Find<RaceEncounter>("Race");
             GraffitiSpotFinisher finish = race.graffitiSpot;
 
@@ -125,12 +125,12 @@ namespace Reptile.Tests
         [Fact]
         public void ScoreEncounterIsLostWhenTimeRunsOutAndWonAtTheTargetScore()
         {
-            player = TestStage.Play(session, () =>
+            player = session.NewGame(TestStage.Start(() =>
             {
                 ScoreEncounter challenge = TestStage.Add<ScoreEncounter>("Challenge", Vector3.zero);
                 challenge.timeLimit = 1f;
                 challenge.targetScore = 500;
-            });
+            }));
             ScoreEncounter challenge = TestStage.Find<ScoreEncounter>("Challenge");
             Enter(challenge);
             Assert.True(Object.FindObjectOfType<GameplayUI>().challengeGroup.activeSelf);
@@ -145,7 +145,7 @@ namespace Reptile.Tests
         [Fact]
         public void ComboEncounterIsLostAtAFailTriggerAndWonByAComboMeetingItsRequirements()
         {
-            player = TestStage.Play(session, () =>
+            player = session.NewGame(TestStage.Start(() =>
             {
                 ComboEncounter combo = TestStage.Add<ComboEncounter>("Combo", Vector3.zero);
                 combo.trackSetup = Child("Track", null, Vector3.zero);
@@ -157,7 +157,7 @@ namespace Reptile.Tests
                 combo.scoreRequired = 300;
                 combo.tricksRequired = 2;
                 combo.cornersRequired = 1;
-            });
+            }));
             ComboEncounter combo = TestStage.Find<ComboEncounter>("Combo");
             Collider checkpoint = combo.trackSetup.transform.Find("checkpointTrigger").GetComponent<Collider>();
             Reach(combo, State.OPEN);
@@ -182,13 +182,13 @@ namespace Reptile.Tests
         [Fact]
         public void DreamEncounterPlaysItsMusicAndIsWonByPaintingItsSpot()
         {
-            player = TestStage.Play(session, () =>
+            player = session.NewGame(TestStage.Start(() =>
             {
                 DreamEncounter dream = TestStage.Add<DreamEncounter>("Dream", Vector3.zero);
                 dream.graffitiSpot = Finisher("DreamSpot");
                 // The scene wires the spot's finish to the dream's end.
                 dream.graffitiSpot.onFinish.AddListener(() => dream.SetEncounterState(State.MAIN_EVENT_SUCCES_DECAY));
-            });
+            }));
             DreamEncounter dream = TestStage.Find<DreamEncounter>("Dream");
             GraffitiSpotFinisher spot = dream.graffitiSpot;
             Reach(dream, State.OPEN);
@@ -207,7 +207,7 @@ namespace Reptile.Tests
         [Fact]
         public void FloorIsLavaSendsThePlayerBackOnTheFloorAndIsWonAtTheLastTracksSpot()
         {
-            player = TestStage.Play(session, () =>
+            player = session.NewGame(TestStage.Start(() =>
             {
                 FloorIsLavaEncounter lava = TestStage.Add<FloorIsLavaEncounter>("Lava", Vector3.zero);
                 lava.trackSetups = new GameObject[2];
@@ -217,7 +217,7 @@ namespace Reptile.Tests
                     Child("spawner", lava.trackSetups[i].transform, Vector3.zero);
                     TestStage.Add<GraffitiSpot>("LavaSpot" + i, Vector3.zero, lava.trackSetups[i].transform).size = GraffitiSize.S;
                 }
-            });
+            }));
             FloorIsLavaEncounter lava = TestStage.Find<FloorIsLavaEncounter>("Lava");
             Reach(lava, State.OPEN);
             lava.ActivateEncounter();
@@ -238,11 +238,11 @@ namespace Reptile.Tests
         public void EncounterSavedWhileRunningStartsAgainWhenTheGameIsLoaded()
         {
             System.Action build = () => TestStage.Add<ScoreEncounter>("Challenge", Vector3.zero).timeLimit = 60f;
-            player = TestStage.Play(session, build);
+            player = session.NewGame(TestStage.Start(build));
             Enter(TestStage.Find<ScoreEncounter>("Challenge"));
             session.Flush();
 
-            player = TestStage.Play(session, build, false);
+            player = session.NewGame(TestStage.Start(build), false);
             ScoreEncounter challenge = TestStage.Find<ScoreEncounter>("Challenge");
             Assert.True(challenge.state == State.INTRO || challenge.state == State.MAIN_EVENT, challenge.state.ToString());
         }

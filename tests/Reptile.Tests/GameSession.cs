@@ -103,13 +103,32 @@ namespace Reptile.Tests
             yield return user.LoadUserSaveData();
         }
 
-        /// <summary>Boots, logs in and starts a new game in the slot, as the save-slot menu does; returns once the start stage is set up with the player spawned.</summary>
-        public Player NewGame(int slot = 0)
+        /// <summary>
+        /// Boots, logs in and starts slot 0, a new game or the saved one, as the save-slot menu does; returns once the stage is set up
+        /// with the player spawned. Each stage's scene also holds what build makes in it (built before the stage wakes, as the engine loads a scene).
+        /// </summary>
+        public Player NewGame(Action<Stage> build = null, bool newGame = true)
         {
             Boot();
             Login();
-            Core.Instance.BaseModule.StartNewGameForSaveSlot(slot);
-            Assert.True(Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.IsPlayingInStage
+            foreach (Stage stage in Content.Stages)
+            {
+                Stage built = stage;
+                Engine.RegisterScene(stage.ToString(), () =>
+                {
+                    StageScenes.Build(built);
+                    build?.Invoke(built);
+                });
+            }
+            if (newGame)
+            {
+                Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
+            }
+            else
+            {
+                Core.Instance.BaseModule.StartGameFromSaveSlot(0);
+            }
+            Assert.True(Wait(() => GameHost.IsSettled() && Core.Instance.BaseModule.IsPlayingInStage
                 && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
             return WorldHandler.instance.GetCurrentPlayer();
         }

@@ -12,34 +12,6 @@ namespace Reptile.Tests
     /// <summary>The story's world events: exits, talks, collectables, photos, character and outfit choice.</summary>
     public class StoryTests
     {
-        /// <summary>
-        /// Starts a new game as <see cref="GameSession.NewGame"/> does, with the stage scenes also holding
-        /// what the test builds in them as their scene objects (built before the stage wakes, as the engine loads a scene).
-        /// </summary>
-        private static Player NewGameWith(GameSession game, Action<Stage> build)
-        {
-            game.Boot();
-            foreach (Stage stage in Content.Stages)
-            {
-                Stage built = stage;
-                Engine.RegisterScene(stage.ToString(), () =>
-                {
-                    StageScenes.Build(built);
-                    build(built);
-                });
-            }
-            game.Login();
-            Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
-            return WaitForStage(game, Content.StartStage);
-        }
-
-        private static Player WaitForStage(GameSession game, Stage stage)
-        {
-            Assert.True(game.Wait(() => GameHost.IsSettled() && Core.Instance.BaseModule.IsPlayingInStage
-                && Core.Instance.BaseModule.CurrentStage == stage && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
-            return WorldHandler.instance.GetCurrentPlayer();
-        }
-
         /// <summary>What the engine does when the player's collider enters a trigger: the player's OnTriggerEnter.</summary>
         private static void Touch(Player player, Component trigger)
         {
@@ -64,7 +36,7 @@ namespace Reptile.Tests
         public void AStageExitSendsThePlayerBackWhileEntryIsRefusedAndOnceAllowedLoadsTheNextStageAtItsWayBack()
         {
             using GameSession game = new GameSession();
-            Player player = NewGameWith(game, stage =>
+            Player player = game.NewGame(stage =>
             {
                 if (stage == Stage.Prelude)
                 {
@@ -132,7 +104,7 @@ namespace Reptile.Tests
             OutfitUnlockable outfit = ScriptableObject.CreateInstance<OutfitUnlockable>();
             outfit.Uid = "outfit-spring";
             outfit.outfitName = "Spring";
-            Player player = NewGameWith(game, stage =>
+            Player player = game.NewGame(stage =>
             {
                 if (stage == Stage.Prelude)
                 {
@@ -160,7 +132,7 @@ namespace Reptile.Tests
         public void TalkingToAnNPCPlaysItsDialogueThenMovesItsLevelAndTheStoryObjectiveOn()
         {
             using GameSession game = new GameSession();
-            Player player = NewGameWith(game, stage =>
+            Player player = game.NewGame(stage =>
             {
                 if (stage != Stage.Prelude)
                 {

@@ -12,32 +12,20 @@ namespace Reptile.Tests
     /// </summary>
     internal static class TestStage
     {
-        /// <summary>Boots, logs in and starts slot 0 (a new game, or the saved one) in the start stage holding what build makes.</summary>
-        public static Player Play(GameSession session, Action build, bool newGame = true)
+        /// <summary>The start stage holding the graffiti bundle's art the player paints with and what build makes.</summary>
+        public static Action<Stage> Start(Action build)
         {
-            session.Boot();
-            session.Login();
-            string stage = Content.StartStage.ToString();
-            Engine.RegisterScene(stage, () =>
+            return stage =>
             {
-                StageScenes.Build(Content.StartStage);
-                // The graffiti bundle's art the player paints with.
+                if (stage != Content.StartStage)
+                {
+                    return;
+                }
                 GraffitiArtInfo art = Core.Instance.Assets.GetAssetsLoader<GraffitiLoader>().GraffitiArtInfo;
                 art.graffitiArt.Add(new GraffitiArt { title = "Red", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("playersGraf_S0") });
                 art.graffitiArt.Add(new GraffitiArt { title = "Faux", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("headManGraf_S") });
                 build();
-            });
-            if (newGame)
-            {
-                Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
-            }
-            else
-            {
-                Core.Instance.BaseModule.StartGameFromSaveSlot(0);
-            }
-            Assert.True(session.Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.IsPlayingInStage
-                && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
-            return WorldHandler.instance.GetCurrentPlayer();
+            };
         }
 
         /// <summary>A scene object with its serialized fields as a saved scene holds them, under the given save uid.</summary>
@@ -102,7 +90,7 @@ namespace Reptile.Tests
                 TestStage.Add<GraffitiSpot>("Spot", new Vector3(5f, 0f, 0f));
                 TestStage.Add<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f)).targetScore = 0;
             };
-            TestStage.Play(session, build);
+            session.NewGame(TestStage.Start(build));
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
             ScoreEncounter fight = TestStage.Find<ScoreEncounter>("Fight");
             SceneObjectsRegister register = WorldHandler.instance.SceneObjectsRegister;
@@ -117,7 +105,7 @@ namespace Reptile.Tests
             Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.CLOSED));
             session.Flush();
 
-            TestStage.Play(session, build, false);
+            session.NewGame(TestStage.Start(build), false);
             spot = TestStage.Find<GraffitiSpot>("Spot");
             fight = TestStage.Find<ScoreEncounter>("Fight");
             Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
@@ -129,11 +117,11 @@ namespace Reptile.Tests
         public void GraffitiSpotPaintedByThePlayerChangesCrewGivesRepAndIsSaved()
         {
             using GameSession session = new GameSession();
-            Player player = TestStage.Play(session, () =>
+            Player player = session.NewGame(TestStage.Start(() =>
             {
                 GraffitiSpot rival = TestStage.Add<GraffitiSpot>("Spot", new Vector3(0f, 1f, 2f));
                 rival.size = GraffitiSize.S;
-            });
+            }));
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
             int rep = TestStage.Progress.reputation;
 
@@ -155,13 +143,13 @@ namespace Reptile.Tests
         public void WantedLevelRisesWithCrimesPoliceSpawnFromTheTubeAndFallsBackInAnEncounter()
         {
             using GameSession session = new GameSession();
-            TestStage.Play(session, () =>
+            session.NewGame(TestStage.Start(() =>
             {
                 PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
                 Serialized.Set(tube, "spawnableEnemies", new[] { TestStage.CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
                     "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
                 TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f)).targetScore = 1000;
-            });
+            }));
             WantedManager wanted = WantedManager.instance;
             PoliceTubeSpawner tube = TestStage.Find<PoliceTubeSpawner>("Tube");
 
