@@ -189,9 +189,7 @@ namespace Host
                 Ui.Filled<DialogueUI>("Dialogue", root.transform);
                 // The menus a stage opens on demand start hidden; their Init sets them up while hidden.
                 Taxi(root.transform);
-                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform).gameObject.SetActive(false);
-                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform).gameObject.SetActive(false);
-                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform).gameObject.SetActive(false);
+                Wardrobe.Build(root.transform);
                 Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform).gameObject.SetActive(false);
 
                 GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);

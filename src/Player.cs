@@ -512,9 +512,16 @@ namespace Reptile
 
 		public void SetCharacter(Characters setCharacter, int setOutfit = 0)
 		{
+			Characters oldCharacter = character;
 			character = setCharacter;
 			outfit = setOutfit;
 			InitVisual();
+			if (initialized && !isAI)
+			{
+				// A change of the human player's character is the save's; its NPC leaves the stage and the old one's comes back.
+				Core.Instance.SaveManager.CurrentSaveSlot.currentCharacter = character;
+				WorldHandler.instance.SetNPCAvailabilityBasedOnCharacter(oldCharacter, character);
+			}
 		}
 
 		/// <summary>
@@ -538,7 +545,7 @@ namespace Reptile
 			characterVisual.InitVFX(visualEffectsPrefabs);
 			characterVisual.InitMoveStyleProps(moveStylePropsPrefabs);
 			anim = characterVisual.anim;
-			SetOutfit(outfit);
+			characterVisual.mainRenderer.sharedMaterial = CharacterConstructor.CreateCharacterMaterial(character, outfit);
 			CharacterConstructor.SetMoveStyleSkinsForCharacter(this, character);
 			characterVisual.SetMoveStyleVisualAnim(this, moveStyle);
 			characterVisual.SetMoveStyleVisualProps(this, moveStyle);
@@ -551,6 +558,11 @@ namespace Reptile
 			if (characterVisual != null && characterVisual.mainRenderer != null && CharacterConstructor != null)
 			{
 				characterVisual.mainRenderer.sharedMaterial = CharacterConstructor.CreateCharacterMaterial(character, outfit);
+			}
+			if (initialized && !isAI)
+			{
+				// The outfit the human player changes into is the save's for the character.
+				Core.Instance.SaveManager.CurrentSaveSlot.GetCharacterProgress(character).outfit = outfit;
 			}
 		}
 

@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using Host;
+using Reptile;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>What the player wears: the outfit picked at a toilet and the gear skin picked at a style switch, as the save keeps them.</summary>
+    public class CharacterTests
+    {
+        /// <summary>A sequence whose timeline holds one menu clip on a track of the given kind.</summary>
+        private static PlayableDirector MenuSequence<TTrack, TClip>(string name, Transform parent = null) where TTrack : TrackAsset where TClip : PlayableAsset
+        {
+            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            timeline.CreateTrack<TTrack>(name).CreateClip<TClip>().duration = 1.0;
+            PlayableDirector director = new GameObject(name).AddComponent<PlayableDirector>();
+            director.transform.SetParent(parent, false);
+            director.playableAsset = timeline;
+            director.playOnAwake = false;
+            return director;
+        }
+
+        /// <summary>
+        /// What the timeline does once the sequence is playing and its time reaches the menu clip (the stand-in's
+        /// timelines keep time only): the clip's behaviour, made in the director's graph, starts playing.
+        /// </summary>
+        private static void ReachMenuClip<T>(GameSession game, PlayableDirector director) where T : class, IPlayableBehaviour, new()
+        {
+            Assert.True(game.Wait(() => WorldHandler.instance.GetCurrentPlayer().sequenceState == SequenceState.IN_SEQUENCE));
+            PlayableAsset clip = (PlayableAsset)((TimelineAsset)director.playableAsset).GetOutputTracks().Single().GetClips().Single().asset;
+            ScriptPlayable<T> playable = (ScriptPlayable<T>)clip.CreatePlayable(director.playableGraph, director.gameObject);
+            playable.GetBehaviour().OnBehaviourPlay(playable, default);
+        }
+
+        /// <summary>Waits until the menu has faded in, then clicks its button.</summary>
+        private static void Click(GameSession game, MonoBehaviour menu, Func<bool> isTransitioning, int button)
+        {
+            Assert.True(game.Wait(() => menu.gameObject.activeInHierarchy && !isTransitioning()));
+            menu.GetComponentsInChildren<MenuTimelineButton>()[button].onClick.Invoke();
+        }
+
+        private static void Unlock(AUnlockable unlockable)
+        {
+            GameSession.Saves.CurrentSaveSlot.GetUnlockableDataByUid(unlockable.Uid).IsUnlocked = true;
+        }
+
+        [Fact]
+        public void AnUnlockedOutfitPickedAtAToiletIsWornAndSavedALockedOneIsRefused()
+        {
+            using GameSession game = new GameSession();
+            Action<Stage> build = stage =>
+            {
+                if (stage == Content.StartStage)
+                {
+                    PublicToilet toilet = new GameObject("Toilet").AddComponent<PublicToilet>();
+                    Serialized.Fill(Serialized.Set(toilet, "sequence", MenuSequence<OutfitSwitchTrack, OutfitSwitchClip>("ToiletSequence", toilet.transform)));
+                }
+            };
+            Player player = game.NewGame(build);
+            OutfitSwitchMenu menu = Serialized.Get<OutfitSwitchMenu>(Core.Instance.UIManager, "outfitSwitchUI");
+            Unlock(Array.Find(Serialized.Get<OutfitUnlockable[]>(menu, "outfitUnlockables"), o => o.character == player.character && o.outfitIndex == 2));
+            // The toilet's sequence previews the outfits on the player's own model.
+            PlayableDirector sequence = GameObject.Find("ToiletSequence").GetComponent<PlayableDirector>();
+            foreach (PlayableBinding output in sequence.playableAsset.outputs)
+            {
+                sequence.SetGenericBinding(output.sourceObject, player.characterVisual.gameObject);
+            }
+
+            UnityEngine.Object.FindObjectOfType<PublicToilet>().DoSequence();
+            ReachMenuClip<OutfitSwitchBehaviour>(game, sequence);
+            Click(game, menu, () => menu.IsTransitioning, 3);
+            game.Host.Step(30);
+            Assert.Equal(0, player.outfit);
+            Click(game, menu, () => menu.IsTransitioning, 2);
+            Assert.Equal(2, player.outfit);
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Assert.Equal(2, GameSession.Saves.CurrentSaveSlot.GetCharacterProgress(player.character).outfit);
+
+            player = game.NewGame(build, false);
+            Assert.Equal(2, player.outfit);
+        }
+
+        [Fact]
+        public void AGearSkinPickedAtAStyleSwitchIsPutOnTheGearAndSaved()
+        {
+            using GameSession game = new GameSession();
+            Action<Stage> build = stage =>
+            {
+                if (stage == Content.StartStage)
+                {
+                    MenuSequence<StyleSwitchTrack, StyleSwitchClip>("StyleSwitchSequence");
+                }
+            };
+            Player player = game.NewGame(build);
+            StyleSwitchMenu menu = Serialized.Get<StyleSwitchMenu>(Core.Instance.UIManager, "styleSwitchUI");
+            Unlock(Serialized.Get<MoveStyleSkin[]>(menu, "skateboardUnlockables")[4]);
+
+            PlayableDirector sequence = GameObject.Find("StyleSwitchSequence").GetComponent<PlayableDirector>();
+            SequenceHandler.instance.StartEnteringSequence(sequence);
+            ReachMenuClip<StyleSwitchBehaviour>(game, sequence);
+            Click(game, menu, () => menu.IsTransitioning, 4);
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Texture skin = player.CharacterConstructor.GetMoveStyleSkinTexture(MoveStyle.SKATEBOARD, 4);
+            Assert.Same(skin, MoveStyleLoader.GetMoveStyleMaterials(player, MoveStyle.SKATEBOARD)[0].mainTexture);
+            Assert.Equal(4, GameSession.Saves.CurrentSaveSlot.GetCharacterProgress(player.character).moveStyleSkin);
+
+            player = game.NewGame(build, false);
+            Assert.Same(player.CharacterConstructor.GetMoveStyleSkinTexture(MoveStyle.SKATEBOARD, 4), MoveStyleLoader.GetMoveStyleMaterials(player, MoveStyle.SKATEBOARD)[0].mainTexture);
+        }
+    }
+}
