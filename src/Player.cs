@@ -1207,6 +1207,10 @@ namespace Reptile
 			{
 				cam.UpdateCamera();
 			}
+			if (!isAI && phone != null)
+			{
+				phone.PhoneUpdate();
+			}
 		}
 
 		private float blinkTimer = 4f;

@@ -1,0 +1,189 @@
+using System;
+using Reptile.Phone;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+namespace Reptile.Tests
+{
+    /// <summary>The phone the player carries in a new game, driven by the arrow keys as the player drives it.</summary>
+    public class PhoneTests
+    {
+        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude.</summary>
+        private static Phone.Phone Start(GameSession game)
+        {
+            Player player = game.NewGame();
+            player.LockPhone(false);
+            // The phone starts by closing: it takes input once its screen is off.
+            Assert.True(game.Wait(() => !Screen(player.phone).activeSelf));
+            return player.phone;
+        }
+
+        private static GameObject Screen(Phone.Phone phone) => phone.GetAppInstance<AppHomeScreen>().transform.parent.gameObject;
+
+        /// <summary>Presses the arrow key for one frame; the phone reads its release on the next.</summary>
+        private static void Tap(GameSession game, KeyCode key)
+        {
+            ReInput.controllers.Keyboard.Press(key);
+            game.Host.Step(3);
+        }
+
+        /// <summary>Holds the arrow key down for the given frames, then lets go.</summary>
+        private static void Hold(GameSession game, KeyCode key, int frames)
+        {
+            ReInput.controllers.Keyboard.SetKey(key, true);
+            game.Host.Step(frames);
+            ReInput.controllers.Keyboard.SetKey(key, false);
+            game.Host.Step(2);
+        }
+
+        private static T Open<T>(GameSession game, Phone.Phone phone) where T : App
+        {
+            Tap(game, KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsOn));
+            phone.OpenApp(typeof(T));
+            return phone.GetAppInstance<T>();
+        }
+
+        [Fact]
+        public void ThePhoneOpensToTheHomeScreenOpensTheChosenAppAndCloses()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            Assert.False(phone.IsOn);
+
+            Tap(game, KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsOn));
+            Assert.True(phone.IsUsingMinimap);
+
+            // The second icon is the music player: down picks it, releasing right opens it.
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(phone.GetAppInstance<AppMusicPlayer>().gameObject.activeSelf);
+            Assert.False(phone.IsUsingMinimap);
+
+            // Left goes back home; holding it a quarter second closes the phone.
+            Tap(game, KeyCode.LeftArrow);
+            Assert.True(phone.IsUsingMinimap);
+            Hold(game, KeyCode.LeftArrow, 20);
+            Assert.True(game.Wait(() => !phone.IsOn && !Screen(phone).activeSelf));
+        }
+
+        [Fact]
+        public void TheMusicPlayerListsTheUnlockedTracksPlaysTheChosenOneShufflesAndSkips()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppMusicPlayer app = phone.GetAppInstance<AppMusicPlayer>();
+            for (int i = 0; i < 6; i++)
+            {
+                Core.Instance.Platform.User.GetUnlockableSaveDataFor(app.Unlockables[i]).IsUnlocked = true;
+            }
+            // A stage's music queues its chapter track, then every unlocked one.
+            IMusicPlayer music = app.GameMusicPlayer;
+            Assert.True(game.Wait(() => music.IsPlaying));
+            music.RefreshMusicQueueForStage(Core.Instance.chapterMusic, null, Stage.square);
+            Assert.Equal(7, music.AmountOfTracks);
+            Open<AppMusicPlayer>(game, phone);
+
+            // Five rows down the list has scrolled by one; releasing right plays the sixth track.
+            for (int i = 0; i < 5; i++)
+            {
+                Tap(game, KeyCode.DownArrow);
+            }
+            Tap(game, KeyCode.RightArrow);
+            Assert.Equal(5, music.CurrentTrackIndex);
+            Assert.Same(app.Unlockables[4], music.GetMusicTrack(5));
+            Assert.True(Core.Instance.Platform.User.GetUnlockableSaveDataFor(app.Unlockables[4]).HasSeen);
+            Assert.True(game.Wait(() => Core.Instance.musicAudioSource.isPlaying && Core.Instance.musicAudioSource.clip == ((MusicTrack)app.Unlockables[4]).AudioClip));
+
+            // A notification of the track in row four moves the scrolled list there.
+            app.OpenContent(music.GetMusicTrack(3), true);
+            Tap(game, KeyCode.RightArrow);
+            Assert.Equal(3, music.CurrentTrackIndex);
+
+            // Up to the top row and once more: the shuffle control, which right turns on.
+            for (int i = 0; i < 4; i++)
+            {
+                Tap(game, KeyCode.UpArrow);
+            }
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(music.GetShuffle());
+
+            // At the end of the track the player goes on to another one.
+            Assert.True(game.Wait(() => Core.Instance.musicAudioSource.clip == music.GetMusicTrack(3).AudioClip));
+            Core.Instance.musicAudioSource.time = music.GetMusicTrack(3).AudioClip.length - 0.05f;
+            Assert.True(game.Wait(() => music.CurrentTrackIndex != 3 && Core.Instance.musicAudioSource.isPlaying));
+        }
+
+        private static UnlockableSaveData SaveData(AUnlockable unlockable) => Core.Instance.Platform.User.GetUnlockableSaveDataFor(unlockable);
+
+        [Fact]
+        public void TheGraffitiAppListsTheUnlockedGraffitiAndMovesToOne()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppGraffiti app = phone.GetAppInstance<AppGraffiti>();
+            for (int i = 0; i < 7; i++)
+            {
+                SaveData(app.Unlockables[i]).IsUnlocked = true;
+            }
+            Open<AppGraffiti>(game, phone);
+            Assert.Equal(7, app.GraffitiArt.Count);
+            Assert.DoesNotContain(app.Unlockables[7], app.GraffitiArt);
+
+            // Two rows down, releasing right opens the third graffiti and marks it seen.
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(SaveData(app.GraffitiArt[2]).HasSeen);
+            Assert.False(SaveData(app.GraffitiArt[1]).HasSeen);
+
+            // A notification of the last one moves the list to it, past the rows shown.
+            Tap(game, KeyCode.LeftArrow);
+            app.OpenContent(app.GraffitiArt[6], true);
+            Assert.True(SaveData(app.GraffitiArt[6]).HasSeen);
+            Assert.False(SaveData(app.GraffitiArt[5]).HasSeen);
+        }
+
+        [Fact]
+        public void ANewEmailIsShownUnreadThenReadWhenItsNotificationIsOpened()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppEmail app = phone.GetAppInstance<AppEmail>();
+            EmailMessage email = (EmailMessage)app.Unlockables[0];
+            SaveData(email).IsUnlocked = true;
+
+            // The story sends the mail; the closed phone pops up and right opens it.
+            app.PushNotification(email);
+            game.Host.Step(60);
+            Assert.False(SaveData(email).HasSeen);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(game.Wait(() => phone.IsOn && SaveData(email).HasSeen));
+            Assert.Same(email, Assert.Single(app.Emails));
+            Assert.True(app.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void TheFortuneAppCracksOneCookieADayAndKeepsIt()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppFortune app = Open<AppFortune>(game, phone);
+
+            // The first button cracks the cookie: the day and the fortune are kept in the slot.
+            game.Host.Step(15);
+            Tap(game, KeyCode.RightArrow);
+            SaveSlotData slot = Core.Instance.SaveManager.CurrentSaveSlot;
+            Assert.True(game.Wait(() => slot.fortuneLastCrack.Date == DateTime.Now.Date));
+            Assert.Equal(!slot.lastFortuneWasRare, SaveData(app.Unlockables[slot.lastFortune]).IsUnlocked);
+
+            // A second cookie the same day is refused.
+            Array.ForEach(app.Unlockables, f => SaveData(f).IsUnlocked = false);
+            app.ShowFortune();
+            game.Host.Step(5);
+            Assert.DoesNotContain(app.Unlockables, f => SaveData(f).IsUnlocked);
+        }
+    }
+}
