@@ -111,5 +111,29 @@ namespace Reptile.Tests
             player = game.NewGame(build, false);
             Assert.Same(player.CharacterConstructor.GetMoveStyleSkinTexture(MoveStyle.SKATEBOARD, 4), MoveStyleLoader.GetMoveStyleMaterials(player, MoveStyle.SKATEBOARD)[0].mainTexture);
         }
+
+        [Fact]
+        public void ACharacterSwitchedToIsSavedAndSpawnedNextTimeAndItsNPCLeavesTheStage()
+        {
+            using GameSession game = new GameSession();
+            Action<Stage> build = stage =>
+            {
+                if (stage == Content.StartStage)
+                {
+                    TestStage.Add<NPC>("GirlNPC", new Vector3(3f, 0f, 0f)).character = Characters.girl1;
+                }
+            };
+            Player player = game.NewGame(build);
+            NPC twin = TestStage.Find<NPC>("GirlNPC");
+            Assert.True(twin.isActive);
+
+            // As the character select swaps the player for the character picked in its circle.
+            player.SetCharacter(Characters.girl1);
+            Assert.False(twin.isActive);
+            Assert.Equal(Characters.girl1, GameSession.Saves.CurrentSaveSlot.currentCharacter);
+
+            player = game.NewGame(build, false);
+            Assert.Equal(Characters.girl1, player.character);
+        }
     }
 }
