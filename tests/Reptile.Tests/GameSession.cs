@@ -118,7 +118,9 @@ namespace Reptile.Tests
         public Player NewGame(Action<Stage> build = null, bool newGame = true)
         {
             Boot();
-            Login();
+            // A key on the splash screen logs in and loads the main menu, where the game starts as the save-slot menu starts it.
+            Rewired.ReInput.controllers.Keyboard.Press(KeyCode.Space);
+            Assert.True(Wait(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "mainMenu" && GameHost.IsSettled(), 60));
             foreach (Stage stage in Content.Stages)
             {
                 Stage built = stage;
@@ -136,8 +138,10 @@ namespace Reptile.Tests
             {
                 Core.Instance.BaseModule.StartGameFromSaveSlot(0);
             }
-            Assert.True(Wait(() => GameHost.IsSettled() && Core.Instance.BaseModule.IsPlayingInStage
-                && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
+            // Loaded once the loading screen's extended time is over: then the player's input is on.
+            Assert.True(Wait(() => Core.Instance.BaseModule.StageManager?.IsExtendingLoadingScreen == true, 60));
+            Assert.True(Wait(() => !Core.Instance.BaseModule.StageManager.IsExtendingLoadingScreen && GameHost.IsSettled()
+                && WorldHandler.instance?.GetCurrentPlayer() != null, 60));
             return WorldHandler.instance.GetCurrentPlayer();
         }
 
