@@ -128,8 +128,9 @@ namespace Host
                 GameObject headers = Ui.Node("TabHeaders", menu.transform);
                 AOptionsMenuTab game = Tab<OptionsMenuGameTab>(menu, headers.transform, 0, "OPTIONS_GAME");
                 AOptionsMenuTab audio = Tab<OptionsMenuAudioTab>(menu, headers.transform, 1, "OPTIONS_AUDIO");
-                AOptionsMenuTab video = Tab<OptionsMenuVideoTab>(menu, headers.transform, 2, "OPTIONS_VIDEO");
-                AOptionsMenuTab input = Tab<OptionsMenuInputTab>(menu, headers.transform, 3, "OPTIONS_INPUT");
+                AOptionsMenuTab video = Tab<OptionsMenuVideoTab>(menu, headers.transform, 2, "OPTIONS_VIDEO",
+                    nameof(OptionsMenuVideoTab.ApplyVideoSettings), nameof(OptionsMenuVideoTab.ResetToDefaults));
+                AOptionsMenuTab input = Tab<OptionsMenuInputTab>(menu, headers.transform, 3, "OPTIONS_INPUT", nameof(OptionsMenuInputTab.ResetToDefault));
                 AOptionsMenuTab[] tabs = { game, audio, video, input };
                 TextMeshProMenuButton back = Ui.MenuButton("BackButton", menu.transform, 12, "MENU_BACK", menu, nameof(OptionsMenu.BackButtonDelayedClick), false);
                 Serialized.Set(menu, "firstOptionsMenuTab", game, "videoSettingsOptionsMenuTab", video, "backButton", back,
@@ -140,35 +141,79 @@ namespace Host
             });
         }
 
+        /// <summary>The tabs' buttons and the tab method each calls.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, string> TabClicks = new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "applyLanguageButton", nameof(OptionsMenuGameTab.ApplyLanguage) },
+            { "resetDefaultsButton", nameof(OptionsMenuGameTab.ResetToDefaults) },
+        };
+
+        /// <summary>The actions the input tab's rows rebind.</summary>
+        private static readonly int[] InputRows = { RewiredConsts.Action.Jump, RewiredConsts.Action.Boost, RewiredConsts.Action.Spray };
+
         /// <summary>
         /// A tab: its header button (which opens it) in the header row, and its settings, one row
-        /// each, in a container below.
+        /// each, in a container below, then a button for each of the tab's methods named.
         /// </summary>
-        private static T Tab<T>(OptionsMenu menu, Transform headers, int column, string key) where T : AOptionsMenuTab
+        private static T Tab<T>(OptionsMenu menu, Transform headers, int column, string key, params string[] methods) where T : AOptionsMenuTab
         {
             T tab = Ui.Add<T>(typeof(T).Name, menu.transform);
             TextMeshProMenuButton open = Ui.MenuButton("OpenTab", headers, 0, key, menu, nameof(OptionsMenu.ShowTab), tab);
             Ui.Place(open.transform, 0, column);
             GameObject container = Ui.Node("Settings", tab.transform);
             GameObject buttonContainer = Ui.Node("TabButton", tab.transform);
-            int row = 1;
-            GameObject first = null;
-            GameObject last = null;
+            System.Collections.Generic.List<Selectable> rows = new System.Collections.Generic.List<Selectable>();
             foreach (System.Reflection.FieldInfo field in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
             {
                 if (!field.IsDefined(typeof(SerializeField), false) || !typeof(Selectable).IsAssignableFrom(field.FieldType))
                 {
                     continue;
                 }
-                Selectable control = Ui.Control(field.FieldType, field.Name, container.transform, row++, "OPTIONS_" + field.Name.ToUpperInvariant());
+                Selectable control = Ui.Control(field.FieldType, field.Name, container.transform, rows.Count + 1, "OPTIONS_" + field.Name.ToUpperInvariant());
                 field.SetValue(tab, control);
-                first = first ?? control.gameObject;
-                last = control.gameObject;
+                if (TabClicks.TryGetValue(field.Name, out string click))
+                {
+                    Ui.Listen(control is TextMeshProMenuButton button ? button.onDelayedButtonClick : ((Button)control).onClick, tab, click);
+                }
+                rows.Add(control);
             }
+            if (tab is OptionsMenuInputTab)
+            {
+                foreach (int action in InputRows)
+                {
+                    rows.Add(InputRow(tab, container.transform, action, rows.Count + 1));
+                }
+                Serialized.Set(tab, "inputFields", container);
+            }
+            foreach (string method in methods)
+            {
+                rows.Add(Ui.MenuButton(method, container.transform, rows.Count + 1, "OPTIONS_" + method.ToUpperInvariant(), tab, method));
+            }
+            // The tab fades in: its container shows when the fade ends.
+            UIAnimationController animation = Ui.Animation("TabAnimation", tab.transform);
+            DG.Tweening.DOTweenAnimation fade = animation.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
+            fade.animationType = DG.Tweening.Core.DOTweenAnimationType.Fade;
+            fade.endValueFloat = 1f;
+            fade.duration = 0.1f;
+            fade.autoPlay = false;
+            fade.autoKill = false;
             Serialized.Set(tab, "settingsContainer", container, "tabButtonContainer", buttonContainer, "openTabButton", open,
-                "optionsTabAnimation", Ui.Animation("TabAnimation", tab.transform), "firstSelectable", first, "lastSelectable", last);
+                "optionsTabAnimation", animation, "firstSelectable", rows[0].gameObject, "lastSelectable", rows[rows.Count - 1].gameObject);
             Serialized.Fill(tab);
             return tab;
+        }
+
+        /// <summary>An input tab row: a button that starts rebinding its action, its label the action's keyboard key.</summary>
+        private static Selectable InputRow(AOptionsMenuTab tab, Transform parent, int action, int row)
+        {
+            TextMeshProMenuButton button = Ui.MenuButton("Action" + action, parent, row, "INPUT_ACTION_" + action);
+            InputSelectionRowController controller = button.gameObject.AddComponent<InputSelectionRowController>();
+            Ui.Listen(button.onDelayedButtonClick, tab, nameof(OptionsMenuInputTab.StartAttemptMappingAction), controller);
+            Serialized.Set(controller, "inputActionId", action, "buttonImage", button.targetGraphic,
+                "keyboardMouseBindingText", Ui.Label("KeyboardMouse", button.transform, null),
+                "keyboardMouseBinding", button.gameObject, "gamepadBinding", Ui.Label("Gamepad", button.transform, null).gameObject);
+            Serialized.Fill(controller);
+            return button;
         }
     }
 }

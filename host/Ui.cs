@@ -97,6 +97,12 @@ namespace Host
                 font.deselectedColor = new Color(0.5f, 0.5f, 0.5f, 1f);
                 button.onDelayedButtonClick = new TextMeshProMenuButton.DelayedButtonClick();
             }
+            if (control is Slider slider)
+            {
+                // Sliders step in tenths: the game stores value / range.
+                slider.maxValue = 10f;
+                slider.wholeNumbers = true;
+            }
             if (fill)
             {
                 Serialized.Fill(control);
