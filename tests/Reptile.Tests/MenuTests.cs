@@ -77,5 +77,92 @@ namespace Reptile.Tests
             Assert.False(gameplay.rumble);
             LeaveOptions();
         }
+
+        [Fact]
+        public void AudioTabSlidersChangeTheMixerAtOnceAndSaveOnLeaving()
+        {
+            OpenTab<OptionsMenuAudioTab>(1);
+            Press("UIHorizontal", "UIHorizontal", "-UIVertical", "-UIVertical", "-UIHorizontal");
+            Assert.Equal(0.7f, Settings.audioSettings.masterVolume, 3);
+            Assert.Equal(0.4f, Settings.audioSettings.musicVolume, 3);
+            Core.Instance.AudioSubSystem.GetAudioChannel(AudioChannelID.Master).audioMixer.GetFloat("MasterVolume", out float decibel);
+            Assert.Equal(20f * MathF.Log10(0.7f), decibel, 2);
+            LeaveOptions();
+        }
+
+        /// <summary>Video rows: screen mode, resolution, vsync, quality, four advanced, Apply, Reset.</summary>
+        [Fact]
+        public void VideoTabAppliesQualityAtOnceAndResolutionOnApplyAndSavesOnLeaving()
+        {
+            OpenTab<OptionsMenuVideoTab>(2);
+            int quality = QualitySettings.GetQualityLevel();
+            Assert.Equal(1920, Screen.width);
+            Press("-UIVertical", "UIHorizontal", "-UIVertical", "-UIVertical", "-UIHorizontal");
+            Assert.NotEqual(quality, QualitySettings.GetQualityLevel());
+            Assert.Equal(1920, Screen.width);
+            Press("-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical");
+            Assert.Equal(nameof(OptionsMenuVideoTab.ApplyVideoSettings), Selected);
+            Press("UISubmit");
+            Assert.Equal(1280, Screen.width);
+            quality = QualitySettings.GetQualityLevel();
+            LeaveOptions();
+            Assert.Equal(quality, QualitySettings.GetQualityLevel());
+            Assert.Equal(1280, Settings.videoSettings.ResolutionWidth);
+            Assert.Equal(quality, Settings.videoSettings.qualityPreset);
+        }
+
+        [Fact]
+        public void VideoChangesNotAppliedAreRevertedOnLeaving()
+        {
+            OpenTab<OptionsMenuVideoTab>(2);
+            int quality = QualitySettings.GetQualityLevel();
+            Press("-UIVertical", "-UIVertical", "-UIVertical", "-UIHorizontal");
+            Assert.NotEqual(quality, QualitySettings.GetQualityLevel());
+            LeaveOptions();
+            Assert.Equal(quality, QualitySettings.GetQualityLevel());
+            Assert.Equal(quality, Settings.videoSettings.qualityPreset);
+        }
+
+        private static ActionElementMap KeyboardBinding(int action)
+        {
+            return ReInput.players.GetPlayer(0).controllers.maps.GetMap(ControllerType.Keyboard, 0, (int)ControllerMapID.InGame, 0)
+                .GetFirstElementMapWithAction(action);
+        }
+
+        /// <summary>Submits the selected input row, then presses the key the action is to take.</summary>
+        private TMPro.TMP_Text Rebind(KeyCode key)
+        {
+            InputSelectionRowController row = EventSystem.current.currentSelectedGameObject.GetComponent<InputSelectionRowController>();
+            TMPro.TMP_Text label = row.transform.Find("KeyboardMouse").GetComponent<TMPro.TMP_Text>();
+            Press("UISubmit");
+            // Listening starts a frame after the row's delayed click.
+            game.Host.Step(5);
+            Assert.NotEqual(KeyboardBinding(row.InputActionId).elementIdentifierName, label.text);
+            ReInput.controllers.Keyboard.Press(key);
+            game.Host.Settle();
+            Assert.Equal(key, KeyboardBinding(row.InputActionId).keyCode);
+            return label;
+        }
+
+        /// <summary>Input rows: Jump, Boost, Spray, then Reset.</summary>
+        [Fact]
+        public void InputTabRebindsAnActionByTheKeyPressedAndSavesOnLeaving()
+        {
+            OpenTab<OptionsMenuInputTab>(3);
+            Assert.Equal(KeyCode.Space, KeyboardBinding(RewiredConsts.Action.Jump).keyCode);
+            Assert.Equal("K", Rebind(KeyCode.K).text);
+            LeaveOptions();
+            Assert.Equal(KeyCode.K, KeyboardBinding(RewiredConsts.Action.Jump).keyCode);
+        }
+
+        [Fact]
+        public void AConflictingBindingIsFlaggedAndLeavingRestoresTheSavedMaps()
+        {
+            OpenTab<OptionsMenuInputTab>(3);
+            Assert.Equal("Conflict", Rebind(KeyCode.LeftShift).text);
+            LeaveOptions();
+            Assert.Equal(KeyCode.Space, KeyboardBinding(RewiredConsts.Action.Jump).keyCode);
+            Assert.Equal(KeyCode.LeftShift, KeyboardBinding(RewiredConsts.Action.Boost).keyCode);
+        }
     }
 }
