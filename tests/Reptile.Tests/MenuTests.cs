@@ -164,5 +164,24 @@ namespace Reptile.Tests
             Assert.Equal(KeyCode.Space, KeyboardBinding(RewiredConsts.Action.Jump).keyCode);
             Assert.Equal(KeyCode.LeftShift, KeyboardBinding(RewiredConsts.Action.Boost).keyCode);
         }
+
+        [Fact]
+        public void CreditsShowTheSheetsEntriesThenReturnToTheHideout()
+        {
+            game.NewGame();
+            Core.Instance.BaseModule.GoToCreditsFromStage();
+            CreditsManager credits = null;
+            Assert.True(game.Wait(() => (credits = UnityEngine.Object.FindObjectOfType<CreditsManager>()) != null));
+            Assert.Null(WorldHandler.instance);
+            Assert.True(game.Wait(() => credits.textBox.gameObject.activeSelf));
+            Assert.Contains("Made with", credits.textBox.text);
+            Assert.Contains("Everyone who helped", credits.textBox.text);
+            Assert.True(game.Wait(() => credits.textBox.text == "And you, for playing"));
+            // The rest of the video, sought to its last frame rather than sat through.
+            credits.videoPlayer.frame = (long)credits.videoPlayer.frameCount - 1;
+            Assert.True(game.Wait(() => Core.Instance.BaseModule.CurrentStage == Stage.hideout && !Core.Instance.BaseModule.IsLoading
+                && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<CreditsManager>());
+        }
     }
 }
