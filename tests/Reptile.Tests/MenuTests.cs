@@ -29,17 +29,31 @@ namespace Reptile.Tests
             }
         }
 
-        private static string Selected => EventSystem.current.currentSelectedGameObject.name;
-
-        /// <summary>
-        /// From the title: a key, the main menu's Options button, the tab's header (the shoulder
-        /// order: Game, Audio, Video, Input), then down to the tab's first setting.
-        /// </summary>
-        private T OpenTab<T>(int header) where T : AOptionsMenuTab
+        /// <summary>From the title, a key shows the main menu.</summary>
+        private void ToMainMenu()
         {
             game.Boot();
             game.Host.Press("UISubmit");
             Assert.True(game.Wait(() => GameHost.Screen().Contains("PlayButton")));
+        }
+
+        /// <summary>The main menu's Play, then the first empty slot: a new game in the start stage.</summary>
+        private void Play()
+        {
+            ToMainMenu();
+            Press("UISubmit", "UISubmit");
+            Assert.True(game.Wait(() => Core.Instance.BaseModule.IsPlayingInStage && GameHost.IsSettled() && !Core.Instance.IsCorePaused, 60));
+        }
+
+        private static string Selected => EventSystem.current.currentSelectedGameObject.name;
+
+        /// <summary>
+        /// The main menu's Options button, the tab's header (the shoulder
+        /// order: Game, Audio, Video, Input), then down to the tab's first setting.
+        /// </summary>
+        private T OpenTab<T>(int header) where T : AOptionsMenuTab
+        {
+            ToMainMenu();
             Press("-UIVertical", "UISubmit");
             for (int i = 0; i < header; i++)
             {
@@ -168,7 +182,7 @@ namespace Reptile.Tests
         [Fact]
         public void CreditsShowTheSheetsEntriesThenReturnToTheHideout()
         {
-            game.NewGame();
+            Play();
             Core.Instance.BaseModule.GoToCreditsFromStage();
             CreditsManager credits = null;
             Assert.True(game.Wait(() => (credits = UnityEngine.Object.FindObjectOfType<CreditsManager>()) != null));
@@ -182,6 +196,36 @@ namespace Reptile.Tests
             Assert.True(game.Wait(() => Core.Instance.BaseModule.CurrentStage == Stage.hideout && !Core.Instance.BaseModule.IsLoading
                 && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
             Assert.Null(UnityEngine.Object.FindObjectOfType<CreditsManager>());
+        }
+
+        private static bool InGameMapEnabled => ReInput.players.GetPlayer(0).controllers.maps.GetMap(ControllerType.Keyboard, 0, (int)ControllerMapID.InGame, 0).enabled;
+
+        [Fact]
+        public void ANotificationAndAPopupTakeInputUntilDismissed()
+        {
+            Play();
+            UIManager ui = Core.Instance.UIManager;
+            Assert.True(InGameMapEnabled);
+            ui.ShowNotification("NOTIFICATION_JOIN", "Red");
+            game.Host.Settle();
+            Assert.Equal("Red joined the crew!", UnityEngine.Object.FindObjectOfType<GameNotificationUI>().messageText.text);
+            Assert.True(ui.IsShowingAnyMenu);
+            Assert.False(InGameMapEnabled);
+            Press("AcceptMenu");
+            Assert.False(ui.IsShowingAnyMenu);
+            Assert.True(InGameMapEnabled);
+
+            int answered = 0;
+            ui.Overlay.ShowPopup("SAVESLOT_DELETE_MSG", UIPopup.UI_POPUP_BUTTON_OK_LOCALIZATION_KEY, UIPopup.UI_POPUP_BUTTON_CANCEL_LOCALIZATION_KEY,
+                () => answered = 1, () => answered = 2);
+            game.Host.Settle();
+            Assert.True(Core.Instance.BaseModule.IsInGamePaused);
+            Assert.Equal("Option1", Selected);
+            Press("UIHorizontal", "UISubmit");
+            Assert.Equal(2, answered);
+            Assert.False(ui.Overlay.popup.IsEnabled);
+            Assert.False(Core.Instance.BaseModule.IsInGamePaused);
+            Assert.True(InGameMapEnabled);
         }
     }
 }
