@@ -127,6 +127,12 @@ namespace Host
             Serialized.Set(phone, "m_Screen", screen);
             Serialized.Fill(Ui.Add<Reptile.Phone.AppCall>(nameof(Reptile.Phone.AppCall), screen));
             Serialized.Fill(Ui.Add<Reptile.Phone.AppPhotos>(nameof(Reptile.Phone.AppPhotos), screen));
+            Reptile.Phone.AppMusicPlayer music = Ui.Add<Reptile.Phone.AppMusicPlayer>(nameof(Reptile.Phone.AppMusicPlayer), screen);
+            Reptile.Phone.MusicPlayerTrackList tracks = Ui.Add<Reptile.Phone.MusicPlayerTrackList>("TrackList", music.transform);
+            Reptile.Phone.MusicPlayerTrackButton track = Serialized.Fill(Ui.Add<Reptile.Phone.MusicPlayerTrackButton>("TrackButton", tracks.transform));
+            track.gameObject.SetActive(false);
+            Serialized.Fill(Serialized.Set(tracks, "m_AppButtonPrefab", track, "m_MusicApp", music));
+            Serialized.Fill(Serialized.Set(music, "m_TrackList", tracks));
             Reptile.Phone.AppHomeScreen home = Ui.Add<Reptile.Phone.AppHomeScreen>(nameof(Reptile.Phone.AppHomeScreen), screen);
             HomeScreenApp photos = Serialized.Set(CoreScene.Named<HomeScreenApp>("PhotosApp"), "m_AppName", nameof(Reptile.Phone.AppPhotos), "m_DisplayName", "Photos");
             Serialized.Set(home, "m_Apps", new[] { photos }, "m_AppIcons", new[] { Ui.Add<Image>("PhotosIcon", home.transform) });

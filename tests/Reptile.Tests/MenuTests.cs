@@ -21,7 +21,7 @@ namespace Reptile.Tests
 
         private static SettingsData Settings => GameSession.Saves.Settings;
 
-        private void Press(params string[] actions)
+        internal static void Press(GameSession game, params string[] actions)
         {
             foreach (string action in actions)
             {
@@ -29,8 +29,13 @@ namespace Reptile.Tests
             }
         }
 
+        private void Press(params string[] actions)
+        {
+            Press(game, actions);
+        }
+
         /// <summary>From the title, a key shows the main menu.</summary>
-        private void ToMainMenu()
+        internal static void ToMainMenu(GameSession game)
         {
             game.Boot();
             game.Host.Press("UISubmit");
@@ -38,10 +43,10 @@ namespace Reptile.Tests
         }
 
         /// <summary>The main menu's Play, then the first empty slot: a new game in the start stage.</summary>
-        private void Play()
+        internal static void Play(GameSession game)
         {
-            ToMainMenu();
-            Press("UISubmit", "UISubmit");
+            ToMainMenu(game);
+            Press(game, "UISubmit", "UISubmit");
             Assert.True(game.Wait(() => Core.Instance.BaseModule.IsPlayingInStage && GameHost.IsSettled() && !Core.Instance.IsCorePaused, 60));
         }
 
@@ -53,7 +58,7 @@ namespace Reptile.Tests
         /// </summary>
         private T OpenTab<T>(int header) where T : AOptionsMenuTab
         {
-            ToMainMenu();
+            ToMainMenu(game);
             Press("-UIVertical", "UISubmit");
             for (int i = 0; i < header; i++)
             {
@@ -182,7 +187,7 @@ namespace Reptile.Tests
         [Fact]
         public void CreditsShowTheSheetsEntriesThenReturnToTheHideout()
         {
-            Play();
+            Play(game);
             Core.Instance.BaseModule.GoToCreditsFromStage();
             CreditsManager credits = null;
             Assert.True(game.Wait(() => (credits = UnityEngine.Object.FindObjectOfType<CreditsManager>()) != null));
@@ -203,7 +208,7 @@ namespace Reptile.Tests
         [Fact]
         public void ANotificationAndAPopupTakeInputUntilDismissed()
         {
-            Play();
+            Play(game);
             UIManager ui = Core.Instance.UIManager;
             Assert.True(InGameMapEnabled);
             ui.ShowNotification("NOTIFICATION_JOIN", "Red");
