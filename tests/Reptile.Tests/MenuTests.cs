@@ -50,24 +50,29 @@ namespace Reptile.Tests
             Assert.True(game.Wait(() => Core.Instance.BaseModule.IsPlayingInStage && GameHost.IsSettled() && !Core.Instance.IsCorePaused, 60));
         }
 
-        private static string Selected => EventSystem.current.currentSelectedGameObject.name;
+        private T OpenTab<T>(int header) where T : AOptionsMenuTab
+        {
+            return OpenTab<T>(game, header);
+        }
+
+        internal static string Selected => EventSystem.current.currentSelectedGameObject.name;
 
         /// <summary>
         /// The main menu's Options button, the tab's header (the shoulder
         /// order: Game, Audio, Video, Input), then down to the tab's first setting.
         /// </summary>
-        private T OpenTab<T>(int header) where T : AOptionsMenuTab
+        internal static T OpenTab<T>(GameSession game, int header) where T : AOptionsMenuTab
         {
             ToMainMenu(game);
-            Press("-UIVertical", "UISubmit");
+            Press(game, "-UIVertical", "UISubmit");
             for (int i = 0; i < header; i++)
             {
-                Press("UIHorizontal");
+                Press(game, "UIHorizontal");
             }
-            Press("UISubmit");
+            Press(game, "UISubmit");
             T tab = UnityEngine.Object.FindObjectOfType<T>();
             Assert.True(game.Wait(() => tab.GetFirstFocusGameObject().activeInHierarchy));
-            Press("-UIVertical");
+            Press(game, "-UIVertical");
             Assert.Equal(tab.GetFirstFocusGameObject().name, Selected);
             return tab;
         }
