@@ -60,8 +60,8 @@ namespace Host
         private static UIPopup Popup(Transform parent)
         {
             UIPopup popup = Ui.Add<UIPopup>("Popup", parent);
-            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", popup.transform, 1, UIPopup.UI_POPUP_BUTTON_OK_LOCALIZATION_KEY);
-            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", popup.transform, 1, UIPopup.UI_POPUP_BUTTON_CANCEL_LOCALIZATION_KEY);
+            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", popup.transform, 1, null);
+            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", popup.transform, 1, null);
             Ui.Place(option2.transform, 1, 1);
             TMProLocalizationAddOn message = Ui.Label("Message", popup.transform, null).gameObject.AddComponent<TMProLocalizationAddOn>();
             Serialized.Set(message, "tmpComponent", message.GetComponent<TMPro.TextMeshProUGUI>());
