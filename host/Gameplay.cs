@@ -55,7 +55,7 @@ namespace Host
                 {
                     Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
                     Blanks(player.moveStylePropsPrefabs);
-                    Phone(player.transform);
+                    PhonePrefab.Build(player.transform);
                     return player.gameObject;
                 });
                 worldHandler.cameraPrefab = Engine.CreatePrefab(() =>
@@ -63,7 +63,9 @@ namespace Host
                     GameObject camera = new GameObject("GameplayCamera");
                     camera.AddComponent<Camera>();
                     camera.AddComponent<AudioListener>();
-                    Serialized.FillData(camera.AddComponent<GameplayCamera>());
+                    GameplayCamera gameplayCamera = Serialized.FillData(camera.AddComponent<GameplayCamera>());
+                    // The drag arm the prefab sets: distances behind the player and the height band around it.
+                    Serialized.Set(gameplayCamera, "dragDistanceDefault", 4f, "dragDistanceMax", 5.5f, "maxBelowPlayer", 1f, "maxAbovePlayer", 3f);
                     return camera;
                 });
                 worldHandler.environmentalAudioSourcePrefab = Engine.CreatePrefab(() =>
@@ -93,6 +95,22 @@ namespace Host
             Serialized.Fill(taxi);
         }
 
+        /// <summary>The dance wheel: six dance buttons in equal arcs clockwise from the top, dance i in arc i.</summary>
+        private static void DanceWheel(Transform parent)
+        {
+            DanceAbilityUI wheel = Ui.Add<DanceAbilityUI>("DanceAbility", parent);
+            DanceAbilityUIButton[] icons = Serialized.Get<DanceAbilityUIButton[]>(wheel, "optionIcons");
+            for (int i = 0; i < icons.Length; i++)
+            {
+                GameObject icon = Ui.Node("Dance" + i, wheel.transform);
+                icon.AddComponent<Image>();
+                icons[i] = Serialized.Set(icon.AddComponent<DanceAbilityUIButton>(), "circleArcMin", ((i - 0.5f) / icons.Length + 1f) % 1f,
+                    "circleArcMax", (i + 0.5f) / icons.Length, "danceSaveId", i, "danceNameLocalizationKey", ((Dances)i).ToString());
+            }
+            Serialized.Fill(wheel);
+            wheel.gameObject.SetActive(false);
+        }
+
         /// <summary>The minimap: its camera, anchor and a pin prefab for each kind of pin.</summary>
         private static GameObject MapControllerPrefab()
         {
@@ -111,33 +129,6 @@ namespace Host
                 }
                 return Serialized.Fill(map).gameObject;
             });
-        }
-
-        /// <summary>
-        /// The player's phone: its screen (with the overlay it looks up), the call app, and the home
-        /// screen listing the photos app; each app named after its class as the phone finds them.
-        /// </summary>
-        private static void Phone(Transform player)
-        {
-            GameObject root = Ui.Canvas("PhoneCanvas");
-            root.transform.SetParent(player, false);
-            Reptile.Phone.Phone phone = Ui.Add<Reptile.Phone.Phone>("Phone", root.transform);
-            RectTransform screen = Ui.Node("Screen", phone.transform).GetComponent<RectTransform>();
-            Ui.Add<Image>("ScreenOverlay", screen);
-            Serialized.Set(phone, "m_Screen", screen);
-            Serialized.Fill(Ui.Add<Reptile.Phone.AppCall>(nameof(Reptile.Phone.AppCall), screen));
-            Serialized.Fill(Ui.Add<Reptile.Phone.AppPhotos>(nameof(Reptile.Phone.AppPhotos), screen));
-            Reptile.Phone.AppMusicPlayer music = Ui.Add<Reptile.Phone.AppMusicPlayer>(nameof(Reptile.Phone.AppMusicPlayer), screen);
-            Reptile.Phone.MusicPlayerTrackList tracks = Ui.Add<Reptile.Phone.MusicPlayerTrackList>("TrackList", music.transform);
-            Reptile.Phone.MusicPlayerTrackButton track = Serialized.Fill(Ui.Add<Reptile.Phone.MusicPlayerTrackButton>("TrackButton", tracks.transform));
-            track.gameObject.SetActive(false);
-            Serialized.Fill(Serialized.Set(tracks, "m_AppButtonPrefab", track, "m_MusicApp", music));
-            Serialized.Fill(Serialized.Set(music, "m_TrackList", tracks));
-            Reptile.Phone.AppHomeScreen home = Ui.Add<Reptile.Phone.AppHomeScreen>(nameof(Reptile.Phone.AppHomeScreen), screen);
-            HomeScreenApp photos = Serialized.Set(CoreScene.Named<HomeScreenApp>("PhotosApp"), "m_AppName", nameof(Reptile.Phone.AppPhotos), "m_DisplayName", "Photos");
-            Serialized.Set(home, "m_Apps", new[] { photos }, "m_AppIcons", new[] { Ui.Add<Image>("PhotosIcon", home.transform) });
-            Serialized.Fill(home);
-            Serialized.Fill(phone);
         }
 
         /// <summary>Every prefab the holder's fields name: a blank model.</summary>
@@ -198,7 +189,7 @@ namespace Host
                 Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform).gameObject.SetActive(false);
                 Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform).gameObject.SetActive(false);
                 Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform).gameObject.SetActive(false);
-                Ui.Filled<DanceAbilityUI>("DanceAbility", root.transform).gameObject.SetActive(false);
+                DanceWheel(root.transform);
 
                 GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);
                 notification.messageText = Ui.Label("Message", notification.transform, null);
