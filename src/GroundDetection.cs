@@ -10,7 +10,8 @@ namespace Reptile
 	{
 		public float groundLimit = 60f;
 		public float probeDistance = 0.3f;
-		public LayerMask groundMask = 1041;
+		/// <summary>The game's ground layers: 0, 21 and 23 (vert ramps).</summary>
+		public LayerMask groundMask = 10485761;
 
 		/// <summary>
 		/// The water layer (4): solid to hits, but never ground to stand on.

@@ -772,15 +772,16 @@ namespace Reptile
 			return motor.isGrounded;
 		}
 
-		/// <summary>On the ground, or in an ability that counts as ground (grind, wallrun, ...).</summary>
+		/// <summary>On ground of any layer: the vert ability reads the ground collider's layer then.</summary>
 		public bool OnAnyGround()
 		{
-			return IsGrounded() || (ability != null && ability.treatPlayerAsSortaGrounded);
+			return IsGrounded();
 		}
 
+		/// <summary>On the ground, or in an ability that counts as ground (grind, wallrun, ...).</summary>
 		public bool TreatPlayerAsSortaGrounded()
 		{
-			return OnAnyGround();
+			return IsGrounded() || (ability != null && ability.treatPlayerAsSortaGrounded);
 		}
 
 		public Vector3 GetVelocity()
@@ -1095,6 +1096,7 @@ namespace Reptile
 			{
 				ability.AfterTransformUpdate();
 			}
+			UpdateVertLaunch();
 			UpdateGroundState(dt);
 			UpdateCombo(dt);
 			lastNavMeshPosition = IsGrounded() ? tf.position : lastNavMeshPosition;
@@ -1167,9 +1169,39 @@ namespace Reptile
 			}
 		}
 
+		/// <summary>
+		/// Ground on layer 23 is a vert ramp: standing on it readies the launch along its normal.
+		/// Leaving it upward (not by a jump) launches the vert ability from the last point on the
+		/// ramp, unless the running ability may not take a rail either (knockback, dying...).
+		/// </summary>
+		private void UpdateVertLaunch()
+		{
+			if (IsGrounded())
+			{
+				vertAbility.readyToLaunch = motor.groundCollider != null && motor.groundCollider.gameObject.layer == 23;
+				if (vertAbility.readyToLaunch)
+				{
+					vertAbility.readyToLaunchNormal = motor.groundNormal;
+					vertJumpOffPoint = tf.position;
+				}
+			}
+			else if (vertAbility.readyToLaunch && GetVelocity().y > 0f && !isJumping && CanStartGrind())
+			{
+				vertAbility.Trigger(vertJumpOffPoint);
+			}
+			else
+			{
+				vertAbility.readyToLaunch = false;
+			}
+		}
+
+		private Vector3 vertJumpOffPoint;
+
 		private void Land()
 		{
 			RegainAirMobility();
+			// The wallrun line last left may be run again.
+			wallrunAbility.wallrunLine = null;
 			isJumping = false;
 			lastElevationForSlideBoost = float.PositiveInfinity;
 			if (skipLanding)
@@ -2016,6 +2048,40 @@ namespace Reptile
 			if (spot != null)
 			{
 				inCharacterSelectSpot = spot;
+			}
+		}
+
+		/// <summary>
+		/// Lines and poles hand the player to their abilities while it is inside their triggers: a
+		/// grind line whenever the grind ability's own check lets it on; from the air, a wallrun
+		/// line (its forward is the wall's face) once the wallrun cooldown is over and unless it is
+		/// the line last left, and a screw pole (planted on at its point) once the handplant
+		/// cooldown is over.
+		/// </summary>
+		private void OnTriggerStay(Collider other)
+		{
+			GrindLine grindLine = other.GetComponent<GrindLine>();
+			if (grindLine != null && grindAbility.CanSetToLine(grindLine))
+			{
+				grindAbility.SetToLine(grindLine);
+				return;
+			}
+			if (IsGrounded())
+			{
+				return;
+			}
+			WallrunLine wallrunLine = other.GetComponent<WallrunLine>();
+			if (wallrunLine != null && ability != wallrunAbility && (ability == null || ability.canStartWallrun) && wallrunAbility.CanStart() && wallrunLine != wallrunAbility.wallrunLine)
+			{
+				wallrunAbility.wallrunLine = wallrunLine;
+				wallrunAbility.wallrunFaceNormal = wallrunLine.transform.forward;
+				ActivateAbility(wallrunAbility);
+				return;
+			}
+			SkateboardScrewPole screwPole = other.GetComponentInParent<SkateboardScrewPole>();
+			if (screwPole != null && CanStartGrind() && handplantAbility.cooldownTimer <= 0f)
+			{
+				handplantAbility.SetToPole(screwPole.point.position, screwPole);
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Host;
 using Reptile;
 using Rewired;
@@ -159,6 +160,69 @@ namespace Reptile.Tests
             Assert.Equal(Animator.StringToHash(((Dances)0).ToString().ToLowerInvariant()), player.curAnim);
             game.Host.Step(150);
             Assert.Null(player.ability);
+        }
+    
+
+        /// <summary>What the engine sends each physics step while the player is inside the piece's trigger.</summary>
+        private static void Stay(Player player, Component piece)
+        {
+            typeof(Player).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, new object[] { piece.GetComponent<Collider>() });
+        }
+
+        private static T Piece<T>(string name, Vector3 at) where T : Component
+        {
+            GameObject go = new GameObject(name);
+            go.transform.position = at;
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>A rail through the points, one trigger line between each two, under one path.</summary>
+        private static GrindLine[] Rail(params Vector3[] points)
+        {
+            GrindPath path = new GameObject("Path").AddComponent<GrindPath>();
+            GrindNode[] nodes = Array.ConvertAll(points, at => Piece<GrindNode>("Node", at));
+            GrindLine[] lines = new GrindLine[points.Length - 1];
+            for (int i = 0; i < lines.Length; i++)
+            {
+                lines[i] = Piece<GrindLine>("Line", points[i]);
+                lines[i].transform.SetParent(path.transform, true);
+                lines[i].n0 = nodes[i];
+                lines[i].n1 = nodes[i + 1];
+                nodes[i].grindLines.Add(lines[i]);
+                nodes[i + 1].grindLines.Add(lines[i]);
+            }
+            return lines;
+        }
+
+        [Fact]
+        public void ARailTouchedCarriesThePlayerAlongItsLinesAndItsEndHandsBackToMovement()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Vector3 at = player.transform.position, d = player.dir, right = Vector3.Cross(Vector3.up, d);
+            Vector3 corner = at + d * 4f + Vector3.up * 0.2f;
+            GrindLine[] rail = Rail(at - d + Vector3.up * 0.2f, corner, corner + right * 4f);
+            Stay(player, rail[0]);
+            Assert.Same(player.grindAbility, player.ability);
+            // On a rail the equipped gear comes out.
+            Assert.Equal(player.moveStyleEquipped, player.moveStyle);
+
+            // Past the corner: on the second line, heading to its end.
+            game.Host.Step(24);
+            Vector3 pos = player.transform.position;
+            Assert.Same(rail[1], player.grindAbility.grindLine);
+            Assert.True((rail[1].SnapPosToLine(pos) - pos).magnitude < 0.01f);
+            Assert.True(Vector3.Dot(pos - corner, right) > 0.5f);
+
+            // At the rail's end the player rolls on at grind speed, back in normal movement.
+            for (int i = 0; i < 30 && player.ability != null; i++)
+            {
+                game.Host.Step();
+            }
+            Assert.Null(player.ability);
+            Assert.True((player.transform.position - rail[1].n1.position).magnitude < 0.5f);
+            Assert.True(Vector3.Dot(player.GetVelocity(), right) >= player.stats.grindSpeed - 0.5f);
         }
     }
 }
