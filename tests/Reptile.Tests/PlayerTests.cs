@@ -224,5 +224,127 @@ namespace Reptile.Tests
             Assert.True((player.transform.position - rail[1].n1.position).magnitude < 0.5f);
             Assert.True(Vector3.Dot(player.GetVelocity(), right) >= player.stats.grindSpeed - 0.5f);
         }
+
+        /// <summary>A wall to run along from a to b; its forward is the face the player runs on.</summary>
+        private static WallrunLine Wall(Vector3 a, Vector3 b, Vector3 face)
+        {
+            WallrunLine wall = Piece<WallrunLine>("Wall", (a + b) * 0.5f);
+            wall.transform.rotation = Quaternion.LookRotation(face);
+            wall.node0 = new GameObject("Node0").transform;
+            wall.node0.position = a;
+            wall.node1 = new GameObject("Node1").transform;
+            wall.node1.position = b;
+            return wall;
+        }
+
+        [Fact]
+        public void AWallTouchedInTheAirIsRunAlong_AJumpLeavesIt_AndItIsNotRetakenBeforeLanding()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Vector3 d = player.dir, right = Vector3.Cross(Vector3.up, d);
+            Vector3 at = player.transform.position + Vector3.up * 2f;
+            player.motor.SetPositionTeleport(at);
+            player.motor.Unground();
+            WallrunLine wall = Wall(at + right - d * 2f, at + right + d * 20f, -right);
+            Stay(player, wall);
+            Assert.Same(player.wallrunAbility, player.ability);
+
+            // Along the wall at wallrun speed, a capsule radius off its face.
+            game.Host.Step(12);
+            Vector3 run = player.transform.position - at;
+            Assert.Equal(player.wallrunAbility.wallRunMoveSpeed * 0.02f * 10f, Vector3.Dot(run, d), 1);
+            Assert.Equal(1f - player.motor.GetCapsule().radius, Vector3.Dot(run, right), 3);
+
+            Press(game, KeyCode.Space);
+            Assert.Null(player.ability);
+            Assert.True(player.GetVelocity().y > 0f);
+            // Past the wallrun's cooldown the same wall stays off until landing; another is taken.
+            game.Host.Step(30);
+            Stay(player, wall);
+            Assert.Null(player.ability);
+            Stay(player, Wall(at - right - d * 2f, at - right + d * 20f, right));
+            Assert.Same(player.wallrunAbility, player.ability);
+        }
+
+        [Fact]
+        public void LeavingAVertRampUpwardLaunchesTheVert_AndLandingOffTheRampEndsIt()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Vector3 d = player.dir;
+            Collider ramp = Piece<BoxCollider>("Ramp", player.transform.position + d);
+            ramp.gameObject.layer = 23;
+            player.motor.SetGrounded(-d, ramp);
+            game.Host.Step(3);
+            Assert.Null(player.ability);
+
+            // Over the lip, rising: launched up along the ramp's face at the vert speed.
+            Vector3 lip = player.transform.position;
+            player.motor.Unground();
+            player.SetVelocity(Vector3.up * 8f);
+            game.Host.Step(2);
+            Assert.Same(player.vertAbility, player.ability);
+            Assert.True(player.GetVelocity().y > player.vertTopJumpSpeed * 0.9f);
+            Assert.True(player.transform.position.y > lip.y);
+
+            // Back down on the ramp the vert goes on; on other ground it ends.
+            player.motor.SetGrounded(-d, ramp);
+            game.Host.Step(3);
+            Assert.Same(player.vertAbility, player.ability);
+            player.motor.SetGrounded(Vector3.up, Piece<BoxCollider>("Floor", lip));
+            game.Host.Step(3);
+            Assert.Null(player.ability);
+        }
+
+        [Fact]
+        public void APoleIsGroundUpIntoAHandplant_AScrewPoleIsScrewedUpByTricks_AndJumpsLeaveBoth()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Vector3 at = player.transform.position;
+            GrindLine pole = Rail(at, at + Vector3.up * 3f)[0];
+            pole.isPole = true;
+            Stay(player, pole);
+            Assert.Same(player.grindAbility, player.ability);
+            game.Host.Step(24);
+            Assert.Same(player.handplantAbility, player.ability);
+            Assert.True((at + Vector3.up * 3.03f - player.transform.position).magnitude < 0.001f);
+            Press(game, KeyCode.Space);
+            Assert.Null(player.ability);
+            Assert.True(player.GetVelocity().y > player.jumpSpeed);
+
+            // A screw pole, touched from the air once the handplant's cooldown is over, plants the
+            // player on its point; trick taps screw both up toward its top.
+            game.Host.Step(30);
+            SkateboardScrewPole screw = Engine.Build(() =>
+            {
+                SkateboardScrewPole built = Piece<SkateboardScrewPole>("ScrewPole", at + Vector3.forward * 5f);
+                built.pole = built.transform;
+                built.point = new GameObject("Point").transform;
+                built.point.SetParent(built.pole, false);
+                built.point.localPosition = Vector3.up * 2f;
+                built.maxPoint = new GameObject("Max").transform;
+                built.maxPoint.position = built.point.position + Vector3.up * 3f;
+                built.audioSource = built.gameObject.AddComponent<AudioSource>();
+                return built;
+            });
+            Vector3 point = screw.point.position;
+            Stay(player, screw);
+            Assert.Same(player.handplantAbility, player.ability);
+            Assert.True((point + Vector3.up * 0.03f - player.transform.position).magnitude < 0.001f);
+            for (int i = 0; i < 10; i++)
+            {
+                Press(game, KeyCode.Q);
+            }
+            Assert.True(screw.point.position.y > point.y + 0.2f);
+            Assert.Equal(screw.point.position.y + 0.03f, player.transform.position.y, 2);
+
+            Press(game, KeyCode.Space);
+            Assert.Null(player.ability);
+            // Left alone, the pole screws back down to its start.
+            game.Host.Step(150);
+            Assert.True((point - screw.point.position).magnitude < 0.001f);
+        }
     }
 }
