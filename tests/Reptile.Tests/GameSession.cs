@@ -34,6 +34,16 @@ namespace Reptile.Tests
         public void Boot(SystemLanguage language = SystemLanguage.English)
         {
             Dispose();
+            Host = GameHost.Start(Data, CopyStreamingAssets(), language);
+            Host.Settle();
+            // The title's menus finish their transitions, as they do before a player presses on.
+            Host.Step(120);
+            Assert.True(Core.Instance.IsCoreInitialized);
+        }
+
+        /// <summary>The game's data in the session's folder (once), with a second language to switch to.</summary>
+        public string CopyStreamingAssets()
+        {
             string streaming = Path.Combine(Data, "StreamingAssets");
             if (!Directory.Exists(streaming))
             {
@@ -46,9 +56,7 @@ namespace Reptile.Tests
                 }
                 File.Copy(Path.Combine(streaming, "Localization", "English.fods"), Path.Combine(streaming, "Localization", "German.fods"));
             }
-            Host = GameHost.Start(Data, streaming, language);
-            Host.Settle();
-            Assert.True(Core.Instance.IsCoreInitialized);
+            return streaming;
         }
 
         /// <summary>Runs frames until the condition holds; the storage thread works in real time.</summary>
@@ -103,13 +111,32 @@ namespace Reptile.Tests
             yield return user.LoadUserSaveData();
         }
 
-        /// <summary>Boots, logs in and starts a new game in the slot, as the save-slot menu does; returns once the start stage is set up with the player spawned.</summary>
-        public Player NewGame(int slot = 0)
+        /// <summary>
+        /// Boots, logs in and starts slot 0, a new game or the saved one, as the save-slot menu does; returns once the stage is set up
+        /// with the player spawned. Each stage's scene also holds what build makes in it (built before the stage wakes, as the engine loads a scene).
+        /// </summary>
+        public Player NewGame(Action<Stage> build = null, bool newGame = true)
         {
             Boot();
             Login();
-            Core.Instance.BaseModule.StartNewGameForSaveSlot(slot);
-            Assert.True(Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.IsPlayingInStage
+            foreach (Stage stage in Content.Stages)
+            {
+                Stage built = stage;
+                Engine.RegisterScene(stage.ToString(), () =>
+                {
+                    StageScenes.Build(built);
+                    build?.Invoke(built);
+                });
+            }
+            if (newGame)
+            {
+                Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
+            }
+            else
+            {
+                Core.Instance.BaseModule.StartGameFromSaveSlot(0);
+            }
+            Assert.True(Wait(() => GameHost.IsSettled() && Core.Instance.BaseModule.IsPlayingInStage
                 && WorldHandler.instance != null && WorldHandler.instance.GetCurrentPlayer() != null, 60));
             return WorldHandler.instance.GetCurrentPlayer();
         }
