@@ -15,15 +15,7 @@ namespace Reptile.Tests
         /// <summary>A new game's player standing on flat ground (no physics world: the ground probe never hits).</summary>
         private static Player Spawn(GameSession game)
         {
-            game.Boot();
-            // A key on the splash screen logs in and loads the main menu; the new game starts there, as the save-slot menu starts it.
-            ReInput.controllers.Keyboard.Press(KeyCode.Space);
-            Assert.True(game.Wait(() => SceneManager.GetActiveScene().name == "mainMenu" && GameHost.IsSettled(), 60));
-            Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
-            // Loaded once the loading screen's extended time is over: then the player's input is on.
-            Assert.True(game.Wait(() => Core.Instance.BaseModule.StageManager?.IsExtendingLoadingScreen == true, 60));
-            Assert.True(game.Wait(() => !Core.Instance.BaseModule.StageManager.IsExtendingLoadingScreen && GameHost.IsSettled()));
-            Player player = WorldHandler.instance.GetCurrentPlayer();
+            Player player = game.NewGame();
             player.motor.SetGrounded(Vector3.up);
             return player;
         }
