@@ -149,7 +149,7 @@ namespace Host
             }
         }
 
-        private static LocalizationData Localization()
+        public static LocalizationData Localization()
         {
             LocalizationData data = Named<LocalizationData>("LocalizationData");
             data.localizationSubdirectory = "Localization";

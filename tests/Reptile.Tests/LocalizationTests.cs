@@ -43,17 +43,8 @@ namespace Reptile.Tests
             string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "English.fods");
             File.WriteAllText(path, fods);
 
-            LocalizationData data = ScriptableObject.CreateInstance<LocalizationData>();
-            data.localizationTextName = "Text";
-            data.localizationButtonSizeName = "ButtonSize";
-            data.localizationDialoguesName = "Dialogue";
-            data.localizationCreditsName = "Credits";
-            data.localizationCharacterNamesName = "CharacterNames";
-            data.localizationStageNamesName = "StageNames";
-            data.localizationObjectiveTextName = "Objectives";
-            data.localizationEmailTextName = "Email";
-            data.localizationNotificationTextName = "Notifications";
-            data.localizationSkinTextName = "Skins";
+            // The localizer's sheet names as the start's core scene sets them.
+            LocalizationData data = Host.CoreScene.Localization();
 
             LocalizationLookupTable table = new LocalizationTableGenerator().GetLocalizationLookupTable(path, data, SystemLanguage.English);
 
