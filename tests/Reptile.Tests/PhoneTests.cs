@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using Reptile.Phone;
 using Rewired;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Reptile.Tests
@@ -184,6 +187,32 @@ namespace Reptile.Tests
             app.ShowFortune();
             game.Host.Step(5);
             Assert.DoesNotContain(app.Unlockables, f => SaveData(f).IsUnlocked);
+        }
+
+        [Fact]
+        public void TheCameraTakesAPhotoThatThePhotosAppListsAndDeletes()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            Open<AppCamera>(game, phone);
+
+            // Releasing right shoots: the frame is written to the (flat) cloud storage.
+            Tap(game, KeyCode.RightArrow);
+            string cloud = Path.GetDirectoryName(game.CloudFile("photo"));
+            Assert.True(game.Wait(() => Directory.GetFiles(cloud, "*.png").Length == 1));
+
+            // The album lists it and selects it; Delete asks, Enter says yes.
+            Tap(game, KeyCode.LeftArrow);
+            phone.OpenApp(typeof(AppPhotos));
+            Transform album = phone.GetAppInstance<AppPhotos>().transform.Find("PhotosAlbumMenu");
+            TextMeshProUGUI count = album.Find("photoCountDisplayText").GetComponent<TextMeshProUGUI>();
+            Image thumbnail = album.Find("Photos/Photo0/thumbnailImage").GetComponent<Image>();
+            Assert.True(game.Wait(() => thumbnail.enabled && count.text == "1/50"));
+            ReInput.controllers.Keyboard.Press(KeyCode.Delete);
+            game.Host.Step(3);
+            ReInput.controllers.Keyboard.Press(KeyCode.Return);
+            Assert.True(game.Wait(() => count.text == "0/50" && !thumbnail.enabled));
+            Assert.Empty(Directory.GetFiles(cloud, "*.png"));
         }
     }
 }
