@@ -186,9 +186,7 @@ namespace Host
                 Ui.Filled<DialogueUI>("Dialogue", root.transform);
                 // The menus a stage opens on demand start hidden; their Init sets them up while hidden.
                 Taxi(root.transform);
-                Ui.Filled<CharacterSelectUI>("CharacterSelect", root.transform).gameObject.SetActive(false);
-                Ui.Filled<StyleSwitchMenu>("StyleSwitch", root.transform).gameObject.SetActive(false);
-                Ui.Filled<OutfitSwitchMenu>("OutfitSwitch", root.transform).gameObject.SetActive(false);
+                Wardrobe.Build(root.transform);
                 DanceWheel(root.transform);
 
                 GameNotificationUI notification = Ui.Add<GameNotificationUI>("Notification", root.transform);
