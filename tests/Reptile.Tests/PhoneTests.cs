@@ -12,10 +12,10 @@ namespace Reptile.Tests
     /// <summary>The phone the player carries in a new game, driven by the arrow keys as the player drives it.</summary>
     public class PhoneTests
     {
-        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude.</summary>
-        private static Phone.Phone Start(GameSession game)
+        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude; the stage also holds what build makes in it.</summary>
+        private static Phone.Phone Start(GameSession game, Action<Stage> build = null)
         {
-            Player player = game.NewGame();
+            Player player = game.NewGame(build);
             player.LockPhone(false);
             // The phone starts by closing: it takes input once its screen is off.
             Assert.True(game.Wait(() => !Screen(player.phone).activeSelf));
@@ -213,6 +213,37 @@ namespace Reptile.Tests
             ReInput.controllers.Keyboard.Press(KeyCode.Return);
             Assert.True(game.Wait(() => count.text == "0/50" && !thumbnail.enabled));
             Assert.Empty(Directory.GetFiles(cloud, "*.png"));
+        }
+    
+        [Fact]
+        public void TheBombEaterRunsARoundUntilABombAndKeepsTheHighScore()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppBombEater app = Open<AppBombEater>(game, phone);
+            Transform content = app.transform.Find("GameScreen/Content");
+            RectTransform player = (RectTransform)content.Find("Player");
+            TextMeshProUGUI score = app.transform.Find("currentScoreField").GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI best = app.transform.Find("highScoreFieldGameOver").GetComponent<TextMeshProUGUI>();
+            GameObject gameOver = app.transform.Find("gameoverScreen").gameObject;
+
+            // Right starts a round and held rushes it; coins and bombs come at random, and the player steers into the first bomb.
+            game.Host.Step(15);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.RightArrow, true);
+            Assert.True(game.Wait(() =>
+            {
+                RectTransform bomb = Array.Find(content.GetComponentsInChildren<RectTransform>(), b => b.name == "Bomb(Clone)" && b.anchoredPosition.x > player.anchoredPosition.x);
+                if (bomb != null && Mathf.Abs(bomb.anchoredPosition.y - player.anchoredPosition.y) > 1f)
+                {
+                    Tap(game, bomb.anchoredPosition.y > player.anchoredPosition.y ? KeyCode.UpArrow : KeyCode.DownArrow);
+                }
+                return gameOver.activeSelf;
+            }, 60));
+            ReInput.controllers.Keyboard.SetKey(KeyCode.RightArrow, false);
+
+            // The round's score (as last shown) is kept as the slot's best and shown on the game-over screen.
+            Assert.Equal(score.text, Core.Instance.SaveManager.CurrentSaveSlot.bombEaterHighscore.ToString("000000"));
+            Assert.Equal(score.text, best.text);
         }
     }
 }
