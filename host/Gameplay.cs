@@ -127,7 +127,9 @@ namespace Host
                         return go;
                     }));
                 }
-                return Serialized.Fill(map).gameObject;
+                // The map camera starts off (the pause menu turns it on while it shows the map), so the map's first update waits for the pins.
+                Serialized.Fill(map).Camera.enabled = false;
+                return map.gameObject;
             });
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Reptile.Phone;
+using Host;
 using Rewired;
 using TMPro;
 using UnityEngine;
@@ -214,7 +215,7 @@ namespace Reptile.Tests
             Assert.True(game.Wait(() => count.text == "0/50" && !thumbnail.enabled));
             Assert.Empty(Directory.GetFiles(cloud, "*.png"));
         }
-    
+
         [Fact]
         public void TheBombEaterRunsARoundUntilABombAndKeepsTheHighScore()
         {
@@ -244,6 +245,28 @@ namespace Reptile.Tests
             // The round's score (as last shown) is kept as the slot's best and shown on the game-over screen.
             Assert.Equal(score.text, Core.Instance.SaveManager.CurrentSaveSlot.bombEaterHighscore.ToString("000000"));
             Assert.Equal(score.text, best.text);
+        }
+
+        [Fact]
+        public void TheMapOnTheHomeScreenShowsThePlayersPinAndTheObjectivesPin()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game, stage =>
+            {
+                // The player comes in away from the origin; the stage holds a target of the current story objective.
+                GameObject.Find("PlayerSpawner").transform.position = new Vector3(12f, 0f, -7f);
+                GraffitiSpot target = Serialized.Set(Serialized.FillData(new GameObject("Target").AddComponent<GraffitiSpot>()), "uid", "spot-target");
+                target.transform.position = new Vector3(40f, 2f, 25f);
+                target.beTargetForObjective = Story.GetCurrentObjectiveInfo().id;
+            });
+            Tap(game, KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsUsingMinimap));
+
+            // The player's pin follows the player (falling, with no ground under the stage); the objective's pin stands on the target.
+            Mapcontroller map = Mapcontroller.Instance;
+            Assert.Equal(WorldHandler.instance.GetCurrentPlayer().transform.position, map.transform.Find("m_PlayerIndicator").localPosition);
+            MapPin pin = Assert.Single(map.GetComponentsInChildren<MapPin>());
+            Assert.Equal(new Vector3(40f, 2f, 25f), pin.transform.localPosition);
         }
     }
 }
