@@ -1,7 +1,11 @@
 using System;
+using System.IO;
 using Reptile.Phone;
+using Host;
 using Rewired;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Reptile.Tests
@@ -9,10 +13,10 @@ namespace Reptile.Tests
     /// <summary>The phone the player carries in a new game, driven by the arrow keys as the player drives it.</summary>
     public class PhoneTests
     {
-        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude.</summary>
-        private static Phone.Phone Start(GameSession game)
+        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude; the stage also holds what build makes in it.</summary>
+        private static Phone.Phone Start(GameSession game, Action<Stage> build = null)
         {
-            Player player = game.NewGame();
+            Player player = game.NewGame(build);
             player.LockPhone(false);
             // The phone starts by closing: it takes input once its screen is off.
             Assert.True(game.Wait(() => !Screen(player.phone).activeSelf));
@@ -184,6 +188,85 @@ namespace Reptile.Tests
             app.ShowFortune();
             game.Host.Step(5);
             Assert.DoesNotContain(app.Unlockables, f => SaveData(f).IsUnlocked);
+        }
+
+        [Fact]
+        public void TheCameraTakesAPhotoThatThePhotosAppListsAndDeletes()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            Open<AppCamera>(game, phone);
+
+            // Releasing right shoots: the frame is written to the (flat) cloud storage.
+            Tap(game, KeyCode.RightArrow);
+            string cloud = Path.GetDirectoryName(game.CloudFile("photo"));
+            Assert.True(game.Wait(() => Directory.GetFiles(cloud, "*.png").Length == 1));
+
+            // The album lists it and selects it; Delete asks, Enter says yes.
+            Tap(game, KeyCode.LeftArrow);
+            phone.OpenApp(typeof(AppPhotos));
+            Transform album = phone.GetAppInstance<AppPhotos>().transform.Find("PhotosAlbumMenu");
+            TextMeshProUGUI count = album.Find("photoCountDisplayText").GetComponent<TextMeshProUGUI>();
+            Image thumbnail = album.Find("Photos/Photo0/thumbnailImage").GetComponent<Image>();
+            Assert.True(game.Wait(() => thumbnail.enabled && count.text == "1/50"));
+            ReInput.controllers.Keyboard.Press(KeyCode.Delete);
+            game.Host.Step(3);
+            ReInput.controllers.Keyboard.Press(KeyCode.Return);
+            Assert.True(game.Wait(() => count.text == "0/50" && !thumbnail.enabled));
+            Assert.Empty(Directory.GetFiles(cloud, "*.png"));
+        }
+
+        [Fact]
+        public void TheBombEaterRunsARoundUntilABombAndKeepsTheHighScore()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppBombEater app = Open<AppBombEater>(game, phone);
+            Transform content = app.transform.Find("GameScreen/Content");
+            RectTransform player = (RectTransform)content.Find("Player");
+            TextMeshProUGUI score = app.transform.Find("currentScoreField").GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI best = app.transform.Find("highScoreFieldGameOver").GetComponent<TextMeshProUGUI>();
+            GameObject gameOver = app.transform.Find("gameoverScreen").gameObject;
+
+            // Right starts a round and held rushes it; coins and bombs come at random, and the player steers into the first bomb.
+            game.Host.Step(15);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.RightArrow, true);
+            Assert.True(game.Wait(() =>
+            {
+                RectTransform bomb = Array.Find(content.GetComponentsInChildren<RectTransform>(), b => b.name == "Bomb(Clone)" && b.anchoredPosition.x > player.anchoredPosition.x);
+                if (bomb != null && Mathf.Abs(bomb.anchoredPosition.y - player.anchoredPosition.y) > 1f)
+                {
+                    Tap(game, bomb.anchoredPosition.y > player.anchoredPosition.y ? KeyCode.UpArrow : KeyCode.DownArrow);
+                }
+                return gameOver.activeSelf;
+            }, 60));
+            ReInput.controllers.Keyboard.SetKey(KeyCode.RightArrow, false);
+
+            // The round's score (as last shown) is kept as the slot's best and shown on the game-over screen.
+            Assert.Equal(score.text, Core.Instance.SaveManager.CurrentSaveSlot.bombEaterHighscore.ToString("000000"));
+            Assert.Equal(score.text, best.text);
+        }
+
+        [Fact]
+        public void TheMapOnTheHomeScreenShowsThePlayersPinAndTheObjectivesPin()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game, stage =>
+            {
+                // The player comes in away from the origin; the stage holds a target of the current story objective.
+                GameObject.Find("PlayerSpawner").transform.position = new Vector3(12f, 0f, -7f);
+                GraffitiSpot target = Serialized.Set(Serialized.FillData(new GameObject("Target").AddComponent<GraffitiSpot>()), "uid", "spot-target");
+                target.transform.position = new Vector3(40f, 2f, 25f);
+                target.beTargetForObjective = Story.GetCurrentObjectiveInfo().id;
+            });
+            Tap(game, KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsUsingMinimap));
+
+            // The player's pin follows the player (falling, with no ground under the stage); the objective's pin stands on the target.
+            Mapcontroller map = Mapcontroller.Instance;
+            Assert.Equal(WorldHandler.instance.GetCurrentPlayer().transform.position, map.transform.Find("m_PlayerIndicator").localPosition);
+            MapPin pin = Assert.Single(map.GetComponentsInChildren<MapPin>());
+            Assert.Equal(new Vector3(40f, 2f, 25f), pin.transform.localPosition);
         }
     }
 }
