@@ -59,7 +59,7 @@ namespace Reptile
 				lock (trackedTransactions)
 				{
 					trackedTransactions.RemoveAll(transaction => transaction.IsDone && !transaction.IsScheduledForReset);
-					return trackedTransactions.Exists(transaction => transaction is AFileTransaction && transaction.GetType().IsGenericType
+					return trackedTransactions.Exists(transaction => transaction.GetType().IsGenericType
 						&& transaction.GetType().GetGenericTypeDefinition() == typeof(SaveTransaction<>));
 				}
 			}

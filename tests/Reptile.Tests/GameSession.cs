@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Host;
 using Reptile;
 using UnityEngine;
@@ -59,16 +57,10 @@ namespace Reptile.Tests
             return streaming;
         }
 
-        /// <summary>Runs frames until the condition holds; the storage thread works in real time.</summary>
+        /// <summary>Runs frames until the condition holds; frames, like the storage thread, run in real time.</summary>
         public bool Wait(Func<bool> condition, double seconds = 20)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-            {
-                Host.Step();
-                Thread.Sleep(2);
-            }
-            return condition();
+            return Host.RunUntil(condition, (float)seconds);
         }
 
         /// <summary>Waits until every queued transaction and every save has finished.</summary>
