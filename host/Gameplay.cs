@@ -54,6 +54,8 @@ namespace Host
                 worldHandler.playerPrefab = Engine.CreatePrefab(() =>
                 {
                     Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
+                    // The body the engine sends the player's trigger contacts through; the motor moves it.
+                    player.gameObject.AddComponent<Rigidbody>().isKinematic = true;
                     Blanks(player.moveStylePropsPrefabs);
                     PhonePrefab.Build(player.transform);
                     return player.gameObject;
@@ -184,7 +186,10 @@ namespace Host
             {
                 GameObject root = Ui.Canvas("GameplayUI");
                 Ui.Filled<GameplayUI>("HUD", root.transform);
-                Ui.Filled<EffectsUI>("Effects", root.transform);
+                EffectsUI effects = Ui.Add<EffectsUI>("Effects", root.transform);
+                // The letterbox bars: images whose height and colour the effects tween.
+                Serialized.Set(effects, "topBar", Ui.Add<Image>("TopBar", effects.transform).rectTransform, "bottomBar", Ui.Add<Image>("BottomBar", effects.transform).rectTransform);
+                Serialized.Fill(effects);
                 Ui.Filled<DialogueUI>("Dialogue", root.transform);
                 // The menus a stage opens on demand start hidden; their Init sets them up while hidden.
                 Taxi(root.transform);
@@ -226,8 +231,10 @@ namespace Host
             spawner.isDefaultSpawnPoint = true;
             spawner.isRespawner = true;
             Serialized.Fill(spawner);
-            GameObject floor = new GameObject(stage + "Floor");
-            floor.AddComponent<BoxCollider>();
+            // The floor: a wide box on the ground layer (0), its top at y = 0.
+            BoxCollider floor = new GameObject(stage + "Floor").AddComponent<BoxCollider>();
+            floor.size = new Vector3(1000f, 1f, 1000f);
+            floor.center = new Vector3(0f, -0.5f, 0f);
             // The scene's lighting names its sun, which carries the ambient manager.
             GameObject sunLight = new GameObject("Sun");
             RenderSettings.sun = sunLight.AddComponent<Light>();

@@ -1,10 +1,13 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Host;
 using Reptile;
 using Rewired;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
 using Xunit;
 
 namespace Reptile.Tests
@@ -12,12 +15,22 @@ namespace Reptile.Tests
     /// <summary>The player as WorldHandler and StageManager set it up in the start stage, driven by its input and abilities.</summary>
     public class PlayerTests
     {
-        /// <summary>A new game's player standing on flat ground (no physics world: the ground probe never hits).</summary>
+        /// <summary>A new game's player, standing on the stage's floor.</summary>
         private static Player Spawn(GameSession game)
         {
             Player player = game.NewGame();
-            player.motor.SetGrounded(Vector3.up);
+            Assert.True(player.IsGrounded());
             return player;
+        }
+
+        [Fact]
+        public void ANewGamesPlayerStandsOnTheStageFloor()
+        {
+            using GameSession game = new GameSession();
+            Player player = game.NewGame();
+            game.Host.Step(600);
+            Assert.True(player.IsGrounded());
+            Assert.Equal(0f, player.transform.position.y, 3);
         }
 
         private static void Hold(GameSession game, KeyCode key, int frames)
@@ -121,7 +134,8 @@ namespace Reptile.Tests
             player.GetHit(1, Vector3.forward, KnockbackAbility.KnockbackType.FAR);
             Assert.Equal(player.maxHP - 1, player.HP);
             Assert.Same(player.knockbackAbility, player.ability);
-            game.Host.Step(120);
+            // Landed on the floor, the far knockback lasts its two seconds.
+            game.Host.Step(130);
             Assert.Null(player.ability);
 
             player.GetHit(player.HP, Vector3.forward, KnockbackAbility.KnockbackType.FAR);
@@ -154,6 +168,63 @@ namespace Reptile.Tests
             Assert.Null(player.ability);
         }
     
+
+        /// <summary>A character-select spot round the point, with its NPC and its circle's prefab (its sequences' timelines empty).</summary>
+        private static void CharacterSelectSpot(Vector3 at)
+        {
+            CharacterSelectSpot spot = TestStage.Add<CharacterSelectSpot>("CharacterSelectSpot", at);
+            spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 4f);
+            spot.GetComponent<BoxCollider>().isTrigger = true;
+            TestStage.Add<NPC>("SpotNPC", at, spot.transform);
+            spot.characterSelectPrefab = Engine.CreatePrefab(() =>
+            {
+                CharacterSelect circle = Serialized.Fill(new GameObject("CharacterSelect").AddComponent<CharacterSelect>());
+                foreach (PlayableDirector sequence in circle.GetComponentsInChildren<PlayableDirector>(true))
+                {
+                    sequence.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
+                }
+                return circle.gameObject;
+            }).GetComponent<CharacterSelect>();
+        }
+
+        [Fact]
+        public void DancingInACharacterSelectSpotOpensTheCircleOfUnlockedCharactersOnTheFloor()
+        {
+            using GameSession game = new GameSession();
+            System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, trace, type) =>
+            {
+                if (type == LogType.Exception || type == LogType.Error)
+                {
+                    errors.Add(message);
+                }
+            };
+            Player player = game.NewGame(TestStage.Start(() => CharacterSelectSpot(Vector3.zero)));
+            Assert.NotNull(player.inCharacterSelectSpot);
+            GameSession.Saves.CurrentSaveSlot.characterSelectLocked = false;
+            Application.logMessageReceived += log;
+            try
+            {
+                Press(game, KeyCode.G);
+                game.Host.Step(40);
+                DanceAbilityUI wheel = Serialized.Get<DanceAbilityUI>(player.danceAbility, "danceUI");
+                ReInput.controllers.Mouse.MoveTo(Serialized.Get<Vector2>(wheel, "middleOfScreen") + Vector2.up * 300f);
+                game.Host.Step(2);
+                Assert.True(game.Host.Press("AcceptMenu"));
+                Assert.True(game.Wait(() => WorldHandler.instance.characterSelect != null));
+                game.Host.Step(60);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Empty(errors);
+            // A new slot's unlocked characters but the player's own, each on the floor round the spot.
+            CharacterSelectCharacter[] circle = WorldHandler.instance.characterSelect.CharactersInCircle;
+            Assert.Equal(Math.Min(CharacterSelect.MAX_CHARACTERS_IN_CIRCLE, Enumerable.Range(0, 26).Count(c => (Characters)c != player.character
+                && GameSession.Saves.CurrentSaveSlot.GetCharacterProgress((Characters)c).unlocked)), circle.Length);
+            Assert.All(circle, c => Assert.Equal(0f, c.StartPos.y, 3));
+        }
 
         /// <summary>What the engine sends each physics step while the player is inside the piece's trigger.</summary>
         private static void Stay(Player player, Component piece)
@@ -264,6 +335,8 @@ namespace Reptile.Tests
         {
             using GameSession game = new GameSession();
             Player player = Spawn(game);
+            // Off the stage's floor, the ramp's ground is set by hand.
+            player.motor.SetPositionTeleport(new Vector3(0f, 0f, 600f));
             Vector3 d = player.dir;
             Collider ramp = Piece<BoxCollider>("Ramp", player.transform.position + d);
             ramp.gameObject.layer = 23;

@@ -12,12 +12,6 @@ namespace Reptile.Tests
     /// <summary>The story's world events: exits, talks, collectables, photos, character and outfit choice.</summary>
     public class StoryTests
     {
-        /// <summary>What the engine does when the player's collider enters a trigger: the player's OnTriggerEnter.</summary>
-        private static void Touch(Player player, Component trigger)
-        {
-            typeof(Player).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, new object[] { trigger.GetComponent<Collider>() });
-        }
-
         /// <summary>A level exit to the stage, with the spawner it brings players in at.</summary>
         private static StageTransition Exit(Stage to, Vector3 at, bool allowEntry = true)
         {
@@ -40,7 +34,7 @@ namespace Reptile.Tests
             {
                 if (stage == Stage.Prelude)
                 {
-                    Exit(Stage.hideout, new Vector3(50f, 0f, 0f), false);
+                    Exit(Stage.hideout, new Vector3(0f, 0f, 8f), false);
                 }
                 else if (stage == Stage.hideout)
                 {
@@ -48,13 +42,15 @@ namespace Reptile.Tests
                 }
             });
             StageTransition exit = UnityEngine.Object.FindObjectOfType<StageTransition>();
-            player.transform.position = new Vector3(49f, 0f, 0f);
-            Touch(player, exit);
-            Assert.Equal(new Vector3(50f, 0f, -5f), player.transform.position);
+            // Run ahead into the exit: it sends the player back, over and over.
+            Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            game.Host.Step(180);
+            Assert.InRange(player.transform.position.z, 0f, 8f);
             Assert.Equal(Stage.Prelude, Core.Instance.BaseModule.CurrentStage);
 
             exit.AllowEntry();
-            Touch(player, exit);
+            Assert.True(game.Wait(() => Core.Instance.BaseModule.IsLoading));
+            Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
             // (The stage's music then starts from the phone's music app, which the start's phone lacks: the loading screen is not awaited.)
             Assert.True(game.Wait(() => !Core.Instance.BaseModule.IsLoading && Core.Instance.BaseModule.CurrentStage == Stage.hideout && WorldHandler.instance?.GetCurrentPlayer() != null));
             player = WorldHandler.instance.GetCurrentPlayer();

@@ -70,6 +70,7 @@ namespace UnityEngine
             inFrame = false;
             shutDown = false;
             Lifecycle.Reset();
+            PhysicsWorld.Reset();
             Coroutines.Reset();
             Time.Reset();
             Application.Reset();
@@ -151,7 +152,7 @@ namespace UnityEngine
         public static void SetPause(bool paused) => Lifecycle.SendToAll("OnApplicationPause", paused);
 
         /// <summary>
-        /// Runs one frame of the given length: pending scene loads, FixedUpdate at the fixed step,
+        /// Runs one frame of the given length: pending scene loads, FixedUpdate and the trigger contacts at the fixed step,
         /// Start, Update, coroutines, LateUpdate, end of frame, then the destroys that are due.
         /// </summary>
         public static void Step(float deltaTime)
@@ -180,6 +181,7 @@ namespace UnityEngine
                     Time.deltaTime = Time.fixedDeltaTime;
                     Lifecycle.RunStarts();
                     Lifecycle.RunFrameMessage("FixedUpdate");
+                    PhysicsWorld.Step();
                 }
             }
 

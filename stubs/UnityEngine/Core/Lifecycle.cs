@@ -32,8 +32,8 @@ namespace UnityEngine
                 foreach (MethodInfo method in t.GetMethods(flags))
                 {
                     ParameterInfo[] parameters = method.GetParameters();
-                    bool takesFlag = parameters.Length == 1 && parameters[0].ParameterType == typeof(bool);
-                    if (method.Name == message && (parameters.Length == 0 || takesFlag) && !method.IsAbstract && !method.ContainsGenericParameters)
+                    bool takesArgument = parameters.Length == 1 && (parameters[0].ParameterType == typeof(bool) || parameters[0].ParameterType == typeof(Collider));
+                    if (method.Name == message && (parameters.Length == 0 || takesArgument) && !method.IsAbstract && !method.ContainsGenericParameters)
                     {
                         found = method;
                         break;

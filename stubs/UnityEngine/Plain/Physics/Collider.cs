@@ -1,41 +1,41 @@
-// Stand-in for the Unity engine: Collider, BoxCollider, SphereCollider, CapsuleCollider and MeshCollider; plain: shapes are kept and their bounds computed, nothing collides.
+// Stand-in for the Unity engine: Collider, BoxCollider, SphereCollider, CapsuleCollider and MeshCollider: shapes in the physics world (PhysicsWorld), which queries and trigger contacts answer against.
 namespace UnityEngine
 {
     public class Collider : Component
     {
+        public Collider()
+        {
+            PhysicsWorld.Add(this);
+        }
+
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
-        /// <summary>World-space box around the shape; an empty box at the object's position for shapes with no size.</summary>
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        /// <summary>World-space box around the shape.</summary>
+        public Bounds bounds => Shape().Bounds();
+
+        /// <summary>The shape in world space.</summary>
+        internal virtual PhysicsShape Shape()
+        {
+            return new PhysicsShape { core = PhysicsShape.Core.Point, a = transform.position };
+        }
 
         public Vector3 ClosestPointOnBounds(Vector3 position)
         {
             return bounds.ClosestPoint(position);
         }
 
-        /// <summary>No physics world exists, so the ray hits nothing.</summary>
+        /// <summary>The ray against this collider alone.</summary>
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
-            hitInfo = default;
-            return false;
-        }
-
-        /// <summary>World bounds of a local box, through the transform's position, rotation and scale.</summary>
-        protected Bounds LocalBoxToWorld(Vector3 center, Vector3 size)
-        {
-            Vector3 half = size * 0.5f;
-            Vector3 min = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-            Vector3 max = -min;
-            for (int i = 0; i < 8; i++)
+            if (Shape().Sweep(ray.origin, ray.direction.normalized, 0f, maxDistance, out hitInfo))
             {
-                Vector3 corner = transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y, (i & 4) == 0 ? -half.z : half.z));
-                min = new Vector3(System.Math.Min(min.x, corner.x), System.Math.Min(min.y, corner.y), System.Math.Min(min.z, corner.z));
-                max = new Vector3(System.Math.Max(max.x, corner.x), System.Math.Max(max.y, corner.y), System.Math.Max(max.z, corner.z));
+                hitInfo.collider = this;
+                return true;
             }
-            return new Bounds((min + max) * 0.5f, max - min);
+            return false;
         }
     }
 
@@ -44,7 +44,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
 
-        public override Bounds bounds => LocalBoxToWorld(center, size);
+        internal override PhysicsShape Shape() => PhysicsShape.Box(transform, center, size);
     }
 
     public class SphereCollider : Collider
@@ -52,7 +52,12 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
 
-        public override Bounds bounds => LocalBoxToWorld(center, new Vector3(radius * 2f, radius * 2f, radius * 2f));
+        internal override PhysicsShape Shape()
+        {
+            return new PhysicsShape { core = PhysicsShape.Core.Point, a = transform.TransformPoint(center), radius = radius * MaxAbs(transform.lossyScale) };
+        }
+
+        internal static float MaxAbs(Vector3 v) => System.Math.Max(System.Math.Abs(v.x), System.Math.Max(System.Math.Abs(v.y), System.Math.Abs(v.z)));
     }
 
     public class CapsuleCollider : Collider
@@ -63,21 +68,37 @@ namespace UnityEngine
         /// <summary>The axis the capsule runs along: 0 X, 1 Y, 2 Z.</summary>
         public int direction { get; set; } = 1;
 
-        public override Bounds bounds
+        /// <summary>A segment along its axis, grown by its radius (scaled by the larger of the other two axes' scales).</summary>
+        internal override PhysicsShape Shape()
         {
-            get
-            {
-                float diameter = radius * 2f;
-                float length = System.Math.Max(height, diameter);
-                Vector3 size = new Vector3(direction == 0 ? length : diameter, direction == 1 ? length : diameter, direction == 2 ? length : diameter);
-                return LocalBoxToWorld(center, size);
-            }
+            Vector3 scale = transform.lossyScale;
+            Vector3 axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
+            float axisScale = System.Math.Abs(Vector3.Dot(scale, axis));
+            float scaledRadius = radius * SphereCollider.MaxAbs(Vector3.Scale(scale, Vector3.one - axis));
+            float halfSegment = System.Math.Max(height * axisScale * 0.5f - scaledRadius, 0f);
+            Vector3 worldCenter = transform.TransformPoint(center);
+            Vector3 worldAxis = transform.rotation * axis;
+            return new PhysicsShape { core = PhysicsShape.Core.Segment, a = worldCenter - worldAxis * halfSegment, b = worldCenter + worldAxis * halfSegment, radius = scaledRadius };
         }
     }
 
+    /// <summary>A mesh collider is taken by the box round its mesh's vertices.</summary>
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
+
+        internal override PhysicsShape Shape()
+        {
+            Vector3[] vertices = sharedMesh != null ? sharedMesh.vertices : new Vector3[0];
+            Vector3 min = vertices.Length > 0 ? vertices[0] : Vector3.zero;
+            Vector3 max = min;
+            foreach (Vector3 v in vertices)
+            {
+                min = new Vector3(System.Math.Min(min.x, v.x), System.Math.Min(min.y, v.y), System.Math.Min(min.z, v.z));
+                max = new Vector3(System.Math.Max(max.x, v.x), System.Math.Max(max.y, v.y), System.Math.Max(max.z, v.z));
+            }
+            return PhysicsShape.Box(transform, (min + max) * 0.5f, max - min);
+        }
     }
 }

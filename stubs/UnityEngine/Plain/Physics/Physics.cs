@@ -1,4 +1,7 @@
-// Stand-in for the Unity engine: Physics queries and their results (RaycastHit, Collision, ContactPoint, QueryTriggerInteraction); plain: there is no physics world, so every query finds nothing.
+// Stand-in for the Unity engine: Physics queries and their results (RaycastHit, Collision, ContactPoint, QueryTriggerInteraction), answered against the scenes' colliders (PhysicsWorld).
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction
@@ -35,7 +38,11 @@ namespace UnityEngine
         public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
     }
 
-    /// <summary>No physics world exists: casts hit nothing, overlaps find nothing.</summary>
+    /// <summary>
+    /// Queries against the live colliders of the loaded scenes (PhysicsWorld): on a layer in the mask,
+    /// triggers only with QueryTriggerInteraction.Collide, and not those a ray starts in or a cast
+    /// starts touching. The nearest hit first.
+    /// </summary>
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
@@ -43,72 +50,50 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return false;
+            return Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            hitInfo = default;
-            return false;
+            return SphereCast(origin, 0f, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return false;
+            return Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            hitInfo = default;
-            return false;
-        }
-
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return 0;
+            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            hitInfo = default;
-            return false;
+            List<RaycastHit> hits = PhysicsWorld.Sweep(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction);
+            hitInfo = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
         }
 
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return 0;
-        }
-
-        public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            hitInfo = default;
-            return false;
-        }
-
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            hitInfo = default;
-            return false;
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return false;
+            List<RaycastHit> hits = PhysicsWorld.Sweep(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction);
+            int count = Math.Min(hits.Count, results.Length);
+            hits.CopyTo(0, results, 0, count);
+            return count;
         }
 
         public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return false;
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return new Collider[0];
+            return PhysicsWorld.Overlap(start, end, radius, layerMask, queryTriggerInteraction).Count > 0;
         }
 
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return 0;
+            List<Collider> found = PhysicsWorld.Overlap(position, position, radius, layerMask, queryTriggerInteraction);
+            int count = Math.Min(found.Count, results.Length);
+            found.CopyTo(0, results, 0, count);
+            return count;
         }
     }
 }
