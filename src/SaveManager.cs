@@ -22,6 +22,8 @@ namespace Reptile
 		#endregion
 
 		private AStorage storage;
+		private UIManager uiManager;
+		private AErrorHandler errorHandler;
 		private AchievementLibrary achievementLibrary;
 		private SaveSlotHandler saveSlotHandler;
 		private SettingsData settings;
@@ -32,10 +34,17 @@ namespace Reptile
 		/// Transactions started here or handed in by the loaders, until they finish.
 		/// </summary>
 		private List<ATransaction> trackedTransactions = new List<ATransaction>();
+		/// <summary>
+		/// Failed saves waiting on the answer to the error shown for the first of them.
+		/// </summary>
+		private List<ATransaction> failedSaves = new List<ATransaction>();
+		private IError shownError;
 
 		public SaveManager(AStorage storage, UIManager uiManager, AErrorHandler errorHandler, AchievementLibrary achievementLibrary)
 		{
 			this.storage = storage;
+			this.uiManager = uiManager;
+			this.errorHandler = errorHandler;
 			this.achievementLibrary = achievementLibrary;
 			saveSlotHandler = new SaveSlotHandler(storage);
 			settings = new SettingsData();
@@ -69,15 +78,24 @@ namespace Reptile
 		{
 			saveSlotHandler.Dispose();
 			playerStats.Dispose();
-			trackedTransactions.Clear();
 			storage = null;
+			InterruptWork();
 		}
 
+		/// <summary>
+		/// The error handler drops its pending errors too, so the failed saves are dropped with
+		/// them.
+		/// </summary>
 		public void InterruptWork()
 		{
 			lock (trackedTransactions)
 			{
 				trackedTransactions.Clear();
+			}
+			lock (failedSaves)
+			{
+				failedSaves.Clear();
+				shownError = null;
 			}
 		}
 
@@ -98,6 +116,84 @@ namespace Reptile
 			return transaction;
 		}
 
+		/// <summary>
+		/// A save that fails goes to the error handler, whose popup shows over the game as the
+		/// photos' do; saves that fail while that popup is up wait on the same answer.
+		/// </summary>
+		private void TrackSave(ATransaction transaction)
+		{
+			if (Track(transaction) != null)
+			{
+				transaction.OnTransactionDone += SaveTransaction_OnTransactionDone;
+			}
+		}
+
+		/// <summary>
+		/// Raised on the storage thread.
+		/// </summary>
+		private void SaveTransaction_OnTransactionDone(ATransaction saveTransaction)
+		{
+			saveTransaction.OnTransactionDone -= SaveTransaction_OnTransactionDone;
+			if (storage == null || saveTransaction.IsSuccess)
+			{
+				return;
+			}
+			if (saveTransaction.Status == ATransaction.TransactionStatus.RETRY)
+			{
+				RetryFailedSave(saveTransaction);
+				return;
+			}
+			lock (failedSaves)
+			{
+				failedSaves.Add(saveTransaction);
+				if (shownError != null)
+				{
+					return;
+				}
+				shownError = errorHandler.HandleSaveTransactionError(saveTransaction, uiManager.Overlay);
+				if (shownError == null)
+				{
+					UnityEngine.Debug.Log("Save manager received no error to handle! Save status: " + saveTransaction.Status);
+					failedSaves.Clear();
+					return;
+				}
+				shownError.OnErrorHandlerFinished += OnSaveErrorHandlingFinished;
+			}
+		}
+
+		private void OnSaveErrorHandlingFinished(IError error)
+		{
+			error.OnErrorHandlerFinished -= OnSaveErrorHandlingFinished;
+			List<ATransaction> answeredSaves;
+			lock (failedSaves)
+			{
+				if (error != shownError)
+				{
+					return;
+				}
+				answeredSaves = new List<ATransaction>(failedSaves);
+				failedSaves.Clear();
+				shownError = null;
+			}
+			if (storage == null)
+			{
+				return;
+			}
+			if (error.ErrorHandlingResult == ErrorHandlingResult.RETRY)
+			{
+				answeredSaves.ForEach(RetryFailedSave);
+			}
+			else
+			{
+				UnityEngine.Debug.Log("Save manager error handling did not retry the failed saves: " + error.ErrorHandlingResult);
+			}
+		}
+
+		private void RetryFailedSave(ATransaction saveTransaction)
+		{
+			PhotosManager.RetryFailedTransaction(Track(saveTransaction), SaveTransaction_OnTransactionDone);
+		}
+
 		#region Settings
 		public ATransaction LoadSettings()
 		{
@@ -111,7 +207,7 @@ namespace Reptile
 
 		public void SaveSettings()
 		{
-			Track(storage.SaveDataAtStorage(settings, SETTINGS_FILE_NAME, SAVE_DATA_DIRECTORY, true, SETTINGS_FORMAT));
+			TrackSave(storage.SaveDataAtStorage(settings, SETTINGS_FILE_NAME, SAVE_DATA_DIRECTORY, true, SETTINGS_FORMAT));
 		}
 
 		public void ResetSettings()
@@ -215,7 +311,7 @@ namespace Reptile
 		{
 			if (HasCurrentSaveSlot)
 			{
-				Track(saveSlotHandler.SaveSaveSlot(CurrentSaveSlot.saveSlotId));
+				TrackSave(saveSlotHandler.SaveSaveSlot(CurrentSaveSlot.saveSlotId));
 			}
 		}
 
@@ -223,7 +319,7 @@ namespace Reptile
 		{
 			if (HasCurrentSaveSlot)
 			{
-				Track(saveSlotHandler.SaveSaveSlotBackup(CurrentSaveSlot.saveSlotId));
+				TrackSave(saveSlotHandler.SaveSaveSlotBackup(CurrentSaveSlot.saveSlotId));
 			}
 		}
 
@@ -261,7 +357,7 @@ namespace Reptile
 
 		public void SaveSaveSlotsSettings()
 		{
-			Track(storage.SaveDataAtStorage(saveSlotSettings, SAVE_SLOT_SETTINGS_FILE_NAME, SAVE_DATA_DIRECTORY, false, SETTINGS_FORMAT));
+			TrackSave(storage.SaveDataAtStorage(saveSlotSettings, SAVE_SLOT_SETTINGS_FILE_NAME, SAVE_DATA_DIRECTORY, false, SETTINGS_FORMAT));
 		}
 
 		public void ResetSaveSlotSettings()
@@ -278,7 +374,7 @@ namespace Reptile
 
 		public void SavePlayerStats()
 		{
-			Track(storage.SaveDataAtStorage(playerStats, PLAYER_STATS_FILE_NAME, SAVE_DATA_DIRECTORY, false, SETTINGS_FORMAT));
+			TrackSave(storage.SaveDataAtStorage(playerStats, PLAYER_STATS_FILE_NAME, SAVE_DATA_DIRECTORY, false, SETTINGS_FORMAT));
 		}
 
 		public void ResetPlayerStats()
@@ -296,7 +392,7 @@ namespace Reptile
 
 		public void SaveAchievementsCache()
 		{
-			Track(storage.SaveDataAtStorage(achievementsCache, ACHIEVEMENTS_CACHE_FILE_NAME, SAVE_DATA_DIRECTORY, false, SETTINGS_FORMAT));
+			TrackSave(storage.SaveDataAtStorage(achievementsCache, ACHIEVEMENTS_CACHE_FILE_NAME, SAVE_DATA_DIRECTORY, false, SETTINGS_FORMAT));
 		}
 
 		public void ResetAchievementsCache()

@@ -145,6 +145,33 @@ namespace Reptile.Tests
             Assert.True(File.Exists(game.LocalFile(SaveManager.SETTINGS_FILE_NAME)));
         }
     
+        [Fact]
+        public void ASaveThatCannotBeWrittenShowsItsPopupOverTheGameAndIsRetriedOnceTheFolderIsWritable()
+        {
+            // A file stands where the cloud folder should be (permissions do not stop root), from the stage's load on.
+            string cloud = null;
+            game.NewGame(stage =>
+            {
+                cloud ??= Path.GetDirectoryName(game.CloudFile("x"));
+                if (Directory.Exists(cloud))
+                {
+                    Directory.Move(cloud, cloud + ".aside");
+                    File.WriteAllText(cloud, "");
+                }
+            });
+            UIPopup popup = Core.Instance.UIManager.Overlay.popup;
+            Assert.True(game.Wait(() => popup.IsEnabled));
+            Assert.True(Core.Instance.BaseModule.IsPlayingInStage);
+
+            File.Delete(cloud);
+            Directory.Move(cloud + ".aside", cloud);
+            DateTime writable = DateTime.UtcNow;
+            game.AnswerPopup(1);
+            game.Flush();
+            Assert.False(popup.IsEnabled);
+            Assert.True(File.GetLastWriteTimeUtc(Path.Combine(cloud, "GameProgress0.brp")) > writable);
+        }
+
         private PhotosManager ListPhotos()
         {
             PhotosManager photos = new PhotosManager();
