@@ -185,7 +185,10 @@ namespace Host
             return Engine.CreatePrefab(() =>
             {
                 GameObject root = Ui.Canvas("GameplayUI");
-                Ui.Filled<GameplayUI>("HUD", root.transform);
+                GameplayUI hud = Ui.Filled<GameplayUI>("HUD", root.transform);
+                // The context label's talk icon: three blobs that swell in turn.
+                TalkIcon talk = hud.contextTalkIcon.gameObject.AddComponent<TalkIcon>();
+                Serialized.Set(talk, "m_Blobs", Array.ConvertAll(new[] { "Blob0", "Blob1", "Blob2" }, blob => Ui.Add<Image>(blob, talk.transform).rectTransform));
                 EffectsUI effects = Ui.Add<EffectsUI>("Effects", root.transform);
                 // The letterbox bars: images whose height and colour the effects tween.
                 Serialized.Set(effects, "topBar", Ui.Add<Image>("TopBar", effects.transform).rectTransform, "bottomBar", Ui.Add<Image>("BottomBar", effects.transform).rectTransform);

@@ -341,8 +341,9 @@ namespace Reptile
 		}
 
 		/// <summary>
-		/// A new claim by a playable crew adds the size's REP to the stage. Without a REP pickup it
-		/// shows at once; otherwise SpawnRep shows it.
+		/// A new claim by a playable crew gives the stage the size's REP: at once, unless REP pickups
+		/// spawn for it (each one picked up gives a point). Without a REP pickup it shows at once;
+		/// otherwise SpawnRep shows it.
 		/// </summary>
 		public virtual void GiveRep(bool noRepPickup, bool oldBottomWasClaimedByPlayableCrew)
 		{
@@ -352,7 +353,10 @@ namespace Reptile
 				return;
 			}
 			int rep = GetREP(size);
-			Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress().AddRep(rep);
+			if (noRepPickup || repPickup == null)
+			{
+				Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress().AddRep(rep);
+			}
 			if (noRepPickup)
 			{
 				WorldHandler.instance.GetCurrentPlayer().ShowAddRep(rep);

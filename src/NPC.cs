@@ -172,11 +172,13 @@ namespace Reptile
 		}
 
 		/// <summary>
-		/// The player stops to talk and the dialogue's sequence starts. A dialogue waiting for
-		/// photos of a temp racer does not start until enough were taken.
+		/// The player stops to talk and the dialogue's sequence starts; past the last dialogue the
+		/// last is played again. A dialogue waiting for photos of a temp racer does not start until
+		/// enough were taken.
 		/// </summary>
 		public void StartDialogueByNumber(int number)
 		{
+			number = Mathf.Min(number, dialogues.Length - 1);
 			Dialogue dialogue = dialogues[number];
 			if (dialogue.conversationStarter == ConversationStarter.REQUIRED_PHOTOS_OF_TEMPRACER && (photoObjective == null || photoObjective.SuccesfulPhotoCount < dialogue.requiredPhotos))
 			{

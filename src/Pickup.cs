@@ -120,6 +120,7 @@ namespace Reptile
 					audioManager.PlaySfxGameplay(SfxCollectionID.CombatSfx, AudioClipID.pickupCharge);
 					return;
 				case PickUpType.REP:
+					saveManager.CurrentSaveSlot.GetCurrentStageProgress().AddRep(1);
 					player.ShowAddRep(1);
 					audioManager.PlaySfxGameplay(SfxCollectionID.CombatSfx, AudioClipID.repPickup);
 					return;

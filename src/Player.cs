@@ -494,6 +494,10 @@ namespace Reptile
 				{
 					userInputHandler = gameObject.AddComponent<UserInputHandler>();
 				}
+				if (GetComponent<PlayerAchievements>() == null)
+				{
+					gameObject.AddComponent<PlayerAchievements>();
+				}
 				ui = Core.Instance.UIManager.gameplay;
 				if (ui != null)
 				{
@@ -602,6 +606,7 @@ namespace Reptile
 		public bool trick1ButtonNew;
 		public bool trick2ButtonNew;
 		public bool trick3ButtonNew;
+		public bool sprayButtonNew;
 		public Vector2 PhoneHand;
 
 		private UserInputHandler.InputBuffer inputBuffer;
@@ -626,6 +631,7 @@ namespace Reptile
 			// The presses polled since the last step are spent by this one.
 			inputBuffer.jumpButtonNew = inputBuffer.slideButtonNew = inputBuffer.boostButtonNew = inputBuffer.danceButtonNew = false;
 			inputBuffer.switchStyleButtonNew = inputBuffer.trick1ButtonNew = inputBuffer.trick2ButtonNew = inputBuffer.trick3ButtonNew = false;
+			inputBuffer.sprayButtonNew = false;
 			jumpButtonNew = b.jumpButtonNew;
 			jumpButtonHeld = b.jumpButtonHeld;
 			slideButtonNew = b.slideButtonNew;
@@ -638,6 +644,7 @@ namespace Reptile
 			trick1ButtonNew = b.trick1ButtonNew;
 			trick2ButtonNew = b.trick2ButtonNew;
 			trick3ButtonNew = b.trick3ButtonNew;
+			sprayButtonNew = b.sprayButtonNew;
 			moveInputPlain = new Vector2(b.moveAxisX, b.moveAxisY);
 			if (moveInputPlain.sqrMagnitude > 1f)
 			{
@@ -686,6 +693,7 @@ namespace Reptile
 			inputBuffer.trick1ButtonNew |= pending.trick1ButtonNew;
 			inputBuffer.trick2ButtonNew |= pending.trick2ButtonNew;
 			inputBuffer.trick3ButtonNew |= pending.trick3ButtonNew;
+			inputBuffer.sprayButtonNew |= pending.sprayButtonNew;
 		}
 
 		public void FlushInput()
@@ -697,7 +705,7 @@ namespace Reptile
 			jumpButtonNew = jumpButtonHeld = slideButtonNew = slideButtonHeld = false;
 			boostButtonNew = boostButtonHeld = danceButtonNew = switchStyleButtonNew = false;
 			walkButtonHeld = false;
-			trick1ButtonNew = trick2ButtonNew = trick3ButtonNew = false;
+			trick1ButtonNew = trick2ButtonNew = trick3ButtonNew = sprayButtonNew = false;
 			jumpRequested = false;
 		}
 
@@ -1112,6 +1120,10 @@ namespace Reptile
 			UpdateGroundState(dt);
 			UpdateCombo(dt);
 			lastNavMeshPosition = IsGrounded() ? tf.position : lastNavMeshPosition;
+			if (!isAI)
+			{
+				UpdateInteraction();
+			}
 		}
 
 		/// <summary>With no ability running, the first whose own checks pass takes over.</summary>
@@ -1244,6 +1256,10 @@ namespace Reptile
 			if (showRepLingerTimer > 0f)
 			{
 				showRepLingerTimer -= dt;
+				if (showRepLingerTimer <= 0f && ui != null && ui.addRepLabel != null)
+				{
+					ui.addRepLabel.text = "";
+				}
 			}
 			if (informationTimer > 0f)
 			{
@@ -2001,6 +2017,10 @@ namespace Reptile
 			{
 				ui.totalScoreLabel.text = Mathf.FloorToInt(score).ToString();
 			}
+			if (ui.repLabel != null)
+			{
+				ui.repLabel.text = Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress().reputation.ToString();
+			}
 			if (ui.scoreCalcLabel != null)
 			{
 				ui.scoreCalcLabel.text = IsComboing() ? Mathf.FloorToInt(baseScore) + " x " + Mathf.FloorToInt(scoreMultiplier) : "";
@@ -2051,6 +2071,10 @@ namespace Reptile
 
 		private void OnTriggerEnter(Collider other)
 		{
+			if (!isAI)
+			{
+				Touch(other);
+			}
 			StageTransition exit = other.GetComponent<StageTransition>();
 			if (exit != null && !isAI && OnExitTriggerHit != null)
 			{
@@ -2072,6 +2096,10 @@ namespace Reptile
 		/// </summary>
 		private void OnTriggerStay(Collider other)
 		{
+			if (!isAI)
+			{
+				StayNear(other);
+			}
 			GrindLine grindLine = other.GetComponent<GrindLine>();
 			if (grindLine != null && grindAbility.CanSetToLine(grindLine))
 			{
@@ -2094,6 +2122,96 @@ namespace Reptile
 			if (screwPole != null && CanStartGrind() && handplantAbility.cooldownTimer <= 0f)
 			{
 				handplantAbility.SetToPole(screwPole.point.position, screwPole);
+			}
+		}
+
+		/// <summary>
+		/// What the human player takes by touching it: a collectable, a pickup, a progress object's
+		/// trigger, and a checkpoint of the running encounter.
+		/// </summary>
+		private void Touch(Collider other)
+		{
+			Collectable collectable = other.GetComponentInParent<Collectable>();
+			if (collectable != null && collectable.CanBePickedUp())
+			{
+				collectable.PickupCollectable(this);
+			}
+			Pickup pickup = other.GetComponentInParent<Pickup>();
+			if (pickup != null && pickup.CanBePickedUpBy(this))
+			{
+				pickup.PickupPickup(this);
+			}
+			ProgressObject progressObject = other.GetComponent<ProgressObject>();
+			if (progressObject != null)
+			{
+				progressObject.Trigger();
+			}
+			Encounter encounter = WorldHandler.instance.currentEncounter;
+			if (encounter != null && encounter.checkpoints != null && Array.IndexOf(encounter.checkpoints, other) >= 0)
+			{
+				encounter.CheckpointReached(other);
+			}
+		}
+
+		/// <summary>
+		/// While the human player is inside it: an encounter's trigger (its own, or one of the running
+		/// encounter's track) signals the encounter, and an NPC with something to say or an open
+		/// public toilet is what the spray button reaches.
+		/// </summary>
+		private void StayNear(Collider other)
+		{
+			Encounter encounter = other.GetComponentInParent<Encounter>() ?? (other.isTrigger ? WorldHandler.instance.currentEncounter : null);
+			if (encounter != null)
+			{
+				encounter.TriggerDetectPlayer(other, this);
+			}
+			NPC npc = other.GetComponentInParent<NPC>();
+			if (npc != null && npc.isActive && npc.dialogueLevel <= npc.highestDialogLevel)
+			{
+				interaction = npc;
+			}
+			PublicToilet toilet = other.GetComponentInParent<PublicToilet>();
+			if (toilet != null && toilet.CanSwap)
+			{
+				interaction = toilet;
+			}
+		}
+
+		/// <summary>The NPC or public toilet whose trigger the player stood in at the last physics step.</summary>
+		private MonoBehaviour interaction;
+
+		/// <summary>
+		/// Standing on the ground with nothing else going on by an NPC or an open toilet shows the
+		/// context label (with the talk icon for an NPC); the spray button then talks to the NPC at
+		/// its dialogue level or goes into the toilet.
+		/// </summary>
+		private void UpdateInteraction()
+		{
+			MonoBehaviour at = interaction;
+			interaction = null;
+			bool canInteract = at != null && ability == null && IsGrounded() && !IsBusyWithSequence();
+			if (ui != null)
+			{
+				if (canInteract)
+				{
+					ui.contextTalkIcon.gameObject.SetActive(at is NPC);
+					ui.ShowContextLabelUI();
+				}
+				else
+				{
+					ui.HideContextLabelUI();
+				}
+			}
+			if (canInteract && sprayButtonNew)
+			{
+				if (at is NPC npc)
+				{
+					npc.StartDialogueByNumber(npc.dialogueLevel);
+				}
+				else
+				{
+					((PublicToilet)at).DoSequence();
+				}
 			}
 		}
 

@@ -104,7 +104,7 @@ namespace Reptile.Tests
         }
 
         /// <summary>
-        /// Boots, logs in and starts slot 0, a new game or the saved one, as the save-slot menu does; returns once the stage is set up
+        /// Boots, logs in and starts slot 0, a new game or the saved one, through the main menu and the save-slot menu; returns once the stage is set up
         /// with the player spawned. Each stage's scene also holds what build makes in it (built before the stage wakes, as the engine loads a scene).
         /// </summary>
         public Player NewGame(Action<Stage> build = null, bool newGame = true)
@@ -122,18 +122,12 @@ namespace Reptile.Tests
                     build?.Invoke(built);
                 });
             }
-            if (newGame)
-            {
-                Core.Instance.BaseModule.StartNewGameForSaveSlot(0);
-            }
-            else
-            {
-                Core.Instance.BaseModule.StartGameFromSaveSlot(0);
-            }
+            // Play, then slot 0: the save-slot menu starts a new game in an empty slot and loads an occupied one.
+            Assert.Equal(newGame, !Saves.IsSaveSlotOccupied(0));
+            Assert.True(Host.Press("UISubmit") && Host.Press("UISubmit"));
             // Loaded once the loading screen's extended time is over: then the player's input is on.
-            Assert.True(Wait(() => Core.Instance.BaseModule.StageManager?.IsExtendingLoadingScreen == true, 60));
-            Assert.True(Wait(() => !Core.Instance.BaseModule.StageManager.IsExtendingLoadingScreen && GameHost.IsSettled()
-                && WorldHandler.instance?.GetCurrentPlayer() != null, 60));
+            Assert.True(Wait(() => Core.Instance.BaseModule.IsPlayingInStage && Core.Instance.BaseModule.StageManager?.IsExtendingLoadingScreen == false
+                && GameHost.IsSettled() && WorldHandler.instance?.GetCurrentPlayer() != null, 60));
             return WorldHandler.instance.GetCurrentPlayer();
         }
 

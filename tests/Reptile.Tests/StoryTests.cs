@@ -93,8 +93,21 @@ namespace Reptile.Tests
             Assert.Equal(1, objective.SuccesfulPhotoCount);
         }
 
+        /// <summary>A scene object with a trigger of the given size round it.</summary>
+        private static T Placed<T>(string name, Vector3 at, float size = 1f) where T : Component
+        {
+            GameObject go = new GameObject(name);
+            go.transform.position = at;
+            BoxCollider trigger = go.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector3(size, 2f, size);
+            return Serialized.FillData(go.AddComponent<T>());
+        }
+
+        private static void Run(bool set) => Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, set);
+
         [Fact]
-        public void ACollectablePickedUpUnlocksItsItemOnceAndStaysGone()
+        public void CollectablesAndPickupsRunIntoAreTaken_AnItemIsUnlockedOnce_AndAREPPickupGivesAPoint()
         {
             using GameSession game = new GameSession();
             OutfitUnlockable outfit = ScriptableObject.CreateInstance<OutfitUnlockable>();
@@ -104,24 +117,59 @@ namespace Reptile.Tests
             {
                 if (stage == Stage.Prelude)
                 {
-                    GameObject go = new GameObject("OutfitCollectable");
-                    Serialized.Set(go.AddComponent<Collectable>(), "uid", "collectable-spring").unlock = outfit;
+                    Serialized.Set(Placed<Collectable>("OutfitCollectable", new Vector3(0f, 0f, 4f)), "uid", "collectable-spring").unlock = outfit;
+                    Placed<Pickup>("RepPickup", new Vector3(0f, 0f, 8f)).pickupType = Pickup.PickUpType.REP;
+                    Serialized.Set(Placed<Collectable>("OutfitCopy", new Vector3(0f, 0f, 12f)), "uid", "collectable-spring-copy").unlock = outfit;
                 }
             });
-            Collectable collectable = UnityEngine.Object.FindObjectOfType<Collectable>();
+            Collectable collectable = GameObject.Find("OutfitCollectable").GetComponent<Collectable>();
+            Collectable copy = GameObject.Find("OutfitCopy").GetComponent<Collectable>();
+            Pickup rep = GameObject.Find("RepPickup").GetComponent<Pickup>();
+            GameplayUI ui = UnityEngine.Object.FindObjectOfType<GameplayUI>();
             UnlockableSaveData saved = GameSession.Saves.CurrentSaveSlot.GetUnlockableDataByUid(outfit.Uid);
+            int reputation = GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().reputation;
             Assert.False(saved.IsUnlocked);
 
-            collectable.PickupCollectable(player);
+            Run(true);
+            Assert.True(game.Wait(() => !collectable.gameObject.activeSelf));
+            Run(false);
             Assert.True(saved.IsUnlocked);
-            Assert.False(collectable.gameObject.activeSelf);
             Assert.True(((CollectableProgress)GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().GetProgressableData("collectable-spring")).pickedUp);
             Assert.True(Core.Instance.UIManager.IsShowingNotification);
 
-            // Taken again (another copy of the item), nothing more is announced.
-            Core.Instance.UIManager.PopAllMenusInstant();
-            collectable.PickupCollectable(player);
+            // Dismissed, the notification gives input back. The REP pickup gives a point and shows it for a while; the copy of the item announces nothing more.
+            Assert.True(game.Host.Press("AcceptMenu"));
+            Run(true);
+            Assert.True(game.Wait(() => !rep.gameObject.activeSelf));
+            Assert.Equal(reputation + 1, GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().reputation);
+            Assert.Equal("+1", ui.addRepLabel.text);
+            Assert.True(game.Wait(() => !copy.gameObject.activeSelf));
+            Run(false);
             Assert.False(Core.Instance.UIManager.IsShowingNotification);
+            game.Host.Step(150);
+            Assert.Equal("", ui.addRepLabel.text);
+            Assert.Equal((reputation + 1).ToString(), ui.repLabel.text);
+        }
+
+        [Fact]
+        public void AProgressObjectRunIntoFiresItsEventOnceAndIsSavedAsTriggered()
+        {
+            using GameSession game = new GameSession();
+            Player player = game.NewGame(stage =>
+            {
+                if (stage == Stage.Prelude)
+                {
+                    ProgressObject next = Serialized.Set(Placed<ProgressObject>("NextObjective", new Vector3(0f, 0f, 4f), 2f), "uid", "progress-next");
+                    Serialized.Set(next, "specifiedStoryObjectiveToAdvanceTo", Story.ObjectiveID.museumPt2);
+                    next.OnTrigger.AddListener(next.AdvanceStoryObjective);
+                }
+            });
+            ProgressObject progress = GameObject.Find("NextObjective").GetComponent<ProgressObject>();
+            Run(true);
+            Assert.True(game.Wait(() => GameSession.Saves.CurrentSaveSlot.CurrentStoryObjective == Story.ObjectiveID.museumPt2));
+            Run(false);
+            Assert.False(progress.gameObject.activeSelf);
+            Assert.True(((ObjectProgress)GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().GetProgressableData("progress-next")).isTriggered);
         }
 
         [Fact]
@@ -139,7 +187,7 @@ namespace Reptile.Tests
                 PlayableDirector talk = new GameObject("Talk").AddComponent<PlayableDirector>();
                 talk.playableAsset = timeline;
                 talk.playOnAwake = false;
-                NPC npc = Serialized.Set(new GameObject("Frank").AddComponent<NPC>(), "uid", "npc-frank");
+                NPC npc = Serialized.Set(Placed<NPC>("Frank", new Vector3(0f, 0f, 1f), 3f), "uid", "npc-frank");
                 npc.dialogues = new[] { new NPC.Dialogue { sequence = talk } };
                 npc.highestDialogLevel = 1;
                 ProgressObject next = Serialized.Set(new GameObject("NextObjective").AddComponent<ProgressObject>(), "uid", "progress-next");
@@ -151,7 +199,10 @@ namespace Reptile.Tests
             NPC frank = UnityEngine.Object.FindObjectOfType<NPC>();
             Assert.Equal(Story.ObjectiveID.museumPt1, GameSession.Saves.CurrentSaveSlot.CurrentStoryObjective);
 
-            frank.StartDialogueByNumber(frank.dialogueLevel);
+            // Standing by him, the context label shows the talk icon; the spray button talks.
+            GameplayUI ui = UnityEngine.Object.FindObjectOfType<GameplayUI>();
+            Assert.True(ui.contextLabel.gameObject.activeSelf && ui.contextTalkIcon.gameObject.activeSelf);
+            Rewired.ReInput.controllers.Keyboard.Press(KeyCode.F);
             Assert.True(game.Wait(() => player.sequenceState == SequenceState.IN_SEQUENCE));
             Assert.Equal(PlayState.Playing, GameObject.Find("Talk").GetComponent<PlayableDirector>().state);
             Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
@@ -162,6 +213,13 @@ namespace Reptile.Tests
             GameObject[] targets = WorldHandler.instance.StoryManager.GetCurrentObjectivesObjects(out int count);
             Assert.Equal(new[] { GameObject.Find("NextTarget") }, targets[..count]);
             Assert.NotSame(player.talkAbility, player.ability);
+
+            // Past his last dialogue he says it again, and his level stays.
+            game.Host.Step(10);
+            Rewired.ReInput.controllers.Keyboard.Press(KeyCode.F);
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.IN_SEQUENCE));
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Assert.Equal(1, frank.dialogueLevel);
         }
     }
 }
