@@ -184,7 +184,10 @@ namespace Host
             {
                 GameObject root = Ui.Canvas("GameplayUI");
                 Ui.Filled<GameplayUI>("HUD", root.transform);
-                Ui.Filled<EffectsUI>("Effects", root.transform);
+                EffectsUI effects = Ui.Add<EffectsUI>("Effects", root.transform);
+                // The letterbox bars: images whose height and colour the effects tween.
+                Serialized.Set(effects, "topBar", Ui.Add<Image>("TopBar", effects.transform).rectTransform, "bottomBar", Ui.Add<Image>("BottomBar", effects.transform).rectTransform);
+                Serialized.Fill(effects);
                 Ui.Filled<DialogueUI>("Dialogue", root.transform);
                 // The menus a stage opens on demand start hidden; their Init sets them up while hidden.
                 Taxi(root.transform);

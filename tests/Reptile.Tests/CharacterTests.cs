@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Host;
 using Reptile;
 using UnityEngine;
@@ -24,19 +23,7 @@ namespace Reptile.Tests
             return director;
         }
 
-        /// <summary>
-        /// What the timeline does once the sequence is playing and its time reaches the menu clip (the stand-in's
-        /// timelines keep time only): the clip's behaviour, made in the director's graph, starts playing.
-        /// </summary>
-        private static void ReachMenuClip<T>(GameSession game, PlayableDirector director) where T : class, IPlayableBehaviour, new()
-        {
-            Assert.True(game.Wait(() => WorldHandler.instance.GetCurrentPlayer().sequenceState == SequenceState.IN_SEQUENCE));
-            PlayableAsset clip = (PlayableAsset)((TimelineAsset)director.playableAsset).GetOutputTracks().Single().GetClips().Single().asset;
-            ScriptPlayable<T> playable = (ScriptPlayable<T>)clip.CreatePlayable(director.playableGraph, director.gameObject);
-            playable.GetBehaviour().OnBehaviourPlay(playable, default);
-        }
-
-        /// <summary>Waits until the menu has faded in, then clicks its button.</summary>
+        /// <summary>Waits until the menu (which the sequence's menu clip opens) has faded in, then clicks its button.</summary>
         private static void Click(GameSession game, MonoBehaviour menu, Func<bool> isTransitioning, int button)
         {
             Assert.True(game.Wait(() => menu.gameObject.activeInHierarchy && !isTransitioning()));
@@ -71,7 +58,6 @@ namespace Reptile.Tests
             }
 
             UnityEngine.Object.FindObjectOfType<PublicToilet>().DoSequence();
-            ReachMenuClip<OutfitSwitchBehaviour>(game, sequence);
             Click(game, menu, () => menu.IsTransitioning, 3);
             game.Host.Step(30);
             Assert.Equal(0, player.outfit);
@@ -101,7 +87,6 @@ namespace Reptile.Tests
 
             PlayableDirector sequence = GameObject.Find("StyleSwitchSequence").GetComponent<PlayableDirector>();
             SequenceHandler.instance.StartEnteringSequence(sequence);
-            ReachMenuClip<StyleSwitchBehaviour>(game, sequence);
             Click(game, menu, () => menu.IsTransitioning, 4);
             Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
             Texture skin = player.CharacterConstructor.GetMoveStyleSkinTexture(MoveStyle.SKATEBOARD, 4);

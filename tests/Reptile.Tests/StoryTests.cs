@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using Host;
 using Reptile;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
@@ -140,11 +141,7 @@ namespace Reptile.Tests
                 }
                 TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
                 timeline.CreateTrack<DialogueTrack>("Dialogue").CreateClip<DialogueClip>().duration = 2.0;
-                PlayableDirector talk = new GameObject("Talk").AddComponent<PlayableDirector>();
-                talk.playableAsset = timeline;
-                talk.playOnAwake = false;
-                NPC npc = Serialized.Set(new GameObject("Frank").AddComponent<NPC>(), "uid", "npc-frank");
-                npc.dialogues = new[] { new NPC.Dialogue { sequence = talk } };
+                NPC npc = Talker("npc-frank", timeline);
                 npc.highestDialogLevel = 1;
                 ProgressObject next = Serialized.Set(new GameObject("NextObjective").AddComponent<ProgressObject>(), "uid", "progress-next");
                 Serialized.Set(next, "specifiedStoryObjectiveToAdvanceTo", Story.ObjectiveID.museumPt2);
@@ -166,6 +163,61 @@ namespace Reptile.Tests
             GameObject[] targets = WorldHandler.instance.StoryManager.GetCurrentObjectivesObjects(out int count);
             Assert.Equal(new[] { GameObject.Find("NextTarget") }, targets[..count]);
             Assert.NotSame(player.talkAbility, player.ability);
+        }
+
+        /// <summary>An NPC whose first dialogue plays the timeline on its talk sequence.</summary>
+        private static NPC Talker(string uid, TimelineAsset timeline)
+        {
+            PlayableDirector talk = new GameObject("Talk").AddComponent<PlayableDirector>();
+            talk.playableAsset = timeline;
+            talk.playOnAwake = false;
+            NPC npc = Serialized.Set(new GameObject(uid).AddComponent<NPC>(), "uid", uid);
+            npc.dialogues = new[] { new NPC.Dialogue { sequence = talk } };
+            return npc;
+        }
+
+        [Fact]
+        public void AnNPCsTalkTypesOutALineHoldsAtItsEndAndGoesToTheNextLineOnConfirm()
+        {
+            using GameSession game = new GameSession();
+            Player player = game.NewGame(TestStage.Start(() =>
+            {
+                // Two lines one after the other, under letterbox bars that last past them.
+                TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+                DialogueTrack lines = timeline.CreateTrack<DialogueTrack>("Lines");
+                foreach (string key in new[] { "Dialogue_S1_L01", "Dialogue_S1_L02" })
+                {
+                    TimelineClip clip = lines.CreateClip<DialogueClip>();
+                    clip.duration = 1.0;
+                    ((DialogueClip)clip.asset).template.localizationKey = key;
+                }
+                timeline.CreateTrack<BlackBarTrack>("Bars").CreateClip<BlackBarClip>().duration = 3.0;
+                Talker("npc-amy", timeline);
+            }));
+            NPC amy = UnityEngine.Object.FindObjectOfType<NPC>();
+            PlayableDirector talk = amy.dialogues[0].sequence;
+            DialogueUI dialogue = Serialized.Get<DialogueUI>(Core.Instance.UIManager, "dialogueUI");
+            TextMeshProUGUI line = Serialized.Get<TextMeshProUGUI>(dialogue, "textLabel");
+
+            amy.StartDialogueByNumber(0);
+            Assert.True(game.Wait(() => line.text == "Hey. Ready to roll?"));
+            Assert.True(line.maxVisibleCharacters < line.text.Length);
+            Assert.True(game.Wait(() => talk.time >= 1.0));
+            Assert.Equal(line.text.Length, line.maxVisibleCharacters);
+            double held = talk.time;
+            game.Host.Step(30);
+            Assert.Equal(held, talk.time);
+            Assert.Equal("Hey. Ready to roll?", line.text);
+
+            Rewired.ReInput.controllers.Keyboard.Press(KeyCode.Return);
+            Assert.True(game.Wait(() => line.text == "Then keep up."));
+            Assert.True(game.Wait(() => talk.time >= 2.0 && dialogue.ReadyToResume));
+            game.Host.Step(30);
+            Assert.Equal(SequenceState.IN_SEQUENCE, player.sequenceState);
+            Rewired.ReInput.controllers.Keyboard.Press(KeyCode.Return);
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Assert.False(dialogue.IsShowingDialogue());
+            Assert.True(player.userInputEnabled);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Playables graphs (Playable, ScriptPlayable<T>, PlayableGraph, PlayableBehaviour, FrameData, PlayableExtensions); plain: a graph holds its playables, inputs, weights, times and speeds, and nothing evaluates it.
+// Stand-in for the Unity engine: UnityEngine.Playables graphs (Playable, ScriptPlayable<T>, PlayableGraph, PlayableBehaviour, FrameData, PlayableExtensions); a graph holds its playables, inputs, weights, times and speeds, and as its director starts, evaluates, stops and destroys it, it calls its behaviours (OnGraphStart, OnBehaviourPlay, PrepareFrame, ProcessFrame, OnBehaviourPause, OnGraphStop, OnPlayableDestroy).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -26,6 +26,33 @@ namespace UnityEngine.Playables
             public double time;
             public double duration = double.PositiveInfinity;
             public double speed = 1.0;
+            // A playable plays unless paused (a timeline pauses the clips its time is not in).
+            public bool paused;
+
+            public Playable Playable => new Playable(new PlayableHandle(this));
+
+            public IPlayableBehaviour Behaviour => behaviour as IPlayableBehaviour;
+
+            /// <summary>Plays or pauses the playable; in a started graph its behaviour hears of it.</summary>
+            public void SetPaused(bool value, FrameData info)
+            {
+                if (paused == value)
+                {
+                    return;
+                }
+                paused = value;
+                if (graph.IsStarted)
+                {
+                    if (value)
+                    {
+                        Behaviour?.OnBehaviourPause(Playable, info);
+                    }
+                    else
+                    {
+                        Behaviour?.OnBehaviourPlay(Playable, info);
+                    }
+                }
+            }
         }
     }
 
@@ -124,11 +151,18 @@ namespace UnityEngine.Playables
         /// <summary>A graph is valid from Create until Destroy.</summary>
         public bool IsValid() => data != null && !data.destroyed;
 
+        /// <summary>Stops the graph (its behaviours hear of it while it is still valid), then OnPlayableDestroy to every behaviour.</summary>
         public void Destroy()
         {
-            if (data != null)
+            Stop();
+            if (!IsValid())
             {
-                data.destroyed = true;
+                return;
+            }
+            data.destroyed = true;
+            foreach (PlayableHandle.Node node in data.nodes.ToArray())
+            {
+                node.Behaviour?.OnPlayableDestroy(node.Playable);
             }
         }
 
@@ -146,6 +180,120 @@ namespace UnityEngine.Playables
 
         internal void AddRoot(Playable playable) => data.roots.Add(playable);
 
+        internal bool IsStarted => IsValid() && data.started;
+
+        /// <summary>Starts the graph: OnGraphStart to every behaviour, then OnBehaviourPlay to those of the playables not paused.</summary>
+        internal void Play()
+        {
+            if (!IsValid() || data.started)
+            {
+                return;
+            }
+            data.started = true;
+            PlayableHandle.Node[] nodes = data.nodes.ToArray();
+            foreach (PlayableHandle.Node node in nodes)
+            {
+                node.Behaviour?.OnGraphStart(node.Playable);
+            }
+            foreach (PlayableHandle.Node node in nodes)
+            {
+                if (!node.paused)
+                {
+                    node.Behaviour?.OnBehaviourPlay(node.Playable, default);
+                }
+            }
+        }
+
+        /// <summary>Stops the graph: OnBehaviourPause to the behaviours of the playables not paused, then OnGraphStop to every behaviour.</summary>
+        internal void Stop()
+        {
+            if (!IsStarted)
+            {
+                return;
+            }
+            data.started = false;
+            PlayableHandle.Node[] nodes = data.nodes.ToArray();
+            foreach (PlayableHandle.Node node in nodes)
+            {
+                if (!node.paused)
+                {
+                    node.Behaviour?.OnBehaviourPause(node.Playable, default);
+                }
+            }
+            foreach (PlayableHandle.Node node in nodes)
+            {
+                node.Behaviour?.OnGraphStop(node.Playable);
+            }
+        }
+
+        /// <summary>
+        /// One evaluation (the graph starts first if it has not): PrepareFrame goes down from the first root through the
+        /// playables that play, then ProcessFrame runs on each of them, inputs before the playable, with the player data
+        /// of the root's input it is under (the root itself gets none). A nested call while evaluating does nothing.
+        /// </summary>
+        internal void Evaluate(float deltaTime, Func<int, object> playerData)
+        {
+            if (!IsValid() || data.evaluating || data.roots.Count == 0)
+            {
+                return;
+            }
+            data.evaluating = true;
+            try
+            {
+                Play();
+                Playable root = data.roots[0];
+                FrameData info = new FrameData { deltaTime = deltaTime, weight = 1f };
+                Prepare(root, info);
+                PlayableHandle.Node node = root.GetHandle().node;
+                for (int i = 0; i < node.inputs.Count; i++)
+                {
+                    Process(node.inputs[i], InputFrame(info, node, i), playerData(i));
+                }
+                if (!node.paused && IsValid())
+                {
+                    node.Behaviour?.ProcessFrame(root, info, null);
+                }
+            }
+            finally
+            {
+                data.evaluating = false;
+            }
+        }
+
+        private static void Prepare(Playable playable, FrameData info)
+        {
+            PlayableHandle.Node node = playable.GetHandle().node;
+            if (node == null || node.paused || !node.graph.IsValid())
+            {
+                return;
+            }
+            node.Behaviour?.PrepareFrame(playable, info);
+            for (int i = 0; i < node.inputs.Count; i++)
+            {
+                Prepare(node.inputs[i], InputFrame(info, node, i));
+            }
+        }
+
+        private static void Process(Playable playable, FrameData info, object playerData)
+        {
+            PlayableHandle.Node node = playable.GetHandle().node;
+            if (node == null || node.paused || !node.graph.IsValid())
+            {
+                return;
+            }
+            for (int i = 0; i < node.inputs.Count; i++)
+            {
+                Process(node.inputs[i], InputFrame(info, node, i), playerData);
+            }
+            node.Behaviour?.ProcessFrame(playable, info, playerData);
+        }
+
+        /// <summary>The frame as an input of the node gets it: with the input's weight.</summary>
+        private static FrameData InputFrame(FrameData info, PlayableHandle.Node node, int input)
+        {
+            return new FrameData { deltaTime = info.deltaTime, weight = node.inputWeights[input] };
+        }
+
         internal PlayableHandle AddNode(object behaviour, int inputCount)
         {
             if (!IsValid())
@@ -153,6 +301,7 @@ namespace UnityEngine.Playables
                 throw new ArgumentException("The graph is not valid.");
             }
             PlayableHandle.Node node = new PlayableHandle.Node { graph = this, behaviour = behaviour };
+            data.nodes.Add(node);
             for (int i = 0; i < inputCount; i++)
             {
                 node.inputs.Add(Playable.Null);
@@ -165,8 +314,11 @@ namespace UnityEngine.Playables
         {
             public string name;
             public bool destroyed;
+            public bool started;
+            public bool evaluating;
             public IExposedPropertyTable resolver;
             public readonly List<Playable> roots = new List<Playable>();
+            public readonly List<PlayableHandle.Node> nodes = new List<PlayableHandle.Node>();
         }
     }
 
@@ -188,7 +340,7 @@ namespace UnityEngine.Playables
         void ProcessFrame(Playable playable, FrameData info, object playerData);
     }
 
-    /// <summary>The callbacks a graph's evaluation would make; nothing evaluates graphs here.</summary>
+    /// <summary>The callbacks a graph makes as its director starts, evaluates, stops and destroys it.</summary>
     public abstract class PlayableBehaviour : IPlayableBehaviour
     {
         public virtual void OnGraphStart(Playable playable) { }

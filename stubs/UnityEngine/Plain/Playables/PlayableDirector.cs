@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine: UnityEngine.Playables PlayableDirector, PlayableAsset, PlayableBinding, ExposedReference<T>, IExposedPropertyTable and their enums; plain: the director keeps its asset, bindings and references, and its time runs on Time while playing, without evaluating the graph.
+// Stand-in for the Unity engine: UnityEngine.Playables PlayableDirector, PlayableAsset, PlayableBinding, ExposedReference<T>, IExposedPropertyTable and their enums; the director keeps its asset, bindings and references; its time runs on Time while playing, and it evaluates its graph at that time each frame (and on Evaluate), each output with its binding as player data.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -126,7 +127,7 @@ namespace UnityEngine.Playables
         public DirectorUpdateMode timeUpdateMode { get; set; } = DirectorUpdateMode.GameTime;
         public double initialTime { get; set; }
 
-        /// <summary>Built by Play or Evaluate, destroyed by Stop; it holds one root playable whose speed scales the director's time.</summary>
+        /// <summary>Built by Play or Evaluate, destroyed by Stop; its root playable (the asset's, its exposed references resolved by this director) has its speed scale the director's time.</summary>
         [field: NonSerialized]
         public PlayableGraph playableGraph { get; private set; }
 
@@ -173,14 +174,17 @@ namespace UnityEngine.Playables
             stateValue = PlayState.Playing;
             lastClock = Clock();
             TimeDriven.Add(this);
+            playableGraph.Play();
             played?.Invoke(this);
         }
 
+        /// <summary>Holds the time and stops the graph (its playing behaviours pause) until Resume or Play.</summary>
         public void Pause()
         {
             Advance();
             BuildGraph();
             stateValue = PlayState.Paused;
+            playableGraph.Stop();
             paused?.Invoke(this);
         }
 
@@ -192,11 +196,12 @@ namespace UnityEngine.Playables
                 stateValue = PlayState.Playing;
                 lastClock = Clock();
                 TimeDriven.Add(this);
+                playableGraph.Play();
                 played?.Invoke(this);
             }
         }
 
-        /// <summary>Stops, goes back to the initial time and destroys the graph.</summary>
+        /// <summary>Stops, goes back to the initial time and destroys the graph, whose behaviours hear of the stop while it is still this director's.</summary>
         public void Stop()
         {
             bool wasBuilt = playableGraph.IsValid();
@@ -210,11 +215,12 @@ namespace UnityEngine.Playables
             }
         }
 
-        /// <summary>Builds the graph if needed; the graph itself is not run.</summary>
+        /// <summary>Builds the graph if needed and evaluates it at the director's time.</summary>
         public void Evaluate()
         {
             Advance();
             BuildGraph();
+            EvaluateGraph();
         }
 
         public void RebuildGraph()
@@ -265,9 +271,14 @@ namespace UnityEngine.Playables
             }
         }
 
+        /// <summary>Once a frame: the time moves on and, unless updated by hand, a playing director evaluates its graph.</summary>
         bool ITimeDriven.AdvanceToNow()
         {
             Advance();
+            if (stateValue == PlayState.Playing && timeUpdateMode != DirectorUpdateMode.Manual)
+            {
+                EvaluateGraph();
+            }
             return stateValue == PlayState.Playing;
         }
 
@@ -279,10 +290,28 @@ namespace UnityEngine.Playables
             }
             PlayableGraph graph = PlayableGraph.Create(name);
             graph.SetResolver(this);
-            Playable root = Playable.Create(graph);
+            Playable root = playableAsset != null ? playableAsset.CreatePlayable(graph, gameObject) : Playable.Null;
+            if (!root.IsValid())
+            {
+                root = Playable.Create(graph);
+            }
             root.SetDuration(duration);
             graph.AddRoot(root);
             playableGraph = graph;
+        }
+
+        /// <summary>The root's time is set to the director's; the root's input i plays to the binding of the asset's output i.</summary>
+        private void EvaluateGraph()
+        {
+            if (!playableGraph.IsValid())
+            {
+                return;
+            }
+            PlayableBinding[] outputs = playableAsset != null ? playableAsset.outputs.ToArray() : new PlayableBinding[0];
+            Playable root = playableGraph.GetRootPlayable(0);
+            float moved = (float)(timeValue - root.GetTime());
+            root.SetTime(timeValue);
+            playableGraph.Evaluate(moved, i => i < outputs.Length ? GetGenericBinding(outputs[i].sourceObject) : null);
         }
 
         private float Clock()

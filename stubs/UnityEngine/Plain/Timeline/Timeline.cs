@@ -1,4 +1,4 @@
-// Stand-in for the Timeline package: UnityEngine.Timeline (TimelineAsset, TrackAsset, TimelineClip, AudioPlayableAsset, AnimationTrack, ClipCaps, ITimelineClipAsset, the track attributes); plain: a timeline keeps its tracks and clips and reports their bindings and duration, nothing plays them.
+// Stand-in for the Timeline package: UnityEngine.Timeline (TimelineAsset, TrackAsset, TimelineClip, AudioPlayableAsset, AnimationTrack, ClipCaps, ITimelineClipAsset, the track attributes); a timeline keeps its tracks and clips and reports their bindings and duration; played, it makes each track's mixer with the clips' playables as inputs, and its root plays each clip (weight 1) while the time is in it and pauses it (weight 0) outside.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,6 +110,24 @@ namespace UnityEngine.Timeline
             return Playable.Create(graph, inputCount);
         }
 
+        /// <summary>The track's mixer with each clip's playable (as long as the clip, paused until the time enters it) on the clip's input; a clip without a playable leaves its input empty.</summary>
+        internal Playable CreateMixer(PlayableGraph graph, GameObject owner, TimelinePlayable timeline)
+        {
+            Playable mixer = CreateTrackMixer(graph, owner, clips.Count);
+            for (int i = 0; i < clips.Count; i++)
+            {
+                Playable playable = clips[i].asset is IPlayableAsset asset ? asset.CreatePlayable(graph, owner) : Playable.Null;
+                if (playable.IsValid())
+                {
+                    playable.SetDuration(clips[i].duration);
+                    playable.GetHandle().node.paused = true;
+                    mixer.ConnectInput(i, playable, 0);
+                    timeline.clips.Add((clips[i], mixer, i));
+                }
+            }
+            return mixer;
+        }
+
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
             return Playable.Null;
@@ -140,12 +158,49 @@ namespace UnityEngine.Timeline
 
         public override IEnumerable<PlayableBinding> outputs => tracks.SelectMany(t => t.outputs).ToArray();
 
-        /// <summary>Nothing plays a timeline here: the graph gets a plain playable as long as the timeline.</summary>
+        /// <summary>The root: as long as the timeline, with each output track's mixer as an input, in the order of the outputs.</summary>
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            Playable playable = Playable.Create(graph);
-            playable.SetDuration(duration);
-            return playable;
+            ScriptPlayable<TimelinePlayable> root = ScriptPlayable<TimelinePlayable>.Create(graph, tracks.Count);
+            for (int i = 0; i < tracks.Count; i++)
+            {
+                root.ConnectInput(i, tracks[i].CreateMixer(graph, owner, root.GetBehaviour()), 0, 1f);
+            }
+            root.SetDuration(duration);
+            return root;
+        }
+    }
+
+    /// <summary>A timeline root's behaviour: at each frame, the clips the root's time has left are paused with weight 0, then those it is in play with weight 1 at their own time.</summary>
+    internal sealed class TimelinePlayable : PlayableBehaviour
+    {
+        public readonly List<(TimelineClip clip, Playable mixer, int input)> clips = new List<(TimelineClip, Playable, int)>();
+
+        public override void PrepareFrame(Playable playable, FrameData info)
+        {
+            double time = playable.GetTime();
+            // Leaving first, so a clip can hand over to the next one on the same frame.
+            Update(playable, info, time, false);
+            Update(playable, info, time, true);
+        }
+
+        private void Update(Playable root, FrameData info, double time, bool inside)
+        {
+            foreach ((TimelineClip clip, Playable mixer, int input) in clips)
+            {
+                // A behaviour may stop the director, which destroys the graph.
+                if (!root.IsValid() || (time >= clip.start && time < clip.end) != inside)
+                {
+                    continue;
+                }
+                mixer.SetInputWeight(input, inside ? 1f : 0f);
+                Playable playable = mixer.GetInput(input);
+                if (inside)
+                {
+                    playable.SetTime(time - clip.start);
+                }
+                playable.GetHandle().node.SetPaused(!inside, info);
+            }
         }
     }
 
