@@ -97,6 +97,7 @@ namespace Reptile
 
 		public override void TriggerDetectPlayer(Collider trigger, Player player)
 		{
+			base.TriggerDetectPlayer(trigger, player);
 			if (startTrigger == trigger)
 			{
 				playerInStartTriggerTimer = 1f;

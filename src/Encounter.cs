@@ -303,8 +303,13 @@ namespace Reptile
 
 		#region Signals
 
+		/// <summary>The player in the encounter's trigger starts it while it is open.</summary>
 		public virtual void TriggerDetectPlayer(Collider trigger, Player player)
 		{
+			if (state == EncounterState.OPEN)
+			{
+				ActivateEncounter();
+			}
 		}
 
 		public virtual void CheckpointReached(Collider trigger)

@@ -26,14 +26,6 @@ namespace Reptile
 			base.InitSceneObject();
 		}
 
-		public override void TriggerDetectPlayer(Collider trigger, Player player)
-		{
-			if (state == EncounterState.OPEN)
-			{
-				ActivateEncounter();
-			}
-		}
-
 		public override void StartMainEvent()
 		{
 			StartTrack(0);

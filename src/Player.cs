@@ -2127,7 +2127,8 @@ namespace Reptile
 
 		/// <summary>
 		/// What the human player takes by touching it: a collectable, a pickup, a progress object's
-		/// trigger, and a checkpoint of the running encounter.
+		/// trigger, and a checkpoint of the running encounter. An encounter's trigger (its own, or
+		/// one of the running encounter's track) signals the encounter.
 		/// </summary>
 		private void Touch(Collider other)
 		{
@@ -2151,20 +2152,19 @@ namespace Reptile
 			{
 				encounter.CheckpointReached(other);
 			}
-		}
-
-		/// <summary>
-		/// While the human player is inside it: an encounter's trigger (its own, or one of the running
-		/// encounter's track) signals the encounter, and an NPC with something to say or an open
-		/// public toilet is what the spray button reaches.
-		/// </summary>
-		private void StayNear(Collider other)
-		{
-			Encounter encounter = other.GetComponentInParent<Encounter>() ?? (other.isTrigger ? WorldHandler.instance.currentEncounter : null);
+			encounter = other.GetComponentInParent<Encounter>() ?? (other.isTrigger ? encounter : null);
 			if (encounter != null)
 			{
 				encounter.TriggerDetectPlayer(other, this);
 			}
+		}
+
+		/// <summary>
+		/// While the human player is inside it, an NPC with something to say or an open public
+		/// toilet is what the spray button reaches.
+		/// </summary>
+		private void StayNear(Collider other)
+		{
 			NPC npc = other.GetComponentInParent<NPC>();
 			if (npc != null && npc.isActive && npc.dialogueLevel <= npc.highestDialogLevel)
 			{

@@ -22,12 +22,32 @@ namespace Reptile.Tests
             Assert.True(session.Wait(() => encounter.state == state), encounter.name + " is " + encounter.state + ", not " + state);
         }
 
-        /// <summary>The player walks into the encounter's start trigger once it is open.</summary>
+        /// <summary>An encounter with its start trigger, away from the player's spawn.</summary>
+        private static T Startable<T>(string name) where T : Encounter
+        {
+            T encounter = TestStage.Add<T>(name, new Vector3(0f, 0f, -6f));
+            encounter.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            return encounter;
+        }
+
+        /// <summary>The player steps into the encounter's start trigger once it is open, and back out once it has started (unless it placed the player itself).</summary>
         private void Enter(Encounter encounter)
         {
             Reach(encounter, State.OPEN);
-            encounter.TriggerDetectPlayer(null, player);
+            Vector3 was = player.transform.position;
+            Step(encounter.transform.position);
             Reach(encounter, State.MAIN_EVENT);
+            if (player.transform.position == encounter.transform.position)
+            {
+                player.motor.SetPositionTeleport(was);
+            }
+        }
+
+        /// <summary>The player stands at the point, in whatever trigger is there, for a few physics steps.</summary>
+        private void Step(Vector3 at)
+        {
+            player.motor.SetPositionTeleport(at);
+            session.Host.Step(6);
         }
 
         /// <summary>A failed encounter gives the stage back and opens for another try; a won one closes for good.</summary>
@@ -66,7 +86,7 @@ namespace Reptile.Tests
                 Battle battle = TestStage.Add<Battle>("Battle", Vector3.zero);
                 Child("CopSpot", Child("Cops", battle.transform, Vector3.zero).transform, new Vector3(0f, 0f, 8f));
                 Serialized.Set(battle, "enemySpawnSets", new[] { new Battle.EnemySpawnSet { spawnHolder = battle.transform.Find("Cops"), enemyType = TestStage.CopPrefab().GetComponent<BasicEnemy>() } });
-                CombatEncounter fight = TestStage.Add<CombatEncounter>("Fight", Vector3.zero);
+                CombatEncounter fight = Startable<CombatEncounter>("Fight");
                 Serialized.Set(fight, "battle", battle, "instantOutro", true);
             }));
             CombatEncounter encounter = TestStage.Find<CombatEncounter>("Fight");
@@ -99,9 +119,10 @@ namespace Reptile.Tests
         {
             player = session.NewGame(TestStage.Start(() =>
             {
-                RaceEncounter race = TestStage.Add<RaceEncounter>("Race", Vector3.zero);
+                RaceEncounter race = Startable<RaceEncounter>("Race");
                 race.graffitiSpot = Finisher("Finish");
-                race.checkpoints = new Collider[] { Child("Checkpoint", race.transform, new Vector3(0f, 0f, 5f)).AddComponent<BoxCollider>() };
+                race.checkpoints = new Collider[] { Child("Checkpoint", null, new Vector3(5f, 0f, 0f)).AddComponent<BoxCollider>() };
+                race.checkpoints[0].isTrigger = true;
                 race.mustHitAllCheckpoints = true;
                 race.outroDelay = 0.2f;
             }));
@@ -116,7 +137,7 @@ namespace Reptile.Tests
 
             // Passing the checkpoint (the player now respawns there) and painting the finish wins.
             Enter(race);
-            race.CheckpointReached(race.checkpoints[0]);
+            Step(race.checkpoints[0].transform.position);
             Assert.Equal(race.checkpoints[0].transform, race.GetRespawner());
             TestStage.Paint(session, player, finish);
             AssertWon(race);
@@ -127,7 +148,7 @@ namespace Reptile.Tests
         {
             player = session.NewGame(TestStage.Start(() =>
             {
-                ScoreEncounter challenge = TestStage.Add<ScoreEncounter>("Challenge", Vector3.zero);
+                ScoreEncounter challenge = Startable<ScoreEncounter>("Challenge");
                 challenge.timeLimit = 1f;
                 challenge.targetScore = 500;
             }));
@@ -147,11 +168,12 @@ namespace Reptile.Tests
         {
             player = session.NewGame(TestStage.Start(() =>
             {
-                ComboEncounter combo = TestStage.Add<ComboEncounter>("Combo", Vector3.zero);
+                ComboEncounter combo = Startable<ComboEncounter>("Combo");
                 combo.trackSetup = Child("Track", null, Vector3.zero);
-                foreach (string trigger in new[] { "startTrigger", "checkpointTrigger", "failTrigger" })
+                // The start trigger round the spawner, a checkpoint to one side and a fail trigger to the other.
+                foreach ((string trigger, float x) in new[] { ("startTrigger", 0f), ("checkpointTrigger", 4f), ("failTrigger", -4f) })
                 {
-                    Child(trigger, combo.trackSetup.transform, Vector3.zero).AddComponent<BoxCollider>();
+                    Child(trigger, combo.trackSetup.transform, new Vector3(x, 0f, 3f)).AddComponent<BoxCollider>().isTrigger = true;
                 }
                 Child("spawner", combo.trackSetup.transform, new Vector3(0f, 0f, 3f));
                 combo.scoreRequired = 300;
@@ -163,16 +185,14 @@ namespace Reptile.Tests
             Reach(combo, State.OPEN);
             Assert.False(combo.trackSetup.activeSelf);
 
-            combo.ActivateEncounter();
-            Reach(combo, State.MAIN_EVENT);
+            Enter(combo);
             Assert.True(combo.trackSetup.activeSelf);
             Assert.Equal(new Vector3(0f, 0f, 3f), player.transform.position);
-            combo.TriggerDetectPlayer(combo.trackSetup.transform.Find("failTrigger").GetComponent<Collider>(), player);
+            Step(combo.trackSetup.transform.Find("failTrigger").position);
             AssertFailed(combo);
 
-            combo.ActivateEncounter();
-            Reach(combo, State.MAIN_EVENT);
-            combo.TriggerDetectPlayer(checkpoint, player);
+            Enter(combo);
+            Step(checkpoint.transform.position);
             player.DoTrick(Player.TrickType.SOFT_CORNER);
             player.DoTrick(Player.TrickType.GRIND_START);
             player.LandCombo();
@@ -184,7 +204,7 @@ namespace Reptile.Tests
         {
             player = session.NewGame(TestStage.Start(() =>
             {
-                DreamEncounter dream = TestStage.Add<DreamEncounter>("Dream", Vector3.zero);
+                DreamEncounter dream = Startable<DreamEncounter>("Dream");
                 dream.graffitiSpot = Finisher("DreamSpot");
                 // The scene wires the spot's finish to the dream's end.
                 dream.graffitiSpot.onFinish.AddListener(() => dream.SetEncounterState(State.MAIN_EVENT_SUCCES_DECAY));
@@ -209,21 +229,24 @@ namespace Reptile.Tests
         {
             player = session.NewGame(TestStage.Start(() =>
             {
-                FloorIsLavaEncounter lava = TestStage.Add<FloorIsLavaEncounter>("Lava", Vector3.zero);
+                FloorIsLavaEncounter lava = Startable<FloorIsLavaEncounter>("Lava");
                 lava.trackSetups = new GameObject[2];
                 for (int i = 0; i < 2; i++)
                 {
+                    // Each track a platform above the floor, its spawner on top.
                     lava.trackSetups[i] = Child("Track" + i, null, new Vector3(0f, 5f, 20f * i));
+                    Child("Platform", lava.trackSetups[i].transform, Vector3.down * 0.5f).AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
                     Child("spawner", lava.trackSetups[i].transform, Vector3.zero);
-                    TestStage.Add<GraffitiSpot>("LavaSpot" + i, Vector3.zero, lava.trackSetups[i].transform).size = GraffitiSize.S;
+                    TestStage.Add<GraffitiSpot>("LavaSpot" + i, lava.trackSetups[i].transform.position, lava.trackSetups[i].transform).size = GraffitiSize.S;
                 }
             }));
             FloorIsLavaEncounter lava = TestStage.Find<FloorIsLavaEncounter>("Lava");
-            Reach(lava, State.OPEN);
-            lava.ActivateEncounter();
-            Reach(lava, State.MAIN_EVENT);
+            Enter(lava);
             Assert.True(lava.trackSetups[0].activeSelf && !lava.trackSetups[1].activeSelf);
             Assert.Equal(new Vector3(0f, 5f, 0f), player.transform.position);
+            // Down on the floor, the player is sent back to the track's spawner.
+            player.motor.SetPositionTeleport(new Vector3(0f, 0f, 10f));
+            Assert.True(session.Wait(() => player.transform.position == new Vector3(0f, 5f, 0f)));
 
             TestStage.Paint(session, player, lava.trackSetups[0].GetComponentInChildren<GraffitiSpot>());
             Assert.True(session.Wait(() => lava.trackSetups[1].activeSelf));
@@ -237,7 +260,7 @@ namespace Reptile.Tests
         [Fact]
         public void EncounterSavedWhileRunningStartsAgainWhenTheGameIsLoaded()
         {
-            System.Action build = () => TestStage.Add<ScoreEncounter>("Challenge", Vector3.zero).timeLimit = 60f;
+            System.Action build = () => Startable<ScoreEncounter>("Challenge").timeLimit = 60f;
             player = session.NewGame(TestStage.Start(build));
             Enter(TestStage.Find<ScoreEncounter>("Challenge"));
             session.Flush();

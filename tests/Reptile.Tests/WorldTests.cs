@@ -88,7 +88,9 @@ namespace Reptile.Tests
             Action build = () =>
             {
                 TestStage.Add<GraffitiSpot>("Spot", new Vector3(5f, 0f, 0f));
-                TestStage.Add<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f)).targetScore = 0;
+                ScoreEncounter fight = TestStage.Add<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f));
+                fight.targetScore = 0;
+                fight.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             };
             session.NewGame(TestStage.Start(build));
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
@@ -101,7 +103,7 @@ namespace Reptile.Tests
 
             // The spot is claimed and the encounter won (its target is met at once).
             spot.SetToPlayerGraffiti();
-            fight.TriggerDetectPlayer(null, WorldHandler.instance.GetCurrentPlayer());
+            WorldHandler.instance.GetCurrentPlayer().motor.SetPositionTeleport(fight.transform.position);
             Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.CLOSED));
             session.Flush();
 
@@ -148,7 +150,9 @@ namespace Reptile.Tests
                 PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
                 Serialized.Set(tube, "spawnableEnemies", new[] { TestStage.CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
                     "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
-                TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f)).targetScore = 1000;
+                ScoreEncounter challenge = TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f));
+                challenge.targetScore = 1000;
+                challenge.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             }));
             WantedManager wanted = WantedManager.instance;
             PoliceTubeSpawner tube = TestStage.Find<PoliceTubeSpawner>("Tube");
@@ -174,7 +178,7 @@ namespace Reptile.Tests
             Assert.Equal(tube.transform.position, tube.SpawnedEnemy.transform.position);
 
             // A challenge started ends the chase: stars and the saved count go back to zero.
-            TestStage.Find<ScoreEncounter>("Challenge").TriggerDetectPlayer(null, WorldHandler.instance.GetCurrentPlayer());
+            WorldHandler.instance.GetCurrentPlayer().motor.SetPositionTeleport(TestStage.Find<ScoreEncounter>("Challenge").transform.position);
             Assert.True(session.Wait(() => !wanted.Wanted));
             Assert.Equal(0, wanted.WantedStars);
             Assert.Equal(0, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
