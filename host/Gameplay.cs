@@ -127,7 +127,7 @@ namespace Host
                         return go;
                     }));
                 }
-                // The map camera starts off (the pause menu turns it on while it shows the map), so the map's first update waits for the pins.
+                // The map camera starts off (the pause menu and the phone's home screen turn it on while they show the map), so the map's first update waits for the pins.
                 Serialized.Fill(map).Camera.enabled = false;
                 return map.gameObject;
             });

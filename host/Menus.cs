@@ -59,20 +59,28 @@ namespace Host
 
         private static UIPopup Popup(Transform parent)
         {
-            UIPopup popup = Ui.Add<UIPopup>("Popup", parent);
-            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", popup.transform, 1, null);
-            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", popup.transform, 1, null);
-            Ui.Place(option2.transform, 1, 1);
-            TMProLocalizationAddOn message = Ui.Label("Message", popup.transform, null).gameObject.AddComponent<TMProLocalizationAddOn>();
-            Serialized.Set(message, "tmpComponent", message.GetComponent<TMPro.TextMeshProUGUI>());
-            Serialized.Set(popup,
-                "option1Button", option1, "option2Button", option2,
-                "option1TextAddOn", AddOn(option1), "option2TextAddOn", AddOn(option2), "messageTextAddOn", message,
-                "option1RectTransform", option1.GetComponent<RectTransform>());
+            UIPopup popup = Options(Ui.Add<UIPopup>("Popup", parent));
+            Button option1 = Serialized.Get<Button>(popup, "option1Button");
+            Serialized.Set(popup, "option1RectTransform", option1.GetComponent<RectTransform>());
             Ui.Menu(popup, option1.gameObject, Menu.NONE);
             Serialized.Fill(popup);
             popup.gameObject.SetActive(false);
             return popup;
+        }
+
+        /// <summary>
+        /// A question's two options side by side (so left and right move between them), labelled with the given keys
+        /// (or none) until the question sets its own, and its message.
+        /// </summary>
+        public static T Options<T>(T question, string key1 = null, string key2 = null) where T : Component
+        {
+            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", question.transform, 1, key1);
+            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", question.transform, 1, key2);
+            Ui.Place(option2.transform, 1, 1);
+            TMProLocalizationAddOn message = Ui.Label("Message", question.transform, null).gameObject.AddComponent<TMProLocalizationAddOn>();
+            Serialized.Set(message, "tmpComponent", message.GetComponent<TMPro.TextMeshProUGUI>());
+            return Serialized.Set(question, "option1Button", option1, "option2Button", option2,
+                "option1TextAddOn", AddOn(option1), "option2TextAddOn", AddOn(option2), "messageTextAddOn", message);
         }
 
         /// <summary>The localization add-on on a button's label, made when the label had no key.</summary>

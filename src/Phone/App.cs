@@ -54,7 +54,9 @@ namespace Reptile.Phone
 
         public virtual void OnAppEnable()
         {
-            if (this.m_HeaderLabel != null)
+            // An app opened while the screen is off (the phone starting, a call, a notification's app)
+            // is enabled again when the screen turns on; its header's effect plays then.
+            if (this.m_HeaderLabel != null && this.m_HeaderLabel.gameObject.activeInHierarchy)
             {
                 this.m_HeaderLabel.PlayGenerateAnimation(0.15f, 0.1f, "abcdefghijklmnopqurstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789!@#$%^&*()-=_+[]{}|;:,./<>?;\'");
             }

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace Reptile.Phone
 {
     /// <summary>
-    /// The phone's first screen: the app icons in a column. Up and Down pick an app, releasing
-    /// Right opens it. It is the root of the app history, so Left does not leave it.
+    /// The phone's first screen: the map and the app icons in a column. Up and Down pick an app,
+    /// releasing Right opens it. It is the root of the app history, so Left does not leave it.
     /// </summary>
     public class AppHomeScreen : App
     {
@@ -15,6 +15,7 @@ namespace Reptile.Phone
         [SerializeField] private Image[] m_AppIcons;
         [SerializeField] private RectTransform m_Selector;
         [SerializeField] private TextMeshProUGUI m_AppNameLabel;
+        [SerializeField] private RawImage m_Map;
 
         private Type[] m_AppTypes;
         private int m_SelectedApp;
@@ -32,6 +33,29 @@ namespace Reptile.Phone
                 m_AppIcons[i].sprite = m_Apps[i].DisplayIcon;
             }
             SelectApp(0);
+        }
+
+        /// <summary>
+        /// While the home screen shows, the map camera renders the map into the texture shown here.
+        /// The phone starts, showing this screen, before the stage's map is there.
+        /// </summary>
+        public override void OnAppEnable()
+        {
+            base.OnAppEnable();
+            Mapcontroller map = Mapcontroller.Instance;
+            if (map != null)
+            {
+                m_Map.texture = map.Camera.targetTexture;
+                map.EnableMapCamera();
+            }
+        }
+
+        public override void OnAppDisable()
+        {
+            if (Mapcontroller.Instance != null)
+            {
+                Mapcontroller.Instance.DisableMapCamera();
+            }
         }
 
         public override void OnPressUp()

@@ -1,22 +1,46 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Reptile.Phone;
 using Host;
 using Rewired;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Reptile.Tests
 {
-    /// <summary>The phone the player carries in a new game, driven by the arrow keys as the player drives it.</summary>
-    public class PhoneTests
+    /// <summary>
+    /// The phone the player carries in a new game, driven by the arrow keys as the player drives it; the game logs no error
+    /// or exception on the way.
+    /// </summary>
+    public class PhoneTests : IDisposable
     {
-        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude; the stage also holds what build makes in it.</summary>
-        private static Phone.Phone Start(GameSession game, Action<Stage> build = null)
+        /// <summary>The errors and exceptions the game logs from the stage's loading on.</summary>
+        private readonly List<string> errors = new List<string>();
+
+        public void Dispose()
         {
-            Player player = game.NewGame(build);
+            Assert.Empty(errors);
+        }
+
+        /// <summary>A new game with the phone unlocked, as the story unlocks it after the prelude; the stage also holds what build makes in it.</summary>
+        private Phone.Phone Start(GameSession game, Action<Stage> build = null)
+        {
+            Player player = game.NewGame(stage =>
+            {
+                Application.logMessageReceived += (text, trace, type) =>
+                {
+                    if (type == LogType.Error || type == LogType.Exception)
+                    {
+                        errors.Add(text);
+                    }
+                };
+                build?.Invoke(stage);
+            });
             player.LockPhone(false);
             // The phone starts by closing: it takes input once its screen is off.
             Assert.True(game.Wait(() => !Screen(player.phone).activeSelf));
@@ -41,12 +65,21 @@ namespace Reptile.Tests
             game.Host.Step(2);
         }
 
+        /// <summary>Opens the phone (or goes back to its home screen), moves down from the chosen icon to the app's and opens it.</summary>
         private static T Open<T>(GameSession game, Phone.Phone phone) where T : App
         {
-            Tap(game, KeyCode.UpArrow);
-            Assert.True(game.Wait(() => phone.IsOn));
-            phone.OpenApp(typeof(T));
-            return phone.GetAppInstance<T>();
+            Tap(game, phone.IsOn ? KeyCode.LeftArrow : KeyCode.UpArrow);
+            Assert.True(game.Wait(() => phone.IsUsingMinimap));
+            AppHomeScreen home = phone.GetAppInstance<AppHomeScreen>();
+            int icon = Array.FindIndex(Serialized.Get<HomeScreenApp[]>(home, "m_Apps"), a => a.AppName == typeof(T).Name);
+            for (int i = Serialized.Get<int>(home, "m_SelectedApp"); i < icon; i++)
+            {
+                Tap(game, KeyCode.DownArrow);
+            }
+            Tap(game, KeyCode.RightArrow);
+            T app = phone.GetAppInstance<T>();
+            Assert.True(app.gameObject.activeInHierarchy);
+            return app;
         }
 
         [Fact]
@@ -66,11 +99,14 @@ namespace Reptile.Tests
             Assert.True(phone.GetAppInstance<AppMusicPlayer>().gameObject.activeSelf);
             Assert.False(phone.IsUsingMinimap);
 
-            // Left goes back home; holding it a quarter second closes the phone.
+            // Left goes back home, where the map camera renders the map that the screen shows; holding Left a quarter second closes the phone.
             Tap(game, KeyCode.LeftArrow);
             Assert.True(phone.IsUsingMinimap);
+            Assert.True(Mapcontroller.Instance.Camera.enabled);
+            Assert.Same(Mapcontroller.Instance.Camera.targetTexture, phone.GetAppInstance<AppHomeScreen>().transform.Find("m_Map").GetComponent<RawImage>().texture);
             Hold(game, KeyCode.LeftArrow, 20);
             Assert.True(game.Wait(() => !phone.IsOn && !Screen(phone).activeSelf));
+            Assert.False(Mapcontroller.Instance.Camera.enabled);
         }
 
         [Fact]
@@ -150,23 +186,95 @@ namespace Reptile.Tests
             Assert.False(SaveData(app.GraffitiArt[5]).HasSeen);
         }
 
+        /// <summary>The story sends a mail (unlocked, then announced) and waits for its notification to show.</summary>
+        private static void Send(GameSession game, AppEmail app, EmailMessage email, GameObject notification)
+        {
+            SaveData(email).IsUnlocked = true;
+            app.PushNotification(email);
+            Assert.True(game.Wait(() => notification.activeInHierarchy));
+            Assert.Equal("Character 0", notification.GetComponentInChildren<TextMeshProUGUI>().text);
+            game.Host.Step(60);
+            Assert.False(SaveData(email).HasSeen);
+        }
+
         [Fact]
-        public void ANewEmailIsShownUnreadThenReadWhenItsNotificationIsOpened()
+        public void AMailsNotificationShowsOnTheClosedPhoneAndOnTheHomeScreenAndRightOpensTheMail()
         {
             using GameSession game = new GameSession();
             Phone.Phone phone = Start(game);
             AppEmail app = phone.GetAppInstance<AppEmail>();
-            EmailMessage email = (EmailMessage)app.Unlockables[0];
-            SaveData(email).IsUnlocked = true;
 
-            // The story sends the mail; the closed phone pops up and right opens it.
-            app.PushNotification(email);
-            game.Host.Step(60);
-            Assert.False(SaveData(email).HasSeen);
+            // The closed phone pops up with the sender's name; right opens the mail.
+            Send(game, app, (EmailMessage)app.Unlockables[0], phone.transform.Find("PhoneClosed/ClosedPhoneCanvas/NotificationSwiperOuter/AppEmail").gameObject);
             Tap(game, KeyCode.RightArrow);
-            Assert.True(game.Wait(() => phone.IsOn && SaveData(email).HasSeen));
-            Assert.Same(email, Assert.Single(app.Emails));
+            Assert.True(game.Wait(() => phone.IsOn && SaveData(app.Unlockables[0]).HasSeen));
+            Assert.Same(app.Unlockables[0], Assert.Single(app.Emails));
             Assert.True(app.gameObject.activeInHierarchy);
+
+            // On the home screen the next mail drops in at the top of the screen; right opens it.
+            Assert.True(game.Wait(() =>
+            {
+                Tap(game, KeyCode.LeftArrow);
+                return phone.IsUsingMinimap;
+            }, 5));
+            Send(game, app, (EmailMessage)app.Unlockables[1], phone.transform.Find("PhoneOpen/OpenPhoneCanvas/NotificationMainScreen/NotificationSwiperMain/AppEmail").gameObject);
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(game.Wait(() => SaveData(app.Unlockables[1]).HasSeen && app.gameObject.activeInHierarchy));
+            Assert.Equal(2, app.Emails.Count);
+        }
+
+        [Fact]
+        public void ACallRingsTheClosedPhoneWithTheCallersNameAndIsPickedUpForItsSequence()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game, stage =>
+            {
+                // A story event of the stage: character 5 calls, then the call's sequence plays.
+                PlayableDirector sequence = new GameObject("CallSequence").AddComponent<PlayableDirector>();
+                sequence.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
+                sequence.playOnAwake = false;
+                ProgressObject call = Serialized.Set(Serialized.FillData(new GameObject("Call").AddComponent<ProgressObject>()), "uid", "progress-call");
+                call.sequenceOnTrigger = sequence;
+                call.usePhone = 5;
+            });
+            UnityEngine.Object.FindObjectOfType<ProgressObject>().Trigger();
+
+            GameObject ringing = phone.transform.Find("PhoneClosed/ClosedPhoneCanvas/NotificationSwiperOuter/AppCall").gameObject;
+            Assert.True(game.Wait(() => phone.IsBeingCalled && ringing.activeInHierarchy));
+            Assert.Equal("Character 5", ringing.GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.Equal("Character 5", phone.GetAppInstance<AppCall>().transform.Find("npcName").GetComponent<TextMeshProUGUI>().text);
+
+            // Right picks up: the phone opens on the call for the sequence, and hangs up and closes after it.
+            Tap(game, KeyCode.RightArrow);
+            Assert.True(game.Wait(() => phone.GetAppInstance<AppCall>().gameObject.activeInHierarchy && !ringing.activeInHierarchy));
+            Assert.True(game.Wait(() => !phone.IsOn && WorldHandler.instance.GetCurrentPlayer().sequenceState == SequenceState.NONE));
+            Assert.False(phone.IsBeingCalled);
+        }
+
+        [Fact]
+        public void ANewPlayersGraffitiAreListedAndOneShowsItsStrokeOrder()
+        {
+            using GameSession game = new GameSession();
+            Phone.Phone phone = Start(game);
+            AppGraffiti app = Open<AppGraffiti>(game, phone);
+
+            // A new player has a graffiti of each size with a stroke order, listed by size.
+            Assert.Equal(new[] { GraffitiSize.M, GraffitiSize.L, GraffitiSize.XL }, app.GraffitiArt.ConvertAll(g => g.Size));
+            Assert.All(app.GraffitiArt, g => Assert.True(g.IsDefault));
+
+            // Down to the XL piece and right: its panel draws its six strokes from the middle target, one stripe a stroke and the last one back.
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.DownArrow);
+            Tap(game, KeyCode.RightArrow);
+            Transform info = app.transform.Find("InfoPanel");
+            Assert.Equal(app.GraffitiArt[2].Title, info.Find("m_TitleLabel").GetComponent<TextMeshProUGUI>().text);
+            AnimatedStripe[] stripes = info.Find("Stripes").GetComponentsInChildren<AnimatedStripe>();
+            Transform targets = info.Find("TargetsXL");
+            Assert.Equal(7, stripes.Length);
+            for (int i = 0; i < stripes.Length; i++)
+            {
+                Assert.Equal(((RectTransform)targets.GetChild(i)).anchoredPosition, stripes[i].RectTransform().anchoredPosition);
+            }
         }
 
         [Fact]
@@ -202,13 +310,25 @@ namespace Reptile.Tests
             string cloud = Path.GetDirectoryName(game.CloudFile("photo"));
             Assert.True(game.Wait(() => Directory.GetFiles(cloud, "*.png").Length == 1));
 
-            // The album lists it and selects it; Delete asks, Enter says yes.
-            Tap(game, KeyCode.LeftArrow);
-            phone.OpenApp(typeof(AppPhotos));
-            Transform album = phone.GetAppInstance<AppPhotos>().transform.Find("PhotosAlbumMenu");
+            // The album lists it and selects it; Delete asks, and No (right of Yes) keeps it.
+            Transform album = Open<AppPhotos>(game, phone).transform.Find("PhotosAlbumMenu");
             TextMeshProUGUI count = album.Find("photoCountDisplayText").GetComponent<TextMeshProUGUI>();
             Image thumbnail = album.Find("Photos/Photo0/thumbnailImage").GetComponent<Image>();
             Assert.True(game.Wait(() => thumbnail.enabled && count.text == "1/50"));
+            GameObject prompt = album.Find("DeletionPrompt").gameObject;
+            ReInput.controllers.Keyboard.Press(KeyCode.Delete);
+            game.Host.Step(3);
+            string[] options = Array.ConvertAll(prompt.GetComponentsInChildren<TextMeshProMenuButton>(), b => b.GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.Equal(new[] { "Yesss", "No" }, options);
+            ReInput.controllers.Keyboard.Press(KeyCode.RightArrow);
+            game.Host.Step(3);
+            ReInput.controllers.Keyboard.Press(KeyCode.Return);
+            Assert.True(game.Wait(() => !prompt.activeSelf));
+            game.Host.Step(30);
+            Assert.Single(Directory.GetFiles(cloud, "*.png"));
+            Assert.Equal("1/50", count.text);
+
+            // Asked again, Enter says yes.
             ReInput.controllers.Keyboard.Press(KeyCode.Delete);
             game.Host.Step(3);
             ReInput.controllers.Keyboard.Press(KeyCode.Return);
