@@ -56,6 +56,14 @@ namespace Host
                     Player player = Serialized.FillData(new GameObject("Player").AddComponent<Player>());
                     // The body the engine sends the player's trigger contacts through; the motor moves it.
                     player.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+                    // The player's body as gates, enemies and bullets find it: a capsule on the player collider layer.
+                    GameObject body = new GameObject("PlayerCollider");
+                    body.layer = (int)Layers.PLAYERCOL;
+                    body.transform.SetParent(player.transform, false);
+                    CapsuleCollider capsule = body.AddComponent<CapsuleCollider>();
+                    capsule.radius = 0.35f;
+                    capsule.height = 1.8f;
+                    capsule.center = new Vector3(0f, 0.9f, 0f);
                     Blanks(player.moveStylePropsPrefabs);
                     PhonePrefab.Build(player.transform);
                     return player.gameObject;

@@ -30,6 +30,9 @@ namespace Reptile
 
 		private CapsuleCollider capsule;
 		private Transform tf;
+		/// <summary>The ground collider of the last step and where it was then.</summary>
+		private Collider lastGround;
+		private Vector3 lastGroundPosition;
 
 		private void Awake()
 		{
@@ -102,7 +105,7 @@ namespace Reptile
 		}
 
 		/// <summary>
-		/// One fixed step: moves by velocity (plus the platform's), then probes for ground. A
+		/// One fixed step: moves by velocity (plus the moving ground's), then probes for ground. A
 		/// grounded motor does not sink below its ground; an airborne one lands on a probe hit while
 		/// not rising.
 		/// </summary>
@@ -111,6 +114,8 @@ namespace Reptile
 			InitMotor();
 			wasGrounded = isGrounded;
 			justLanded = false;
+			// Ground that moves (a mover's platform) carries the motor by its motion since the last step.
+			platformVelocity = isGrounded && groundCollider != null && groundCollider == lastGround ? (groundCollider.transform.position - lastGroundPosition) / dt : Vector3.zero;
 			Vector3 move = (velocity + platformVelocity) * dt;
 			if (isGrounded)
 			{
@@ -136,6 +141,8 @@ namespace Reptile
 				SetGrounded(hit.normal, hit.collider);
 				tf.position = new Vector3(tf.position.x, hit.point.y, tf.position.z);
 			}
+			lastGround = isGrounded ? groundCollider : null;
+			lastGroundPosition = lastGround != null ? lastGround.transform.position : Vector3.zero;
 		}
 	}
 }

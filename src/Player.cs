@@ -229,25 +229,32 @@ namespace Reptile
 			}
 		}
 
+		/// <summary>The locks the story puts on the (human) player are kept in the save slot; Init reads them back.</summary>
+		private SaveSlotData LockSaveSlot
+		{
+			get { return Core.Instance.SaveManager.CurrentSaveSlot; }
+		}
+
 		public void LockPhone(bool set)
 		{
-			phoneLocked = set;
+			phoneLocked = LockSaveSlot.phoneLocked = set;
 		}
 
 		public void LockSpraycan(bool set)
 		{
-			pseudoGraffitiAbility.locked = set;
+			pseudoGraffitiAbility.locked = LockSaveSlot.spraycanLocked = set;
 		}
 
 		public void LockBoostAbility(bool set)
 		{
-			boostAbility.locked = set;
+			boostAbility.locked = LockSaveSlot.boostAbilityLocked = set;
 		}
 
 		/// <summary>Without the boost pack there is no boost and no boost pack effect.</summary>
 		public void LockBoostpack(bool set)
 		{
 			LockBoostAbility(set);
+			LockSaveSlot.boostpackLocked = set;
 			if (characterVisual != null)
 			{
 				characterVisual.hasBoostPack = !set;
@@ -256,19 +263,19 @@ namespace Reptile
 
 		public void LockCharacterSelect(bool set)
 		{
-			characterSelectAbility.locked = set;
+			characterSelectAbility.locked = LockSaveSlot.characterSelectLocked = set;
 		}
 
 		public void LockCameraApp(bool set)
 		{
-			cameraAppLocked = set;
+			cameraAppLocked = LockSaveSlot.cameraAppLocked = set;
 		}
 
 		public bool cameraAppLocked;
 
 		public void LockSwitchToEquippedMoveStyle(bool set)
 		{
-			switchToEquippedMovestyleLocked = set;
+			switchToEquippedMovestyleLocked = LockSaveSlot.switchToEquippedMovestyleLocked = set;
 		}
 
 		/// <summary>The story's prelude: on foot, no boost, no phone, no spray can, no switching.</summary>
@@ -277,7 +284,7 @@ namespace Reptile
 			LockBoostAbility(true);
 			LockPhone(true);
 			LockSpraycan(true);
-			switchToEquippedMovestyleLocked = true;
+			LockSwitchToEquippedMoveStyle(true);
 			SwitchToEquippedMovestyle(false, false, true, true);
 		}
 
@@ -287,7 +294,7 @@ namespace Reptile
 			LockBoostAbility(false);
 			LockPhone(false);
 			LockSpraycan(false);
-			switchToEquippedMovestyleLocked = false;
+			LockSwitchToEquippedMoveStyle(false);
 		}
 
 		public void ShowInformation(string text, float duration)
@@ -513,6 +520,19 @@ namespace Reptile
 				}
 			}
 			SetCharacter(setCharacter, setOutfit);
+			if (!isAI)
+			{
+				SaveSlotData slot = Core.Instance.SaveManager.CurrentSaveSlot;
+				// The boost pack's lock also sets the boost's, so the boost's saved lock is read first.
+				bool boostLocked = slot.boostAbilityLocked;
+				LockBoostpack(slot.boostpackLocked);
+				LockBoostAbility(boostLocked);
+				LockPhone(slot.phoneLocked);
+				LockSpraycan(slot.spraycanLocked);
+				LockCharacterSelect(slot.characterSelectLocked);
+				LockCameraApp(slot.cameraAppLocked);
+				LockSwitchToEquippedMoveStyle(slot.switchToEquippedMovestyleLocked);
+			}
 			initialized = true;
 		}
 
@@ -664,7 +684,8 @@ namespace Reptile
 			moveInput = forwardAxis * moveInputPlain.y + rightAxis * moveInputPlain.x;
 			moveTap = (preMoveInput == Vector3.zero && moveInput != Vector3.zero) ? moveInput : Vector3.zero;
 			forwardInput = Vector3.Dot(moveInput, motor.dir);
-			if (jumpButtonNew)
+			// A press that no normal jump can take (in the air past the grace time) is the air dash's.
+			if (jumpButtonNew && CanJump())
 			{
 				jumpRequested = true;
 				jumpRequestTimer = 0.15f;
@@ -981,10 +1002,9 @@ namespace Reptile
 			return ability == null || ability.canStartGrind;
 		}
 
-		/// <summary>Grind corners that need a hard turn: a soft-corner trick and a short speed boost.</summary>
+		/// <summary>Grind corners that need a hard turn: a soft-corner trick, which counts the corner.</summary>
 		public void HardCornerGrindLine(GrindNode node)
 		{
-			lastCornered++;
 			DoTrick(TrickType.SOFT_CORNER, "Corner");
 		}
 
@@ -1142,10 +1162,26 @@ namespace Reptile
 				|| airTrickAbility.CheckActivation()
 				|| headspinAbility.CheckActivation()
 				|| sitAbility.CheckActivation()
-				|| ledgeClimbAbility.CheckActivation())
+				|| ledgeClimbAbility.CheckActivation()
+				|| CheckQuickTurn())
 			{
 				return;
 			}
+		}
+
+		/// <summary>
+		/// Running on the ground faster than walking and pulling back: the quick turn starts from the
+		/// run's speed, and the player faces back the way it came.
+		/// </summary>
+		private bool CheckQuickTurn()
+		{
+			if (!IsGrounded() || GetForwardSpeed() <= stats.walkSpeed || forwardInput > -0.5f)
+			{
+				return false;
+			}
+			ActivateAbility(quickTurnAbility);
+			SetRotHard(-dir);
+			return true;
 		}
 
 

@@ -77,6 +77,78 @@ namespace Reptile.Tests
         }
 
         [Fact]
+        public void AJumpPressedAgainInTheAirIsAnAirDash()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Press(game, KeyCode.Space);
+            Assert.True(player.GetVelocity().y > 0f);
+            game.Host.Step(6);
+            Press(game, KeyCode.Space);
+            Assert.Same(player.airDashAbility, player.ability);
+            Assert.False(player.airDashAbility.haveAirDash);
+        }
+
+        [Fact]
+        public void RunningThenPullingBackQuickTurnsThePlayerTheOtherWay()
+        {
+            using GameSession game = new GameSession();
+            Player player = Spawn(game);
+            Hold(game, KeyCode.W, 60);
+            Vector3 run = player.dir;
+            ReInput.controllers.Keyboard.SetKey(KeyCode.S, true);
+            game.Host.Step(3);
+            Assert.Same(player.quickTurnAbility, player.ability);
+            Assert.Equal(-run, player.dir);
+            game.Host.Step(60);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.S, false);
+            Assert.True(Vector3.Dot(player.GetVelocity(), -run) > player.stats.runSpeed * 0.9f);
+        }
+
+        [Fact]
+        public void ABMXOnlyGateRefusesThePlayerOnFootAndOpensForABMXRider()
+        {
+            using GameSession game = new GameSession();
+            Player player = game.NewGame(TestStage.Start(() =>
+            {
+                BMXOnlyGateway gate = Serialized.Fill(Piece<BMXOnlyGateway>("Gate", new Vector3(0f, 0f, 1f)));
+                gate.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f);
+            }));
+            BMXOnlyGateway gate = TestStage.Find<BMXOnlyGateway>("Gate");
+            Assert.True(game.Wait(() => gate.redLight.activeSelf));
+            Assert.True(gate.door != null);
+
+            // With a BMX as the gear, taken out.
+            player.SetCurrentMoveStyleEquipped(MoveStyle.BMX);
+            Press(game, KeyCode.C);
+            Assert.True(game.Wait(() => gate.greenLight.activeSelf));
+            Assert.True(game.Wait(() => gate.door == null));
+        }
+
+        [Fact]
+        public void LocksTheStoryPutsOnThePlayerAreKeptAfterARestart()
+        {
+            using GameSession game = new GameSession();
+            Action<Stage> build = TestStage.Start(() =>
+            {
+                ProgressObject start = Serialized.FillData(Piece<ProgressObject>("StoryStart", new Vector3(0f, 0f, 4f)));
+                Serialized.Set(start, "uid", "progress-story-start");
+                start.OnTrigger.AddListener(start.SetPlayerStartStory);
+            });
+            Player player = game.NewGame(build);
+            Hold(game, KeyCode.W, 60);
+            Assert.True(game.Wait(() => player.phoneLocked));
+            Assert.True(player.boostAbility.locked && player.switchToEquippedMovestyleLocked);
+            game.Flush();
+
+            player = game.NewGame(build, false);
+            Assert.True(player.phoneLocked && player.boostAbility.locked && player.pseudoGraffitiAbility.locked && player.switchToEquippedMovestyleLocked);
+            // Locked out of the boost, the boost key does nothing.
+            Hold(game, KeyCode.LeftShift, 30);
+            Assert.NotSame(player.boostAbility, player.ability);
+        }
+
+        [Fact]
         public void HeldMoveInputRunsThePlayerAlongTheCameraAndTheCameraFollowsBehind()
         {
             using GameSession game = new GameSession();
