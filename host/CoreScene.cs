@@ -16,6 +16,9 @@ namespace Host
 
         private static readonly string[] LanguageNames = { "English", "Français", "Deutsch", "日本語" };
 
+        /// <summary>The Apply button's text in each language, shown while that language is picked.</summary>
+        private static readonly string[] ApplyTexts = { "Apply", "Appliquer", "Anwenden", "適用" };
+
         /// <summary>Every clip id: each sound collection holds a blank clip for each.</summary>
         private static readonly AudioClipID[] AllClips = AllClipIds();
 
@@ -28,13 +31,15 @@ namespace Host
             core.localizerData = data.LocalizationData;
             core.platformData = data.PlatformData;
             core.chapterMusic = data.ChapterMusic;
-            core.stageAmbience = Serialized.Set(Named<StageAmbience>("StageAmbience"), "stageAmbiences", new AudioClipID[(int)Stage.MAX]);
+            core.stageAmbience = Serialized.Set(Named<StageAmbience>("StageAmbience"), "stageAmbiences", StageAmbiences());
             core.musicAudioSource = Source(go, "Music");
             core.musicBlendingAudioSource = Source(go, "MusicBlending");
             core.gameplaySfxAudioSource = Source(go, "GameplaySfx");
             core.uiSfxAudioSource = Source(go, "UISfx");
             core.voicesSfxAudioSource = Source(go, "VoicesSfx");
             core.ambientAudioSources = new[] { Source(go, "Ambient0"), Source(go, "Ambient1") };
+            // A stage's ambience loops for as long as it plays.
+            Array.ForEach(core.ambientAudioSources, source => source.loop = true);
             core.errorQueuePrefab = Engine.CreatePrefab(() =>
             {
                 GameObject queue = new GameObject("ErrorQueue");
@@ -51,6 +56,21 @@ namespace Host
                 "inputControllerGuidData", ControllerGuids(),
                 "achievementLibrary", Achievements(),
                 "downloadableContentLibrary", data.DownloadableContentLibrary);
+        }
+
+        /// <summary>Each stage's ambience clip (from the ambience collection), indexed by stage.</summary>
+        private static AudioClipID[] StageAmbiences()
+        {
+            AudioClipID[] ambiences = new AudioClipID[(int)Stage.MAX];
+            ambiences[(int)Stage.Prelude] = AudioClipID.Prelude_Ambience_Outside;
+            ambiences[(int)Stage.hideout] = AudioClipID.Waterfall_Ambience;
+            ambiences[(int)Stage.downhill] = AudioClipID.Downhilll_Ambience;
+            ambiences[(int)Stage.square] = AudioClipID.Wind_Ambience;
+            ambiences[(int)Stage.tower] = AudioClipID.Tower_Port_Ambience;
+            ambiences[(int)Stage.Mall] = AudioClipID.Mall_Ambience;
+            ambiences[(int)Stage.pyramid] = AudioClipID.Pyramid_Ambience;
+            ambiences[(int)Stage.osaka] = AudioClipID.Osaka_Ambience;
+            return ambiences;
         }
 
         private static AudioSource Source(GameObject core, string name)
@@ -181,13 +201,47 @@ namespace Host
             PlatformLanguages languages = Named<PlatformLanguages>("PlatformLanguages");
             languages.availableLanguages = Languages;
             languages.availableLanguagesNames = LanguageNames;
-            languages.availableLanguagesApplyText = Array.ConvertAll(Languages, l => "OPTIONS_APPLY");
+            languages.availableLanguagesApplyText = ApplyTexts;
             PlatformData platform = Named<PlatformData>("PlatformDataSteam");
             platform.languageData = languages;
             platform.defaultControllerGuid = "d74a350e-fe8b-4e9e-bbcd-efff16d34115";
             platform.defaultControllerType = Rewired.ControllerType.Joystick;
-            platform.buttonSpriteData = Serialized.Fill(Named<ButtonSpriteData>("ButtonSpriteData"));
+            platform.buttonSpriteData = ButtonSprites();
             return platform;
+        }
+
+        /// <summary>Glyphs in the keyboard's set: its keys, then the mouse's eight elements from the glyph code's mouse index on.</summary>
+        private const int KeyboardGlyphs = TextMeshProButtonSpriteHandler.MOUSE_SPRITE_START_INDEX + 8;
+
+        /// <summary>Glyphs in a pad's set: one per element of a pad.</summary>
+        private const int PadGlyphs = 21;
+
+        /// <summary>
+        /// The button glyphs (blank images), one sprite per element index: the keyboard's set, the
+        /// default pad's and a set for each pad family, keyed by the family's controller GUID.
+        /// </summary>
+        private static ButtonSpriteData ButtonSprites()
+        {
+            ButtonSpriteData sprites = Named<ButtonSpriteData>("ButtonSpriteData");
+            sprites.keyboardSpriteAsset = Glyphs("Keyboard", KeyboardGlyphs);
+            sprites.defaultButtonSpriteAsset = Glyphs("DefaultPad", PadGlyphs);
+            ButtonSpriteDictionary families = Serialized.Get<ButtonSpriteDictionary>(sprites, "buttonSpriteAssets");
+            InputControllerGuidData guids = ControllerGuids();
+            foreach (System.Reflection.FieldInfo family in typeof(InputControllerGuidData).GetFields())
+            {
+                families.Add((string)family.GetValue(guids), Glyphs(family.Name, PadGlyphs));
+            }
+            return sprites;
+        }
+
+        private static TMPro.TMP_SpriteAsset Glyphs(string name, int count)
+        {
+            TMPro.TMP_SpriteAsset glyphs = Art.Blank<TMPro.TMP_SpriteAsset>(name + "Glyphs");
+            for (int i = 0; i < count; i++)
+            {
+                glyphs.spriteCharacterTable.Add(new TMPro.TMP_SpriteCharacter { name = name + "_" + i });
+            }
+            return glyphs;
         }
 
         private static AudioMixer Mixer()

@@ -20,7 +20,7 @@ namespace Host
         private const int LeftBumper = 8, RightBumper = 9, LeftTrigger = 10, RightTrigger = 11;
         private const int Back = 12, Start = 13, LeftStickButton = 15, RightStickButton = 16;
         private const int DPadUp = 17, DPadRight = 18, DPadDown = 19, DPadLeft = 20;
-        private const int MouseX = 0, MouseY = 1, LeftMouseButton = 3;
+        private const int MouseX = 0, MouseY = 1, MouseWheel = 2, LeftMouseButton = 3;
 
         /// <summary>
         /// The prefab GameInput instantiates: an object with the input manager holding <see cref="Create"/>.
@@ -85,8 +85,14 @@ namespace Host
                 (Action.MenuOption3, KeyCode.Alpha3, Pole.Positive),
                 (Action.MenuOption4, KeyCode.Alpha4, Pole.Positive),
                 (Action.SkipSequence, KeyCode.LeftShift, Pole.Positive),
-                (Action.SkipSequenceHold, KeyCode.Space, Pole.Positive));
-            Mouse(data, ControllerMapID.UI);
+                (Action.SkipSequenceHold, KeyCode.Space, Pole.Positive),
+                (Action.PauseZoom, KeyCode.Z, Pole.Positive),
+                (Action.PauseZoom, KeyCode.X, Pole.Negative));
+            // The pause menu's map turns with the mouse while its right button drags it.
+            Mouse(data, ControllerMapID.UI,
+                (Action.PauseZoom, MouseWheel, Pole.Positive),
+                (Action.PauseRotateY, MouseX, Pole.Positive),
+                (Action.PauseRotateX, MouseY, Pole.Positive));
             Joystick(data, ControllerMapID.UI,
                 (Action.UIHorizontal, LeftStickX, Pole.Positive),
                 (Action.UIHorizontal, DPadRight, Pole.Positive),
@@ -106,7 +112,11 @@ namespace Host
                 (Action.MenuOption3, LeftTrigger, Pole.Positive),
                 (Action.MenuOption4, RightTrigger, Pole.Positive),
                 (Action.SkipSequence, ButtonX, Pole.Positive),
-                (Action.SkipSequenceHold, ButtonY, Pole.Positive));
+                (Action.SkipSequenceHold, ButtonY, Pole.Positive),
+                (Action.PauseZoom, RightTrigger, Pole.Positive),
+                (Action.PauseZoom, LeftTrigger, Pole.Negative),
+                (Action.PauseRotateY, RightStickX, Pole.Positive),
+                (Action.PauseRotateX, RightStickY, Pole.Positive));
 
             Keyboard(data, ControllerMapID.InGame,
                 (Action.MoveHorizontal, KeyCode.D, Pole.Positive),
@@ -215,13 +225,13 @@ namespace Host
             data.defaultMaps.Add(Elements(new JoystickMap(category.ToInt(), 0), false, bindings));
         }
 
-        /// <summary>Sticks and mouse movement bind as full axes; everything else as buttons.</summary>
+        /// <summary>Sticks, mouse movement and the wheel bind as full axes; everything else as buttons.</summary>
         private static ControllerMap Elements(ControllerMap map, bool enabled, (int action, int element, Pole pole)[] bindings)
         {
             map.enabled = enabled;
             foreach ((int action, int element, Pole pole) in bindings)
             {
-                bool axis = map.controllerType == ControllerType.Mouse ? element <= MouseY : element <= RightStickY;
+                bool axis = map.controllerType == ControllerType.Mouse ? element <= MouseWheel : element <= RightStickY;
                 Add(map, axis ? ElementAssignment.FullAxisAssignment(element, action, false) : ElementAssignment.ButtonAssignment(element, action, pole));
             }
             return map;

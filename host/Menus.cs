@@ -12,7 +12,7 @@ namespace Host
     /// </summary>
     public static class Menus
     {
-        /// <summary>The save slot buttons the menu shows; each button's index is its slot id.</summary>
+        /// <summary>The save slot buttons the menu shows (each with its delete button); each button's index is its slot id.</summary>
         public const int SaveSlotCount = 3;
 
         /// <summary>The UI root: UIManager with its menu navigation controller and menu prefabs.</summary>
@@ -60,28 +60,22 @@ namespace Host
         private static UIPopup Popup(Transform parent)
         {
             UIPopup popup = Ui.Add<UIPopup>("Popup", parent);
-            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", popup.transform, 1, null);
-            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", popup.transform, 1, null);
+            TextMeshProMenuButton option1 = Ui.MenuButton("Option1", popup.transform, 1, UIPopup.UI_POPUP_BUTTON_OK_LOCALIZATION_KEY);
+            TextMeshProMenuButton option2 = Ui.MenuButton("Option2", popup.transform, 1, UIPopup.UI_POPUP_BUTTON_CANCEL_LOCALIZATION_KEY);
             Ui.Place(option2.transform, 1, 1);
+            // The buttons lead only to each other, so the arrow keys stay in the popup over the menu behind it.
+            option1.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnRight = option2 };
+            option2.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = option1 };
             TMProLocalizationAddOn message = Ui.Label("Message", popup.transform, null).gameObject.AddComponent<TMProLocalizationAddOn>();
             Serialized.Set(message, "tmpComponent", message.GetComponent<TMPro.TextMeshProUGUI>());
             Serialized.Set(popup,
                 "option1Button", option1, "option2Button", option2,
-                "option1TextAddOn", AddOn(option1), "option2TextAddOn", AddOn(option2), "messageTextAddOn", message,
+                "option1TextAddOn", option1.GetComponentInChildren<TMProLocalizationAddOn>(),
+                "option2TextAddOn", option2.GetComponentInChildren<TMProLocalizationAddOn>(), "messageTextAddOn", message,
                 "option1RectTransform", option1.GetComponent<RectTransform>());
             Ui.Menu(popup, option1.gameObject, Menu.NONE);
             Serialized.Fill(popup);
-            popup.gameObject.SetActive(false);
             return popup;
-        }
-
-        /// <summary>The localization add-on on a button's label, made when the label had no key.</summary>
-        private static TMProLocalizationAddOn AddOn(Component button)
-        {
-            TMPro.TextMeshProUGUI text = button.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
-            TMProLocalizationAddOn addOn = text.GetComponent<TMProLocalizationAddOn>() ?? text.gameObject.AddComponent<TMProLocalizationAddOn>();
-            Serialized.Set(addOn, "tmpComponent", text);
-            return addOn;
         }
 
         private static GameObject MainMenuPrefab()
@@ -111,6 +105,8 @@ namespace Host
                 for (int i = 0; i < SaveSlotCount; i++)
                 {
                     slots[i] = Ui.MenuButton("Slot" + i, root.transform, i, "SAVESLOT_EMPTY_SLOT", menu, nameof(SaveSlotMenu.OnPressedSlotButton), i);
+                    // Beside each slot, the button that deletes it (after the menu's confirmation popup).
+                    Ui.Place(Ui.MenuButton("Delete" + i, root.transform, i, "BT_DELETE", menu, nameof(SaveSlotMenu.OnPressedDeleteSlotButton), i).transform, i, 1);
                 }
                 TextMeshProMenuButton back = Ui.MenuButton("BackButton", root.transform, SaveSlotCount, "MENU_BACK", menu, nameof(SaveSlotMenu.BackButtonDelayedClick), false);
                 Serialized.Set(menu, "slotButtons", slots, "backButton", back);
@@ -185,6 +181,10 @@ namespace Host
                 }
                 Serialized.Set(tab, "inputFields", container);
             }
+            if (tab is OptionsMenuGameTab)
+            {
+                GameTabParts(tab);
+            }
             foreach (string method in methods)
             {
                 rows.Add(Ui.MenuButton(method, container.transform, rows.Count + 1, "OPTIONS_" + method.ToUpperInvariant(), tab, method));
@@ -201,6 +201,22 @@ namespace Host
                 "optionsTabAnimation", animation, "firstSelectable", rows[0].gameObject, "lastSelectable", rows[rows.Count - 1].gameObject);
             Serialized.Fill(tab);
             return tab;
+        }
+
+        /// <summary>
+        /// The game tab's parts on its own rows: the frame-rate-lock row it hides, the font of the
+        /// language names, and the Apply button's label with its fonts.
+        /// </summary>
+        private static void GameTabParts(AOptionsMenuTab tab)
+        {
+            Component language = Serialized.Get<Component>(tab, "languageField");
+            LocalizationNameFont languageFont = language.gameObject.AddComponent<LocalizationNameFont>();
+            Serialized.Set(languageFont, "localizationNameText", Serialized.Get<TMPro.TextMeshProUGUI>(language, "optionText"), "gameFontType", Ui.Fonts);
+            Component apply = Serialized.Get<Component>(tab, "applyLanguageButton");
+            Serialized.Set(tab, "frameRateLockGameObject", Serialized.Get<Component>(tab, "frameRateLockField").gameObject,
+                "languageFieldLocalization", languageFont,
+                "applyLanguageLocalization", apply.GetComponentInChildren<TMProLocalizationAddOn>(),
+                "applyLanguageLocalizationFont", apply.GetComponentInChildren<TextMeshProMenuButtonFont>());
         }
 
         /// <summary>An input tab row: a button that starts rebinding its action, its label the action's keyboard key.</summary>

@@ -56,7 +56,8 @@ namespace Host
         public static TextMeshProUGUI Label(string name, Transform parent, string key, GroupOptions group = GroupOptions.Text)
         {
             TextMeshProUGUI text = Add<TextMeshProUGUI>(name, parent);
-            text.text = key;
+            // A label with no key starts empty, as a label left blank in the editor does.
+            text.text = key ?? string.Empty;
             if (key != null)
             {
                 TMProLocalizationAddOn addOn = text.gameObject.AddComponent<TMProLocalizationAddOn>();

@@ -139,8 +139,9 @@ namespace Reptile.Tests
             GameInput input = Core.Instance.GameInput;
             Guid dualSense = new Guid(Serialized.Get<InputControllerGuidData>(Core.Instance, "inputControllerGuidData").dualSenseGuid);
             ButtonSpriteData sprites = Core.Instance.platformData.buttonSpriteData;
-            TMP_SpriteAsset dualSenseGlyphs = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
-            Serialized.Get<ButtonSpriteDictionary>(sprites, "buttonSpriteAssets").Add(dualSense.ToString(), dualSenseGlyphs);
+            // The start gives each pad family its own glyphs.
+            TMP_SpriteAsset dualSenseGlyphs = Serialized.Get<ButtonSpriteDictionary>(sprites, "buttonSpriteAssets")[dualSense.ToString()];
+            Assert.NotSame(sprites.defaultButtonSpriteAsset, dualSenseGlyphs);
 
             Joystick pad = ReInput.controllers.ConnectJoystick("DualSense Wireless Controller", Guid.NewGuid());
             SteamInput.ConnectController(ESteamInputType.k_ESteamInputType_PS5Controller, pad.id);

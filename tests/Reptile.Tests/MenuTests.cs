@@ -147,6 +147,44 @@ namespace Reptile.Tests
             Assert.Equal(quality, Settings.videoSettings.qualityPreset);
         }
 
+        /// <summary>The screen mode is the video tab's first row, Apply its ninth.</summary>
+        [Fact]
+        public void AScreenModeAppliedIsKeptAtTheNextStart()
+        {
+            OpenTab<OptionsMenuVideoTab>(2);
+            Assert.Equal(FullScreenMode.FullScreenWindow, Screen.fullScreenMode);
+            Press("UIHorizontal", "-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical", "-UIVertical", "UISubmit");
+            Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+            LeaveOptions();
+
+            // The next start opens the window as the last run left it, and the tab shows that mode.
+            OpenTab<OptionsMenuVideoTab>(2);
+            Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+            Assert.Equal("Windowed", EventSystem.current.currentSelectedGameObject.transform.Find("optionText").GetComponent<TMPro.TMP_Text>().text);
+        }
+
+        /// <summary>Each slot has a delete button beside it, which asks first: Cancel keeps the slot, Delete empties it.</summary>
+        [Fact]
+        public void ASlotDeletedThroughItsButtonAndThePopupIsEmptyAtTheNextStart()
+        {
+            game.Boot();
+            game.Login();
+            GameSession.Saves.CreateNewSaveSlot(0);
+            game.Flush();
+            ToMainMenu(game);
+            Press("UISubmit", "UIHorizontal", "UISubmit");
+            Assert.StartsWith("[mainMenu] Option1: Delete", GameHost.Screen());
+            Press("UIHorizontal", "UISubmit");
+            Assert.StartsWith("[mainMenu] Slot0: Chapter", GameHost.Screen());
+            Press("UIHorizontal", "UISubmit", "UISubmit");
+            Assert.True(game.Wait(() => GameHost.Screen().StartsWith("[mainMenu] Slot0: Empty slot")));
+
+            ToMainMenu(game);
+            Press("UISubmit");
+            Assert.StartsWith("[mainMenu] Slot0: Empty slot", GameHost.Screen());
+            Assert.False(GameSession.Saves.IsSaveSlotOccupied(0));
+        }
+
         private static ActionElementMap KeyboardBinding(int action)
         {
             return ReInput.players.GetPlayer(0).controllers.maps.GetMap(ControllerType.Keyboard, 0, (int)ControllerMapID.InGame, 0)

@@ -209,7 +209,8 @@ namespace UnityEngine
                     return value;
             }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || (type.IsValueType && type.Assembly == stubs))
+            // The engine's plain values are copied whole; its serializable structs (a selectable's navigation) are re-pointed.
+            if (type.IsPrimitive || type.IsEnum || (type.IsValueType && type.Assembly == stubs && !type.IsDefined(typeof(SerializableAttribute), false)))
             {
                 return value;
             }

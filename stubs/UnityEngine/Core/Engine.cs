@@ -73,14 +73,16 @@ namespace UnityEngine
             Coroutines.Reset();
             Time.Reset();
             Application.Reset();
+            Screen.Reset();
             SceneManager.Reset();
         }
 
-        /// <summary>Sets Application.persistentDataPath and streamingAssetsPath.</summary>
+        /// <summary>Sets Application.persistentDataPath and streamingAssetsPath; the screen takes the mode and resolution kept there.</summary>
         public static void SetDataPaths(string persistentDataPath, string streamingAssetsPath)
         {
             Application.persistentDataPath = persistentDataPath;
             Application.streamingAssetsPath = streamingAssetsPath;
+            Screen.Load();
         }
 
         /// <summary>Sets the system language and the display's resolutions.</summary>
