@@ -31,8 +31,10 @@ namespace Reptile.Tests
             MenuTests.Press(game, "-UIVertical", "-UIVertical", "-UIVertical", "UIHorizontal", "UIHorizontal");
             Assert.Equal(SystemLanguage.English, Core.Instance.Localizer.Language);
             Assert.Equal("Camera sensitivity", label.text);
-            MenuTests.Press(game, "-UIVertical", "-UIVertical");
+            // The tab hides its frame-rate-lock row: Apply is next, in the picked language.
+            MenuTests.Press(game, "-UIVertical");
             Assert.Equal("applyLanguageButton", MenuTests.Selected);
+            Assert.StartsWith("Anwenden", GameObject.Find("applyLanguageButton").GetComponentInChildren<TMP_Text>().text);
             MenuTests.Press(game, "UISubmit");
 
             Assert.Equal(SystemLanguage.German, Core.Instance.Localizer.Language);
