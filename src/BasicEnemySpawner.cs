@@ -87,13 +87,13 @@ namespace Reptile
 
         /// <summary>
         /// The cooldown runs down only while the slot is free, meaning there is no enemy or it is
-        /// UNACTIVE, so it effectively starts after the enemy is gone.
+        /// UNACTIVE or stood down, so it effectively starts after the enemy is gone.
         /// </summary>
         protected virtual void UpdateSpawner()
         {
             if (spawnTimeOutTimer > 0)
             {
-                if (spawnedEnemy == null || spawnedEnemy.BasicState == BasicEnemy.BasicEnemyState.UNACTIVE)
+                if (spawnedEnemy == null || spawnedEnemy.BasicState == BasicEnemy.BasicEnemyState.UNACTIVE || spawnedEnemy.BasicState == BasicEnemy.BasicEnemyState.STAND_DOWN)
                     spawnTimeOutTimer -= Core.dt;
             }
         }
@@ -154,7 +154,7 @@ namespace Reptile
                 {
                     hasEnemyType = true;
                     // Spawning is allowed only if the type is listed and the single slot is free.
-                    if (spawnedEnemy == null || spawnedEnemy.BasicState == BasicEnemy.BasicEnemyState.UNACTIVE)
+                    if (spawnedEnemy == null || spawnedEnemy.BasicState == BasicEnemy.BasicEnemyState.UNACTIVE || spawnedEnemy.BasicState == BasicEnemy.BasicEnemyState.STAND_DOWN)
                         enemyIsDead = true;
                 }
             }

@@ -35,9 +35,10 @@ namespace Reptile
             UNACTIVE,
             SPAWNING,
             ACTIVE,
-            // A stood-down enemy, and a dormant turret, are UNACTIVE.
-            STAND_DOWN = UNACTIVE,
-            DORMANT = UNACTIVE,
+            // An enemy that stood down has left the fight as an unactive one does; a turret that
+            // stood down is lowered, dormant.
+            STAND_DOWN,
+            DORMANT = STAND_DOWN,
         }
 
         protected BasicEnemyState basicState;
@@ -402,6 +403,7 @@ namespace Reptile
                     break;
 
                 case BasicEnemyState.UNACTIVE:
+                case BasicEnemyState.STAND_DOWN:
                     EnteringUnactiveState();
                     break;
 
@@ -535,7 +537,7 @@ namespace Reptile
         public virtual void StandDown(bool alsoStandDownFromBattle = false)
         {
             if (battle == null || alsoStandDownFromBattle)
-                SetBasicState(BasicEnemyState.UNACTIVE);
+                SetBasicState(BasicEnemyState.STAND_DOWN);
         }
 
         protected virtual bool ShouldGoAfterPlayer()

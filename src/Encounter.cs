@@ -350,7 +350,7 @@ namespace Reptile
 			return state == EncounterState.MAIN_EVENT;
 		}
 
-		private bool IsRunning()
+		internal bool IsRunning()
 		{
 			return state >= EncounterState.INTRO && state <= EncounterState.OUTRO_FAIL;
 		}

@@ -181,17 +181,17 @@ namespace Reptile
 		}
 
 		/// <summary>
-		/// Does nothing unless canShoot. canShoot stays false after a shot until the next
-		/// UpdateFirearm, so at most one shot fires per update.
-		/// </summary>
-		/// <summary>
-		/// The target is not used: a shot flies along shootDirection.
+		/// A shot at the target when there is one, else along shootDirection.
 		/// </summary>
 		public void Shoot(Vector3 startPosition, Vector3 shootDirection, float spread, Transform target)
 		{
-			this.Shoot(startPosition, shootDirection, spread);
+			this.Shoot(startPosition, target != null ? target.position - startPosition : shootDirection, spread);
 		}
 
+		/// <summary>
+		/// Does nothing unless canShoot. canShoot stays false after a shot until the next
+		/// UpdateFirearm, so at most one shot fires per update.
+		/// </summary>
 		public virtual void Shoot(Vector3 startPosition, Vector3 shootDirection, float spread = 0f)
 		{
 			if (!this.canShoot)

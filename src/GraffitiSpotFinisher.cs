@@ -176,7 +176,7 @@ namespace Reptile
 			{
 				// With an encounter, painting needs a winnable encounter, or an inactive one on a
 				// persistent spot already claimed by a playable crew.
-				result = (this.encounter.IsWinnable() || (this.raceEncounterGraffitiThatShouldRemainVisibleAfterwards && this.encounter.state == Encounter.EncounterState.CLOSED && this.ClaimedByPlayableCrew(false)));
+				result = (this.encounter.IsWinnable() || (this.raceEncounterGraffitiThatShouldRemainVisibleAfterwards && !this.encounter.IsRunning() && this.ClaimedByPlayableCrew(false)));
 			}
 			else if (this.inGraffitiMode || byPlayer.crew == this.topCrew)
 			{

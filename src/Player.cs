@@ -384,14 +384,14 @@ namespace Reptile
 				visualTf = new GameObject("Visual").transform;
 				visualTf.SetParent(tf, false);
 			}
-			hitbox = hitbox ?? MakeChildObject("hitbox");
-			hitboxLeftLeg = hitboxLeftLeg ?? MakeChildObject("hitboxLeftLeg");
-			hitboxRightLeg = hitboxRightLeg ?? MakeChildObject("hitboxRightLeg");
-			hitboxUpperBody = hitboxUpperBody ?? MakeChildObject("hitboxUpperBody");
-			airialHitbox = airialHitbox ?? MakeChildObject("airialHitbox");
-			radialHitbox = radialHitbox ?? MakeChildObject("radialHitbox");
-			sprayHitbox = sprayHitbox ?? MakeChildObject("sprayHitbox");
-			autoAimCheck = autoAimCheck ?? MakeChildObject("autoAimCheck");
+			hitbox = hitbox ?? MakeHitbox("hitbox", 18, 2f);
+			hitboxLeftLeg = hitboxLeftLeg ?? MakeHitbox("hitboxLeftLeg", 18, 2f);
+			hitboxRightLeg = hitboxRightLeg ?? MakeHitbox("hitboxRightLeg", 18, 2f);
+			hitboxUpperBody = hitboxUpperBody ?? MakeHitbox("hitboxUpperBody", 18, 2f);
+			airialHitbox = airialHitbox ?? MakeHitbox("airialHitbox", 18, 2f);
+			radialHitbox = radialHitbox ?? MakeHitbox("radialHitbox", 18, 2f);
+			sprayHitbox = sprayHitbox ?? MakeHitbox("sprayHitbox", 30, 3f);
+			autoAimCheck = autoAimCheck ?? MakeHitbox("autoAimCheck", 30, 8f);
 			obstacleDetection = obstacleDetection ?? MakeChildObject("obstacleDetection");
 			if (interactionCollider == null)
 			{
@@ -425,6 +425,24 @@ namespace Reptile
 			GameObject child = new GameObject(childName);
 			child.transform.SetParent(tf, false);
 			child.SetActive(false);
+			return child;
+		}
+
+		/// <summary>
+		/// A hit area enemies read their contacts from: a trigger box on the given layer (18 the
+		/// attacks, 30 the spray and the auto-aim check) from the ground to 2 m up, reaching ahead
+		/// of the player and half as far to each side. Its own kinematic body keeps its contacts
+		/// from the player's trigger handlers, which answer to what touches the player itself.
+		/// </summary>
+		private GameObject MakeHitbox(string childName, int layer, float reach)
+		{
+			GameObject child = MakeChildObject(childName);
+			child.layer = layer;
+			child.AddComponent<Rigidbody>().isKinematic = true;
+			BoxCollider box = child.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.center = new Vector3(0f, 1f, reach / 2f);
+			box.size = new Vector3(reach, 2f, reach);
 			return child;
 		}
 
@@ -1589,6 +1607,21 @@ namespace Reptile
 			}
 		}
 
+		/// <summary>
+		/// An enemy's melee hitbox reaching the player lands its strike, once: one HP and a far
+		/// knockback away from the enemy.
+		/// </summary>
+		private void TakeEnemyWeaponHit(Collider other)
+		{
+			EnemyMeleeWeapon weapon = other.GetComponentInParent<EnemyMeleeWeapon>();
+			if (weapon == null || weapon.HitLanded || (weapon.hitbox != other.gameObject && System.Array.IndexOf(weapon.additionalHitBoxes, other.gameObject) < 0))
+			{
+				return;
+			}
+			weapon.SetHitLanded();
+			GetHit(1, Vector3.ProjectOnPlane(weapon.transform.position - tf.position, Vector3.up).normalized, KnockbackAbility.KnockbackType.FAR);
+		}
+
 		/// <summary>Takes a cuff into the first free slot; null when both are taken.</summary>
 		public Transform AttachCuff(CuffMissileEnemy cuff)
 		{
@@ -2061,6 +2094,7 @@ namespace Reptile
 			{
 				inCharacterSelectSpot = spot;
 			}
+			TakeEnemyWeaponHit(other);
 		}
 
 		/// <summary>

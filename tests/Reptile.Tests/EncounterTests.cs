@@ -1,5 +1,6 @@
 using Host;
 using Reptile;
+using Rewired;
 using UnityEngine;
 using Xunit;
 using State = Reptile.Encounter.EncounterState;
@@ -64,7 +65,7 @@ namespace Reptile.Tests
             player = session.NewGame(TestStage.Start(() =>
             {
                 Battle battle = TestStage.Add<Battle>("Battle", Vector3.zero);
-                Child("CopSpot", Child("Cops", battle.transform, Vector3.zero).transform, new Vector3(0f, 0f, 8f));
+                Child("CopSpot", Child("Cops", battle.transform, Vector3.zero).transform, new Vector3(0f, 0f, 3f));
                 Serialized.Set(battle, "enemySpawnSets", new[] { new Battle.EnemySpawnSet { spawnHolder = battle.transform.Find("Cops"), enemyType = TestStage.CopPrefab().GetComponent<BasicEnemy>() } });
                 CombatEncounter fight = TestStage.Add<CombatEncounter>("Fight", Vector3.zero);
                 Serialized.Set(fight, "battle", battle, "instantOutro", true);
@@ -75,12 +76,30 @@ namespace Reptile.Tests
         }
 
         [Fact]
-        public void CombatEncounterIsWonWhenItsBattleIsCleared()
+        public void CombatEncounterIsWonByThePlayersTricksOnTheCopWhoseHitsCostHp()
         {
             CombatEncounter fight = StartFight();
             BasicEnemy cop = GameObject.Find("Battle").GetComponentInChildren<BasicEnemy>();
-            Assert.Equal(State.MAIN_EVENT, fight.state);
-            cop.ReceiveDamage(3);
+
+            // The cop walks up to the player and swings his baton: one HP and a knockback.
+            Assert.True(session.Wait(() => player.HP < player.maxHP));
+            Assert.Equal(player.maxHP - 1, player.HP);
+            Assert.Same(player.knockbackAbility, player.ability);
+
+            // On skates (a hit or a landed trick leaves him on foot), the player tricks whenever the cop is in reach.
+            for (int i = 0; i < 600 && fight.state == State.MAIN_EVENT; i++)
+            {
+                if (player.ability == null)
+                {
+                    KeyCode key = player.moveStyle == MoveStyle.ON_FOOT ? KeyCode.C : KeyCode.Q;
+                    if (key == KeyCode.C || Vector3.Distance(cop.transform.position, player.transform.position) < 2.5f)
+                    {
+                        ReInput.controllers.Keyboard.Press(key);
+                    }
+                }
+                session.Host.Step(5);
+            }
+            Assert.True(cop.IsDead());
             AssertWon(fight);
         }
 
@@ -88,7 +107,9 @@ namespace Reptile.Tests
         public void EncounterIsFailedWhenThePlayerDiesAndItsEnemiesAreCleared()
         {
             CombatEncounter fight = StartFight();
-            player.ChangeHP(player.maxHP);
+            // Down to his last HP, the player is killed by the cop's swing.
+            player.HP = 1;
+            Assert.True(session.Wait(() => player.ability == player.dieAbility));
             AssertFailed(fight);
             Assert.Null(GameObject.Find("Battle").GetComponentInChildren<BasicEnemy>());
             Assert.False(((EncounterProgress)TestStage.Progress.GetProgressableData("Fight")).currentlyActive);

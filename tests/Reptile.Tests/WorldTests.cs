@@ -2,6 +2,7 @@ using System;
 using Host;
 using Reptile;
 using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 namespace Reptile.Tests
@@ -47,7 +48,10 @@ namespace Reptile.Tests
             return GameObject.Find(name).GetComponent<T>();
         }
 
-        /// <summary>A cop as its prefab holds him: his parts, a sprayed look and one material set.</summary>
+        /// <summary>
+        /// A cop as its prefab holds him: his parts, a sprayed look and one material set; the agent that walks him, his body
+        /// (a trigger the player's hitboxes touch) and a baton whose hitbox reaches from 0.25 m to 1.75 m ahead. He never draws a gun.
+        /// </summary>
         public static GameObject CopPrefab()
         {
             return Engine.CreatePrefab(() =>
@@ -59,8 +63,20 @@ namespace Reptile.Tests
                 animator.runtimeAnimatorController = new RuntimeAnimatorController();
                 EnemyAnimations animations = go.AddComponent<EnemyAnimations>();
                 Serialized.Set(animations, "animator", animator, "enemyAnimationInfos", go.AddComponent<BasicCopAnimInfo>());
+                EnemyNavmeshMovement movement = Serialized.Fill(Serialized.Set(go.AddComponent<EnemyNavmeshMovement>(), "navMeshAgent", go.AddComponent<NavMeshAgent>()));
+                CapsuleCollider body = go.AddComponent<CapsuleCollider>();
+                body.isTrigger = true;
+                body.center = Vector3.up;
+                BoxCollider swing = new GameObject("BatonHitbox").AddComponent<BoxCollider>();
+                swing.isTrigger = true;
+                swing.center = new Vector3(0f, 1f, 1f);
+                swing.size = new Vector3(1f, 2f, 1.5f);
+                swing.transform.SetParent(go.transform, false);
+                EnemyMeleeWeapon baton = Serialized.Set(go.AddComponent<EnemyMeleeWeapon>(), "hitbox", swing.gameObject, "maxAttackRange", 6f,
+                    "attackInterval", 3f, "preAttackDuration", 0.5f, "attackDuration", 0.2f, "attackRecovery", 0.5f);
                 BasicCop cop = go.AddComponent<BasicCop>();
-                Serialized.Set(cop, "enemyType", EnemyType.BASICCOP, "sprayedVisual", sprayed, "animations", animations,
+                Serialized.Set(cop, "enemyType", EnemyType.BASICCOP, "sprayedVisual", sprayed, "animations", animations, "navmeshMovement", movement,
+                    "hitBoxResponse", Serialized.Fill(go.AddComponent<EnemyHitResponse>()), "meleeWeapon", Serialized.Fill(baton), "changeToDrawGunInEncounter", 0f,
                     "materialSets", new[] { new BasicCop.MaterialSet { normalMat = Art.Blank<Material>("Cop"), corruptMat = Art.Blank<Material>("CopCorrupt") } });
                 Serialized.Fill(cop);
                 return go;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the per-frame advance of the plain players that run on time (video players, playable directors), so they reach their end and raise its events even when nobody reads them.
+// Stand-in for the Unity engine: the per-frame advance of what runs on time by itself (video players and playable directors, which so reach their end and raise its events even when nobody reads them; navigation agents, which walk).
 using System.Collections.Generic;
 
 namespace UnityEngine
