@@ -391,7 +391,7 @@ namespace Reptile
 			airialHitbox = airialHitbox ?? MakeHitbox("airialHitbox", 18, 2f);
 			radialHitbox = radialHitbox ?? MakeHitbox("radialHitbox", 18, 2f);
 			sprayHitbox = sprayHitbox ?? MakeHitbox("sprayHitbox", 30, 3f);
-			autoAimCheck = autoAimCheck ?? MakeHitbox("autoAimCheck", 30, 8f);
+			autoAimCheck = autoAimCheck ?? MakeHitbox("autoAimCheck", 30, 4f);
 			obstacleDetection = obstacleDetection ?? MakeChildObject("obstacleDetection");
 			if (interactionCollider == null)
 			{

@@ -624,7 +624,6 @@ namespace Reptile
 			}
 			this.sequenceHandler.UpdateSequenceHandler();
 			this.UpdateCurrentCameraPosition();
-			this.ArbiterCombat();
 			if (!this.currentPlayer.IsBusyWithSequence())
 			{
 				// Required REP is the smallest active requirement among events not yet completed
