@@ -12,8 +12,8 @@ namespace Host
     /// </summary>
     public static class Gameplay
     {
-        /// <summary>The bones a character model's rig has, under its "root" bone.</summary>
-        private static readonly string[] Bones = { "head", "hair", "jetpack", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "extraRing", "chain1",
+        /// <summary>The bones a character model's rig has, under its "root" bone (hair under head, the boost pack's effect bone under jetpack).</summary>
+        private static readonly string[] Bones = { "head", "hair", "jetpack", "boost", "footr", "footl", "leg2r", "leg2l", "handr", "handl", "propr", "propl", "extraRing", "chain1",
             "skateboard", "bmxFrame", "bmxHandlebars", "bmxWheelF", "bmxWheelR", "bmxGear", "bmxPedalL", "bmxPedalR" };
 
         public static void RegisterBundles(CoreScene.Data data)
@@ -33,8 +33,37 @@ namespace Host
             }
 
             GraffitiArtInfo graffiti = CoreScene.Named<GraffitiArtInfo>("graffitiartinfo");
-            graffiti.graffitiArt = new List<GraffitiArt>();
+            graffiti.graffitiArt = GraffitiArtList();
             AssetBundle.Register(GraffitiLoader.GRAFFITI_ART_BUNDLE_NAME, "graffitiartinfo", graffiti);
+        }
+
+        /// <summary>
+        /// The graffiti pieces: one for each title the game names (GraffitiArt.Titles, by its
+        /// material's name: crew, size and number), with a blank image and its graffiti entry. The
+        /// players' pieces of size M and up take their size's stroke orders in turn by their number;
+        /// the first of each size is unlocked from the start.
+        /// </summary>
+        private static List<GraffitiArt> GraffitiArtList()
+        {
+            List<GraffitiArt> pieces = new List<GraffitiArt>();
+            foreach (System.Reflection.FieldInfo field in typeof(GraffitiArt.Titles).GetFields())
+            {
+                System.Text.RegularExpressions.Match name = System.Text.RegularExpressions.Regex.Match(field.Name, @"^(\w+)Graf_(S|M|L|XL)(\d*)$");
+                GraffitiSize size = Enum.Parse<GraffitiSize>(name.Groups[2].Value);
+                int number = name.Groups[1].Value == "players" && size != GraffitiSize.S ? int.Parse(name.Groups[3].Value) : -1;
+                Reptile.Phone.GraffitiAppEntry entry = CoreScene.Named<Reptile.Phone.GraffitiAppEntry>(field.Name);
+                entry.Uid = field.Name;
+                entry.IsDefault = number == 0;
+                entry.Title = (string)field.GetRawConstantValue();
+                entry.Artist = string.Empty;
+                entry.Size = size;
+                entry.GraffitiTexture = Art.Blank<Texture2D>(field.Name);
+                entry.Combos = number < 0 ? GraffitiArt.Combos.NONE
+                    : Array.FindAll(Enum.GetValues<GraffitiArt.Combos>(), c => ((int)c).ToString().Length == (int)size + 3)[number];
+                pieces.Add(new GraffitiArt { graffitiMaterial = Art.Blank<Material>(field.Name), title = entry.Title, artistName = entry.Artist, graffitiSize = size,
+                    unlockable = entry, combos = entry.Combos });
+            }
+            return pieces;
         }
 
         private static T Filled<T>(string name) where T : Component
@@ -57,7 +86,11 @@ namespace Host
                     // The body the engine sends the player's trigger contacts through; the motor moves it.
                     player.gameObject.AddComponent<Rigidbody>().isKinematic = true;
                     Blanks(player.moveStylePropsPrefabs);
+                    Blanks(player.visualEffectsPrefabs);
+                    // The boost pack's effect plays its idle clip at the boost's speed.
+                    player.visualEffectsPrefabs.boostpackEffect.AddComponent<Animation>().AddClip(new AnimationClip(), "boostIdle");
                     PhonePrefab.Build(player.transform);
+                    GraffitiGamePrefab.Build(player);
                     return player.gameObject;
                 });
                 worldHandler.cameraPrefab = Engine.CreatePrefab(() =>
@@ -135,7 +168,7 @@ namespace Host
             });
         }
 
-        /// <summary>Every prefab the holder's fields name: a blank model.</summary>
+        /// <summary>Every prefab the holder's fields name: a blank model with its particles.</summary>
         private static void Blanks(object holder)
         {
             foreach (System.Reflection.FieldInfo field in holder.GetType().GetFields())
@@ -166,7 +199,7 @@ namespace Host
                 root.SetParent(model.transform, false);
                 foreach (string bone in Bones)
                 {
-                    new GameObject(bone).transform.SetParent(bone == "hair" ? root.Find("head") : root, false);
+                    new GameObject(bone).transform.SetParent(bone == "hair" ? root.Find("head") : bone == "boost" ? root.Find("jetpack") : root, false);
                 }
                 new GameObject("handlIK").transform.SetParent(model.transform, false);
                 new GameObject("handrIK").transform.SetParent(model.transform, false);

@@ -527,7 +527,7 @@ namespace Reptile
 		}
 
 		/// <summary>
-		/// Replaces the character visual under visualTf with a fresh one for the current character
+		/// Replaces the character visual (visualTf) with a fresh one for the current character
 		/// and outfit, with its effects and move style props.
 		/// </summary>
 		public void InitVisual()
@@ -536,14 +536,14 @@ namespace Reptile
 			{
 				return;
 			}
-			if (characterVisual != null)
-			{
-				Destroy(characterVisual.gameObject);
-			}
+			// The visual's own object is visualTf (a copy of visualTf is a character visual), in the pose of the one it replaces.
+			Transform previous = visualTf;
 			characterVisual = CharacterConstructor.CreateNewCharacterVisual(character, animatorController, !isAI, motor.groundDetection.groundLimit);
-			characterVisual.transform.SetParent(visualTf, false);
-			characterVisual.transform.localPosition = Vector3.zero;
-			characterVisual.transform.localRotation = Quaternion.identity;
+			visualTf = characterVisual.transform;
+			visualTf.SetParent(tf, false);
+			visualTf.localPosition = previous.localPosition;
+			visualTf.localRotation = previous.localRotation;
+			Destroy(previous.gameObject);
 			characterVisual.InitVFX(visualEffectsPrefabs);
 			characterVisual.InitMoveStyleProps(moveStylePropsPrefabs);
 			anim = characterVisual.anim;
@@ -602,6 +602,7 @@ namespace Reptile
 		public bool trick1ButtonNew;
 		public bool trick2ButtonNew;
 		public bool trick3ButtonNew;
+		public bool sprayButtonNew;
 		public Vector2 PhoneHand;
 
 		private UserInputHandler.InputBuffer inputBuffer;
@@ -626,6 +627,7 @@ namespace Reptile
 			// The presses polled since the last step are spent by this one.
 			inputBuffer.jumpButtonNew = inputBuffer.slideButtonNew = inputBuffer.boostButtonNew = inputBuffer.danceButtonNew = false;
 			inputBuffer.switchStyleButtonNew = inputBuffer.trick1ButtonNew = inputBuffer.trick2ButtonNew = inputBuffer.trick3ButtonNew = false;
+			inputBuffer.sprayButtonNew = false;
 			jumpButtonNew = b.jumpButtonNew;
 			jumpButtonHeld = b.jumpButtonHeld;
 			slideButtonNew = b.slideButtonNew;
@@ -638,6 +640,7 @@ namespace Reptile
 			trick1ButtonNew = b.trick1ButtonNew;
 			trick2ButtonNew = b.trick2ButtonNew;
 			trick3ButtonNew = b.trick3ButtonNew;
+			sprayButtonNew = b.sprayButtonNew;
 			moveInputPlain = new Vector2(b.moveAxisX, b.moveAxisY);
 			if (moveInputPlain.sqrMagnitude > 1f)
 			{
@@ -686,6 +689,7 @@ namespace Reptile
 			inputBuffer.trick1ButtonNew |= pending.trick1ButtonNew;
 			inputBuffer.trick2ButtonNew |= pending.trick2ButtonNew;
 			inputBuffer.trick3ButtonNew |= pending.trick3ButtonNew;
+			inputBuffer.sprayButtonNew |= pending.sprayButtonNew;
 		}
 
 		public void FlushInput()
@@ -1964,6 +1968,7 @@ namespace Reptile
 		public void EndGraffitiMode(GraffitiSpot spot)
 		{
 			inGraffitiGame = false;
+			userInputEnabled = true;
 			if (ui != null && !isAI)
 			{
 				ui.TurnOn(true);
@@ -2047,6 +2052,38 @@ namespace Reptile
 
 		#endregion
 
+		#region Graffiti
+
+		/// <summary>The graffiti game's object, made for each painting of a spot larger than S.</summary>
+		public GameObject graffitiGamePrefab;
+
+		/// <summary>
+		/// Spray pressed in a spot's trigger paints it when the spray can is free and the spot lets
+		/// this player paint: a small spot with the graffiti ability's slashes, a larger one in the
+		/// graffiti game, which takes the input until it ends (EndGraffitiMode).
+		/// </summary>
+		private void SprayAt(GraffitiSpot spot)
+		{
+			if (spot == null || !sprayButtonNew || inGraffitiGame || pseudoGraffitiAbility.locked || (ability != null && !ability.canUseSpraycan) || !spot.CanDoGraffiti(this))
+			{
+				return;
+			}
+			sprayButtonNew = false;
+			if (spot.size == GraffitiSize.S)
+			{
+				pseudoGraffitiAbility.graffitiSpot = spot;
+				ActivateAbility(pseudoGraffitiAbility);
+				return;
+			}
+			CompletelyStop();
+			inGraffitiGame = true;
+			userInputEnabled = false;
+			ui.TurnOn(false);
+			Instantiate(graffitiGamePrefab).GetComponent<GraffitiGame>().Init(this, spot);
+		}
+
+		#endregion
+
 		#region Triggers
 
 		private void OnTriggerEnter(Collider other)
@@ -2078,6 +2115,7 @@ namespace Reptile
 				grindAbility.SetToLine(grindLine);
 				return;
 			}
+			SprayAt(other.GetComponent<GraffitiSpot>());
 			if (IsGrounded())
 			{
 				return;

@@ -53,8 +53,7 @@ namespace Reptile.Tests
 
         private static GraffitiSpotFinisher Finisher(string name)
         {
-            GraffitiSpotFinisher spot = TestStage.Add<GraffitiSpotFinisher>(name, new Vector3(0f, 1f, 10f));
-            spot.size = GraffitiSize.S;
+            GraffitiSpotFinisher spot = TestStage.Spot<GraffitiSpotFinisher>(name, GraffitiSize.S, new Vector3(0f, 1f, 10f));
             spot.marker = Child("Marker", spot.transform, Vector3.up);
             return spot;
         }
@@ -215,7 +214,9 @@ namespace Reptile.Tests
                 {
                     lava.trackSetups[i] = Child("Track" + i, null, new Vector3(0f, 5f, 20f * i));
                     Child("spawner", lava.trackSetups[i].transform, Vector3.zero);
-                    TestStage.Add<GraffitiSpot>("LavaSpot" + i, Vector3.zero, lava.trackSetups[i].transform).size = GraffitiSize.S;
+                    // The track's platform, and its spot painted from the spawner.
+                    Child("Platform", lava.trackSetups[i].transform, new Vector3(0f, -0.5f, 0f)).AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
+                    TestStage.Spot<GraffitiSpot>("LavaSpot" + i, GraffitiSize.S, lava.trackSetups[i].transform.position + new Vector3(0f, 1f, -1f), lava.trackSetups[i].transform);
                 }
             }));
             FloorIsLavaEncounter lava = TestStage.Find<FloorIsLavaEncounter>("Lava");

@@ -33,14 +33,14 @@ namespace Reptile.Tests
             Assert.Equal(0f, player.transform.position.y, 3);
         }
 
-        private static void Hold(GameSession game, KeyCode key, int frames)
+        internal static void Hold(GameSession game, KeyCode key, int frames)
         {
             ReInput.controllers.Keyboard.SetKey(key, true);
             game.Host.Step(frames);
             ReInput.controllers.Keyboard.SetKey(key, false);
         }
 
-        private static void Press(GameSession game, KeyCode key)
+        internal static void Press(GameSession game, KeyCode key)
         {
             // Polled in the frame, read by the next fixed step (one frame in six has none).
             ReInput.controllers.Keyboard.Press(key);

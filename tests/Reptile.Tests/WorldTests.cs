@@ -12,19 +12,15 @@ namespace Reptile.Tests
     /// </summary>
     internal static class TestStage
     {
-        /// <summary>The start stage holding the graffiti bundle's art the player paints with and what build makes.</summary>
+        /// <summary>The start stage holding what build makes.</summary>
         public static Action<Stage> Start(Action build)
         {
             return stage =>
             {
-                if (stage != Content.StartStage)
+                if (stage == Content.StartStage)
                 {
-                    return;
+                    build();
                 }
-                GraffitiArtInfo art = Core.Instance.Assets.GetAssetsLoader<GraffitiLoader>().GraffitiArtInfo;
-                art.graffitiArt.Add(new GraffitiArt { title = "Red", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("playersGraf_S0") });
-                art.graffitiArt.Add(new GraffitiArt { title = "Faux", graffitiSize = GraffitiSize.S, graffitiMaterial = Art.Blank<Material>("headManGraf_S") });
-                build();
             };
         }
 
@@ -67,12 +63,33 @@ namespace Reptile.Tests
             });
         }
 
-        /// <summary>The player sprays the spot with the small-spot slash, as at the spot's trigger, and waits until it is done.</summary>
+        /// <summary>A graffiti spot of the size, its trigger round its paint position (one unit in front of it and one down).</summary>
+        public static T Spot<T>(string uid, GraffitiSize size, Vector3 position, Transform parent = null) where T : GraffitiSpot
+        {
+            T spot = Add<T>(uid, position, parent);
+            spot.size = size;
+            BoxCollider trigger = spot.gameObject.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.center = new Vector3(0f, -1f, 1f);
+            trigger.size = Vector3.one * 2f;
+            return spot;
+        }
+
+        /// <summary>The player comes to the spot's paint position (its trigger's contact begins) and presses Spray (F): the painting starts.</summary>
+        public static void Spray(GameSession session, Player player, GraffitiSpot spot)
+        {
+            player.SetPosAndRotHard(spot.GetGraffitiSpotPlayerPos(), Quaternion.LookRotation(-spot.transform.forward));
+            session.Host.Step(3);
+            PlayerTests.Press(session, KeyCode.F);
+            Assert.True(player.inGraffitiGame);
+        }
+
+        /// <summary>The player sprays the small spot and waits until the graffiti ability's painting is done.</summary>
         public static void Paint(GameSession session, Player player, GraffitiSpot spot)
         {
-            player.pseudoGraffitiAbility.graffitiSpot = spot;
-            player.ActivateAbility(player.pseudoGraffitiAbility);
-            Assert.True(session.Wait(() => player.ability != player.pseudoGraffitiAbility));
+            Spray(session, player, spot);
+            Assert.Same(player.pseudoGraffitiAbility, player.ability);
+            Assert.True(session.Wait(() => !player.inGraffitiGame));
         }
 
         public static StageProgress Progress => Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress();
@@ -119,8 +136,7 @@ namespace Reptile.Tests
             using GameSession session = new GameSession();
             Player player = session.NewGame(TestStage.Start(() =>
             {
-                GraffitiSpot rival = TestStage.Add<GraffitiSpot>("Spot", new Vector3(0f, 1f, 2f));
-                rival.size = GraffitiSize.S;
+                TestStage.Spot<GraffitiSpot>("Spot", GraffitiSize.S, new Vector3(0f, 1f, 2f));
             }));
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
             int rep = TestStage.Progress.reputation;
@@ -137,6 +153,47 @@ namespace Reptile.Tests
             spot.allowRedo = true;
             TestStage.Paint(session, player, spot);
             Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.S), TestStage.Progress.reputation);
+        }
+
+        [Fact]
+        public void SprayAtAnMSpotOpensTheGraffitiGameWhoseGesturesPaintThePieceKeptAfterARestart()
+        {
+            using GameSession session = new GameSession();
+            Action build = () => TestStage.Spot<GraffitiSpot>("Spot", GraffitiSize.M, new Vector3(0f, 1f, 2f));
+            Player player = session.NewGame(TestStage.Start(build));
+            GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
+            int rep = TestStage.Progress.reputation;
+
+            TestStage.Spray(session, player, spot);
+            GraffitiGame game = UnityEngine.Object.FindObjectOfType<GraffitiGame>();
+            Assert.NotNull(game);
+            Assert.Null(player.ability);
+
+            // A stroke (a direction key held) toward a target no unlocked piece starts with hits nothing: the line stays at the centre target.
+            Stroke(session, KeyCode.D);
+            Assert.Single(game.GetComponentsInChildren<LineRenderer>());
+            // A new game's piece of size M is the players' first: from the centre up, right, down, left and back to the centre.
+            foreach (KeyCode key in new[] { KeyCode.W, KeyCode.D, KeyCode.S, KeyCode.A, KeyCode.D })
+            {
+                Stroke(session, key);
+            }
+            Assert.Equal(6, game.GetComponentsInChildren<LineRenderer>().Length);
+            Assert.True(session.Wait(() => !player.inGraffitiGame));
+            Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
+            Assert.Equal(rep + GraffitiSpot.GetREP(GraffitiSize.M), TestStage.Progress.reputation);
+            Assert.Equal(GraffitiArt.Titles.playersGraf_M0, ((GraffitiSpotProgress)TestStage.Progress.GetProgressableData("Spot")).bottomGraffitiArt);
+            session.Flush();
+
+            session.NewGame(TestStage.Start(build), false);
+            spot = TestStage.Find<GraffitiSpot>("Spot");
+            Assert.True(spot.ClaimedByPlayableCrew() && spot.IsFinished());
+        }
+
+        /// <summary>A graffiti game's stroke: a direction key held a few frames, then the spray's wait after a hit.</summary>
+        private static void Stroke(GameSession session, KeyCode key)
+        {
+            PlayerTests.Hold(session, key, 5);
+            session.Host.Step(15);
         }
 
         [Fact]
