@@ -569,7 +569,7 @@ namespace Reptile
 		}
 
 		/// <summary>
-		/// Replaces the character visual under visualTf with a fresh one for the current character
+		/// Replaces the character visual (visualTf) with a fresh one for the current character
 		/// and outfit, with its effects and move style props.
 		/// </summary>
 		public void InitVisual()
@@ -578,14 +578,14 @@ namespace Reptile
 			{
 				return;
 			}
-			if (characterVisual != null)
-			{
-				Destroy(characterVisual.gameObject);
-			}
+			// The visual's own object is visualTf (a copy of visualTf is a character visual), in the pose of the one it replaces.
+			Transform previous = visualTf;
 			characterVisual = CharacterConstructor.CreateNewCharacterVisual(character, animatorController, !isAI, motor.groundDetection.groundLimit);
-			characterVisual.transform.SetParent(visualTf, false);
-			characterVisual.transform.localPosition = Vector3.zero;
-			characterVisual.transform.localRotation = Quaternion.identity;
+			visualTf = characterVisual.transform;
+			visualTf.SetParent(tf, false);
+			visualTf.localPosition = previous.localPosition;
+			visualTf.localRotation = previous.localRotation;
+			Destroy(previous.gameObject);
 			characterVisual.InitVFX(visualEffectsPrefabs);
 			characterVisual.InitMoveStyleProps(moveStylePropsPrefabs);
 			anim = characterVisual.anim;
@@ -2049,6 +2049,7 @@ namespace Reptile
 		public void EndGraffitiMode(GraffitiSpot spot)
 		{
 			inGraffitiGame = false;
+			userInputEnabled = true;
 			if (ui != null && !isAI)
 			{
 				ui.TurnOn(true);
@@ -2136,6 +2137,38 @@ namespace Reptile
 
 		#endregion
 
+		#region Graffiti
+
+		/// <summary>The graffiti game's object, made for each painting of a spot larger than S.</summary>
+		public GameObject graffitiGamePrefab;
+
+		/// <summary>
+		/// Spray pressed in a spot's trigger paints it when the spray can is free and the spot lets
+		/// this player paint: a small spot with the graffiti ability's slashes, a larger one in the
+		/// graffiti game, which takes the input until it ends (EndGraffitiMode).
+		/// </summary>
+		private void SprayAt(GraffitiSpot spot)
+		{
+			if (spot == null || !sprayButtonNew || inGraffitiGame || pseudoGraffitiAbility.locked || (ability != null && !ability.canUseSpraycan) || !spot.CanDoGraffiti(this))
+			{
+				return;
+			}
+			sprayButtonNew = false;
+			if (spot.size == GraffitiSize.S)
+			{
+				pseudoGraffitiAbility.graffitiSpot = spot;
+				ActivateAbility(pseudoGraffitiAbility);
+				return;
+			}
+			CompletelyStop();
+			inGraffitiGame = true;
+			userInputEnabled = false;
+			ui.TurnOn(false);
+			Instantiate(graffitiGamePrefab).GetComponent<GraffitiGame>().Init(this, spot);
+		}
+
+		#endregion
+
 		#region Triggers
 
 		private void OnTriggerEnter(Collider other)
@@ -2176,6 +2209,7 @@ namespace Reptile
 				grindAbility.SetToLine(grindLine);
 				return;
 			}
+			SprayAt(other.GetComponent<GraffitiSpot>());
 			if (IsGrounded())
 			{
 				return;
