@@ -19,7 +19,11 @@ namespace Host
         public static void RegisterBundles(CoreScene.Data data)
         {
             string prefabs = GamePrefabLoader.GAME_PREFABS_ASSETBUNDLE_NAME;
-            AssetBundle.Register(prefabs, "worldhandler", WorldHandlerPrefab());
+            GraffitiArtInfo graffiti = CoreScene.Named<GraffitiArtInfo>("graffitiartinfo");
+            graffiti.graffitiArt = GraffitiArtList();
+            // The phone's graffiti app lists the pieces the player paints in the graffiti game.
+            Reptile.Phone.GraffitiAppEntry[] playersGraffiti = graffiti.graffitiArt.FindAll(art => art.combos != GraffitiArt.Combos.NONE).ConvertAll(art => art.unlockable).ToArray();
+            AssetBundle.Register(prefabs, "worldhandler", WorldHandlerPrefab(playersGraffiti));
             AssetBundle.Register(prefabs, "wantedmanager", Engine.CreatePrefab(() => Filled<WantedManager>("WantedManager").gameObject));
             AssetBundle.Register(prefabs, "gameplayui", GameplayUIPrefab());
             AssetBundle.Register(prefabs, "mapcontroller", MapControllerPrefab());
@@ -32,8 +36,6 @@ namespace Host
                 }
             }
 
-            GraffitiArtInfo graffiti = CoreScene.Named<GraffitiArtInfo>("graffitiartinfo");
-            graffiti.graffitiArt = GraffitiArtList();
             AssetBundle.Register(GraffitiLoader.GRAFFITI_ART_BUNDLE_NAME, "graffitiartinfo", graffiti);
         }
 
@@ -72,7 +74,7 @@ namespace Host
         }
 
         /// <summary>The world handler with its sequence handler, and the player and camera prefabs it spawns.</summary>
-        private static GameObject WorldHandlerPrefab()
+        private static GameObject WorldHandlerPrefab(Reptile.Phone.GraffitiAppEntry[] playersGraffiti)
         {
             return Engine.CreatePrefab(() =>
             {
@@ -97,7 +99,7 @@ namespace Host
                     Blanks(player.visualEffectsPrefabs);
                     // The boost pack's effect plays its idle clip at the boost's speed.
                     player.visualEffectsPrefabs.boostpackEffect.AddComponent<Animation>().AddClip(new AnimationClip(), "boostIdle");
-                    PhonePrefab.Build(player.transform);
+                    PhonePrefab.Build(player.transform, playersGraffiti);
                     GraffitiGamePrefab.Build(player);
                     return player.gameObject;
                 });

@@ -164,7 +164,8 @@ namespace Reptile.Tests
             using GameSession game = new GameSession();
             Phone.Phone phone = Start(game);
             AppGraffiti app = phone.GetAppInstance<AppGraffiti>();
-            for (int i = 0; i < 7; i++)
+            // With the three a new player has (the first of each size), seven.
+            for (int i = 1; i < 5; i++)
             {
                 SaveData(app.Unlockables[i]).IsUnlocked = true;
             }
