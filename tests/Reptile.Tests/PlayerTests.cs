@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Host;
 using Reptile;
 using Rewired;
@@ -62,8 +61,8 @@ namespace Reptile.Tests
             Assert.Equal(2f, player.scoreMultiplier);
             Assert.Equal(0f, player.score);
 
-            // Landed: outside any trick the combo runs out and is banked as base score times multiplier.
-            player.motor.SetGrounded(Vector3.up);
+            // Landed on the floor: outside any trick the combo runs out and is banked as base score times multiplier.
+            Assert.True(game.Wait(() => player.IsGrounded()));
             game.Host.Step(60);
             Assert.False(player.IsComboing());
             Assert.Equal((200 + 200) * 2, player.score);
@@ -298,10 +297,10 @@ namespace Reptile.Tests
             Assert.All(circle, c => Assert.Equal(0f, c.StartPos.y, 3));
         }
 
-        /// <summary>What the engine sends each physics step while the player is inside the piece's trigger.</summary>
-        private static void Stay(Player player, Component piece)
+        /// <summary>Steps until the player's ability is the one the contact with a piece starts.</summary>
+        private static void Reach(GameSession game, Player player, Ability ability)
         {
-            typeof(Player).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, new object[] { piece.GetComponent<Collider>() });
+            Assert.True(game.Wait(() => player.ability == ability, 1));
         }
 
         private static T Piece<T>(string name, Vector3 at) where T : Component
@@ -312,7 +311,17 @@ namespace Reptile.Tests
             return go.AddComponent<T>();
         }
 
-        /// <summary>A rail through the points, one trigger line between each two, under one path.</summary>
+        /// <summary>A piece facing the given way whose trigger box runs from a to b, the given size across.</summary>
+        private static T Along<T>(string name, Vector3 a, Vector3 b, Vector3 across, Vector3 facing) where T : Component
+        {
+            T piece = Piece<T>(name, (a + b) * 0.5f);
+            piece.transform.rotation = Quaternion.LookRotation(facing, Vector3.Angle(facing, Vector3.up) < 1f ? Vector3.forward : Vector3.up);
+            Vector3 span = piece.transform.InverseTransformDirection(b - a);
+            piece.GetComponent<BoxCollider>().size = across + new Vector3(Math.Abs(span.x), Math.Abs(span.y), Math.Abs(span.z));
+            return piece;
+        }
+
+        /// <summary>A rail through the points, one trigger line along each two, under one path.</summary>
         private static GrindLine[] Rail(params Vector3[] points)
         {
             GrindPath path = new GameObject("Path").AddComponent<GrindPath>();
@@ -320,7 +329,7 @@ namespace Reptile.Tests
             GrindLine[] lines = new GrindLine[points.Length - 1];
             for (int i = 0; i < lines.Length; i++)
             {
-                lines[i] = Piece<GrindLine>("Line", points[i]);
+                lines[i] = Along<GrindLine>("Line", points[i], points[i + 1], new Vector3(0.5f, 0.5f, 0.5f), points[i + 1] - points[i]);
                 lines[i].transform.SetParent(path.transform, true);
                 lines[i].n0 = nodes[i];
                 lines[i].n1 = nodes[i + 1];
@@ -338,8 +347,7 @@ namespace Reptile.Tests
             Vector3 at = player.transform.position, d = player.dir, right = Vector3.Cross(Vector3.up, d);
             Vector3 corner = at + d * 4f + Vector3.up * 0.2f;
             GrindLine[] rail = Rail(at - d + Vector3.up * 0.2f, corner, corner + right * 4f);
-            Stay(player, rail[0]);
-            Assert.Same(player.grindAbility, player.ability);
+            Reach(game, player, player.grindAbility);
             // On a rail the equipped gear comes out.
             Assert.Equal(player.moveStyleEquipped, player.moveStyle);
 
@@ -360,11 +368,10 @@ namespace Reptile.Tests
             Assert.True(Vector3.Dot(player.GetVelocity(), right) >= player.stats.grindSpeed - 0.5f);
         }
 
-        /// <summary>A wall to run along from a to b; its forward is the face the player runs on.</summary>
+        /// <summary>A wall to run along from a to b; its forward is the face the player runs on, its trigger 3 m deep.</summary>
         private static WallrunLine Wall(Vector3 a, Vector3 b, Vector3 face)
         {
-            WallrunLine wall = Piece<WallrunLine>("Wall", (a + b) * 0.5f);
-            wall.transform.rotation = Quaternion.LookRotation(face);
+            WallrunLine wall = Along<WallrunLine>("Wall", a, b, new Vector3(0f, 3f, 6f), face);
             wall.node0 = new GameObject("Node0").transform;
             wall.node0.position = a;
             wall.node1 = new GameObject("Node1").transform;
@@ -382,8 +389,7 @@ namespace Reptile.Tests
             player.motor.SetPositionTeleport(at);
             player.motor.Unground();
             WallrunLine wall = Wall(at + right - d * 2f, at + right + d * 20f, -right);
-            Stay(player, wall);
-            Assert.Same(player.wallrunAbility, player.ability);
+            Reach(game, player, player.wallrunAbility);
 
             // Along the wall at wallrun speed, a capsule radius off its face.
             game.Host.Step(12);
@@ -394,12 +400,12 @@ namespace Reptile.Tests
             Press(game, KeyCode.Space);
             Assert.Null(player.ability);
             Assert.True(player.GetVelocity().y > 0f);
-            // Past the wallrun's cooldown the same wall stays off until landing; another is taken.
+            // Past the wallrun's cooldown the same wall, still in reach, stays off until landing; another is taken.
             game.Host.Step(30);
-            Stay(player, wall);
             Assert.Null(player.ability);
-            Stay(player, Wall(at - right - d * 2f, at - right + d * 20f, right));
-            Assert.Same(player.wallrunAbility, player.ability);
+            Vector3 now = player.transform.position;
+            Wall(now - right - d * 2f, now - right + d * 20f, right);
+            Reach(game, player, player.wallrunAbility);
         }
 
         [Fact]
@@ -442,8 +448,7 @@ namespace Reptile.Tests
             Vector3 at = player.transform.position;
             GrindLine pole = Rail(at, at + Vector3.up * 3f)[0];
             pole.isPole = true;
-            Stay(player, pole);
-            Assert.Same(player.grindAbility, player.ability);
+            Reach(game, player, player.grindAbility);
             game.Host.Step(24);
             Assert.Same(player.handplantAbility, player.ability);
             Assert.True((at + Vector3.up * 3.03f - player.transform.position).magnitude < 0.001f);
@@ -454,9 +459,13 @@ namespace Reptile.Tests
             // A screw pole, touched from the air once the handplant's cooldown is over, plants the
             // player on its point; trick taps screw both up toward its top.
             game.Host.Step(30);
+            Vector3 under = Vector3.ProjectOnPlane(player.transform.position, Vector3.up);
             SkateboardScrewPole screw = Engine.Build(() =>
             {
-                SkateboardScrewPole built = Piece<SkateboardScrewPole>("ScrewPole", at + Vector3.forward * 5f);
+                // Its trigger runs up the pole, round the player in the air.
+                SkateboardScrewPole built = Piece<SkateboardScrewPole>("ScrewPole", under);
+                built.GetComponent<BoxCollider>().center = Vector3.up * 3f;
+                built.GetComponent<BoxCollider>().size = new Vector3(1f, 6f, 1f);
                 built.pole = built.transform;
                 built.point = new GameObject("Point").transform;
                 built.point.SetParent(built.pole, false);
@@ -467,8 +476,7 @@ namespace Reptile.Tests
                 return built;
             });
             Vector3 point = screw.point.position;
-            Stay(player, screw);
-            Assert.Same(player.handplantAbility, player.ability);
+            Reach(game, player, player.handplantAbility);
             Assert.True((point + Vector3.up * 0.03f - player.transform.position).magnitude < 0.001f);
             for (int i = 0; i < 10; i++)
             {
