@@ -46,8 +46,7 @@ namespace Reptile.Tests
                     // Its door's trigger is round the player's spawn.
                     PublicToilet toilet = new GameObject("Toilet").AddComponent<PublicToilet>();
                     toilet.transform.position = new Vector3(0f, 0f, 1f);
-                    toilet.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-                    toilet.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f);
+                    TestStage.Trigger(toilet, new Vector3(3f, 2f, 3f));
                     Serialized.Fill(Serialized.Set(toilet, "sequence", MenuSequence<OutfitSwitchTrack, OutfitSwitchClip>("ToiletSequence", toilet.transform)));
                 }
             };

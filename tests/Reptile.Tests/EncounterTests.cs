@@ -26,9 +26,7 @@ namespace Reptile.Tests
         /// <summary>An encounter with its start trigger, away from the player's spawn.</summary>
         private static T Startable<T>(string name) where T : Encounter
         {
-            T encounter = TestStage.Add<T>(name, new Vector3(0f, 0f, -6f));
-            encounter.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            return encounter;
+            return TestStage.Encounter<T>(name, new Vector3(0f, 0f, -6f));
         }
 
         /// <summary>The player steps into the encounter's start trigger once it is open, and back out once it has started (unless it placed the player itself).</summary>

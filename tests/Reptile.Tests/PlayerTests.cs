@@ -244,8 +244,7 @@ namespace Reptile.Tests
         private static void CharacterSelectSpot(Vector3 at)
         {
             CharacterSelectSpot spot = TestStage.Add<CharacterSelectSpot>("CharacterSelectSpot", at);
-            spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 4f);
-            spot.GetComponent<BoxCollider>().isTrigger = true;
+            TestStage.Trigger(spot, new Vector3(4f, 2f, 4f));
             TestStage.Add<NPC>("SpotNPC", at, spot.transform);
             spot.characterSelectPrefab = Engine.CreatePrefab(() =>
             {

@@ -99,10 +99,9 @@ namespace Reptile.Tests
         {
             GameObject go = new GameObject(name);
             go.transform.position = at;
-            BoxCollider trigger = go.AddComponent<BoxCollider>();
-            trigger.isTrigger = true;
-            trigger.size = new Vector3(size, 2f, size);
-            return Serialized.FillData(go.AddComponent<T>());
+            T placed = Serialized.FillData(go.AddComponent<T>());
+            TestStage.Trigger(placed, new Vector3(size, 2f, size));
+            return placed;
         }
 
         private static void Run(bool set) => Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, set);

@@ -84,11 +84,26 @@ namespace Reptile.Tests
         {
             T spot = Add<T>(uid, position, parent);
             spot.size = size;
-            BoxCollider trigger = spot.gameObject.AddComponent<BoxCollider>();
-            trigger.isTrigger = true;
-            trigger.center = new Vector3(0f, -1f, 1f);
-            trigger.size = Vector3.one * 2f;
+            Trigger(spot, Vector3.one * 2f, new Vector3(0f, -1f, 1f));
             return spot;
+        }
+
+        /// <summary>A trigger box of the given size on the object, as its scene gives it: the player's contacts reach it.</summary>
+        public static BoxCollider Trigger(Component on, Vector3 size, Vector3 center = default)
+        {
+            BoxCollider trigger = on.gameObject.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = size;
+            trigger.center = center;
+            return trigger;
+        }
+
+        /// <summary>An encounter with its start trigger (a metre's box).</summary>
+        public static T Encounter<T>(string uid, Vector3 position) where T : Encounter
+        {
+            T encounter = Add<T>(uid, position);
+            Trigger(encounter, Vector3.one);
+            return encounter;
         }
 
         /// <summary>The player comes to the spot's paint position (its trigger's contact begins) and presses Spray (F): the painting starts.</summary>
@@ -121,9 +136,7 @@ namespace Reptile.Tests
             Action build = () =>
             {
                 TestStage.Add<GraffitiSpot>("Spot", new Vector3(5f, 0f, 0f));
-                ScoreEncounter fight = TestStage.Add<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f));
-                fight.targetScore = 0;
-                fight.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                TestStage.Encounter<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f)).targetScore = 0;
             };
             session.NewGame(TestStage.Start(build));
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
@@ -223,9 +236,7 @@ namespace Reptile.Tests
                 PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
                 Serialized.Set(tube, "spawnableEnemies", new[] { TestStage.CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
                     "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
-                ScoreEncounter challenge = TestStage.Add<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f));
-                challenge.targetScore = 1000;
-                challenge.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                TestStage.Encounter<ScoreEncounter>("Challenge", new Vector3(-5f, 0f, 0f)).targetScore = 1000;
             }));
             WantedManager wanted = WantedManager.instance;
             PoliceTubeSpawner tube = TestStage.Find<PoliceTubeSpawner>("Tube");
