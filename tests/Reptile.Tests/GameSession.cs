@@ -66,7 +66,17 @@ namespace Reptile.Tests
         /// <summary>Waits until every queued transaction and every save has finished.</summary>
         public void Flush()
         {
-            Assert.True(Wait(() => !Storage.IsAnyTransactionPending && !Storage.IsBusy && !Saves.IsSaving));
+            // The storage thread takes a transaction off the queue before it marks it active, so an empty queue and an idle storage
+            // can be seen mid-write. A marker queued last starts only when all before it are done.
+            ATransaction marker = null;
+            Assert.True(Wait(() =>
+            {
+                if (marker == null || marker.IsDone && (Storage.IsAnyTransactionPending || Saves.IsSaving))
+                {
+                    marker = Storage.CreateDirectory("", false);
+                }
+                return marker.IsDone && !Storage.IsAnyTransactionPending && !Saves.IsSaving;
+            }));
         }
 
         /// <summary>Starts a coroutine on Core; the result tells when it has ended.</summary>
