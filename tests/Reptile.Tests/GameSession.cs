@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using Host;
 using Reptile;
@@ -77,6 +78,20 @@ namespace Reptile.Tests
                 }
                 return marker.IsDone && !Storage.IsAnyTransactionPending && !Saves.IsSaving;
             }));
+        }
+
+        /// <summary>The errors and exceptions the game logs from now on, until the next start.</summary>
+        public static List<string> LoggedErrors()
+        {
+            List<string> errors = new List<string>();
+            Application.logMessageReceived += (text, trace, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception)
+                {
+                    errors.Add(text);
+                }
+            };
+            return errors;
         }
 
         /// <summary>Starts a coroutine on Core; the result tells when it has ended.</summary>

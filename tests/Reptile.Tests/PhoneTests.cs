@@ -20,7 +20,7 @@ namespace Reptile.Tests
     public class PhoneTests : IDisposable
     {
         /// <summary>The errors and exceptions the game logs from the stage's loading on.</summary>
-        private readonly List<string> errors = new List<string>();
+        private List<string> errors = new List<string>();
 
         public void Dispose()
         {
@@ -32,13 +32,7 @@ namespace Reptile.Tests
         {
             Player player = game.NewGame(stage =>
             {
-                Application.logMessageReceived += (text, trace, type) =>
-                {
-                    if (type == LogType.Error || type == LogType.Exception)
-                    {
-                        errors.Add(text);
-                    }
-                };
+                errors = GameSession.LoggedErrors();
                 build?.Invoke(stage);
             });
             player.LockPhone(false);

@@ -261,33 +261,18 @@ namespace Reptile.Tests
         public void DancingInACharacterSelectSpotOpensTheCircleOfUnlockedCharactersOnTheFloor()
         {
             using GameSession game = new GameSession();
-            System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback log = (message, trace, type) =>
-            {
-                if (type == LogType.Exception || type == LogType.Error)
-                {
-                    errors.Add(message);
-                }
-            };
             Player player = game.NewGame(TestStage.Start(() => CharacterSelectSpot(Vector3.zero)));
             Assert.NotNull(player.inCharacterSelectSpot);
             GameSession.Saves.CurrentSaveSlot.characterSelectLocked = false;
-            Application.logMessageReceived += log;
-            try
-            {
-                Press(game, KeyCode.G);
-                game.Host.Step(40);
-                DanceAbilityUI wheel = Serialized.Get<DanceAbilityUI>(player.danceAbility, "danceUI");
-                ReInput.controllers.Mouse.MoveTo(Serialized.Get<Vector2>(wheel, "middleOfScreen") + Vector2.up * 300f);
-                game.Host.Step(2);
-                Assert.True(game.Host.Press("AcceptMenu"));
-                Assert.True(game.Wait(() => WorldHandler.instance.characterSelect != null));
-                game.Host.Step(60);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            System.Collections.Generic.List<string> errors = GameSession.LoggedErrors();
+            Press(game, KeyCode.G);
+            game.Host.Step(40);
+            DanceAbilityUI wheel = Serialized.Get<DanceAbilityUI>(player.danceAbility, "danceUI");
+            ReInput.controllers.Mouse.MoveTo(Serialized.Get<Vector2>(wheel, "middleOfScreen") + Vector2.up * 300f);
+            game.Host.Step(2);
+            Assert.True(game.Host.Press("AcceptMenu"));
+            Assert.True(game.Wait(() => WorldHandler.instance.characterSelect != null));
+            game.Host.Step(60);
             Assert.Empty(errors);
             // A new slot's unlocked characters but the player's own, each on the floor round the spot.
             CharacterSelectCharacter[] circle = WorldHandler.instance.characterSelect.CharactersInCircle;

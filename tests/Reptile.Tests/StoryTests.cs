@@ -97,9 +97,7 @@ namespace Reptile.Tests
         /// <summary>A scene object with a trigger of the given size round it.</summary>
         private static T Placed<T>(string name, Vector3 at, float size = 1f) where T : Component
         {
-            GameObject go = new GameObject(name);
-            go.transform.position = at;
-            T placed = Serialized.FillData(go.AddComponent<T>());
+            T placed = TestStage.Add<T>(name, at);
             TestStage.Trigger(placed, new Vector3(size, 2f, size));
             return placed;
         }
