@@ -117,19 +117,30 @@ namespace Host
             return condition();
         }
 
-        /// <summary>
-        /// Presses the action for one frame ("-Action" for its negative direction), then lets the game settle: scene loads finish and menu
-        /// transitions end. False when no binding of the first player holds the action.
-        /// </summary>
+        /// <summary>Presses the action for one frame ("-Action" for its negative direction), then lets the game settle.</summary>
         public bool Press(string actionName)
         {
+            return Hold(1, actionName);
+        }
+
+        /// <summary>
+        /// Holds the actions together ("-Action" for its negative direction) for the given frames, then lets the game settle:
+        /// scene loads finish and menu transitions end. False when no binding of the first player holds an action.
+        /// </summary>
+        public bool Hold(int frames, params string[] actionNames)
+        {
             Player player = ReInput.isReady ? ReInput.players.GetPlayer(0) : null;
-            bool pressed = player != null && (actionName.StartsWith("-") ? PressNegative(player, actionName.Substring(1)) : player.PressAction(actionName));
-            if (!pressed)
+            for (int i = 0; i < frames; i++)
             {
-                return false;
+                foreach (string actionName in actionNames)
+                {
+                    if (player == null || !(actionName.StartsWith("-") ? PressNegative(player, actionName.Substring(1)) : player.PressAction(actionName)))
+                    {
+                        return false;
+                    }
+                }
+                Step();
             }
-            Step();
             Settle();
             return true;
         }
@@ -186,17 +197,37 @@ namespace Host
             Step();
         }
 
-        /// <summary>The screen's stand-in: the selected UI element's name and text, else the active scene.</summary>
+        /// <summary>
+        /// The screen's stand-in: the selected UI element's name and text; else, in a stage, the player's position and running
+        /// ability and the texts the gameplay UI shows; else the active scene.
+        /// </summary>
         public static string Screen()
         {
+            string scene = "[" + SceneManager.GetActiveScene().name + "] ";
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
             if (selected == null || !selected.activeInHierarchy)
             {
-                return "[" + SceneManager.GetActiveScene().name + "] nothing selected";
+                Reptile.Player runner = WorldHandler.instance != null ? WorldHandler.instance.GetCurrentPlayer() : null;
+                GameplayUI hud = UnityEngine.Object.FindObjectOfType<GameplayUI>();
+                if (runner == null || hud == null)
+                {
+                    return scene + "nothing selected";
+                }
+                string ability = runner.ability != null ? runner.ability.GetType().Name : "no ability";
+                List<string> texts = new List<string>();
+                foreach (TMP_Text shown in hud.transform.root.GetComponentsInChildren<TMP_Text>())
+                {
+                    // Buttons' labels aside: with nothing selected the HUD shows no button.
+                    if (!string.IsNullOrEmpty(shown.text) && shown.GetComponentInParent<UnityEngine.UI.Selectable>() == null)
+                    {
+                        texts.Add(shown.name + ": " + shown.text);
+                    }
+                }
+                return scene + "player at " + runner.transform.position + ", " + ability + (texts.Count > 0 ? " | " + string.Join(" | ", texts) : string.Empty);
             }
             TMP_Text label = selected.GetComponentInChildren<TMP_Text>();
             string text = label != null ? label.text : string.Empty;
-            return "[" + SceneManager.GetActiveScene().name + "] " + selected.name + ": " + text;
+            return scene + selected.name + ": " + text;
         }
     }
 }

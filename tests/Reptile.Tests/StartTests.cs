@@ -92,6 +92,20 @@ namespace Reptile.Tests
         }
 
         [Fact]
+        public void ATypedLineHoldsItsActionsForItsFramesAndPrintsThePlayerAndTheHud()
+        {
+            GameHost game = ToStage(out _);
+            Player player = WorldHandler.instance.GetCurrentPlayer();
+            Vector3 start = player.transform.position;
+            string screen = Program.Input(game, "MoveVertical 60");
+            // About 10 m: a second's run and the stop.
+            Assert.InRange(Vector3.Distance(start, player.transform.position), 10f, 12.5f);
+            Assert.StartsWith("[Prelude] player at " + player.transform.position + ", no ability", screen);
+            Assert.Contains("repLabel: 0", screen);
+            game.Quit();
+        }
+
+        [Fact]
         public void PauseFocusLossAndQuitSave()
         {
             GameHost game = ToStage(out string data);
