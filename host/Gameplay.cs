@@ -259,6 +259,8 @@ namespace Host
                 DieMenu die = Ui.Add<DieMenu>("DieMenu", root.transform);
                 die.resumeBtn = Ui.MenuButton("RestartButton", die.transform, 0, "DIE_RESTART");
                 die.quitBtn = Ui.MenuButton("QuitButton", die.transform, 1, "DIE_QUIT");
+                // The die menu hides itself as its buttons' clicks come, so they press at once, with no delayed press effect.
+                ((TextMeshProMenuButton)die.resumeBtn).useDelayedButtonClick = ((TextMeshProMenuButton)die.quitBtn).useDelayedButtonClick = false;
                 Ui.Menu(die, die.resumeBtn.gameObject, Menu.NONE);
                 Serialized.Fill(die);
                 die.gameObject.SetActive(false);

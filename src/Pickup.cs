@@ -145,10 +145,10 @@ namespace Reptile
 					player.phone.GetAppInstance<AppMusicPlayer>().PushNotification(((MusicTrack)unlock).Title, unlock);
 					break;
 				case PickUpType.OUTFIT_UNLOCKABLE:
-					Core.Instance.UIManager.ShowNotification(((OutfitUnlockable)unlock).outfitName);
+					Core.Instance.UIManager.ShowNotification("NOTIFICATION_OUTFIT", Core.Instance.Localizer.GetSkinText(((OutfitUnlockable)unlock).outfitName));
 					break;
 				case PickUpType.MOVESTYLE_SKIN_UNLOCKABLE:
-					Core.Instance.UIManager.ShowNotification(((MoveStyleSkin)unlock).Title);
+					Core.Instance.UIManager.ShowNotification("NOTIFICATION_SKIN", Core.Instance.Localizer.GetSkinText(((MoveStyleSkin)unlock).Title));
 					break;
 			}
 		}

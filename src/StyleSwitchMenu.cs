@@ -361,9 +361,19 @@ namespace Reptile
                         moveStyleMaterials[i].mainTexture = moveStyleTexture;
                     }
 
-                    StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(clickedButton, clipBehaviour.ExitMenu));
+                    StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(clickedButton, ExitMenu));
                 }
             }
+        }
+
+        /// <summary>
+        /// The sequence goes on and the menu comes off the stack, so the game's input is back once
+        /// the sequence ends.
+        /// </summary>
+        private void ExitMenu()
+        {
+            clipBehaviour.ExitMenu();
+            Core.Instance.UIManager.PopCurrentMenu();
         }
 
         /// <summary>
@@ -424,7 +434,7 @@ namespace Reptile
             // Marking cancel as clicked uses the same guard as a skin choice, so no second press
             // gets through during the flicker.
             buttonClicked = cancelButton;
-            StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(cancelButton, clipBehaviour.ExitMenu));
+            StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(cancelButton, ExitMenu));
         }
 
         /// <summary>

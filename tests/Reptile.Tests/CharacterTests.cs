@@ -30,6 +30,17 @@ namespace Reptile.Tests
             menu.GetComponentsInChildren<MenuTimelineButton>()[button].onClick.Invoke();
         }
 
+        /// <summary>Once the menu's sequence has ended, holding W a second moves the player.</summary>
+        private static void Walks(GameSession game, Player player)
+        {
+            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Vector3 from = player.transform.position;
+            Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            game.Host.Step(60);
+            Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
+            Assert.True(Vector3.Distance(from, player.transform.position) > 1f);
+        }
+
         private static void Unlock(AUnlockable unlockable)
         {
             GameSession.Saves.CurrentSaveSlot.GetUnlockableDataByUid(unlockable.Uid).IsUnlocked = true;
@@ -67,7 +78,7 @@ namespace Reptile.Tests
             Assert.Equal(0, player.outfit);
             Click(game, menu, () => menu.IsTransitioning, 2);
             Assert.Equal(2, player.outfit);
-            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Walks(game, player);
             Assert.Equal(2, GameSession.Saves.CurrentSaveSlot.GetCharacterProgress(player.character).outfit);
 
             player = game.NewGame(build, false);
@@ -92,7 +103,7 @@ namespace Reptile.Tests
             PlayableDirector sequence = GameObject.Find("StyleSwitchSequence").GetComponent<PlayableDirector>();
             SequenceHandler.instance.StartEnteringSequence(sequence);
             Click(game, menu, () => menu.IsTransitioning, 4);
-            Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
+            Walks(game, player);
             Texture skin = player.CharacterConstructor.GetMoveStyleSkinTexture(MoveStyle.SKATEBOARD, 4);
             Assert.Same(skin, MoveStyleLoader.GetMoveStyleMaterials(player, MoveStyle.SKATEBOARD)[0].mainTexture);
             Assert.Equal(4, GameSession.Saves.CurrentSaveSlot.GetCharacterProgress(player.character).moveStyleSkin);

@@ -213,8 +213,15 @@ namespace Reptile.Tests
             Assert.Equal(0, player.HP);
             Assert.Same(player.dieAbility, player.ability);
             game.Host.Step(400);
-            Assert.True(UnityEngine.Object.FindObjectOfType<DieMenu>().IsEnabled);
+            DieMenu die = UnityEngine.Object.FindObjectOfType<DieMenu>();
+            Assert.True(die.IsEnabled);
             Assert.StartsWith("[Prelude] RestartButton", GameHost.Screen());
+
+            // Restart puts the player back on the stage, whole.
+            System.Collections.Generic.List<string> errors = GameSession.LoggedErrors();
+            Assert.True(game.Host.Press("UISubmit"));
+            Assert.True(game.Wait(() => !die.IsEnabled && WorldHandler.instance.GetCurrentPlayer().HP == player.maxHP));
+            Assert.Empty(errors);
         }
 
         [Fact]

@@ -110,7 +110,8 @@ namespace Reptile.Tests
             using GameSession game = new GameSession();
             OutfitUnlockable outfit = ScriptableObject.CreateInstance<OutfitUnlockable>();
             outfit.Uid = "outfit-spring";
-            outfit.outfitName = "Spring";
+            // Named as the start names its outfits, by a key of the Skins sheet.
+            outfit.outfitName = "SKIN_DEFAULT";
             Player player = game.NewGame(stage =>
             {
                 if (stage == Stage.Prelude)
@@ -134,6 +135,7 @@ namespace Reptile.Tests
             Assert.True(saved.IsUnlocked);
             Assert.True(((CollectableProgress)GameSession.Saves.CurrentSaveSlot.GetCurrentStageProgress().GetProgressableData("collectable-spring")).pickedUp);
             Assert.True(Core.Instance.UIManager.IsShowingNotification);
+            Assert.Equal("New outfit: Default!", UnityEngine.Object.FindObjectOfType<GameNotificationUI>().messageText.text);
 
             // Dismissed, the notification gives input back. The REP pickup gives a point and shows it for a while; the copy of the item announces nothing more.
             Assert.True(game.Host.Press("AcceptMenu"));
