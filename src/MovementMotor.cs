@@ -4,10 +4,9 @@ namespace Reptile
 {
 	/// <summary>
 	/// Moves the player's capsule by its velocity each fixed step and keeps its ground state. Ground
-	/// is found by the GroundDetection probe; without a hit the last state stands, so a grounded
-	/// motor stays grounded until it is ungrounded (a jump or a knockback) and an airborne one
-	/// falls. Collision can be switched off while an ability moves the capsule along a rail or a
-	/// wall.
+	/// is found by the GroundDetection probe; without a hit a grounded motor leaves the ground (off
+	/// an edge or a ramp's lip) and an airborne one falls. Collision can be switched off while an
+	/// ability moves the capsule along a rail or a wall.
 	/// </summary>
 	public class MovementMotor : MonoBehaviour
 	{
@@ -106,8 +105,8 @@ namespace Reptile
 
 		/// <summary>
 		/// One fixed step: moves by velocity (plus the moving ground's), then probes for ground. A
-		/// grounded motor does not sink below its ground; an airborne one lands on a probe hit while
-		/// not rising.
+		/// grounded motor does not sink below its ground and leaves it when the probe finds none or
+		/// the ground turns away from its motion; an airborne one lands on a probe hit while not rising.
 		/// </summary>
 		public void MotorFixedUpdate(float dt)
 		{
@@ -132,7 +131,9 @@ namespace Reptile
 				}
 			}
 			tf.position += move;
-			if (collisionEnabled && velocity.y <= 0f && groundDetection.ProbeGround(tf.position, capsule, out RaycastHit hit))
+			// Ground turning away from a grounded motor's motion (an edge, a ramp's lip) is left.
+			if (collisionEnabled && (isGrounded || velocity.y <= 0f) && groundDetection.ProbeGround(tf.position, capsule, out RaycastHit hit)
+				&& !(isGrounded && Vector3.Dot(velocity, hit.normal) > 0.1f))
 			{
 				if (!isGrounded)
 				{
@@ -140,6 +141,10 @@ namespace Reptile
 				}
 				SetGrounded(hit.normal, hit.collider);
 				tf.position = new Vector3(tf.position.x, hit.point.y, tf.position.z);
+			}
+			else if (collisionEnabled && isGrounded)
+			{
+				Unground();
 			}
 			lastGround = isGrounded ? groundCollider : null;
 			lastGroundPosition = lastGround != null ? lastGround.transform.position : Vector3.zero;

@@ -1082,7 +1082,8 @@ namespace Reptile
 			Vector3 velocity = dir * speed;
 			if (grounded)
 			{
-				velocity.y = 0f;
+				// Along the ground: up or down a slope at the same flat speed.
+				velocity.y = -Vector3.Dot(velocity, motor.groundNormal) / motor.groundNormal.y;
 			}
 			else
 			{
@@ -1323,7 +1324,7 @@ namespace Reptile
 					ui.informationLabel.gameObject.SetActive(false);
 				}
 			}
-			if (ability == null && IsGrounded() && !pausedForSequence)
+			if ((ability == null || ability == sitAbility) && IsGrounded() && !pausedForSequence)
 			{
 				UpdateGroundAnim();
 			}
@@ -1372,7 +1373,8 @@ namespace Reptile
 		{
 			float speed = GetForwardSpeed();
 			int wanted = speed < minMoveSpeed ? idleHash : (speed < stats.walkSpeed + 0.5f ? walkHash : runHash);
-			if (curAnim != wanted && (curAnim == idleHash || curAnim == walkHash || curAnim == runHash || curAnim == landHash || curAnim == fallHash || curAnim == jumpHash || curAnim == 0))
+			if (curAnim != wanted && (curAnim == idleHash || curAnim == walkHash || curAnim == runHash || curAnim == landHash || curAnim == fallHash || curAnim == jumpHash || curAnim == 0
+				|| (curAnim == stopSitHash && (GetAnimTime() >= 1f || anim.GetCurrentAnimatorStateInfo(0).length <= 0f))))
 			{
 				PlayAnim(wanted);
 			}
@@ -1836,6 +1838,8 @@ namespace Reptile
 		private readonly int jumpHash = Animator.StringToHash("jump");
 		private readonly int fallHash = Animator.StringToHash("fall");
 		private readonly int landHash = Animator.StringToHash("land");
+		/// <summary>The sit's stand-up: once played through (at once without a clip) the ground animation takes over.</summary>
+		private readonly int stopSitHash = Animator.StringToHash("stopSit");
 		private readonly int hitHighfiveHash = Animator.StringToHash("highfive");
 
 		/// <summary>

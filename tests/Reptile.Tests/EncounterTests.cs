@@ -262,9 +262,9 @@ namespace Reptile.Tests
             Enter(lava);
             Assert.True(lava.trackSetups[0].activeSelf && !lava.trackSetups[1].activeSelf);
             Assert.Equal(new Vector3(0f, 5f, 0f), player.transform.position);
-            // Down on the floor, the player is sent back to the track's spawner.
-            player.motor.SetPositionTeleport(new Vector3(0f, 0f, 10f));
-            Assert.True(session.Wait(() => player.transform.position == new Vector3(0f, 5f, 0f)));
+            // Run off the platform and down on the floor, the player is sent back to the track's spawner.
+            PlayerTests.Hold(session, KeyCode.W, 20);
+            Assert.True(session.Wait(() => player.transform.position == new Vector3(0f, 5f, 0f), 3));
 
             TestStage.Paint(session, player, lava.trackSetups[0].GetComponentInChildren<GraffitiSpot>());
             Assert.True(session.Wait(() => lava.trackSetups[1].activeSelf));

@@ -15,9 +15,9 @@ namespace Reptile.Tests
     public class PlayerTests
     {
         /// <summary>A new game's player, standing on the stage's floor.</summary>
-        private static Player Spawn(GameSession game)
+        private static Player Spawn(GameSession game, Action<Stage> build = null)
         {
-            Player player = game.NewGame();
+            Player player = game.NewGame(build);
             Assert.True(player.IsGrounded());
             return player;
         }
@@ -138,6 +138,12 @@ namespace Reptile.Tests
             Hold(game, KeyCode.W, 60);
             Assert.True(game.Wait(() => player.phoneLocked));
             Assert.True(player.boostAbility.locked && player.switchToEquippedMovestyleLocked);
+            // Seated there; pushed forward after a second, the player stands up and walks on.
+            Assert.Same(player.sitAbility, player.ability);
+            game.Host.Step(50);
+            Hold(game, KeyCode.W, 30);
+            Assert.Null(player.ability);
+            Assert.True(player.GetForwardSpeed() > 1f);
             game.Flush();
 
             player = game.NewGame(build, false);
@@ -396,32 +402,29 @@ namespace Reptile.Tests
         public void LeavingAVertRampUpwardLaunchesTheVert_AndLandingOffTheRampEndsIt()
         {
             using GameSession game = new GameSession();
-            Player player = Spawn(game);
-            // Off the stage's floor, the ramp's ground is set by hand.
-            player.motor.SetPositionTeleport(new Vector3(0f, 0f, 600f));
-            Vector3 d = player.dir;
-            Collider ramp = Piece<BoxCollider>("Ramp", player.transform.position + d);
-            ramp.gameObject.layer = 23;
-            player.motor.SetGrounded(-d, ramp);
-            game.Host.Step(3);
-            Assert.Null(player.ability);
-
-            // Over the lip, rising: launched up along the ramp's face at the vert speed.
-            Vector3 lip = player.transform.position;
-            player.motor.Unground();
-            player.SetVelocity(Vector3.up * 8f);
-            game.Host.Step(2);
-            Assert.Same(player.vertAbility, player.ability);
+            // A 30° ramp on the vert layer ahead of the spawn, 4 m long from the floor up to its lip.
+            Vector3 up = new Vector3(0f, 0.5f, 0.866f);
+            Player player = Spawn(game, TestStage.Start(() =>
+            {
+                BoxCollider ramp = new GameObject("Ramp").AddComponent<BoxCollider>();
+                ramp.gameObject.layer = 23;
+                ramp.size = new Vector3(4f, 0.2f, 4f);
+                ramp.transform.rotation = Quaternion.LookRotation(up);
+                ramp.transform.position = new Vector3(0f, 0f, 6f) + up * 2f - ramp.transform.up * 0.1f;
+            }));
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            Press(game, KeyCode.C);
+            Assert.True(game.Wait(() => player.ability == player.vertAbility, 3));
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
+            // Launched at the lip, up along the ramp's side at the vert speed.
+            Assert.True(player.vertAbility.jumpOffPoint.y > 1.8f);
             Assert.True(player.GetVelocity().y > player.vertTopJumpSpeed * 0.9f);
-            Assert.True(player.transform.position.y > lip.y);
 
-            // Back down on the ramp the vert goes on; on other ground it ends.
-            player.motor.SetGrounded(-d, ramp);
-            game.Host.Step(3);
+            // Back down on the ramp the vert goes on; on the floor it ends.
+            Assert.True(game.Wait(() => player.IsGrounded(), 3));
             Assert.Same(player.vertAbility, player.ability);
-            player.motor.SetGrounded(Vector3.up, Piece<BoxCollider>("Floor", lip));
-            game.Host.Step(3);
-            Assert.Null(player.ability);
+            Assert.True(game.Wait(() => player.ability == null, 3));
+            Assert.Equal(0f, player.transform.position.y, 3);
         }
 
         [Fact]
