@@ -348,6 +348,7 @@ namespace Reptile
 		public virtual void GiveRep(bool noRepPickup, bool oldBottomWasClaimedByPlayableCrew)
 		{
 			Core.Instance.SaveManager.PlayerStats.graffitiStats.Notify(GraffitiEvent.COMPLETE, this);
+			WantedManager.instance.CrimePerpetrated((WantedManager.Crime)size);
 			if (oldBottomWasClaimedByPlayableCrew)
 			{
 				return;

@@ -2246,6 +2246,11 @@ namespace Reptile
 			{
 				pickup.PickupPickup(this);
 			}
+			PlayerSpawner spawner = other.GetComponentInParent<PlayerSpawner>();
+			if (spawner != null && spawner.isRespawner && !spawner.isReached)
+			{
+				spawner.SetReached();
+			}
 			ProgressObject progressObject = other.GetComponent<ProgressObject>();
 			if (progressObject != null)
 			{

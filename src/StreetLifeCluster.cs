@@ -208,7 +208,7 @@ namespace Reptile
 
 		private bool IsAllowed(int wantedStars)
 		{
-			return wantedStars == 0 && !blockedByCombat;
+			return wantedStars <= 0 && !blockedByCombat;
 		}
 
 		private bool IsInRange(Vector3 position)

@@ -198,10 +198,19 @@ namespace Reptile.Tests
         }
 
         [Fact]
-        public void AHitCostsHpAndKnocksBack_AtZeroTheDieAbilityBringsUpTheDieMenu()
+        public void AHitCostsHpAndKnocksBack_AtZeroTheDieAbilityBringsUpTheDieMenu_WhoseRestartIsAtTheRespawnerReached()
         {
             using GameSession game = new GameSession();
-            Player player = Spawn(game);
+            // A respawner ahead, its trigger box on a child, as a scene holds it: the player runs through it.
+            Player player = game.NewGame(TestStage.Start(() =>
+            {
+                PlayerSpawner respawner = TestStage.Add<PlayerSpawner>("Respawner", new Vector3(0f, 0f, 6f));
+                respawner.isRespawner = true;
+                Transform box = new GameObject("RespawnerTrigger").transform;
+                box.SetParent(respawner.transform, false);
+                TestStage.Trigger(box, new Vector3(4f, 2f, 2f));
+            }));
+            Hold(game, KeyCode.W, 90);
             player.GetHit(1, Vector3.forward, KnockbackAbility.KnockbackType.FAR);
             Assert.Equal(player.maxHP - 1, player.HP);
             Assert.Same(player.knockbackAbility, player.ability);
@@ -215,6 +224,11 @@ namespace Reptile.Tests
             game.Host.Step(400);
             Assert.True(UnityEngine.Object.FindObjectOfType<DieMenu>().IsEnabled);
             Assert.StartsWith("[Prelude] RestartButton", GameHost.Screen());
+
+            // Restart: the player comes back at the respawner reached.
+            Assert.True(game.Host.Press("UISubmit"));
+            Assert.True(game.Wait(() => player == null && WorldHandler.instance?.GetCurrentPlayer() != null && GameHost.IsSettled()));
+            Assert.Equal(new Vector3(0f, 0f, 6f), WorldHandler.instance.GetCurrentPlayer().transform.position);
         }
 
         [Fact]

@@ -137,6 +137,18 @@ namespace Reptile.Tests
             {
                 TestStage.Add<GraffitiSpot>("Spot", new Vector3(5f, 0f, 0f));
                 TestStage.Encounter<ScoreEncounter>("Fight", new Vector3(-5f, 0f, 0f)).targetScore = 0;
+                // Street life: a stage chunk round the start holding a cluster whose pedestrian walks its path.
+                StageChunk chunk = TestStage.Add<StageChunk>("Chunk", Vector3.zero);
+                TestStage.Trigger(chunk, Vector3.one * 50f);
+                StreetLifeCluster cluster = TestStage.Add<StreetLifeCluster>("Cluster", new Vector3(10f, 0f, 10f), chunk.transform);
+                Transform path = new GameObject("Path").transform;
+                new GameObject("From").transform.SetParent(path, false);
+                new GameObject("To").transform.SetParent(path, false);
+                path.GetChild(0).position = new Vector3(10f, 0f, 10f);
+                path.GetChild(1).position = new Vector3(20f, 0f, 10f);
+                Pedestrian walker = TestStage.Add<Pedestrian>("Walker", new Vector3(10f, 0f, 10f), cluster.transform);
+                TestStage.Trigger(walker, Vector3.one);
+                walker.gameObject.AddComponent<MoveAlongPoints>().path = path;
             };
             session.NewGame(TestStage.Start(build));
             GraffitiSpot spot = TestStage.Find<GraffitiSpot>("Spot");
@@ -146,6 +158,11 @@ namespace Reptile.Tests
             Assert.Contains(fight, register.gameplayEvents);
             Assert.True(TestStage.Progress.HasProgressableData("Spot") && TestStage.Progress.HasProgressableData("Fight"));
             Assert.True(session.Wait(() => fight.state == Encounter.EncounterState.OPEN));
+            // In a new game nobody is wanted: the cluster near the player stays on and its pedestrian walks from the path's start.
+            Transform walker = GameObject.Find("Walker").transform;
+            Assert.True(session.Wait(() => walker.position.x > 11f));
+            Assert.True(TestStage.Find<StreetLifeCluster>("Cluster").gameObject.activeSelf);
+            Assert.Equal(10f, walker.position.z, 3);
 
             // The spot is claimed and the encounter won (its target is met at once).
             spot.SetToPlayerGraffiti();
@@ -231,8 +248,9 @@ namespace Reptile.Tests
         public void WantedLevelRisesWithCrimesPoliceSpawnFromTheTubeAndFallsBackInAnEncounter()
         {
             using GameSession session = new GameSession();
-            session.NewGame(TestStage.Start(() =>
+            Player player = session.NewGame(TestStage.Start(() =>
             {
+                TestStage.Spot<GraffitiSpot>("Wall", GraffitiSize.S, new Vector3(0f, 1f, 2f)).allowRedo = true;
                 PoliceTubeSpawner tube = TestStage.Add<PoliceTubeSpawner>("Tube", new Vector3(20f, 0f, 0f));
                 Serialized.Set(tube, "spawnableEnemies", new[] { TestStage.CopPrefab() }, "poolableInstantiator", tube.gameObject.AddComponent<PoolableInstantiator>(),
                     "spawnRange", 40f, "maxVerticalSpawnRange", 10f);
@@ -241,17 +259,19 @@ namespace Reptile.Tests
             WantedManager wanted = WantedManager.instance;
             PoliceTubeSpawner tube = TestStage.Find<PoliceTubeSpawner>("Tube");
 
-            // Until the story lets the police into the stage, crimes count for nothing.
-            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_LARGE);
+            GraffitiSpot wall = TestStage.Find<GraffitiSpot>("Wall");
+
+            // Until the story lets the police into the stage, a piece painted counts no crime.
+            TestStage.Paint(session, player, wall);
             Assert.Equal(0, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
             TestStage.Progress.policeAllowed = true;
             session.Host.Step();
 
-            // Two small vandalisms stay under the first star; the third makes the player wanted.
-            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
-            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            // Each small piece is a small vandalism: two stay under the first star; the third makes the player wanted.
+            TestStage.Paint(session, player, wall);
+            TestStage.Paint(session, player, wall);
             Assert.False(wanted.Wanted);
-            wanted.CrimePerpetrated(WantedManager.Crime.VANDALISM_SMALL);
+            TestStage.Paint(session, player, wall);
             Assert.True(wanted.Wanted);
             Assert.Equal(1, wanted.WantedStars);
             Assert.Equal(11, Core.Instance.SaveManager.CurrentSaveSlot.crimeCount);
