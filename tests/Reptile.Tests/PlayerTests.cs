@@ -204,10 +204,19 @@ namespace Reptile.Tests
         }
 
         [Fact]
-        public void AHitCostsHpAndKnocksBack_AtZeroTheDieAbilityBringsUpTheDieMenu()
+        public void AHitCostsHpAndKnocksBack_AtZeroTheDieAbilityBringsUpTheDieMenu_WhoseRestartIsAtTheRespawnerReached()
         {
             using GameSession game = new GameSession();
-            Player player = Spawn(game);
+            // A respawner ahead, its trigger box on a child, as a scene holds it: the player runs through it.
+            Player player = game.NewGame(TestStage.Start(() =>
+            {
+                PlayerSpawner respawner = TestStage.Add<PlayerSpawner>("Respawner", new Vector3(0f, 0f, 6f));
+                respawner.isRespawner = true;
+                Transform box = new GameObject("RespawnerTrigger").transform;
+                box.SetParent(respawner.transform, false);
+                TestStage.Trigger(box, new Vector3(4f, 2f, 2f));
+            }));
+            Hold(game, KeyCode.W, 90);
             player.GetHit(1, Vector3.forward, KnockbackAbility.KnockbackType.FAR);
             Assert.Equal(player.maxHP - 1, player.HP);
             Assert.Same(player.knockbackAbility, player.ability);
@@ -223,10 +232,14 @@ namespace Reptile.Tests
             Assert.True(die.IsEnabled);
             Assert.StartsWith("[Prelude] RestartButton", GameHost.Screen());
 
-            // Restart puts the player back on the stage, whole.
+            // Restart: the player comes back whole at the respawner reached, with no error logged.
             System.Collections.Generic.List<string> errors = GameSession.LoggedErrors();
             Assert.True(game.Host.Press("UISubmit"));
-            Assert.True(game.Wait(() => !die.IsEnabled && WorldHandler.instance.GetCurrentPlayer().HP == player.maxHP));
+            Assert.True(game.Wait(() => player == null && WorldHandler.instance?.GetCurrentPlayer() != null && GameHost.IsSettled()));
+            Player restarted = WorldHandler.instance.GetCurrentPlayer();
+            Assert.False(die.IsEnabled);
+            Assert.Equal(restarted.maxHP, restarted.HP);
+            Assert.Equal(new Vector3(0f, 0f, 6f), restarted.transform.position);
             Assert.Empty(errors);
         }
 
