@@ -103,7 +103,10 @@ namespace Host
             return guids;
         }
 
-        /// <summary>One achievement per type, each with its Steam name.</summary>
+        /// <summary>The best combo a stage's Tricked achievement asks for.</summary>
+        public const int StageScore = 500;
+
+        /// <summary>One achievement per type, each with its Steam name, and each stage's Tricked and Bombed achievements.</summary>
         private static AchievementLibrary Achievements()
         {
             List<Achievement> achievements = new List<Achievement>();
@@ -117,7 +120,16 @@ namespace Host
                 Serialized.Set(achievement, "achievementName", type.ToString(), "steamAPIName", "ACH_" + type.ToString().ToUpperInvariant());
                 achievements.Add(achievement);
             }
-            return Serialized.Set(Named<AchievementLibrary>("AchievementLibrary"), "achievements", achievements.ToArray());
+            // Each stage with achievements, in the order of its Tricked and Bombed pair: its Tricked one is won by a combo past StageScore.
+            Stage[] stages = { Stage.downhill, Stage.hideout, Stage.Mall, Stage.osaka, Stage.pyramid, Stage.square, Stage.tower };
+            StageAchievements[] stageAchievements = new StageAchievements[stages.Length];
+            for (int i = 0; i < stages.Length; i++)
+            {
+                int tricked = (int)AchievementType.VersumHillTricked + 2 * i;
+                stageAchievements[i] = Serialized.Set(Named<StageAchievements>(stages[i] + "Achievements"), "stage", stages[i], "stageScore", StageScore,
+                    "scoreAchievement", achievements[tricked], "graffitiAchievement", achievements[tricked + 1]);
+            }
+            return Serialized.Set(Named<AchievementLibrary>("AchievementLibrary"), "achievements", achievements.ToArray(), "stageAchievements", stageAchievements);
         }
 
         public static T Named<T>(string name) where T : ScriptableObject

@@ -401,6 +401,11 @@ namespace Reptile
 					}
 					ToggleMarker(!ClaimedByPlayableCrew());
 					WriteToData();
+					PlayerAchievements achievements = WorldHandler.instance.GetCurrentPlayer()?.GetComponent<PlayerAchievements>();
+					if (ClaimedByPlayableCrew() && achievements != null)
+					{
+						achievements.CheckStageGraffitiAchievement();
+					}
 					if (WorldHandler.instance.StoryManager != null)
 					{
 						WorldHandler.instance.StoryManager.UpdateObjectives();

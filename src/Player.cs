@@ -1506,6 +1506,10 @@ namespace Reptile
 			}
 			lastScore = baseScore * scoreMultiplier;
 			score += lastScore;
+			if (!isAI)
+			{
+				Core.Instance.SaveManager.CurrentSaveSlot.GetCurrentStageProgress().SetHighestCombo(lastScore);
+			}
 			tricksInLastCombo = tricksInCombo;
 			ClearCombo();
 		}
@@ -2064,7 +2068,7 @@ namespace Reptile
 			}
 		}
 
-		/// <summary>Writes HP, boost charge, combo and score into the gameplay UI.</summary>
+		/// <summary>Writes HP, boost charge, REP and combo into the gameplay UI (a challenge writes its own total score).</summary>
 		public void UpdateUIDisplay()
 		{
 			if (ui == null)
@@ -2082,10 +2086,6 @@ namespace Reptile
 			if (ui.comboTimeOutBar != null)
 			{
 				ui.comboTimeOutBar.fillAmount = comboTimeOutTimer;
-			}
-			if (ui.totalScoreLabel != null)
-			{
-				ui.totalScoreLabel.text = Mathf.FloorToInt(score).ToString();
 			}
 			if (ui.repLabel != null)
 			{
@@ -2143,18 +2143,19 @@ namespace Reptile
 		public GameObject graffitiGamePrefab;
 
 		/// <summary>
-		/// Spray pressed in a spot's trigger paints it when the spray can is free and the spot lets
-		/// this player paint: a small spot with the graffiti ability's slashes, a larger one in the
-		/// graffiti game, which takes the input until it ends (EndGraffitiMode).
+		/// Spray pressed in a spot's trigger (an AI racer only needs to be in it) paints it when the
+		/// spray can is free and the spot lets this player paint: a small spot, or any an AI paints,
+		/// with the graffiti ability's slashes, a larger one in the graffiti game, which takes the
+		/// input until it ends (EndGraffitiMode).
 		/// </summary>
 		private void SprayAt(GraffitiSpot spot)
 		{
-			if (spot == null || !sprayButtonNew || inGraffitiGame || pseudoGraffitiAbility.locked || (ability != null && !ability.canUseSpraycan) || !spot.CanDoGraffiti(this))
+			if (spot == null || !(sprayButtonNew || isAI) || inGraffitiGame || pseudoGraffitiAbility.locked || (ability != null && !ability.canUseSpraycan) || !spot.CanDoGraffiti(this))
 			{
 				return;
 			}
 			sprayButtonNew = false;
-			if (spot.size == GraffitiSize.S)
+			if (spot.size == GraffitiSize.S || isAI)
 			{
 				pseudoGraffitiAbility.graffitiSpot = spot;
 				ActivateAbility(pseudoGraffitiAbility);
@@ -2265,10 +2266,16 @@ namespace Reptile
 
 		/// <summary>
 		/// While the human player is inside it, an NPC with something to say or an open public
-		/// toilet is what the spray button reaches.
+		/// toilet is what the spray button reaches; the running encounter keeps being told of the
+		/// trigger (its start area holds while the player stays in it).
 		/// </summary>
 		private void StayNear(Collider other)
 		{
+			Encounter encounter = WorldHandler.instance.currentEncounter;
+			if (encounter != null && encounter.IsWinnable() && other.isTrigger)
+			{
+				encounter.TriggerDetectPlayer(other, this);
+			}
 			NPC npc = other.GetComponentInParent<NPC>();
 			if (npc != null && npc.isActive && npc.dialogueLevel <= npc.highestDialogLevel)
 			{

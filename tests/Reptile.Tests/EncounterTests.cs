@@ -143,13 +143,18 @@ namespace Reptile.Tests
                 race.checkpoints[0].isTrigger = true;
                 race.mustHitAllCheckpoints = true;
                 race.outroDelay = 0.2f;
+                // A rival of the Franks, racing from far behind the start along a path that ends at the finish's paint position.
+                GameObject path = Child("RivalPath", null, Vector3.zero);
+                Child("ToFinish", path.transform, race.graffitiSpot.GetGraffitiSpotPlayerPos()).AddComponent<PlayerAIWaypoint>();
+                race.racers = new[] { new Racer { character = Characters.girl1, crew = Crew.FRANKS, moveStyle = MoveStyle.SKATEBOARD,
+                    spawner = Child("RivalStart", null, new Vector3(3f, 0f, -30f)).transform, path = path.AddComponent<PlayerAIPath>() } };
             }));
             RaceEncounter race = TestStage.Find<RaceEncounter>("Race");
             GraffitiSpotFinisher finish = race.graffitiSpot;
 
-            // A rival's piece on the finish loses the race.
+            // The rival reaches the finish first and paints it: its piece loses the race.
             Enter(race);
-            finish.Paint(Crew.FRANKS, null, null);
+            Assert.True(session.Wait(() => race.state != State.MAIN_EVENT));
             Assert.Equal(State.MAIN_EVENT_FAILED_DECAY, race.state);
             AssertFailed(race);
 
@@ -177,6 +182,10 @@ namespace Reptile.Tests
             Assert.False(Object.FindObjectOfType<GameplayUI>().challengeGroup.activeSelf);
 
             Enter(challenge);
+            // The panel shows the score being made, the running combo's included.
+            player.DoTrick(Player.TrickType.SOFT_CORNER);
+            session.Host.Step(2);
+            Assert.Equal("100", Object.FindObjectOfType<GameplayUI>().totalScoreLabel.text);
             player.DoTrick(Player.TrickType.GROUND_BOOST);
             AssertWon(challenge);
         }
@@ -206,6 +215,9 @@ namespace Reptile.Tests
             Enter(combo);
             Assert.True(combo.trackSetup.activeSelf);
             Assert.Equal(new Vector3(0f, 0f, 3f), player.transform.position);
+            // Standing in the start area keeps the challenge waiting for the player's combo.
+            session.Host.Step(180);
+            Assert.Equal(State.MAIN_EVENT, combo.state);
             Step(combo.trackSetup.transform.Find("failTrigger").position);
             AssertFailed(combo);
 

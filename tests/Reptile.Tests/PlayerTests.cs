@@ -67,12 +67,25 @@ namespace Reptile.Tests
             Assert.False(player.IsComboing());
             Assert.Equal((200 + 200) * 2, player.score);
             Assert.Equal(2, player.tricksInLastCombo);
+            Assert.Equal(800f, TestStage.Progress.highestCombo);
 
             float charge = player.boostCharge;
             Hold(game, KeyCode.LeftShift, 60);
             Assert.Same(player.boostAbility, player.ability);
             Assert.Equal(player.boostSpeed, player.GetForwardSpeed(), 3);
             Assert.InRange(player.boostCharge, charge - player.boostChargeUsePerSecond, charge - player.boostChargeUsePerSecond * 0.5f);
+
+            // The landed combo is the stage's best in the pause menu, also after a restart.
+            Assert.Equal("800", PausedBestCombo(game));
+            game.NewGame(null, false);
+            Assert.Equal("800", PausedBestCombo(game));
+        }
+
+        /// <summary>The stage's best combo as the pause menu (opened by Escape) shows it.</summary>
+        private static string PausedBestCombo(GameSession game)
+        {
+            Press(game, KeyCode.Escape);
+            return Serialized.Get<TMPro.TextMeshProUGUI>(UnityEngine.Object.FindObjectOfType<PauseMenu>(), "highestComboValueText").text;
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using Host;
 using Reptile;
+using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -28,7 +29,7 @@ namespace Reptile.Tests
         }
 
         [Fact]
-        public void AStageExitSendsThePlayerBackWhileEntryIsRefusedAndOnceAllowedLoadsTheNextStageAtItsWayBack()
+        public void AStageExitSendsThePlayerBackWhileEntryIsRefusedAndOnceAllowedLoadsTheNextStageAtItsWayBack_WhoseSpotsAndAComboWinItsAchievements()
         {
             using GameSession game = new GameSession();
             Player player = game.NewGame(stage =>
@@ -40,6 +41,7 @@ namespace Reptile.Tests
                 else if (stage == Stage.hideout)
                 {
                     Exit(Stage.Prelude, new Vector3(-20f, 0f, 30f));
+                    TestStage.Spot<GraffitiSpot>("HideoutSpot", GraffitiSize.S, new Vector3(-10f, 1f, 25f));
                 }
             });
             StageTransition exit = UnityEngine.Object.FindObjectOfType<StageTransition>();
@@ -57,6 +59,16 @@ namespace Reptile.Tests
             player = WorldHandler.instance.GetCurrentPlayer();
             Assert.Equal(new Vector3(-20f, 0f, 25f), player.transform.position);
             Assert.Equal(Stage.hideout, GameSession.Saves.CurrentSaveSlot.CurrentStage);
+
+            // There, painting the stage's every spot wins its Bombed achievement and a combo past its stage score (two air tricks) its Tricked one.
+            TestStage.Paint(game, player, TestStage.Find<GraffitiSpot>("HideoutSpot"));
+            Assert.True(SteamUserStats.GetAchievement("ACH_HIDEOUTBOMBED", out bool bombed) && bombed);
+            Assert.True(SteamUserStats.GetAchievement("ACH_HIDEOUTTRICKED", out bool tricked) && !tricked);
+            PlayerTests.Press(game, KeyCode.Space);
+            PlayerTests.Press(game, KeyCode.Q);
+            game.Host.Step(60);
+            PlayerTests.Press(game, KeyCode.E);
+            Assert.True(game.Wait(() => SteamUserStats.GetAchievement("ACH_HIDEOUTTRICKED", out tricked) && tricked));
         }
 
         /// <summary>What the phone's camera app does when its shutter closes: tells every photo objective.</summary>
