@@ -31,6 +31,16 @@ namespace Reptile
 		}
 
 		/// <summary>
+		/// Leaving the opened menu: the sequence goes on and the menu comes off the stack, so the
+		/// game's input is back once the sequence ends.
+		/// </summary>
+		public void CloseMenu()
+		{
+			ExitMenu();
+			Core.Instance.UIManager.PopCurrentMenu();
+		}
+
+		/// <summary>
 		/// Flashes the pressed button for a moment, then runs the action.
 		/// </summary>
 		public IEnumerator FlickerDelayedButtonPress(MenuTimelineButton button, UnityAction onDone)

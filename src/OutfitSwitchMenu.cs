@@ -271,7 +271,7 @@ namespace Reptile
 						this.player.SetOutfit(skinIndex);
 						WorldHandler.instance.SetNPCOutfit(this.player.character, skinIndex);
 						WantedManager.instance.StopPlayerWantedStatus(true, true);
-						base.StartCoroutine(this.clipBehaviour.FlickerDelayedButtonPress(clickedButton, new UnityAction(this.ExitMenu)));
+						base.StartCoroutine(this.clipBehaviour.FlickerDelayedButtonPress(clickedButton, new UnityAction(this.clipBehaviour.CloseMenu)));
 						return;
 					}
 					// Only one shake runs at a time. A press during one is ignored.
@@ -287,15 +287,6 @@ namespace Reptile
 					this.buttonCoroutine = base.StartCoroutine(this.CanNotPerformButtonActionAnimation(clickedButton));
 				}
 			}
-		}
-		/// <summary>
-		/// The sequence goes on and the menu comes off the stack, so the game's input is back
-		/// once the sequence ends.
-		/// </summary>
-		private void ExitMenu()
-		{
-			this.clipBehaviour.ExitMenu();
-			Core.Instance.UIManager.PopCurrentMenu();
 		}
 		private IEnumerator CanNotPerformButtonActionAnimation(MenuTimelineButton button)
 		{

@@ -361,19 +361,9 @@ namespace Reptile
                         moveStyleMaterials[i].mainTexture = moveStyleTexture;
                     }
 
-                    StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(clickedButton, ExitMenu));
+                    StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(clickedButton, clipBehaviour.CloseMenu));
                 }
             }
-        }
-
-        /// <summary>
-        /// The sequence goes on and the menu comes off the stack, so the game's input is back once
-        /// the sequence ends.
-        /// </summary>
-        private void ExitMenu()
-        {
-            clipBehaviour.ExitMenu();
-            Core.Instance.UIManager.PopCurrentMenu();
         }
 
         /// <summary>
@@ -434,7 +424,7 @@ namespace Reptile
             // Marking cancel as clicked uses the same guard as a skin choice, so no second press
             // gets through during the flicker.
             buttonClicked = cancelButton;
-            StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(cancelButton, ExitMenu));
+            StartCoroutine(clipBehaviour.FlickerDelayedButtonPress(cancelButton, clipBehaviour.CloseMenu));
         }
 
         /// <summary>

@@ -35,9 +35,7 @@ namespace Reptile.Tests
         {
             Assert.True(game.Wait(() => player.sequenceState == SequenceState.NONE));
             Vector3 from = player.transform.position;
-            Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
-            game.Host.Step(60);
-            Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
+            PlayerTests.Hold(game, KeyCode.W, 60);
             Assert.True(Vector3.Distance(from, player.transform.position) > 1f);
         }
 
