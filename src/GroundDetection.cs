@@ -24,14 +24,15 @@ namespace Reptile
 		private const int NonStableLayer = 4;
 
 		/// <summary>
-		/// Casts the capsule down from its position; true with the hit when stable ground lies
-		/// within probeDistance under its bottom.
+		/// Casts the capsule down from its position (raised by the drop of the step that brought it
+		/// there); true with the first hit when stable ground lies within probeDistance under its
+		/// bottom or anywhere along that drop.
 		/// </summary>
-		public bool ProbeGround(Vector3 position, CapsuleCollider capsule, out RaycastHit hit)
+		public bool ProbeGround(Vector3 position, CapsuleCollider capsule, out RaycastHit hit, float drop = 0f)
 		{
 			float radius = capsule != null ? capsule.radius : 0.5f;
-			Vector3 origin = position + Vector3.up * (radius + probeDistance);
-			if (Physics.SphereCast(origin, radius * 0.9f, Vector3.down, out hit, probeDistance * 2f, groundMask.value)
+			Vector3 origin = position + Vector3.up * (radius + probeDistance + drop);
+			if (Physics.SphereCast(origin, radius * 0.9f, Vector3.down, out hit, probeDistance * 2f + drop, groundMask.value)
 				&& hit.collider != null
 				&& !LayerIsNonStable(hit.collider.gameObject.layer)
 				&& Vector3.Angle(hit.normal, Vector3.up) < groundLimit)

@@ -131,8 +131,10 @@ namespace Reptile
 				}
 			}
 			tf.position += move;
+			// An airborne motor probes along its whole drop, so a fast fall doesn't pass through the ground.
+			float drop = isGrounded ? 0f : Mathf.Max(0f, -move.y);
 			// Ground turning away from a grounded motor's motion (an edge, a ramp's lip) is left.
-			if (collisionEnabled && (isGrounded || velocity.y <= 0f) && groundDetection.ProbeGround(tf.position, capsule, out RaycastHit hit)
+			if (collisionEnabled && (isGrounded || velocity.y <= 0f) && groundDetection.ProbeGround(tf.position, capsule, out RaycastHit hit, drop)
 				&& !(isGrounded && Vector3.Dot(velocity, hit.normal) > 0.1f))
 			{
 				if (!isGrounded)

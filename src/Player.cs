@@ -1413,8 +1413,8 @@ namespace Reptile
 
 		/// <summary>
 		/// Scores a trick: its points (less each time the same trick repeats in the combo) go to
-		/// the combo's base score, the multiplier rises, the combo timer refills and a little boost
-		/// charge is earned.
+		/// the combo's base score, the first time in the combo the multiplier rises, the combo timer
+		/// refills and a little boost charge is earned.
 		/// </summary>
 		public void DoTrick(TrickType type, string trickName = "", int trickNum = 0)
 		{
@@ -1428,12 +1428,16 @@ namespace Reptile
 				scoreMultiplier = 1f;
 				tricksInCombo = 0;
 			}
-			else
+			else if (repeats == 0)
 			{
 				scoreMultiplier += 1f;
 			}
+			// A trick counts (and raises the multiplier) once per combo; its repeats add only their points.
+			if (repeats == 0)
+			{
+				tricksInCombo++;
+			}
 			baseScore += points;
-			tricksInCombo++;
 			lastTrickName = trickName;
 			lastTrickScore = points;
 			if (type == TrickType.SOFT_CORNER)

@@ -23,13 +23,26 @@ namespace Reptile.Tests
         }
 
         [Fact]
-        public void ANewGamesPlayerStandsOnTheStageFloor()
+        public void ANewGamesPlayerStandsOnItsTower_AndAWalkAndJumpOffItLandsOnTheFloorAndWinsIronLegs()
         {
             using GameSession game = new GameSession();
-            Player player = game.NewGame();
-            game.Host.Step(600);
+            // The start point on top of a solid 40 m tower.
+            Player player = game.NewGame(stage =>
+            {
+                GameObject.Find("PlayerSpawner").transform.position = new Vector3(0f, 40f, 0f);
+                TestStage.Add<BoxCollider>("Tower", new Vector3(0f, 20f, 0f)).size = new Vector3(4f, 40f, 4f);
+            });
+            game.Host.Step(300);
             Assert.True(player.IsGrounded());
+            Assert.Equal(40f, player.transform.position.y, 3);
+
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            game.Host.Step(6);
+            Press(game, KeyCode.Space);
+            Assert.True(game.Wait(() => player.IsGrounded() && player.transform.position.z > 2f));
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
             Assert.Equal(0f, player.transform.position.y, 3);
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_IRONLEGS", out bool ironLegs) && ironLegs);
         }
 
         internal static void Hold(GameSession game, KeyCode key, int frames)

@@ -102,6 +102,9 @@ namespace Reptile.Tests
             Assert.InRange(Vector3.Distance(start, player.transform.position), 10f, 12.5f);
             Assert.StartsWith("[Prelude] player at " + player.transform.position + ", no ability", screen);
             Assert.Contains("repLabel: 0", screen);
+            // A one-second slide is one trick: its steps add points, not multipliers.
+            screen = Program.Input(game, "MoveVertical Slide 60");
+            Assert.Matches("scoreCalcLabel: \\d+ x 1 .*tricksInComboLabel: 1( |$)", screen);
             game.Quit();
         }
 
