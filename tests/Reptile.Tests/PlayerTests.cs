@@ -26,15 +26,15 @@ namespace Reptile.Tests
         public void ANewGamesPlayerStandsOnItsTower_AndAWalkAndJumpOffItLandsOnTheFloorAndWinsIronLegs()
         {
             using GameSession game = new GameSession();
-            // The start point on top of a solid 40 m tower.
+            // The start point on top of a solid 40 m tower; at 40.4 m the fall's last step starts above the floor's probe reach and ends below it.
             Player player = game.NewGame(stage =>
             {
-                GameObject.Find("PlayerSpawner").transform.position = new Vector3(0f, 40f, 0f);
-                TestStage.Add<BoxCollider>("Tower", new Vector3(0f, 20f, 0f)).size = new Vector3(4f, 40f, 4f);
+                GameObject.Find("PlayerSpawner").transform.position = new Vector3(0f, 40.4f, 0f);
+                TestStage.Add<BoxCollider>("Tower", new Vector3(0f, 20.2f, 0f)).size = new Vector3(4f, 40.4f, 4f);
             });
             game.Host.Step(300);
             Assert.True(player.IsGrounded());
-            Assert.Equal(40f, player.transform.position.y, 3);
+            Assert.Equal(40.4f, player.transform.position.y, 3);
 
             ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
             game.Host.Step(6);
