@@ -1423,18 +1423,15 @@ namespace Reptile
 			trickRepeats.TryGetValue(key, out int repeats);
 			trickRepeats[key] = repeats + 1;
 			points = Mathf.Max(points / (1 + repeats), 1);
+			// A trick counts (and raises the multiplier) once per combo; its repeats add only their points.
 			if (!IsComboing())
 			{
 				scoreMultiplier = 1f;
-				tricksInCombo = 0;
+				tricksInCombo = 1;
 			}
 			else if (repeats == 0)
 			{
 				scoreMultiplier += 1f;
-			}
-			// A trick counts (and raises the multiplier) once per combo; its repeats add only their points.
-			if (repeats == 0)
-			{
 				tricksInCombo++;
 			}
 			baseScore += points;
