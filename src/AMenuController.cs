@@ -119,6 +119,7 @@ namespace Reptile
 
         public void ShowOpeningMenuTransitionAnimation(Menu fromMenu)
         {
+            if (currentAnimation != null) DestroyAnimationListeners(currentAnimation);
             currentAnimation = GetMenuAnimationController(fromMenu);
             // Without an animation no end event will fire, so selectables become clickable at
             // once.
@@ -137,8 +138,8 @@ namespace Reptile
                 return;
             }
 
-            // Listeners are added on each play and removed in OnMenuAnimationEnded, giving one
-            // subscription per play.
+            // Listeners are added on each play and removed in OnMenuAnimationEnded or when another
+            // play replaces this one, giving one subscription per play.
             SetupAnimationListeners(currentAnimation);
             // Raycasts stay off until the animation ends, so clicks are blocked mid-transition.
             DisableSelectablesAsRaycastTarget();
@@ -147,6 +148,7 @@ namespace Reptile
 
         public void ShowClosingMenuTransitionAnimation(Menu toMenu)
         {
+            if (currentAnimation != null) DestroyAnimationListeners(currentAnimation);
             currentAnimation = GetMenuAnimationController(toMenu);
             if (currentAnimation == null)
             {
@@ -160,6 +162,7 @@ namespace Reptile
 
         public void PlayCustomMenuAnimation(int index)
         {
+            if (currentAnimation != null) DestroyAnimationListeners(currentAnimation);
             currentAnimation = GetMenuAnimationController(index);
             if (currentAnimation == null)
             {
@@ -180,6 +183,7 @@ namespace Reptile
 
         public void PlayCustomMenuAnimationBackwards(int index)
         {
+            if (currentAnimation != null) DestroyAnimationListeners(currentAnimation);
             currentAnimation = GetMenuAnimationController(index);
             if (currentAnimation == null)
             {
@@ -391,6 +395,12 @@ namespace Reptile
             // The rectTransforms of this are not updated in this frame so the tweens will not be created properly.
             // We need to now wait for the rectTransform to update first and then recreate the tweens
             yield return RecreateAllTweenNextFrame();
+
+            // A play started during the wait has taken over.
+            if (menuAnimationController != currentAnimation || menuAnimationController.IsPlayingAnimation)
+            {
+                yield break;
+            }
 
             SetupAnimationListeners(menuAnimationController);
             DisableSelectablesAsRaycastTarget();
