@@ -37,6 +37,7 @@ namespace Reptile{
 
 		private Thread transactionThread;
 		private bool isApplicationRunning = true;
+		private readonly object transactionQueueLock = new object();
 
 		internal bool isUserSaveDataInitialized;
 
@@ -71,8 +72,10 @@ namespace Reptile{
 		/// the queue after CleanUpStorage has set it to null.
 		/// </summary>
 		public virtual void InterruptWork(){
-			if(transactionQueue != null)
-				transactionQueue.Clear();
+			lock(transactionQueueLock){
+				if(transactionQueue != null)
+					transactionQueue.Clear();
+			}
 		}
 
 		/// <summary>
@@ -85,8 +88,10 @@ namespace Reptile{
 		}
 
 		protected virtual void CleanUpStorage(){
-			transactionQueue.Clear();
-			transactionQueue = null;
+			lock(transactionQueueLock){
+				transactionQueue.Clear();
+				transactionQueue = null;
+			}
 		}
 
 		protected void TerminateStorageThread(){
@@ -216,7 +221,8 @@ namespace Reptile{
 		}
 			
 		public void EnqueueTransaction(ATransaction transaction){
-			transactionQueue.Enqueue(transaction);
+			lock(transactionQueueLock)
+				transactionQueue.Enqueue(transaction);
 		}
 
 		/// <summary>
@@ -260,7 +266,13 @@ namespace Reptile{
 		/// operation has already set its final status by then, so the next loop pass can move on.
 		/// </summary>
 		protected void SetNextTransaction(){
-			ATransaction transaction = transactionQueue.Dequeue();
+			ATransaction transaction;
+			lock(transactionQueueLock){
+				// InterruptWork may have emptied the queue since ScheduleNextTransaction peeked.
+				if(transactionQueue.Count == 0)
+					return;
+				transaction = transactionQueue.Dequeue();
+			}
 			transaction.StartTransaction(this);
 			activeTransaction = transaction;
 		}
@@ -321,12 +333,15 @@ namespace Reptile{
 		}
 
 		private void ScheduleNextTransaction(){
-			if(transactionQueue.Count == 0)
-				return;
+			ATransaction transaction;
+			lock(transactionQueueLock){
+				if(transactionQueue.Count == 0)
+					return;
 			
-			// Only peeks here; a transaction flagged for reset is set back to BUSY before
-			// PlatformStartNextTransaction dequeues and starts it.
-			ATransaction transaction = transactionQueue.Peek();
+				// Only peeks here; a transaction flagged for reset is set back to BUSY before
+				// PlatformStartNextTransaction dequeues and starts it.
+				transaction = transactionQueue.Peek();
+			}
 			if(transaction.IsScheduledForReset)
 				transaction.ResetTransaction();
 			
