@@ -438,6 +438,7 @@ namespace Reptile
             assetLoadersToLoad = loadersToLoad.Count;
             foreach (ISceneAssetLoader loader in loadersToLoad)
             {
+                currentSceneAssetLoader = loader;
                 loader.LoadAssets(assetsToLoadData);
                 assetLoadersLoaded++;
             }
@@ -463,6 +464,7 @@ namespace Reptile
             foreach (ISceneAssetLoader loader in loadersToLoad)
             {
                 // The counter advances only after each loader's coroutine has finished.
+                currentSceneAssetLoader = loader;
                 yield return loader.LoadAssetsASync(assetsToLoadData);
                 assetLoadersLoaded++;
             }
