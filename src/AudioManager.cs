@@ -527,7 +527,7 @@ namespace Reptile
         internal void PlaySfxGameplayLooping(SfxClip sfxClip, AudioSource audioSource, float randomPitchVariance = 0f,
             float delayedSeconds = 0f)
         {
-            PlaySfxGameplayLooping(sfxClip.collectionId, sfxClip.audioClipId, audioSource, randomPitchVariance, 0f);
+            PlaySfxGameplayLooping(sfxClip.collectionId, sfxClip.audioClipId, audioSource, randomPitchVariance, delayedSeconds);
         }
 
         internal void PlaySfxGameplayLooping(SfxCollectionID collectionId, AudioClipID audioClipId,
