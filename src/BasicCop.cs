@@ -170,6 +170,7 @@ namespace Reptile
             selectedRunAwayHash = Random.value < 0.6f ? runAwayHash : runAwayBHash;
             lastWantedCheck = 0;
             looseWeapon = null;
+            targetPoliceTube = null;
 
             // Clearing attackMode first lets WeaponSwapOnWanted fall back to MELEE when no gun is
             // rolled. It also guarantees attackMode differs from requiredAttackMode, so SWAPWEAPON
@@ -179,7 +180,12 @@ namespace Reptile
 
             // Seeding IDLE makes the SetState below run the IDLE exit, which does nothing. A state
             // left over from a previous life, such as HITRESPONSE or DIE, would otherwise run its
-            // exit logic on respawn.
+            // exit logic on respawn. Obstacle avoidance turned off by DIE is turned back on here.
+            if (basicCopState == BasicCopState.DIE)
+            {
+                navmeshMovement.StartObstacleAvoidance();
+            }
+
             basicCopState = BasicCopState.IDLE;
             SetState(BasicCopState.SWAPWEAPON);
 
