@@ -140,6 +140,7 @@ namespace Reptile
                 Vector3 vel = player.GetVelocity();
             Vector3 offset = espectedLookAtPos - lookAtPos;
             offset.y = targetLookAtY - lookAtPos.y;
+            espectedLookAtPos.y = targetLookAtY;
 
             // An axis eases only when its gap exceeds what the player covers in fixedFrameCounter
             // fixed steps (vel.x 6, step 0.02, 1 step gives 0.12). Otherwise it takes the player
@@ -152,8 +153,8 @@ namespace Reptile
                 espectedLookAtPos.z = LerpTo(lookAtPos.z, espectedLookAtPos.z, cam.lookAtSharpness);
 
             lookAtPos.x = espectedLookAtPos.x;
-            // The vertical look-at always ends on targetLookAtY.
-            lookAtPos.y = targetLookAtY;
+            // The vertical look-at never ends above targetLookAtY.
+            lookAtPos.y = espectedLookAtPos.y;
             lookAtPos.z = espectedLookAtPos.z;
             if (lookAtPos.y > targetLookAtY) lookAtPos.y = targetLookAtY;
         }
