@@ -180,7 +180,7 @@ namespace Reptile
 
                         performerHot.stoppedAlready = false;
                         // Engine loop starts once per moving spell.
-                        if(performerHot.playingEngineSoundAlready == false)
+                        if(performerHot.playingEngineSoundAlready == false && performerHot.audioSource != null)
                         {
                             performerHot.audioSource.dopplerLevel = 1;
 
