@@ -250,10 +250,15 @@ namespace Reptile
 				RaycastHit hitInfo;
 				float rayLength = capsule.height / 2 + capsule.radius;
 				// Positions and directions are added together, so their indexes stay paired. A
-				// slot whose ray misses adds neither.
+				// slot whose ray misses is placed at the spot's own height.
 				if (Physics.Raycast(rayOrigin, Vector3.down, out hitInfo, rayLength, layermask))
 				{
 					characterPositions.Add(hitInfo.point);
+					characterDirections.Add(dir);
+				}
+				else
+				{
+					characterPositions.Add(tf.position + (dir * ray_radius));
 					characterDirections.Add(dir);
 				}
 			}
