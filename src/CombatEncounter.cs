@@ -38,7 +38,7 @@ namespace Reptile
 		{
 			// Enemies are cleared here because ClearEnemiesOnComplete is switched off when the
 			// battle starts.
-			if (setState == Encounter.EncounterState.OUTRO_FAIL || setState == Encounter.EncounterState.OUTRO_SUCCES)
+			if ((setState == Encounter.EncounterState.OUTRO_FAIL || setState == Encounter.EncounterState.OUTRO_SUCCES) && battle != null)
 			{
 				battle.DestroyAllEnemies();
 			}
