@@ -159,7 +159,7 @@ namespace Reptile
             
             // The first Core to wake keeps the slot. Later copies destroy their whole GameObject,
             // and OnDestroy then leaves the slot untouched.
-            if (instance == null)
+            if (instance == null || instance == this)
             {
                 instance = this;
             }
