@@ -267,12 +267,13 @@ namespace Reptile
                 {
                     hasText = true;
                     string name = Core.Instance.Localizer.GetCreditsText(key, 1);
+                    int entryStart = printingText.Length;
                     printingText += "<color=" + titlesColourText + ">" + roleText + "</color><br>" + name;
                     if (roleText[0] == '*')
                     {
-                        // This discards text gathered from earlier linked entries in the same
-                        // group.
-                        printingText = name ?? "";
+                        // This replaces this entry's role and name with the name alone, keeping
+                        // text gathered from earlier linked entries in the same group.
+                        printingText = printingText.Substring(0, entryStart) + (name ?? "");
                     }
                     if (isLinked)
                         printingText += "<br><br>";
