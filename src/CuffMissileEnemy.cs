@@ -389,6 +389,7 @@ namespace Reptile
             switch (this.state)
             {
                 case CuffMissileEnemy.CuffMissileState.ACTIVE:
+                    base.transform.GetChild(0).gameObject.SetActive(true);
                     base.transform.parent = null;
                     this.speed = this.maxActiveSpeed;
                     this.rotSpeed = 0f;
