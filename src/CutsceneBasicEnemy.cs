@@ -363,13 +363,13 @@ namespace Reptile
         }
 
         /// <summary>
-        /// Crimes are reported only outside a battle. The coroutine is started by its string name,
-        /// so renaming ReportCrimeImpl breaks this without a compile error.
+        /// Crimes are reported only outside a battle. The coroutine runs on Core, as the enemy
+        /// may go back to its pool (inactive) at once.
         /// </summary>
         protected void ReportCrime()
         {
             if (battle == null)
-                StartCoroutine("ReportCrimeImpl");
+                Core.Instance.StartCoroutine(ReportCrimeImpl());
         }
 
         IEnumerator ReportCrimeImpl()
