@@ -18,6 +18,11 @@ public class DestroyWhenOutOfView : MonoBehaviour
 	{
 	}
 
+	private void OnDestroy()
+	{
+		Core.OnUpdate -= UpdateClass;
+	}
+
 	private void UpdateClass()
 	{
 		if (!WorldHandler.instance.IsReallyInScreen(tf.position))
