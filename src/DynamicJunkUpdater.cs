@@ -120,7 +120,12 @@ namespace Reptile
                 }
             }
 
-            // If neither scan found a slot, usedIndex is still -1 and this access throws.
+            // If neither scan found a slot, the type's slots are reused in turn.
+            if (usedIndex < 0)
+            {
+                usedIndex = offset + dji.rollingIndex;
+                junkInfo[(int)junkToSpawn].rollingIndex = (dji.rollingIndex + 1) % dji.count;
+            }
             Junk junk = dynamicJunk[usedIndex];
             junk.originPosition = position;
             junk.originRotation = rotation;
