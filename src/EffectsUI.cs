@@ -101,7 +101,7 @@ namespace Reptile
 		public Tween FadeOpen(float duration)
 		{
 			if(fadeCoroutine != null)
-				StopAllCoroutines();
+				StopCoroutine(fadeCoroutine);
 
 			if(fadeTween != null && fadeTween.IsActive())
 				fadeTween.Kill();
