@@ -165,9 +165,10 @@ namespace Reptile
         public void Deactivate()
         {
             activated = false;
-            StopCoroutine(MoveAcrossDrop());
-            StopCoroutine(MoveAcrossVault());
-            StopCoroutine(MoveAcrossEscalator());
+            StopAllCoroutines();
+            moveAcrossNavMeshesStarted = false;
+            moveAcrossEscalator = false;
+            navMeshAgent.updateRotation = true;
             if (navMeshAgent.isOnOffMeshLink)
             {
                 NavMeshLink navMeshLink = (NavMeshLink)navMeshAgent.navMeshOwner;
@@ -1111,7 +1112,7 @@ namespace Reptile
 
             // Free-fall time for the drop height with gravity taken as 10. A drop of 5 gives
             // sqrt(10 / 10) = 1 second.
-            float duration = Mathf.Sqrt((2 * drop) / 10);
+            float duration = Mathf.Sqrt((2 * Mathf.Abs(drop)) / 10);
 
             Vector3 dir = endPos - startPos;
             dir.y = 0;
@@ -1344,7 +1345,7 @@ namespace Reptile
             // Angle of the enemy's side of the player, measured from world forward, pushed a
             // random amount either way. With 20 and 40 the new spot is 20 to 40 degrees to either
             // side. The result is an offset from the player's position with length ringRadius.
-            float angle = Vector3.Angle(Vector3.forward, -positioningInfo.FlatDirToPlayer) + angleOffset;
+            float angle = Vector3.SignedAngle(Vector3.forward, -positioningInfo.FlatDirToPlayer, Vector3.up) + angleOffset;
             angle *= Mathf.Deg2Rad;
             return new Vector3(Mathf.Sin(angle), 0, Mathf.Cos(angle)) * ringRadius;
         }
