@@ -58,8 +58,8 @@ namespace Reptile
         {
             List<string> cellTextValues = new List<string>();
 
-            // Each paragraph inside a cell adds its own values. A cell with two paragraphs
-            // therefore takes two positions, and every later column moves one index to the right.
+            // The paragraphs inside a cell are joined into one value, so a multi-line cell
+            // still takes one position per repeat and later columns keep their index.
             XmlNode[] textXmlNodes = XmlHelper.FindAllXmlNodesByNameRecursive(cellXmlNode, FODS_XML_CELL_TEXT_NODE_NAME);
             if (textXmlNodes.Length > 0)
             {
@@ -79,11 +79,14 @@ namespace Reptile
         {
             int repeats = GetRepeatedCellValueCount(cellXmlNode);
 
+            string[] paragraphTexts = new string[textXmlNodes.Length];
             for (int i = 0; i < textXmlNodes.Length; i++)
             {
-                string[] repeatedTextValue = CreateRepeatedCellValueArray(textXmlNodes[i].InnerText, repeats);
-                cellTextValues.AddRange(repeatedTextValue);
+                paragraphTexts[i] = textXmlNodes[i].InnerText;
             }
+
+            string[] repeatedTextValue = CreateRepeatedCellValueArray(string.Join("\n", paragraphTexts), repeats);
+            cellTextValues.AddRange(repeatedTextValue);
         }
 
         private void AddEmptyCellsToList(List<string> cellTextValues, XmlNode cellXmlNodeWithoutText)
