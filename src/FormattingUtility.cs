@@ -7,7 +7,7 @@ namespace Reptile
 	{
 		public static string FormatPlayerScore(CultureInfo cultureInfo, float score)
 		{
-			return string.Format(cultureInfo, "{0:#,#,#,#}", score);
+			return string.Format(cultureInfo, "{0:#,#,#,0}", score);
 		}
 	}
 }
