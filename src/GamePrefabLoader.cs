@@ -83,6 +83,7 @@ namespace Reptile
 			worldHandlerPrefab = null;
             wantedManagerPrefab = null;
 			gameplayUIPrefab = null;
+			mapControllerPrefab = null;
         }
 
         private void LoadPrefabs()
