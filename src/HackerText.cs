@@ -78,7 +78,7 @@ namespace Reptile
 				float decodeTime = ((time - startTypeTime) - decodeDuration) / typeDuration;
 				for (int j = 0; j < output.Length; j++)
 				{
-					float decodeCompare = (float)(j) / (target.Length - 1.0f);
+					float decodeCompare = (float)(j) / Mathf.Max(target.Length - 1.0f, 1.0f);
 
 					if (decodeTime >= decodeCompare)
 					{
