@@ -91,7 +91,7 @@ namespace Reptile
 				// ≥ 0.2.
 				if (this.p.abilityTimer > 1.5f)
 				{
-					float num = Mathf.Clamp(Vector2.Dot(new Vector3(this.p.moveInputPlain.x, 0f, this.p.moveInputPlain.y).normalized, Vector3.Cross(Vector3.up, new Vector3(this.p.preMoveInputPlain.x, 0f, this.p.preMoveInputPlain.y).normalized)) * this.p.rotLeanFactor, -1f, 1f);
+					float num = Mathf.Clamp(Vector3.Dot(new Vector3(this.p.moveInputPlain.x, 0f, this.p.moveInputPlain.y).normalized, Vector3.Cross(Vector3.up, new Vector3(this.p.preMoveInputPlain.x, 0f, this.p.preMoveInputPlain.y).normalized)) * this.p.rotLeanFactor, -1f, 1f);
 					if ((this.spinLeft && num > -0.2f) || (!this.spinLeft && num < 0.2f))
 					{
 						this.holdTimer += Core.dt;
