@@ -123,7 +123,7 @@ namespace Reptile
 		private void MenuTimelineButton_OnTextLocalizationChanged(SystemLanguage language, string localizedText)
 		{
 			originalText = localizedText;
-			selectedText = string.Format(selectedFormatString, buttonText.text);
+			selectedText = string.Format(selectedFormatString, localizedText);
 			SetTextMeshProFonts(language);
 			// Localization can overwrite the shown text. If the button is selected and the first
 			// character is no longer the bullet, the selected visual is reapplied.
