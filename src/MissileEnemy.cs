@@ -135,6 +135,7 @@ namespace Reptile
 
                     if (stateTimer > 40)
                     {
+                        Destroy(line.gameObject);
                         Destroy(gameObject);
                     }
 
