@@ -136,7 +136,7 @@ public class MoveAlongHandler : BaseMoveHandler
             moversHot[0] = value;
         }
         count = moversToSpareCold.Count;
-        for (int num11 = 0; num11 < count - 1; num11++)
+        for (int num11 = 0; num11 < count; num11++)
         {
             moversToSpareCold[num11].gameObject.SetActive(value: false);
         }
@@ -315,7 +315,7 @@ public class MoveAlongHandler : BaseMoveHandler
         int num2 = pathPositions.Length;
         for (int i = 0; i < num2 - 1; i++)
         {
-            int num3 = Mathf.Max(i - 1, 0);
+            int num3 = i + 1;
             num += (pathPositions[num3] - pathPositions[i]).magnitude;
         }
         return num;
