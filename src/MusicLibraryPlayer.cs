@@ -71,7 +71,7 @@ namespace Reptile
 			MusicTrack musicTrackByID = this.musicLibrary.GetMusicTrackByID(musicTrackID);
 			if (musicTrackByID != null)
 			{
-				this.StartTrack(musicTrackByID, 0);
+				this.StartTrack(musicTrackByID, playbackSamples);
 			}
 		}
 
