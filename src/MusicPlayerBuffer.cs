@@ -112,9 +112,7 @@ namespace Reptile{
 		}
 
 		private void BufferMusicPlayerData(MusicPlayerData musicPlayerData) {
-			if (!CanLoadData(musicPlayerData) &&
-				musicPlayerData.IsLoaded &&
-				musicPlayerDataBuffer.Contains(musicPlayerData)) {
+			if (musicPlayerDataBuffer.Contains(musicPlayerData)) {
 				return;
 			}
 			musicPlayerDataBuffer.Add(musicPlayerData);
