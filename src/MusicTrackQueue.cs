@@ -201,6 +201,9 @@ namespace Reptile{
 			}
 			currentMusicTracks.Clear();
 			currentMusicTracks.Add(currentTrack);
+			if (currentTrackIndex > 0) {
+				currentTrackIndex = 0;
+			}
 			ResetIndexQueue();
 		}
 
@@ -226,7 +229,7 @@ namespace Reptile{
 		}
 
 		private void BufferPreviousTracksInQueue() {
-			for (int i = currentTrackIndex; i < nPreviousTracksBuffered;i++) {
+			for (int i = 0; i < nPreviousTracksBuffered;i++) {
 				int previousIndex = i + 1;
 				// Stops when the offset reaches the track count, so the walk never wraps past the
 				// whole list.
@@ -239,7 +242,7 @@ namespace Reptile{
 		}
 
 		private void BufferNextTracksInQueue() {
-			for (int i = currentTrackIndex; i < nNextTracksBuffered; i++) {
+			for (int i = 0; i < nNextTracksBuffered; i++) {
 				int nextIndex = i + 1;
 				if (nextIndex >= currentMusicTracks.Count) {
 					break;
