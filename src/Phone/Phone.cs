@@ -274,9 +274,9 @@ namespace Reptile.Phone
             {
                 m_PhoneAllowed = isAllowed;
                 bool onBeforePhoneWasNotAllowed = state == PhoneState.ON || state == PhoneState.BOOTINGUP;
-                // This is recomputed from the current state on every change, including when the
-                // phone is being allowed again.
-                phoneOnBeforeNonallowed = onBeforePhoneWasNotAllowed;
+                // This is recorded from the current state when the phone is disallowed, and kept
+                // when the phone is being allowed again.
+                if (!isAllowed) { phoneOnBeforeNonallowed = onBeforePhoneWasNotAllowed; }
                 // The phone is also forced off when it is allowed but the current encounter
                 // forbids it or the phone is locked. Calls in progress, and the graffiti app
                 // during the graffiti game, are exempt.
