@@ -544,15 +544,15 @@ public class PlayerAI : MonoBehaviour
 
 	public PlayerAIPath FindNextActiveAIPath(PlayerAIPath nextPath)
 	{
-		if (path.Equals(nextPath) || path.nextPath == null)
+		if (nextPath.nextPath == null || path.Equals(nextPath.nextPath))
 		{
 			return null;
 		}
-		if (path.nextPath.ChunkIsActive())
+		if (nextPath.nextPath.ChunkIsActive())
 		{
-			return path.nextPath;
+			return nextPath.nextPath;
 		}
-		return FindNextActiveAIPath(path.nextPath);
+		return FindNextActiveAIPath(nextPath.nextPath);
 	}
 
 	public void UpdateWaitForPlayer()
