@@ -519,7 +519,7 @@ namespace Reptile
 		{
 			// Incoming damage is ignored: each hit deals 1 only while the base offset is under 2,
 			// i.e. while hovering low, and 0 otherwise.
-			damage = ((!(navmeshMovement.CurrentBaseOffset < 2f)) ? 1 : 0);
+			damage = ((navmeshMovement.CurrentBaseOffset < 2f) ? 1 : 0);
 			base.ReceiveDamage(damage);
 		}
 
