@@ -62,7 +62,7 @@ namespace Reptile
 		public void EndMenuVisuals()
 		{
 			doorAnimator.gameObject.SetActive(true);
-			CloseDoor(false);
+			OpenDoor(false);
 			Core.Instance.AudioManager.PlaySfxGameplay(SfxCollectionID.EnvironmentSfx, AudioClipID.ToiletDoorOpen, 0f);
 		}
 
