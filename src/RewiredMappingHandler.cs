@@ -175,6 +175,7 @@ namespace Reptile
             else
                 actionElementMap = GetPlayerControllerActionElementMap(actionId, controller, rewiredPlayer);
 
+            if (actionElementMap == null) return -1;
             var actionElementId = actionElementMap.elementIdentifierId;
             // Mouse ids are converted into the keyboard sprite index space, so every id returned
             // for keyboard or mouse is on the keyboard's numbering. Callers can't tell a converted
@@ -209,7 +210,7 @@ namespace Reptile
 
             // Unlike the int overload, a mouse binding here returns its raw element identifier id
             // with no sprite-index conversion.
-            return actionElementMap.elementIdentifierId;
+            return actionElementMap != null ? actionElementMap.elementIdentifierId : -1;
         }
 
         /// <summary>
@@ -694,14 +695,14 @@ namespace Reptile
             // Resolved from the stock map of the default controller guid, in the first category
             // that holds the action.
             return GetJoystickInstanceFirstActionElementMapByGUID(actionName, defaultJoystickGuid, rewiredPlayer)
-                .GetFirstElementMapWithAction(actionName);
+                ?.GetFirstElementMapWithAction(actionName);
         }
 
         private ActionElementMap GetDefaultJoystickActionElementMap(int actionId, Rewired.Player rewiredPlayer)
         {
             var defaultJoystickGuid = rewiredControllerGuidHandler.GetDefaultControllerGuid();
             return GetJoystickInstanceFirstActionElementMapByGUID(actionId, defaultJoystickGuid, rewiredPlayer)
-                .GetFirstElementMapWithAction(actionId);
+                ?.GetFirstElementMapWithAction(actionId);
         }
     }
 }
