@@ -79,9 +79,9 @@ namespace Reptile{
                 // Example: speed 4, timer 1.5 and journeyLength 10 give 6 units, i.e. fracJourney
                 // 0.6 plus any leftOver.
                 float distCovered = triggerHot.timer * triggerHot.speed;
-                triggerHot.fracJourney = distCovered / triggerHot.journeyLength + triggerHot.leftOver;
+                triggerHot.fracJourney = triggerHot.journeyLength > Mathf.Epsilon ? distCovered / triggerHot.journeyLength + triggerHot.leftOver : 1f;
 
-                if (triggerHot.fracJourney >= 1f || triggerHot.journeyLength <= float.MinValue) { //New Target Stuff
+                if (triggerHot.fracJourney >= 1f || triggerHot.journeyLength <= Mathf.Epsilon) { //New Target Stuff
                     // Overshoot is carried as distance, e.g. 1.2 on a 10-unit segment gives 2
                     // units, which is 0.25 on a following 8-unit segment.
                     float leftOver = (triggerHot.fracJourney - 1f) * triggerHot.journeyLength;
@@ -102,7 +102,7 @@ namespace Reptile{
                     else {
                         triggerHot = NewTarget(triggerHot, i);
 
-                        triggerHot.leftOver = leftOver / triggerHot.journeyLength;
+                        triggerHot.leftOver = triggerHot.journeyLength > Mathf.Epsilon ? leftOver / triggerHot.journeyLength : 0f;
                         triggerHot.fracJourney = triggerHot.leftOver;
                     }
                 }
