@@ -37,6 +37,12 @@ namespace Reptile
 			this.originalSize = buttonRectTransform.sizeDelta;
 		}
 
+		protected override void OnDisable()
+		{
+			this.buttonRectTransform.sizeDelta = this.originalSize;
+			base.OnDisable();
+		}
+
 		protected void OnClickSound()
 		{
 			this.audioManager.PlaySfxUI(SfxCollectionID.MenuSfx, AudioClipID.confirm);
