@@ -14,15 +14,17 @@ namespace Reptile
             {
                 // convert the key from string to the enum type
                 T key = default;
-                // When the string is not a name of T, TryParse leaves key at default(T), and a
-                // second such entry makes Add throw on the duplicate key.
-                System.Enum.TryParse<T>(pair.Key, out key);
-
-                newDictionary.Add(key, pair.Value);
-                
-                // generate the collection dictionaries for all collection objects
+                // generate the collection dictionaries for all collection objects, skipped ones too,
+                // as MusicLibrary reads every serialized playlist
                 if (pair.Value is ICollectionGenerator)
                     (pair.Value as ICollectionGenerator).GenerateEnumDictionary();
+
+                // When the string is not a name of T, the entry is skipped rather than stored
+                // under default(T).
+                if (!System.Enum.TryParse<T>(pair.Key, out key))
+                    continue;
+
+                newDictionary.Add(key, pair.Value);
             }
 
             return newDictionary;
