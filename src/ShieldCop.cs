@@ -70,6 +70,7 @@ namespace Reptile
 			this.selectedRunAwayHash = ((UnityEngine.Random.value < 0.6f) ? this.runAwayHash : this.runAwayBHash);
 			this.looseWeapon = null;
 			this.looseShield = null;
+			this.targetPoliceTube = null;
 			this.SetState(ShieldCop.ShieldCopState.IDLE);
 			this.didDeathPause = false;
 			this.didDeathScream = false;
