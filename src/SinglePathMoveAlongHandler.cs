@@ -66,10 +66,10 @@ namespace Reptile{
                 float distCovered = triggerHot.timer * triggerHot.speed;
                 triggerHot.fracJourney = distCovered / triggerHot.journeyLength + triggerHot.leftOver;
 
-                if (triggerHot.fracJourney >= 1f || triggerHot.journeyLength <= float.MinValue) { //New Target Stuff
+                if (triggerHot.fracJourney >= 1f || triggerHot.journeyLength <= float.Epsilon) { //New Target Stuff
                     // Overshoot in world units carries onto the next segment, scaled by that
                     // segment's length.
-                    float leftOver = (triggerHot.fracJourney - 1f) * triggerHot.journeyLength;
+                    float leftOver = triggerHot.journeyLength <= float.Epsilon ? 0f : (triggerHot.fracJourney - 1f) * triggerHot.journeyLength;
                     // At the final segment the mover holds for waitAtEnd, then restarts with no
                     // carry-over.
                     if (triggerHot.posCount + 1 >= triggerHot.pathPositions.Length - 1) {
@@ -87,7 +87,7 @@ namespace Reptile{
                     else {
                         triggerHot = NewTarget(triggerHot, i);
 
-                        triggerHot.leftOver = leftOver / triggerHot.journeyLength;
+                        triggerHot.leftOver = triggerHot.journeyLength <= float.Epsilon ? 0f : leftOver / triggerHot.journeyLength;
                         triggerHot.fracJourney = triggerHot.leftOver;
                     }
                 }
