@@ -458,7 +458,7 @@ namespace Reptile
             }
 
             // If we're using skateboard, reset when we're in a walk zone
-            if (p.usingEquippedMovestyle && p.inWalkZone && GoingUp())
+            if (p.usingEquippedMovestyle && p.inWalkZone)
             {
                 p.StopCurrentAbility();
             }
