@@ -151,6 +151,7 @@ namespace Reptile
             selectedRunAwayHash = Random.value < 0.6f ? runAwayHash : runAwayBHash;
 
             looseWeapon = null;
+            targetPoliceTube = null;
 
             firearm.Equip(true);
             SetLine(false);
