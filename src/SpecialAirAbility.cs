@@ -71,7 +71,7 @@ namespace Reptile
                 return;
 
             // Only reached if slide and ledge climb did not take over this tick.
-            if (p.abilityTimer < 0.4f)
+            if (p.abilityTimer <= duration * 0.035f)
             {
                 p.radialHitbox.SetActive(true);
             }
