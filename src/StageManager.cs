@@ -385,7 +385,7 @@ namespace Reptile
                 return;
             }
 
-            List<GraffitiSpot> stageGraffitiSpots = worldHandler.SceneObjectsRegister.grafSpots;
+            List<GraffitiSpot> stageGraffitiSpots = new List<GraffitiSpot>(worldHandler.SceneObjectsRegister.grafSpots);
 
             // exclude all story spots (for more reliable check)
             for (int i = stageGraffitiSpots.Count - 1; i >= 0; i--)
