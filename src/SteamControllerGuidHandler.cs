@@ -57,7 +57,8 @@ namespace Reptile
             if (nSteamControllersConnected <= 0) return base.GetControllerGuid(controller);
             var steamInputType = ESteamInputType.k_ESteamInputType_GenericXInput;
             // The Rewired controller id is matched against the Steam gamepad index.
-            steamInputTypesByGamepadIndex.TryGetValue(controller.id, out steamInputType);
+            if (!steamInputTypesByGamepadIndex.TryGetValue(controller.id, out steamInputType))
+                steamInputType = ESteamInputType.k_ESteamInputType_GenericXInput;
             return inputControllerGuidData.GetGuidForSteamInputType(steamInputType);
         }
         
