@@ -65,8 +65,10 @@ namespace Reptile
         public override void OnPinEnable()
         {
             // Sets the state directly and skips the switch delay. The in-view and out-of-view
-            // graphics are not swapped here.
+            // graphics are set to match that state.
             m_CurrentState =  IsWithinFrustrum(m_mapController.transform.TransformPoint(m_PinLocation)) ? PosState.onLocation : PosState.clamped;
+            inViewGraphic.SetActive(m_CurrentState == PosState.onLocation);
+            outOfViewGraphic.SetActive(m_CurrentState == PosState.clamped);
         }
 
         public override void PinUpdate()
