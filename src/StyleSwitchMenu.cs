@@ -125,6 +125,7 @@ namespace Reptile
                     MoveStyleSkin targetSkinUnlockable = skinUnlockables[skinIndex];
                     skinUnlockables[skinIndex] = skinUnlockables[i];
                     skinUnlockables[i] = targetSkinUnlockable;
+                    i--;
                 }
             }
         }
