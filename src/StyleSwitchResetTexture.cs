@@ -31,7 +31,7 @@ namespace Reptile
             }
             int count = 0;
 
-            // Room for two copied materials, one per distinct shader.
+            // Starts with room for two copied materials, one per distinct shader, and grows as needed.
             Material[] matsOfNPC = new Material[2];
 
             Renderer[] npcRenderers = npcTf.GetComponentsInChildren<Renderer>();
@@ -51,13 +51,17 @@ namespace Reptile
                     {
                         Material newFullSkinMaterial = new Material(currentMats[j]);
                         newFullSkinMaterial.mainTexture = preloadPreviewTexutre;
+                        if (count == matsOfNPC.Length) System.Array.Resize(ref matsOfNPC, count * 2);
                         matsOfNPC[count++] = newFullSkinMaterial;
                     }
                 }
-                // Slot j gets copy j, matched by position rather than by shader.
+                // Slot j gets the copy whose shader matches its own.
                 for (int j = 0; j < currentMats.Length; j++)
                 {
-                    currentMats[j] = matsOfNPC[j];
+                    for (int k = 0; k < count; k++)
+                    {
+                        if (matsOfNPC[k].shader == currentMats[j].shader) { currentMats[j] = matsOfNPC[k]; break; }
+                    }
                 }
                 npcRenderers[i].sharedMaterials = currentMats;
             }
