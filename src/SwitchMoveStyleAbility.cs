@@ -113,7 +113,7 @@ namespace Reptile
             acc = 35f;
             decc = p.stats.groundDecc / 2.5f;
 
-            bufferedTrick = bufferedJump = bufferedSlide = propChanged = false;
+            bufferedTrick = bufferedJump = bufferedSlide = propChanged = stopDecided = false;
         }
 
         public override void FixedUpdateAbility()
