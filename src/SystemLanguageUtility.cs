@@ -20,7 +20,10 @@ namespace Reptile
 		public static SystemLanguage GetLanguageFromTextValue(string languageTextValue)
 		{
 			SystemLanguage result = SystemLanguage.Unknown;
-			Enum.TryParse<SystemLanguage>(languageTextValue, out result);
+			if (!Enum.TryParse<SystemLanguage>(languageTextValue, out result))
+			{
+				result = SystemLanguage.Unknown;
+			}
 			return result;
 		}
 	}
