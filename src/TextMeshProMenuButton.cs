@@ -209,6 +209,22 @@ namespace Reptile
 
             StopAllCoroutines();
         }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+
+            // A press delay cut short by disabling leaves no idle state behind, so restore it here.
+            if (isPressed)
+            {
+                isBlinking = false;
+                textMeshProMenuButtonFont.ShowText();
+                textMeshProMenuButtonFont.ShowTextAlpha();
+                EnableInput();
+                EnableSelectableAsRaycastTarget();
+                isPressed = false;
+            }
+        }
         #endregion
 
         #region 9821dcfc-a32b-4b88-b10c-c85e629fc624
