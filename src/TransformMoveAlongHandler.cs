@@ -81,9 +81,9 @@ namespace Reptile{
                 float distCovered = mover.timer * mover.speed;
                 // Example: timer 1.5, speed 4, journeyLength 10 gives 0.6, plus any carried
                 // leftOver.
-                mover.fracJourney = distCovered / mover.journeyLength + mover.leftOver;
+                mover.fracJourney = (mover.journeyLength > 0.0f) ? distCovered / mover.journeyLength + mover.leftOver : 1.0f;
 
-                if(mover.fracJourney >= 1.0f || (mover.journeyLength <= float.MinValue)){
+                if(mover.fracJourney >= 1.0f || (mover.journeyLength <= 0.0f)){
                     // Distance overshot past the point. Example: fracJourney 1.2 on length 10
                     // leaves 2 units.
                     float lOver = (mover.fracJourney - 1f) * mover.journeyLength;
@@ -103,7 +103,7 @@ namespace Reptile{
                         mover = NewTarget(mover, i);
                         // The overshoot becomes a fraction of the new segment. Example: 2 units on
                         // length 8 gives 0.25.
-                        mover.leftOver = lOver / mover.journeyLength;
+                        mover.leftOver = (mover.journeyLength > 0.0f) ? lOver / mover.journeyLength : 0.0f;
                         mover.fracJourney = mover.leftOver;
                     }
                 }
