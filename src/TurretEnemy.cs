@@ -626,7 +626,7 @@ namespace Reptile {
         }
 
         public override void StandDown(bool alsoStandDownFromBattle = false) {
-            base.StandDown();
+            base.StandDown(alsoStandDownFromBattle);
             SetState(TurretState.DOWN);
             ClearMissiles();
             // SetState(DOWN) already moved the hatches to hidden; this keeps hatchState consistent
