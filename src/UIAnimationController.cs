@@ -177,6 +177,7 @@ namespace Reptile
         private void PlayAllAnimationsForward()
         {
             isPlayingAnimation = true;
+            longestBackwardAnimation.tween.onRewind -= OnAnimationRewinded;
             for (int i = 0; i < animations.Length; i++)
             {
                 // Rewinding first makes every forward play start from the beginning.
@@ -208,6 +209,7 @@ namespace Reptile
             // Removing the opposite-direction handler means only one end callback fires for the
             // direction now playing.
             longestBackwardAnimation.tween.onRewind -= OnAnimationRewinded;
+            longestForwardAnimation.tween.onComplete -= OnAnimationCompleted;
             longestForwardAnimation.tween.onComplete += OnAnimationCompleted;
         }
 
@@ -221,6 +223,7 @@ namespace Reptile
             // Removing the opposite-direction handler means only one end callback fires for the
             // direction now playing.
             longestForwardAnimation.tween.onComplete -= OnAnimationCompleted;
+            longestBackwardAnimation.tween.onRewind -= OnAnimationRewinded;
             longestBackwardAnimation.tween.onRewind += OnAnimationRewinded;
         }
 
