@@ -226,7 +226,7 @@ namespace Reptile
 
         public IEnumerator WaitForPopupAction()
         {
-            while ((promptResult & '\u7fff') == 0)
+            while ((promptResult & '\u007f') == 0)
             {
                 yield return null;
             }
