@@ -341,7 +341,7 @@ namespace Reptile
 				PhonePictureData loadedPicture = null;
 				if (loader.IsSuccess)
 				{
-					loadedPicture = loader.PhonePictureData[0];
+					loadedPicture = loader.PhonePictureData.Length > 0 ? loader.PhonePictureData[0] : null;
 				}
 				else
 				{

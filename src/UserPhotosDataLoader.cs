@@ -108,7 +108,7 @@ namespace Reptile
             int photoCount = photoFilenames.Length;
 
             // Example: 10 photos, startIndex 4 and maxPhotosToLoad 3 give min(6, 3) = 3.
-            int photosToLoad = Mathf.Min(photoCount - startIndex, maxPhotosToLoad);
+            int photosToLoad = Mathf.Max(0, Mathf.Min(photoCount - startIndex, maxPhotosToLoad));
 
             phonePictureData = new PhonePictureData[photosToLoad];
 
