@@ -231,8 +231,8 @@ public class MoveAlongHandler : BaseMoveHandler
             }
             mover.timer += deltaTime * mover.timeSpeed;
             float num2 = mover.timer * mover.speed;
-            mover.fracJourney = num2 / mover.journeyLength + mover.leftOver;
-            if (mover.fracJourney >= 1f || mover.journeyLength <= float.MinValue)
+            mover.fracJourney = mover.journeyLength > 0f ? num2 / mover.journeyLength + mover.leftOver : 1f;
+            if (mover.fracJourney >= 1f || mover.journeyLength <= 0f)
             {
                 // This is the overshoot in distance. For example, a length of 10 with fracJourney
                 // 1.2 gives 2; on a next segment of length 4, leftOver becomes 0.5.
@@ -253,7 +253,7 @@ public class MoveAlongHandler : BaseMoveHandler
                 else
                 {
                     mover = NewTarget(mover, num);
-                    mover.leftOver = num3 / mover.journeyLength;
+                    mover.leftOver = mover.journeyLength > 0f ? num3 / mover.journeyLength : 0f;
                     mover.fracJourney = mover.leftOver;
                 }
             }

@@ -109,8 +109,8 @@ namespace Reptile
             // carried overshoot. For example, speed 4 and timer 1.5 give 6 units, which is 0.6 of
             // a 10-unit segment.
             float num = moverHot.timer * moverHot.speed;
-            moverHot.fracJourney = num / moverHot.journeyLength + moverHot.leftOver;
-            if (moverHot.fracJourney >= 1f || moverHot.journeyLength <= float.MinValue)
+            moverHot.fracJourney = moverHot.journeyLength > 0f ? num / moverHot.journeyLength + moverHot.leftOver : 1f;
+            if (moverHot.fracJourney >= 1f || moverHot.journeyLength <= 0f)
             {
                 // The overshoot past the segment end is kept in world units. For example,
                 // fracJourney 1.2 on a 10-unit segment carries 2 units.
@@ -132,7 +132,7 @@ namespace Reptile
                     moverHot = NewTarget(moverHot, 0);
                     // The carried distance is rescaled to the new segment. For example, 2 units on
                     // an 8-unit segment start it at 0.25.
-                    moverHot.leftOver = num2 / moverHot.journeyLength;
+                    moverHot.leftOver = moverHot.journeyLength > 0f ? num2 / moverHot.journeyLength : 0f;
                     moverHot.fracJourney = moverHot.leftOver;
                 }
             }
