@@ -21,7 +21,10 @@ namespace Reptile
 			int num = reader.ReadInt32();
 			if (num >= 0)
 			{
-				Enum.TryParse<SystemLanguage>(reader.ReadString(), out this.currentLanguage);
+				if (Enum.TryParse<SystemLanguage>(reader.ReadString(), out SystemLanguage language))
+				{
+					this.currentLanguage = language;
+				}
 			}
 
 			// Version 0 files carry only the language, so invertY, sensitivity and rumble keep

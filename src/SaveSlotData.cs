@@ -494,7 +494,10 @@ namespace Reptile
 			// when no slot matches.
 			string stageID = reader.ReadString();
 			Stage stage = Stage.NONE;
-			Enum.TryParse(stageID, out stage);
+			if (!Enum.TryParse(stageID, out stage))
+			{
+				stage = Stage.NONE;
+			}
 
 			StageProgress readStageProgressFromReader = null;
 			for (int j = 0; j < this.totalStageProgress.Length; j++)
