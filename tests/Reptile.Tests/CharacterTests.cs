@@ -77,6 +77,8 @@ namespace Reptile.Tests
             Click(game, menu, () => menu.IsTransitioning, 2);
             Assert.Equal(2, player.outfit);
             Walks(game, player);
+            // The door opens again: the toilet can be used again.
+            Assert.True(GameObject.Find("Toilet").GetComponent<PublicToilet>().CanSwap);
             Assert.Equal(2, GameSession.Saves.CurrentSaveSlot.GetCharacterProgress(player.character).outfit);
 
             player = game.NewGame(build, false);

@@ -272,6 +272,9 @@ namespace Reptile.Tests
             Press("UIHorizontal", "UISubmit");
             Assert.Equal(2, answered);
             Assert.False(ui.Overlay.popup.IsEnabled);
+            // The answered button's press gives the menus' navigation back.
+            game.Host.Step(120);
+            Assert.True(EventSystem.current.sendNavigationEvents);
             Assert.False(Core.Instance.BaseModule.IsInGamePaused);
             Assert.True(InGameMapEnabled);
         }

@@ -64,6 +64,9 @@ namespace Reptile.Tests
         {
             using GameSession game = new GameSession();
             Player player = Spawn(game);
+            // Before any combo the pause menu shows a best combo of 0, not a blank.
+            Assert.Equal("0", PausedBestCombo(game));
+            Press(game, KeyCode.Escape);
             Press(game, KeyCode.Space);
             Press(game, KeyCode.Q);
             Assert.Same(player.airTrickAbility, player.ability);
