@@ -230,6 +230,19 @@ namespace Reptile.Tests
             Assert.True(skate.activeSelf);
             game.Host.Step(90);
             Assert.Equal("MoveStyle_3_Inline/slideLoop", SlideLoop(game, player).name);
+
+            // A switch in a run whose stick is let go stops the run; a later one with the stick held keeps it.
+            Hold(game, KeyCode.W, 60);
+            Press(game, KeyCode.C);
+            game.Host.Step(60);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            game.Host.Step(60);
+            float speed = player.GetForwardSpeed();
+            Press(game, KeyCode.C);
+            game.Host.Step(38);
+            Assert.Same(player.switchMoveStyleAbility, player.ability);
+            Assert.True(player.GetForwardSpeed() >= speed);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
         }
 
         [Fact]
