@@ -136,7 +136,7 @@ public class MoveAlongHandler : BaseMoveHandler
             moversHot[0] = value;
         }
         count = moversToSpareCold.Count;
-        for (int num11 = 0; num11 < count - 1; num11++)
+        for (int num11 = 0; num11 < count; num11++)
         {
             moversToSpareCold[num11].gameObject.SetActive(value: false);
         }
@@ -231,8 +231,8 @@ public class MoveAlongHandler : BaseMoveHandler
             }
             mover.timer += deltaTime * mover.timeSpeed;
             float num2 = mover.timer * mover.speed;
-            mover.fracJourney = num2 / mover.journeyLength + mover.leftOver;
-            if (mover.fracJourney >= 1f || mover.journeyLength <= float.MinValue)
+            mover.fracJourney = mover.journeyLength > 0f ? num2 / mover.journeyLength + mover.leftOver : 1f;
+            if (mover.fracJourney >= 1f || mover.journeyLength <= 0f)
             {
                 // This is the overshoot in distance. For example, a length of 10 with fracJourney
                 // 1.2 gives 2; on a next segment of length 4, leftOver becomes 0.5.
@@ -253,7 +253,7 @@ public class MoveAlongHandler : BaseMoveHandler
                 else
                 {
                     mover = NewTarget(mover, num);
-                    mover.leftOver = num3 / mover.journeyLength;
+                    mover.leftOver = mover.journeyLength > 0f ? num3 / mover.journeyLength : 0f;
                     mover.fracJourney = mover.leftOver;
                 }
             }
@@ -315,7 +315,7 @@ public class MoveAlongHandler : BaseMoveHandler
         int num2 = pathPositions.Length;
         for (int i = 0; i < num2 - 1; i++)
         {
-            int num3 = Mathf.Max(i - 1, 0);
+            int num3 = i + 1;
             num += (pathPositions[num3] - pathPositions[i]).magnitude;
         }
         return num;

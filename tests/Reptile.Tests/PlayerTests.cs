@@ -64,6 +64,9 @@ namespace Reptile.Tests
         {
             using GameSession game = new GameSession();
             Player player = Spawn(game);
+            // Before any combo the pause menu shows a best combo of 0, not a blank.
+            Assert.Equal("0", PausedBestCombo(game));
+            Press(game, KeyCode.Escape);
             Press(game, KeyCode.Space);
             Press(game, KeyCode.Q);
             Assert.Same(player.airTrickAbility, player.ability);
@@ -227,6 +230,19 @@ namespace Reptile.Tests
             Assert.True(skate.activeSelf);
             game.Host.Step(90);
             Assert.Equal("MoveStyle_3_Inline/slideLoop", SlideLoop(game, player).name);
+
+            // A switch in a run whose stick is let go stops the run; a later one with the stick held keeps it.
+            Hold(game, KeyCode.W, 60);
+            Press(game, KeyCode.C);
+            game.Host.Step(60);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, true);
+            game.Host.Step(60);
+            float speed = player.GetForwardSpeed();
+            Press(game, KeyCode.C);
+            game.Host.Step(38);
+            Assert.Same(player.switchMoveStyleAbility, player.ability);
+            Assert.True(player.GetForwardSpeed() >= speed);
+            ReInput.controllers.Keyboard.SetKey(KeyCode.W, false);
         }
 
         [Fact]
