@@ -192,8 +192,8 @@ namespace Reptile
 				this.headTargetMode = Tankwalker.HeadTargetMode.DEFAULT;
 				if (this.leftArmData.armAlive && this.rightArmData.armAlive)
 				{
-					bool flag = UnityEngine.Random.value < 0.5f;
-					this.animations.PlayAnim(flag ? this.slapHashLeft : this.slapHashRight, true);
+					bool slapLeft = UnityEngine.Random.value < 0.5f;
+					this.animations.PlayAnim(slapLeft ? this.slapHashLeft : this.slapHashRight, true);
 					this.audioManager.PlaySfxGameplay(SfxCollectionID.CombatSfx, AudioClipID.TankWalkerWindUp, this.audioSource);
 				}
 				else if (this.leftArmData.armAlive || this.rightArmData.armAlive)
@@ -249,13 +249,13 @@ namespace Reptile
 					WorldHandler.instance.AddCombatBlocker(10f);
 					WantedManager.instance.CrimePerpetrated(WantedManager.Crime.OFFICER_DOWN, false);
 					this.player.tf.position = this.extensionCockpit.GSpot.GetGraffitiSpotPlayerPos();
-					Vector3 vector = -this.player.tf.forward;
-					this.player.DoJumpEffects(vector);
-					Vector3 normalized = Vector3.ProjectOnPlane(vector, Vector3.up).normalized;
-					this.player.SetRotHard(Quaternion.LookRotation(normalized));
-					float d = this.player.jumpSpeed * 1f;
-					float d2 = this.player.maxMoveSpeed * 1f;
-					this.player.SetVelocity(d * Vector3.up + normalized * d2);
+					Vector3 backward = -this.player.tf.forward;
+					this.player.DoJumpEffects(backward);
+					Vector3 flatBackward = Vector3.ProjectOnPlane(backward, Vector3.up).normalized;
+					this.player.SetRotHard(Quaternion.LookRotation(flatBackward));
+					float upSpeed = this.player.jumpSpeed * 1f;
+					float awaySpeed = this.player.maxMoveSpeed * 1f;
+					this.player.SetVelocity(upSpeed * Vector3.up + flatBackward * awaySpeed);
 					this.player.ActivateAbility(this.player.flipOutJumpAbility);
 				}
 				this.animations.PlayAnim(this.idleHash);
@@ -390,41 +390,41 @@ namespace Reptile
 			{
 				Vector3 practicalWorldVelocity = this.player.GetPracticalWorldVelocity();
 				practicalWorldVelocity.y = 0f;
-				float num = practicalWorldVelocity.magnitude;
-				Vector3 normalized = practicalWorldVelocity.normalized;
+				float flatSpeed = practicalWorldVelocity.magnitude;
+				Vector3 heading = practicalWorldVelocity.normalized;
 				// A player at or below minMoveSpeed has no usable heading, so targets are
 				// scattered in a random flat direction at a fixed distance of 4.
-				bool flag = num <= this.player.minMoveSpeed;
-				Vector3 b = Vector3.Cross(Vector3.up, normalized);
-				Vector3 zero = Vector3.zero;
+				bool tooSlow = flatSpeed <= this.player.minMoveSpeed;
+				Vector3 sideways = Vector3.Cross(Vector3.up, heading);
+				Vector3 targetPoint = Vector3.zero;
 				// One target is placed every 0.5 s, because stateTime is reset after each
 				// placement.
 				if (this.stateTime > 0.5f && this.placedTargetInt < this.enemyTargets.MaxTargetVisuals)
 				{
-					if (flag)
+					if (tooSlow)
 					{
-						normalized = UnityEngine.Random.insideUnitSphere;
-						normalized.y = 0f;
-						num = 4f;
+						heading = UnityEngine.Random.insideUnitSphere;
+						heading.y = 0f;
+						flatSpeed = 4f;
 					}
 					// The sideways spread widens with each target: the first is within ±2, the
 					// second ±3.5, the third ±5.
-					float d = 2f + (float)this.placedTargetInt * 1.5f;
+					float spread = 2f + (float)this.placedTargetInt * 1.5f;
 					// The target point leads the player by 0.5 to 1 times their flat speed along
 					// their heading, where they would be in half to one second, plus a random
 					// sideways offset.
-					zero = normalized * num * UnityEngine.Random.Range(0.5f, 1f) + b * UnityEngine.Random.Range(-d, d) + this.player.tf.position;
+					targetPoint = heading * flatSpeed * UnityEngine.Random.Range(0.5f, 1f) + sideways * UnityEngine.Random.Range(-spread, spread) + this.player.tf.position;
 					RaycastHit raycastHit;
 					// The ray starts 25 above the point and is 50 long, so ground within 25 above
 					// or below is found. A miss turns that visual off and adds no mortar shell.
-					if (Physics.Raycast(zero + Vector3.up * 25f, -Vector3.up, out raycastHit, 50f, 2106385, QueryTriggerInteraction.Ignore))
+					if (Physics.Raycast(targetPoint + Vector3.up * 25f, -Vector3.up, out raycastHit, 50f, 2106385, QueryTriggerInteraction.Ignore))
 					{
 						this.enemyTargets.TargetVisuals[this.placedTargetInt].SetPos(raycastHit.point);
 						// The visual faces the tankwalker, and its forward is later passed to the
 						// mortar as the shot direction.
-						Vector3 vector = base.transform.position - raycastHit.point;
-						vector.y = 0f;
-						this.enemyTargets.TargetVisuals[this.placedTargetInt].tf.rotation = Quaternion.LookRotation(vector);
+						Vector3 toTankwalker = base.transform.position - raycastHit.point;
+						toTankwalker.y = 0f;
+						this.enemyTargets.TargetVisuals[this.placedTargetInt].tf.rotation = Quaternion.LookRotation(toTankwalker);
 						this.enemyTargets.TargetVisuals[this.placedTargetInt].SetOn();
 						this.audioManager.PlaySfxGameplay(SfxCollectionID.CombatSfx, AudioClipID.sniper_lockon, this.enemyTargets.TargetVisuals[this.placedTargetInt].gameObject.GetComponent<AudioSource>());
 						this.mortar.ClipSize++;
@@ -434,7 +434,7 @@ namespace Reptile
 						this.enemyTargets.TargetVisuals[this.placedTargetInt].SetOff();
 					}
 					// The head turns toward each new target, whether or not it hit ground.
-					this.headTargetDir = zero - this.headBone.position;
+					this.headTargetDir = targetPoint - this.headBone.position;
 					this.headTargetDir.y = 0f;
 					this.headTargetDir = this.headTargetDir.normalized;
 					this.placedTargetInt++;
@@ -449,7 +449,7 @@ namespace Reptile
 			}
 			case Tankwalker.TankwalkerState.TANKGUN_ATTACK:
 			{
-				bool flag3 = false;
+				bool headTurned = false;
 				// After 0.5 s every target still on is fired at in the same frame while the mortar
 				// can shoot. The head turns only toward the first of them.
 				if (this.stateTime > 0.5f)
@@ -458,12 +458,12 @@ namespace Reptile
 					{
 						if (!this.enemyTargets.TargetVisuals[l].off)
 						{
-							if (!flag3)
+							if (!headTurned)
 							{
 								this.headTargetDir = this.enemyTargets.TargetVisuals[l].pos - this.headBone.position;
 								this.headTargetDir.y = 0f;
 								this.headTargetDir = this.headTargetDir.normalized;
-								flag3 = true;
+								headTurned = true;
 							}
 							if (this.mortar.CanShoot)
 							{
@@ -729,13 +729,13 @@ namespace Reptile
 		{
 			if (!armData.armAlive && armData.armRoot.gameObject.activeSelf)
 			{
-				GameObject gameObject = new GameObject();
-				gameObject.transform.position = armData.armRoot.position;
-				gameObject.transform.rotation = armData.armRoot.rotation;
+				GameObject detachedArm = new GameObject();
+				detachedArm.transform.position = armData.armRoot.position;
+				detachedArm.transform.rotation = armData.armRoot.rotation;
 				foreach (MeshRenderer meshRenderer in armData.armRoot.gameObject.GetComponentsInChildren<MeshRenderer>())
 				{
-					GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(meshRenderer.gameObject);
-					Transform[] allChildren = gameObject2.transform.GetAllChildren();
+					GameObject meshCopy = UnityEngine.Object.Instantiate<GameObject>(meshRenderer.gameObject);
+					Transform[] allChildren = meshCopy.transform.GetAllChildren();
 					if (allChildren.Length != 0)
 					{
 						// Each renderer in the hierarchy is copied on its own, so children are
@@ -745,16 +745,16 @@ namespace Reptile
 							UnityEngine.Object.Destroy(allChildren[j].gameObject);
 						}
 					}
-					gameObject2.transform.position = meshRenderer.transform.position;
-					gameObject2.transform.rotation = meshRenderer.transform.rotation;
-					gameObject2.transform.localScale = Vector3.one;
-					gameObject2.transform.parent = gameObject.transform;
-					gameObject2.layer = 21;
+					meshCopy.transform.position = meshRenderer.transform.position;
+					meshCopy.transform.rotation = meshRenderer.transform.rotation;
+					meshCopy.transform.localScale = Vector3.one;
+					meshCopy.transform.parent = detachedArm.transform;
+					meshCopy.layer = 21;
 				}
-				UnityEngine.Object.Instantiate<GameObject>(armData.handStandIn, armData.handStandIn.transform.position, armData.handStandIn.transform.rotation, gameObject.transform).SetActive(true);
+				UnityEngine.Object.Instantiate<GameObject>(armData.handStandIn, armData.handStandIn.transform.position, armData.handStandIn.transform.rotation, detachedArm.transform).SetActive(true);
 				armData.hand.enabled = false;
-				gameObject.AddComponent<DestroyWhenOutOfView>();
-				Rigidbody rigidbody = gameObject.AddComponent<Rigidbody>();
+				detachedArm.AddComponent<DestroyWhenOutOfView>();
+				Rigidbody rigidbody = detachedArm.AddComponent<Rigidbody>();
 				rigidbody.isKinematic = false;
 				rigidbody.useGravity = true;
 				// VelocityChange ignores mass: the copy gets 3 units/s along the graffiti spot's
@@ -779,15 +779,15 @@ namespace Reptile
 			// the aim point. The first 0.5 s blends in with weight stateTime*2, going from 0 to 1.
 			if (this.tankwalkerState == Tankwalker.TankwalkerState.MACHINEGUN_ATTACK)
 			{
-				Vector3 normalized = (this.aiming.GetTargetPos() - this.spine1Bone.position).normalized;
-				float num = Vector3.Angle(Vector3.forward, this.spine1Bone.InverseTransformDirection(Vector3.ProjectOnPlane(normalized, -this.spine1Bone.right)));
+				Vector3 toAimPoint = (this.aiming.GetTargetPos() - this.spine1Bone.position).normalized;
+				float spinePitch = Vector3.Angle(Vector3.forward, this.spine1Bone.InverseTransformDirection(Vector3.ProjectOnPlane(toAimPoint, -this.spine1Bone.right)));
 				if (Vector3.Dot(this.positioningInfo.FlatDirToPlayer, this.spine1Bone.up) > 0f)
 				{
-					num *= -1f;
+					spinePitch *= -1f;
 				}
-				Vector3 normalized2 = (this.aiming.GetTargetPos() + 3.3f * Vector3.up - this.spine2Bone.position).normalized;
+				Vector3 toTwistPoint = (this.aiming.GetTargetPos() + 3.3f * Vector3.up - this.spine2Bone.position).normalized;
 				// The spine twist aims 3.3 above the target and is clamped to ±20°.
-				float num2 = Mathf.Clamp(Vector3.SignedAngle(Vector3.forward, this.spine2Bone.InverseTransformDirection(Vector3.ProjectOnPlane(normalized2, this.spine2Bone.up)), this.spine2Bone.forward), -20f, 20f);
+				float spineTwist = Mathf.Clamp(Vector3.SignedAngle(Vector3.forward, this.spine2Bone.InverseTransformDirection(Vector3.ProjectOnPlane(toTwistPoint, this.spine2Bone.up)), this.spine2Bone.forward), -20f, 20f);
 				// 16 is 4 squared: aiming is applied only beyond 4 m flat and while the player is
 				// off the grind lines. Otherwise the last stored pose is held.
 				if (!this.enemyGrindLines.PlayerActiveOnEnemy && this.positioningInfo.SqrFlatDistToPlayer > 16f)
@@ -800,7 +800,7 @@ namespace Reptile
 						this.spine1Bone.localRotation = Quaternion.Lerp(this.currentSpineLocalRotation, this.spine1Bone.localRotation, this.stateTime * 2f);
 						this.currentSpineLocalRotation = this.spine1Bone.localRotation;
 						this.currentSpine2LocalRotation = this.spine2Bone.localRotation;
-						this.spine2Bone.Rotate(new Vector3(0f, -num2, 0f), Space.Self);
+						this.spine2Bone.Rotate(new Vector3(0f, -spineTwist, 0f), Space.Self);
 						this.spine2Bone.localRotation = Quaternion.Lerp(this.currentSpine2LocalRotation, this.spine2Bone.localRotation, this.stateTime * 2f);
 						this.currentSpine2LocalRotation = this.spine2Bone.localRotation;
 						// The shoulders aim 2.83 to each side of the target and 4.6 above it. The
@@ -809,13 +809,13 @@ namespace Reptile
 						this.shLBone.rotation = Quaternion.Lerp(this.currentShLRotation, Quaternion.LookRotation((this.aiming.GetTargetPos() + this.tf.right * 2.83f + this.tf.up * 4.6f - this.shLBone.position).normalized, Vector3.up), this.stateTime * 2f);
 						this.currentShRRotation = this.shRBone.rotation;
 						this.currentShLRotation = this.shLBone.rotation;
-						Vector3 eulerAngles = this.shLBone.localRotation.eulerAngles;
+						Vector3 leftShoulderEuler = this.shLBone.localRotation.eulerAngles;
 						// An extra roll of 9° per shoulder is blended in along with the aim.
-						eulerAngles.z -= Mathf.Lerp(0f, 9f, this.stateTime * 2f);
-						this.shLBone.localRotation = Quaternion.Euler(eulerAngles);
-						Vector3 eulerAngles2 = this.shRBone.localRotation.eulerAngles;
-						eulerAngles2.z += Mathf.Lerp(0f, 9f, this.stateTime * 2f);
-						this.shRBone.localRotation = Quaternion.Euler(eulerAngles2);
+						leftShoulderEuler.z -= Mathf.Lerp(0f, 9f, this.stateTime * 2f);
+						this.shLBone.localRotation = Quaternion.Euler(leftShoulderEuler);
+						Vector3 rightShoulderEuler = this.shRBone.localRotation.eulerAngles;
+						rightShoulderEuler.z += Mathf.Lerp(0f, 9f, this.stateTime * 2f);
+						this.shRBone.localRotation = Quaternion.Euler(rightShoulderEuler);
 						// The local poses are stored each frame so the hold branch and the
 						// blend-out after the attack can start from them.
 						this.currentShRLocalRotation = this.shRBone.localRotation;
@@ -826,16 +826,16 @@ namespace Reptile
 						this.spine1Bone.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane((this.aiming.GetTargetPos() - this.spine1Bone.position).normalized, Vector3.up));
 						this.spine1Bone.Rotate(0f, 0f, -90f, Space.Self);
 						this.currentSpineLocalRotation = this.spine1Bone.localRotation;
-						this.spine2Bone.Rotate(new Vector3(0f, -num2, 0f), Space.Self);
+						this.spine2Bone.Rotate(new Vector3(0f, -spineTwist, 0f), Space.Self);
 						this.currentSpine2LocalRotation = this.spine2Bone.localRotation;
 						this.shRBone.rotation = Quaternion.LookRotation((this.aiming.GetTargetPos() - this.tf.right * 2.83f + this.tf.up * 4.6f - this.shRBone.position).normalized, Vector3.down);
 						this.shLBone.rotation = Quaternion.LookRotation((this.aiming.GetTargetPos() + this.tf.right * 2.83f + this.tf.up * 4.6f - this.shLBone.position).normalized, Vector3.up);
-						Vector3 eulerAngles3 = this.shLBone.localRotation.eulerAngles;
-						eulerAngles3.z -= 9f;
-						this.shLBone.localRotation = Quaternion.Euler(eulerAngles3);
-						Vector3 eulerAngles4 = this.shRBone.localRotation.eulerAngles;
-						eulerAngles4.z += 9f;
-						this.shRBone.localRotation = Quaternion.Euler(eulerAngles4);
+						Vector3 leftShoulderEuler = this.shLBone.localRotation.eulerAngles;
+						leftShoulderEuler.z -= 9f;
+						this.shLBone.localRotation = Quaternion.Euler(leftShoulderEuler);
+						Vector3 rightShoulderEuler = this.shRBone.localRotation.eulerAngles;
+						rightShoulderEuler.z += 9f;
+						this.shRBone.localRotation = Quaternion.Euler(rightShoulderEuler);
 						this.currentShRLocalRotation = this.shRBone.localRotation;
 						this.currentShLLocalRotation = this.shLBone.localRotation;
 					}
@@ -859,28 +859,28 @@ namespace Reptile
 				this.shRBone.localRotation = Quaternion.Lerp(this.currentShRLocalRotation, this.shRBone.localRotation, this.stateTime);
 				this.shLBone.localRotation = Quaternion.Lerp(this.currentShLLocalRotation, this.shLBone.localRotation, this.stateTime);
 			}
-			float num3 = 0f;
+			float headAngle = 0f;
 			switch (this.headTargetMode)
 			{
 			case Tankwalker.HeadTargetMode.DEFAULT:
-				num3 = 0f;
+				headAngle = 0f;
 				break;
 			case Tankwalker.HeadTargetMode.CUSTOM:
 				if (this.headTargetDir.magnitude != 0f)
 				{
-					num3 = Vector3.Angle(Vector3.forward, this.headBone.InverseTransformDirection(Vector3.ProjectOnPlane(this.headTargetDir, -this.headBone.right)));
+					headAngle = Vector3.Angle(Vector3.forward, this.headBone.InverseTransformDirection(Vector3.ProjectOnPlane(this.headTargetDir, -this.headBone.right)));
 				}
 				break;
 			case Tankwalker.HeadTargetMode.PLAYER:
 				if (this.positioningInfo.FlatDirToPlayer != Vector3.zero && !this.enemyGrindLines.PlayerActiveOnEnemy)
 				{
-					num3 = Vector3.Angle(Vector3.forward, this.headBone.InverseTransformDirection(Vector3.ProjectOnPlane(this.positioningInfo.FlatDirToPlayer, -this.headBone.right)));
+					headAngle = Vector3.Angle(Vector3.forward, this.headBone.InverseTransformDirection(Vector3.ProjectOnPlane(this.positioningInfo.FlatDirToPlayer, -this.headBone.right)));
 				}
 				break;
 			}
 			// This is frame-rate independent smoothing: at 60 fps the factor is about 0.15 per
 			// frame, reaching about 63% of the target in 0.1 s.
-			this.curHeadAngle = Mathf.Lerp(this.curHeadAngle, num3, 1f - Mathf.Exp(-10f * Core.dt));
+			this.curHeadAngle = Mathf.Lerp(this.curHeadAngle, headAngle, 1f - Mathf.Exp(-10f * Core.dt));
 			// The head angle is added on top of the animated pose every LateUpdate.
 			this.headBone.Rotate(new Vector3(this.curHeadAngle, 0f, 0f), Space.Self);
 		}
@@ -1031,8 +1031,8 @@ namespace Reptile
 		{
 			// The pound needs the player in range for more than 0.5 s continuously and grounded.
 			// Leaving range resets the timer.
-			bool flag = this.poundWeapon.CanAttack && this.poundWeapon.IsInRangeFlat();
-			if (flag)
+			bool attacking = this.poundWeapon.CanAttack && this.poundWeapon.IsInRangeFlat();
+			if (attacking)
 			{
 				this.poundActivateTimer += Core.dt;
 				if (this.poundActivateTimer > 0.5f && this.player.IsGrounded())
@@ -1044,26 +1044,26 @@ namespace Reptile
 					}
 					else
 					{
-						flag = false;
+						attacking = false;
 					}
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
 			else
 			{
 				this.poundActivateTimer = 0f;
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfShouldSlap()
 		{
 			// The slap is used only when the player is less than 2 above the walker.
-			bool flag = !this.enemyGrindLines.PlayerActiveOnEnemy && this.slapWeapon.CanAttack && this.slapWeapon.IsInRangeFlat() && this.positioningInfo.DiffToPlayer.y < 2f;
-			if (flag)
+			bool attacking = !this.enemyGrindLines.PlayerActiveOnEnemy && this.slapWeapon.CanAttack && this.slapWeapon.IsInRangeFlat() && this.positioningInfo.DiffToPlayer.y < 2f;
+			if (attacking)
 			{
 				this.RequestAttack(6f);
 				if (this.receivedAttackPermission)
@@ -1072,16 +1072,16 @@ namespace Reptile
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfShouldHeadStab()
 		{
-			bool flag = !this.enemyGrindLines.PlayerActiveOnEnemy && this.headStabWeapon.CanAttack && this.headStabWeapon.IsInRangeFlat() && this.positioningInfo.DiffToPlayer.y < 2f;
-			if (flag)
+			bool attacking = !this.enemyGrindLines.PlayerActiveOnEnemy && this.headStabWeapon.CanAttack && this.headStabWeapon.IsInRangeFlat() && this.positioningInfo.DiffToPlayer.y < 2f;
+			if (attacking)
 			{
 				this.RequestAttack(6f);
 				if (this.receivedAttackPermission)
@@ -1090,17 +1090,17 @@ namespace Reptile
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfShouldMachineGunAttack()
 		{
 			// Range is checked with the left gun only, for both guns.
-			bool flag = !this.enemyGrindLines.PlayerActiveOnEnemy && (this.leftMachineGun.CanShoot || this.rightMachineGun.CanShoot) && this.leftMachineGun.IsInRangeFlat();
-			if (flag)
+			bool attacking = !this.enemyGrindLines.PlayerActiveOnEnemy && (this.leftMachineGun.CanShoot || this.rightMachineGun.CanShoot) && this.leftMachineGun.IsInRangeFlat();
+			if (attacking)
 			{
 				this.RequestAttack(11f);
 				if (this.receivedAttackPermission)
@@ -1109,16 +1109,16 @@ namespace Reptile
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfShouldMortarAttack()
 		{
-			bool flag = this.mortar.CanShoot && this.mortar.IsInRangeFlat();
-			if (flag)
+			bool attacking = this.mortar.CanShoot && this.mortar.IsInRangeFlat();
+			if (attacking)
 			{
 				this.RequestAttack(4f);
 				if (this.receivedAttackPermission)
@@ -1127,30 +1127,30 @@ namespace Reptile
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfDied()
 		{
-			bool flag = this.HP <= 0;
-			if (flag)
+			bool dead = this.HP <= 0;
+			if (dead)
 			{
 				this.SetState(Tankwalker.TankwalkerState.DIE);
 			}
-			return flag;
+			return dead;
 		}
 
 		private bool CheckIfShouldLoseArm()
 		{
-			bool flag = this.needToLoseArm;
-			if (flag)
+			bool losingArm = this.needToLoseArm;
+			if (losingArm)
 			{
 				this.SetState(Tankwalker.TankwalkerState.LOSE_ARM);
 			}
-			return flag;
+			return losingArm;
 		}
 
 		public override bool IsDead()
