@@ -121,10 +121,10 @@ namespace Reptile
 
 		public void SetNPCVisuals()
 		{
-			Characters[] array = (Characters[])Enum.GetValues(typeof(Characters));
-			for (int i = 0; i < array.Length; i++)
+			Characters[] allCharacters = (Characters[])Enum.GetValues(typeof(Characters));
+			for (int i = 0; i < allCharacters.Length; i++)
 			{
-				Characters characters = array[i];
+				Characters characters = allCharacters[i];
 				// Only characters with saved progress get their outfit applied.
 				CharacterProgress characterProgress = this.saveManager.CurrentSaveSlot.GetCharacterProgress(characters);
 				if (characterProgress != null)
@@ -186,21 +186,21 @@ namespace Reptile
 
 		public void SavePosToNearestReachedRespawner()
 		{
-			Transform transform;
+			Transform respawner;
 			// During an encounter its own respawner is saved instead of the nearest reached one.
 			if (instance.currentEncounter != null)
 			{
-				transform = instance.currentEncounter.GetRespawner();
+				respawner = instance.currentEncounter.GetRespawner();
 			}
 			else
 			{
-				transform = this.GetRespawnPoint(this.currentPlayer.tf.position).transform;
+				respawner = this.GetRespawnPoint(this.currentPlayer.tf.position).transform;
 			}
-			if (transform != null)
+			if (respawner != null)
 			{
 				StageProgress currentStageProgress = this.saveManager.CurrentSaveSlot.GetCurrentStageProgress();
-				currentStageProgress.respawnPos = transform.position;
-				currentStageProgress.respawnRot = transform.rotation.eulerAngles;
+				currentStageProgress.respawnPos = respawner.position;
+				currentStageProgress.respawnRot = respawner.rotation.eulerAngles;
 				this.saveManager.SaveCurrentSaveSlot();
 			}
 		}
@@ -208,34 +208,34 @@ namespace Reptile
 		public PlayerSpawner GetRespawnPoint(Vector3 closestToPos)
 		{
 			PlayerSpawner result = null;
-			float num = float.MaxValue;
-			List<PlayerSpawner> list = this.sceneObjectsRegister.playerSpawners.FindAll((PlayerSpawner candidate) => candidate.isRespawner);
+			float closestSqrDistance = float.MaxValue;
+			List<PlayerSpawner> respawners = this.sceneObjectsRegister.playerSpawners.FindAll((PlayerSpawner candidate) => candidate.isRespawner);
 			// Three tiers: nearest reached respawner whose bounds contain the position, then
 			// nearest reached respawner anywhere, then the default spawn point. The result is null
 			// only when the scene has no spawners at all.
-			foreach (PlayerSpawner playerSpawner in list.FindAll((PlayerSpawner candidate) => candidate.PositionInsideBounds(closestToPos)))
+			foreach (PlayerSpawner playerSpawner in respawners.FindAll((PlayerSpawner candidate) => candidate.PositionInsideBounds(closestToPos)))
 			{
 				if (playerSpawner.isReached)
 				{
 					float sqrMagnitude = (closestToPos - playerSpawner.transform.position).sqrMagnitude;
-					if (sqrMagnitude < num)
+					if (sqrMagnitude < closestSqrDistance)
 					{
-						num = sqrMagnitude;
+						closestSqrDistance = sqrMagnitude;
 						result = playerSpawner;
 					}
 				}
 			}
 			if (result == null)
 			{
-				foreach (PlayerSpawner playerSpawner2 in list)
+				foreach (PlayerSpawner reachedSpawner in respawners)
 				{
-					if (playerSpawner2.isReached)
+					if (reachedSpawner.isReached)
 					{
-						float sqrMagnitude2 = (closestToPos - playerSpawner2.transform.position).sqrMagnitude;
-						if (sqrMagnitude2 < num)
+						float reachedSqrMagnitude = (closestToPos - reachedSpawner.transform.position).sqrMagnitude;
+						if (reachedSqrMagnitude < closestSqrDistance)
 						{
-							num = sqrMagnitude2;
-							result = playerSpawner2;
+							closestSqrDistance = reachedSqrMagnitude;
+							result = reachedSpawner;
 						}
 					}
 				}
@@ -250,13 +250,13 @@ namespace Reptile
 		private PlayerSpawner GetPlayerSpawnpointFromStageTransition(Stage previousStage)
 		{
 			StageTransition stageTransition = null;
-			foreach (StageTransition stageTransition2 in this.sceneObjectsRegister.stageTransitions)
+			foreach (StageTransition transition in this.sceneObjectsRegister.stageTransitions)
 			{
 				// The first transition that leads to the previous stage, or accepts entry from it,
 				// wins. List order decides ties.
-				if (stageTransition2.GetStageToLoad() == previousStage || stageTransition2.CanAlsoComeInFromStage(previousStage))
+				if (transition.GetStageToLoad() == previousStage || transition.CanAlsoComeInFromStage(previousStage))
 				{
-					stageTransition = stageTransition2;
+					stageTransition = transition;
 					break;
 				}
 			}
@@ -293,17 +293,17 @@ namespace Reptile
 
 		public Player CreateTempRacer(NPC linkedNPC, NPC.TempRacer tempRacerSetup, NPC.Dialogue hookedUpToNPCDialogue = null)
 		{
-			bool flag = hookedUpToNPCDialogue != null;
-			Transform transform = tempRacerSetup.spawnFrom;
-			if (flag)
+			bool fromDialogue = hookedUpToNPCDialogue != null;
+			Transform startPoint = tempRacerSetup.spawnFrom;
+			if (fromDialogue)
 			{
 				// A dialogue-hooked racer starts from the NPC's first animator. That object is
 				// deactivated at the end, so the racer replaces the visible NPC.
-				transform = hookedUpToNPCDialogue.npc.animators[0].transform;
+				startPoint = hookedUpToNPCDialogue.npc.animators[0].transform;
 			}
-			Player player = this.SetupAIPlayerAt(transform, tempRacerSetup.character, PlayerType.TEMP_RACER_AI, tempRacerSetup.outfit, tempRacerSetup.moveStyle, tempRacerSetup.crew);
+			Player player = this.SetupAIPlayerAt(startPoint, tempRacerSetup.character, PlayerType.TEMP_RACER_AI, tempRacerSetup.outfit, tempRacerSetup.moveStyle, tempRacerSetup.crew);
 			player.AI.linkedNPC = linkedNPC;
-			if (flag)
+			if (fromDialogue)
 			{
 				if (linkedNPC.CanDoConversationStarter(NPC.ConversationStarter.REQUIRED_PHOTOS_OF_TEMPRACER))
 				{
@@ -311,19 +311,19 @@ namespace Reptile
 					linkedNPC.photoObjective.InitPhotoObjective(player.interactionCollider, null);
 				}
 				player.AI.SetHookedUpToNPCDialogue(hookedUpToNPCDialogue);
-				OutfitSwappableCharacter componentInChildren = linkedNPC.GetComponentInChildren<OutfitSwappableCharacter>(true);
-				if (componentInChildren != null)
+				OutfitSwappableCharacter linkedOutfit = linkedNPC.GetComponentInChildren<OutfitSwappableCharacter>(true);
+				if (linkedOutfit != null)
 				{
-					player.SetOutfit(componentInChildren.Outfit);
+					player.SetOutfit(linkedOutfit.Outfit);
 				}
 			}
 			else if (tempRacerSetup.npcAtEnd != null)
 			{
 				tempRacerSetup.npcAtEnd.ConnectTempRacerToOpenThisNPC(player.AI);
-				OutfitSwappableCharacter componentInChildren2 = tempRacerSetup.npcAtEnd.GetComponentInChildren<OutfitSwappableCharacter>(true);
-				if (componentInChildren2 != null)
+				OutfitSwappableCharacter endOutfit = tempRacerSetup.npcAtEnd.GetComponentInChildren<OutfitSwappableCharacter>(true);
+				if (endOutfit != null)
 				{
-					player.SetOutfit(componentInChildren2.Outfit);
+					player.SetOutfit(endOutfit.Outfit);
 				}
 			}
 			// Path choice: a matching path ID above 0, then the explicit path, then the closest
@@ -341,17 +341,17 @@ namespace Reptile
 			{
 				player.AI.StartOnPath(tempRacerSetup.path, false);
 			}
-			transform.gameObject.SetActive(false);
+			startPoint.gameObject.SetActive(false);
 			return player;
 		}
 
 		private Player CreatePlayerObjectAt(Transform spawner)
 		{
-			Player component = UnityEngine.Object.Instantiate<GameObject>(this.playerPrefab, spawner.position, spawner.rotation).GetComponent<Player>();
-			this.PlacePlayerAt(component, spawner, false);
+			Player newPlayer = UnityEngine.Object.Instantiate<GameObject>(this.playerPrefab, spawner.position, spawner.rotation).GetComponent<Player>();
+			this.PlacePlayerAt(newPlayer, spawner, false);
 			// Moves the new player to the top of its sibling order.
-			component.tf.SetAsFirstSibling();
-			return component;
+			newPlayer.tf.SetAsFirstSibling();
+			return newPlayer;
 		}
 
 		public void InitPlayerObject(Player player, Characters character, int outfit = 0, MoveStyle moveStyleEquipped = MoveStyle.SKATEBOARD, Crew crew = Crew.PLAYERS)
@@ -402,16 +402,16 @@ namespace Reptile
 			{
 				player.SetVelocity(Vector3.zero);
 			}
-			Vector3 vector = pos;
-			float num = 1f;
+			Vector3 groundedPos = pos;
+			float probeHeight = 1f;
 			int mask = 1041;
 			RaycastHit raycastHit;
 			// Probes from 1 unit above the target down 2 units, so the player snaps onto ground
 			// within 1 unit either side of the given height. A hit at distance 1.3 lowers y by
 			// 0.3, and one at 0.4 raises it by 0.6.
-			if (Physics.Raycast(vector + Vector3.up * num, Vector3.down, out raycastHit, 2f * num, mask))
+			if (Physics.Raycast(groundedPos + Vector3.up * probeHeight, Vector3.down, out raycastHit, 2f * probeHeight, mask))
 			{
-				vector.y -= raycastHit.distance - num;
+				groundedPos.y -= raycastHit.distance - probeHeight;
 				// Ground was found, so the landing is skipped and the idle animation starts at
 				// once. With no ground hit the fall animation plays.
 				player.skipLanding = true;
@@ -426,7 +426,7 @@ namespace Reptile
 				player.anim.Play("fall", -1, 0f);
 				player.PlayAnim(this.fallHash, false, false, -1f);
 			}
-			player.SetPosAndRotHard(vector, rot);
+			player.SetPosAndRotHard(groundedPos, rot);
 			player.timeSinceSpawn = 0f;
 			if (player.cam)
 			{
@@ -464,33 +464,33 @@ namespace Reptile
 				this.maxAttackers = this.battleMaxAttackers;
 				this.maxThreat = this.battleMaxThreat;
 			}
-			int num = 0;
+			int attackersThreat = 0;
 			int count = this.attackingEnemies.Count;
 			for (int i = 0; i < count; i++)
 			{
-				num += this.attackingEnemies[i].threat;
+				attackersThreat += this.attackingEnemies[i].threat;
 			}
 			// Attack permission is granted to at most one enemy per frame, and only while both the
 			// attacker count and the summed threat are below their limits and no blocker is
 			// active.
-			if (count < this.maxAttackers && num < this.maxThreat && !this.combatBlocked)
+			if (count < this.maxAttackers && attackersThreat < this.maxThreat && !this.combatBlocked)
 			{
-				int count2 = this.waitingtoAttackEnemies.Count;
-				if (count2 > 0)
+				int waitingCount = this.waitingtoAttackEnemies.Count;
+				if (waitingCount > 0)
 				{
 					this.weightedList.Clear();
-					for (int j = 0; j < count2; j++)
+					for (int j = 0; j < waitingCount; j++)
 					{
 						BasicEnemy basicEnemy = this.waitingtoAttackEnemies[j];
 						if (basicEnemy != null)
 						{
 							int combatArbiterBasePriority = basicEnemy.combatArbiterBasePriority;
-							int i2 = combatArbiterBasePriority;
+							int attackWeight = combatArbiterBasePriority;
 							// Attack weight: base priority, plus base for each frame spent
 							// waiting, plus base again when fully on screen, or minus one when not
 							// even in front of the camera. Base 2 after 3 waiting frames on screen
 							// gives 2 + 6 + 2 = 10.
-							i2 += basicEnemy.turnsWithoutAttack * combatArbiterBasePriority;
+							attackWeight += basicEnemy.turnsWithoutAttack * combatArbiterBasePriority;
 							// Every waiting enemy gains a turn each frame it is weighed, and only
 							// the granted one is reset to 0, so enemies passed over grow more
 							// likely every frame.
@@ -498,24 +498,24 @@ namespace Reptile
 							Vector3 position = basicEnemy.transform.position;
 							if (this.IsReallyInScreen(position))
 							{
-								i2 += combatArbiterBasePriority;
+								attackWeight += combatArbiterBasePriority;
 							}
 							else if (!this.IsKindaInScreen(position))
 							{
-								i2--;
+								attackWeight--;
 							}
 							// An enemy whose threat would overrun the remaining threat budget
 							// keeps a tenth of its weight, so 10 becomes 1. Weights of 9 or less
 							// drop to 0 and leave it out for this frame.
-							if (basicEnemy.threat > this.maxThreat - num)
+							if (basicEnemy.threat > this.maxThreat - attackersThreat)
 							{
-								i2 /= 10;
+								attackWeight /= 10;
 							}
-							if (i2 > 0)
+							if (attackWeight > 0)
 							{
 								// Each enemy is added once per weight point, so the uniform pick
 								// below chooses it with odds proportional to its weight.
-								for (int k = 0; k < i2; k++)
+								for (int k = 0; k < attackWeight; k++)
 								{
 									this.weightedList.Add(basicEnemy);
 								}
@@ -525,13 +525,13 @@ namespace Reptile
 					if (this.weightedList.Count > 0)
 					{
 						int index = UnityEngine.Random.Range(0, this.weightedList.Count);
-						BasicEnemy basicEnemy2 = this.weightedList[index];
-						if (basicEnemy2 != null && !this.attackingEnemies.Contains(basicEnemy2))
+						BasicEnemy chosenAttacker = this.weightedList[index];
+						if (chosenAttacker != null && !this.attackingEnemies.Contains(chosenAttacker))
 						{
-							basicEnemy2.GrantAttackPermission();
-							this.waitingtoAttackEnemies.Remove(basicEnemy2);
-							this.attackingEnemies.Add(basicEnemy2);
-							basicEnemy2.turnsWithoutAttack = 0;
+							chosenAttacker.GrantAttackPermission();
+							this.waitingtoAttackEnemies.Remove(chosenAttacker);
+							this.attackingEnemies.Add(chosenAttacker);
+							chosenAttacker.turnsWithoutAttack = 0;
 						}
 					}
 				}
@@ -555,48 +555,48 @@ namespace Reptile
 				if (this.waitingtoCircleEnemies.Count > 0)
 				{
 					this.weightedList.Clear();
-					foreach (BasicEnemy basicEnemy3 in this.waitingtoCircleEnemies)
+					foreach (BasicEnemy circler in this.waitingtoCircleEnemies)
 					{
-						if (basicEnemy3 != null)
+						if (circler != null)
 						{
-							int combatArbiterBasePriority2 = basicEnemy3.combatArbiterBasePriority;
-							int num2 = combatArbiterBasePriority2;
-							num2 += basicEnemy3.turnsWithoutAttack * combatArbiterBasePriority2;
-							basicEnemy3.turnsWithoutAttack++;
-							if (this.IsReallyInScreen(basicEnemy3.transform.position))
+							int circlerPriority = circler.combatArbiterBasePriority;
+							int circleWeight = circlerPriority;
+							circleWeight += circler.turnsWithoutAttack * circlerPriority;
+							circler.turnsWithoutAttack++;
+							if (this.IsReallyInScreen(circler.transform.position))
 							{
-								num2 += combatArbiterBasePriority2;
+								circleWeight += circlerPriority;
 							}
-							else if (!this.IsKindaInScreen(basicEnemy3.transform.position))
+							else if (!this.IsKindaInScreen(circler.transform.position))
 							{
-								num2--;
+								circleWeight--;
 							}
 							// Over-budget enemies only halve their circling weight, against a
 							// tenth for attacking. The remaining budget is still the one measured
 							// against the current attackers.
-							if (basicEnemy3.threat > this.maxThreat - num)
+							if (circler.threat > this.maxThreat - attackersThreat)
 							{
-								num2 /= 2;
+								circleWeight /= 2;
 							}
-							if (num2 > 0)
+							if (circleWeight > 0)
 							{
-								for (int m = 0; m < num2; m++)
+								for (int m = 0; m < circleWeight; m++)
 								{
-									this.weightedList.Add(basicEnemy3);
+									this.weightedList.Add(circler);
 								}
 							}
 						}
 					}
 					if (this.weightedList.Count > 0)
 					{
-						int index2 = UnityEngine.Random.Range(0, this.weightedList.Count);
-						BasicEnemy basicEnemy4 = this.weightedList[index2];
-						if (basicEnemy4 != null && !this.circlingEnemies.Contains(basicEnemy4))
+						int circlerIndex = UnityEngine.Random.Range(0, this.weightedList.Count);
+						BasicEnemy chosenCircler = this.weightedList[circlerIndex];
+						if (chosenCircler != null && !this.circlingEnemies.Contains(chosenCircler))
 						{
-							basicEnemy4.GrantCirclingPermission();
-							this.waitingtoCircleEnemies.Remove(basicEnemy4);
-							this.circlingEnemies.Add(basicEnemy4);
-							basicEnemy4.turnsWithoutAttack = 0;
+							chosenCircler.GrantCirclingPermission();
+							this.waitingtoCircleEnemies.Remove(chosenCircler);
+							this.circlingEnemies.Add(chosenCircler);
+							chosenCircler.turnsWithoutAttack = 0;
 						}
 					}
 				}
@@ -628,7 +628,7 @@ namespace Reptile
 			{
 				// Required REP is the smallest active requirement among events not yet completed
 				// and NPCs. When none is active the previous value is left unchanged.
-				int num = int.MaxValue;
+				int lowestRequirement = int.MaxValue;
 				List<GameplayEvent> gameplayEvents = this.sceneObjectsRegister.gameplayEvents;
 				int count = gameplayEvents.Count;
 				for (int i = 0; i < count; i++)
@@ -641,28 +641,28 @@ namespace Reptile
 						{
 							if (!encounter.CompletedEncounter())
 							{
-								num = Mathf.Min(num, gameplayEvent.requirement);
+								lowestRequirement = Mathf.Min(lowestRequirement, gameplayEvent.requirement);
 							}
 						}
 						else
 						{
-							num = Mathf.Min(num, gameplayEvent.requirement);
+							lowestRequirement = Mathf.Min(lowestRequirement, gameplayEvent.requirement);
 						}
 					}
 				}
 				List<NPC> nPCs = this.sceneObjectsRegister.NPCs;
-				int count2 = nPCs.Count;
-				for (int j = 0; j < count2; j++)
+				int npcCount = nPCs.Count;
+				for (int j = 0; j < npcCount; j++)
 				{
 					NPC npc = nPCs[j];
 					if (npc.HasActiveREPRequirement())
 					{
-						num = Mathf.Min(num, npc.requirement);
+						lowestRequirement = Mathf.Min(lowestRequirement, npc.requirement);
 					}
 				}
-				if (num < 2147483647)
+				if (lowestRequirement < 2147483647)
 				{
-					this.SetRequiredREP(num);
+					this.SetRequiredREP(lowestRequirement);
 				}
 			}
 			List<Player> players = this.sceneObjectsRegister.players;
@@ -675,19 +675,19 @@ namespace Reptile
 					player.UpdatePlayer();
 				}
 			}
-			List<GameplayEvent> gameplayEvents2 = this.sceneObjectsRegister.gameplayEvents;
-			for (int l = gameplayEvents2.Count - 1; l >= 0; l--)
+			List<GameplayEvent> eventsToUpdate = this.sceneObjectsRegister.gameplayEvents;
+			for (int l = eventsToUpdate.Count - 1; l >= 0; l--)
 			{
-				gameplayEvents2[l].UpdateGameplayEvent();
+				eventsToUpdate[l].UpdateGameplayEvent();
 			}
-			List<NPC> nPCs2 = this.sceneObjectsRegister.NPCs;
-			for (int m = nPCs2.Count - 1; m >= 0; m--)
+			List<NPC> npcsToUpdate = this.sceneObjectsRegister.NPCs;
+			for (int m = npcsToUpdate.Count - 1; m >= 0; m--)
 			{
-				nPCs2[m].UpdateGameplayEvent();
+				npcsToUpdate[m].UpdateGameplayEvent();
 			}
 			List<Pickup> pickups = this.sceneObjectsRegister.pickups;
-			int count3 = pickups.Count;
-			for (int n = 0; n < count3; n++)
+			int pickupCount = pickups.Count;
+			for (int n = 0; n < pickupCount; n++)
 			{
 				pickups[n].UpdatePickup();
 			}
@@ -721,29 +721,29 @@ namespace Reptile
 
 		public int AmountGrafSpotsDone()
 		{
-			int num = 0;
+			int claimedCount = 0;
 			foreach (GraffitiSpot graffitiSpot in this.sceneObjectsRegister.grafSpots)
 			{
 				if (graffitiSpot.ClaimedByPlayableCrew())
 				{
-					num++;
+					claimedCount++;
 				}
 			}
-			return num;
+			return claimedCount;
 		}
 
 		public List<GraffitiSpot> GetGrafSpots(bool onlyUnclaimed)
 		{
-			List<GraffitiSpot> list = new List<GraffitiSpot>();
+			List<GraffitiSpot> spots = new List<GraffitiSpot>();
 			foreach (GraffitiSpot graffitiSpot in this.sceneObjectsRegister.grafSpots)
 			{
 				// Keeps every spot, or only spots not claimed by a playable crew.
 				if ((onlyUnclaimed && !graffitiSpot.ClaimedByPlayableCrew()) || !onlyUnclaimed)
 				{
-					list.Add(graffitiSpot);
+					spots.Add(graffitiSpot);
 				}
 			}
-			return list;
+			return spots;
 		}
 
 		public void AllowRedoGrafspots()
@@ -771,44 +771,44 @@ namespace Reptile
 			yield return null;
 			for (int i = 0; i < startEncounter.makeUnavailableDuringEncounter.Length; i++)
 			{
-				GameplayEvent component = startEncounter.makeUnavailableDuringEncounter[i].GetComponent<GameplayEvent>();
-				if (component != null)
+				GameplayEvent blockedEvent = startEncounter.makeUnavailableDuringEncounter[i].GetComponent<GameplayEvent>();
+				if (blockedEvent != null)
 				{
-					component.SetAvailable(false);
+					blockedEvent.SetAvailable(false);
 				}
-				ProgressObject component2 = startEncounter.makeUnavailableDuringEncounter[i].GetComponent<ProgressObject>();
-				if (component2 != null)
+				ProgressObject blockedProgress = startEncounter.makeUnavailableDuringEncounter[i].GetComponent<ProgressObject>();
+				if (blockedProgress != null)
 				{
-					component2.SetAvailable(false);
+					blockedProgress.SetAvailable(false);
 				}
 			}
-			List<GameplayEvent> list = this.sceneObjectsRegister.gameplayEvents;
-			for (int j = 0; j < list.Count; j++)
+			List<GameplayEvent> sceneEvents = this.sceneObjectsRegister.gameplayEvents;
+			for (int j = 0; j < sceneEvents.Count; j++)
 			{
-				Encounter encounter = list[j] as Encounter;
+				Encounter encounter = sceneEvents[j] as Encounter;
 				if (encounter != null && encounter != startEncounter)
 				{
 					encounter.SetAvailable(false);
 				}
 			}
-			List<NPC> list2 = this.sceneObjectsRegister.NPCs;
-			for (int k = 0; k < list2.Count; k++)
+			List<NPC> sceneNPCs = this.sceneObjectsRegister.NPCs;
+			for (int k = 0; k < sceneNPCs.Count; k++)
 			{
-				NPC npc = list2[k];
+				NPC npc = sceneNPCs[k];
 				// An NPC stays available only when it is tied to exactly this encounter.
 				if (npc.unavailableForEveryEncounterExceptThis == null || npc.unavailableForEveryEncounterExceptThis != startEncounter)
 				{
 					npc.SetAvailable(false);
 				}
 			}
-			List<GraffitiSpot> list3 = this.sceneObjectsRegister.grafSpots;
-			for (int l = 0; l < list3.Count; l++)
+			List<GraffitiSpot> sceneGrafSpots = this.sceneObjectsRegister.grafSpots;
+			for (int l = 0; l < sceneGrafSpots.Count; l++)
 			{
 				// Only open spots flagged for it are hidden. The matching restore uses the same
 				// condition.
-				if (list3[l].deactivateDuringEncounters && list3[l].isOpen)
+				if (sceneGrafSpots[l].deactivateDuringEncounters && sceneGrafSpots[l].isOpen)
 				{
-					list3[l].gameObject.SetActive(false);
+					sceneGrafSpots[l].gameObject.SetActive(false);
 				}
 			}
 			yield break;
@@ -817,7 +817,7 @@ namespace Reptile
 		public void SetNPCAvailabilityBasedOnCharacterSelect(CharacterSelectCharacter[] characters)
 		{
 			// The current player's character and every selectable character are hidden as NPCs.
-			List<Characters> list = new List<Characters>
+			List<Characters> hiddenCharacters = new List<Characters>
 			{
 				this.GetCurrentPlayer().character
 			};
@@ -825,12 +825,12 @@ namespace Reptile
 			{
 				if (characters[i] != null)
 				{
-					list.Add(characters[i].character);
+					hiddenCharacters.Add(characters[i].character);
 				}
 			}
 			foreach (NPC npc in this.sceneObjectsRegister.NPCs)
 			{
-				npc.SetAvailable(!list.Contains(npc.character));
+				npc.SetAvailable(!hiddenCharacters.Contains(npc.character));
 			}
 		}
 
@@ -873,13 +873,13 @@ namespace Reptile
 		{
 			foreach (NPC npc in this.sceneObjectsRegister.NPCs)
 			{
-				OutfitSwappableCharacter[] componentsInChildren = npc.GetComponentsInChildren<OutfitSwappableCharacter>(true);
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				OutfitSwappableCharacter[] swappableCharacters = npc.GetComponentsInChildren<OutfitSwappableCharacter>(true);
+				for (int i = 0; i < swappableCharacters.Length; i++)
 				{
-					if (componentsInChildren[i].Character == character)
+					if (swappableCharacters[i].Character == character)
 					{
-						Material material = this.currentPlayer.CharacterConstructor.CreateCharacterMaterial(componentsInChildren[i].Character, outfit);
-						componentsInChildren[i].SetMaterialAndOutfit(material, outfit);
+						Material material = this.currentPlayer.CharacterConstructor.CreateCharacterMaterial(swappableCharacters[i].Character, outfit);
+						swappableCharacters[i].SetMaterialAndOutfit(material, outfit);
 					}
 				}
 			}
@@ -977,8 +977,8 @@ namespace Reptile
 		{
 			// Viewport x and y in (0, 1] and z above 0 means inside the frame and in front of the
 			// camera.
-			Vector3 vector = this.currentCamera.WorldToViewportPoint(pos);
-			return vector.x > 0f && vector.y > 0f && vector.y <= 1f && vector.x <= 1f && vector.z > 0f;
+			Vector3 viewportPos = this.currentCamera.WorldToViewportPoint(pos);
+			return viewportPos.x > 0f && viewportPos.y > 0f && viewportPos.y <= 1f && viewportPos.x <= 1f && viewportPos.z > 0f;
 		}
 
 		public void SubscribeToCombatArbiter(BasicEnemy enemy)
@@ -1099,9 +1099,9 @@ namespace Reptile
 
 		private AudioSource AddAudioSource()
 		{
-			AudioSource component = UnityEngine.Object.Instantiate<GameObject>(this.environmentalAudioSourcePrefab).transform.GetComponent<AudioSource>();
-			this.audioSources.Add(component);
-			return component;
+			AudioSource newSource = UnityEngine.Object.Instantiate<GameObject>(this.environmentalAudioSourcePrefab).transform.GetComponent<AudioSource>();
+			this.audioSources.Add(newSource);
+			return newSource;
 		}
 
 		public bool IsPlayingEnvironmentAudio(AudioClipID audioClipId)
@@ -1155,23 +1155,23 @@ namespace Reptile
 
 		public void SetCurrentCamera(Camera camera)
 		{
-			Camera camera2 = camera;
-			if (camera2 == null)
+			Camera targetCamera = camera;
+			if (targetCamera == null)
 			{
-				camera2 = this.currentPlayer.cam.cam;
-				if (camera2 == null)
+				targetCamera = this.currentPlayer.cam.cam;
+				if (targetCamera == null)
 				{
 					return;
 				}
-				camera2.enabled = true;
+				targetCamera.enabled = true;
 			}
 			else if (this.currentCamera == this.currentPlayer.cam.cam)
 			{
 				this.currentCamera.enabled = false;
 			}
-			this.currentCamera = camera2;
+			this.currentCamera = targetCamera;
 			this.currentCamera.enabled = true;
-			this.currentCameraTransform = camera2.transform;
+			this.currentCameraTransform = targetCamera.transform;
 			this.currentCameraPosition = this.currentCameraTransform.position;
 			Core instance = Core.Instance;
 			if (instance)
@@ -1192,19 +1192,19 @@ namespace Reptile
 			// Only the first 5 overlapping colliders within 1 unit of the camera are seen. The
 			// first ambient trigger found is applied at once, and if there is none the ambient
 			// reverts.
-			int num = Physics.OverlapSphereNonAlloc(this.currentCameraPosition, 1f, this.ambientColliders, 524289, QueryTriggerInteraction.Collide);
-			bool flag = false;
-			for (int i = 0; i < num; i++)
+			int overlapCount = Physics.OverlapSphereNonAlloc(this.currentCameraPosition, 1f, this.ambientColliders, 524289, QueryTriggerInteraction.Collide);
+			bool foundTrigger = false;
+			for (int i = 0; i < overlapCount; i++)
 			{
-				AmbientTrigger component = this.ambientColliders[i].GetComponent<AmbientTrigger>();
-				if (component != null)
+				AmbientTrigger ambientTrigger = this.ambientColliders[i].GetComponent<AmbientTrigger>();
+				if (ambientTrigger != null)
 				{
-					component.ambientManager.InAmbientTriggerInstant(component);
-					flag = true;
+					ambientTrigger.ambientManager.InAmbientTriggerInstant(ambientTrigger);
+					foundTrigger = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!foundTrigger)
 			{
 				RenderSettings.sun.GetComponent<AmbientManager>().RevertAmbient(0f);
 			}
