@@ -390,29 +390,29 @@ namespace Reptile.Phone
 				MovePlayer();
 				MoveBombsAndCoins();
 				playerAnimator.SetFloat("speed", speedFactor);
-				float num = -1000f;
-				float num2 = -1000f;
-				bool flag = false;
-				bool flag2 = false;
+				float lastBombX = -1000f;
+				float lastCoinX = -1000f;
+				bool foundBomb = false;
+				bool foundCoin = false;
 				// Walks from the newest entry to find the x of the latest bomb and the latest
 				// coin; -1000 stands when none exists.
-				for (int num3 = activeMoveables.Count - 1; num3 > -1; num3--)
+				for (int moveableIndex = activeMoveables.Count - 1; moveableIndex > -1; moveableIndex--)
 				{
-					if (!flag && activeMoveables[num3].type == MoveableType.Bomb)
+					if (!foundBomb && activeMoveables[moveableIndex].type == MoveableType.Bomb)
 					{
-						num = activeMoveables[num3].tf.anchoredPosition.x;
-						flag = true;
+						lastBombX = activeMoveables[moveableIndex].tf.anchoredPosition.x;
+						foundBomb = true;
 					}
-					if (!flag2 && activeMoveables[num3].type == MoveableType.Coin)
+					if (!foundCoin && activeMoveables[moveableIndex].type == MoveableType.Coin)
 					{
 						// After a coin row, the coin counts 384 further back, which delays the
 						// next spawn.
-						num2 = activeMoveables[num3].tf.anchoredPosition.x - (spawnCoinRow ? 384 : 0);
-						flag2 = true;
+						lastCoinX = activeMoveables[moveableIndex].tf.anchoredPosition.x - (spawnCoinRow ? 384 : 0);
+						foundCoin = true;
 					}
 				}
 				// Spawns once the newest moveable is more than 512 units left of the spawn point.
-				if (bombRect.anchoredPosition.x - Mathf.Max(num, num2) > 512f)
+				if (bombRect.anchoredPosition.x - Mathf.Max(lastBombX, lastCoinX) > 512f)
 				{
 					SpawnBombAndCoins();
 				}
@@ -442,12 +442,12 @@ namespace Reptile.Phone
 		{
 			// Only-bombs stretches never give coins, coin rows always do, and otherwise the
 			// current ratio decides.
-			bool flag = Random.value < (spawnOnlyBombs ? 0f : (spawnCoinRow ? 1f : curCoinToBombRatio));
+			bool spawnCoin = Random.value < (spawnOnlyBombs ? 0f : (spawnCoinRow ? 1f : curCoinToBombRatio));
 			// Coin rows use the middle lane; otherwise a lane from 0 to 2, since the int Range
 			// excludes 3.
-			int num = ((!spawnCoinRow) ? Random.Range(0, 3) : 1) * 384;
-			float y = bombRect.anchoredPosition.y - (float)num;
-			Moveables moveable = GetMoveable(flag ? MoveableType.Coin : MoveableType.Bomb);
+			int laneOffset = ((!spawnCoinRow) ? Random.Range(0, 3) : 1) * 384;
+			float y = bombRect.anchoredPosition.y - (float)laneOffset;
+			Moveables moveable = GetMoveable(spawnCoin ? MoveableType.Coin : MoveableType.Bomb);
 			moveable.tf.anchoredPosition = new Vector2(coinRect.anchoredPosition.x, y);
 			activeMoveables.Add(moveable);
 			if (moveable.type == MoveableType.Bomb && spawnOnlyBombs)
@@ -460,11 +460,11 @@ namespace Reptile.Phone
 		{
 			if (backupMoveables.Count > 0)
 			{
-				for (int num = backupMoveables.Count - 1; num > -1; num--)
+				for (int backupIndex = backupMoveables.Count - 1; backupIndex > -1; backupIndex--)
 				{
-					if (backupMoveables[num].type == type)
+					if (backupMoveables[backupIndex].type == type)
 					{
-						Moveables result = backupMoveables[num];
+						Moveables result = backupMoveables[backupIndex];
 						result.obj.SetActive(value: true);
 						backupMoveables.Remove(result);
 						return result;
@@ -482,17 +482,17 @@ namespace Reptile.Phone
 
 		private void MoveBombsAndCoins()
 		{
-			float num = 512f * (float)Core.dt * speedFactor;
+			float moveDistance = 512f * (float)Core.dt * speedFactor;
 			if (activeMoveables.Count > 0)
 			{
-				for (int num2 = activeMoveables.Count - 1; num2 > -1; num2--)
+				for (int moveableIndex = activeMoveables.Count - 1; moveableIndex > -1; moveableIndex--)
 				{
 					// Reverse order because SendToBackup removes from this list. Speed is 512
 					// units per second at factor 1.
-					activeMoveables[num2].tf.anchoredPosition -= new Vector2(num, 0f);
-					if (activeMoveables[num2].tf.anchoredPosition.x < -640f)
+					activeMoveables[moveableIndex].tf.anchoredPosition -= new Vector2(moveDistance, 0f);
+					if (activeMoveables[moveableIndex].tf.anchoredPosition.x < -640f)
 					{
-						SendToBackup(activeMoveables[num2]);
+						SendToBackup(activeMoveables[moveableIndex]);
 					}
 				}
 			}
@@ -539,9 +539,9 @@ namespace Reptile.Phone
 
 		private void ClearBombsAndCoins()
 		{
-			for (int num = activeMoveables.Count - 1; num > -1; num--)
+			for (int moveableIndex = activeMoveables.Count - 1; moveableIndex > -1; moveableIndex--)
 			{
-				SendToBackup(activeMoveables[num]);
+				SendToBackup(activeMoveables[moveableIndex]);
 			}
 			onlyBombs.Clear();
 		}
@@ -575,10 +575,10 @@ namespace Reptile.Phone
 			// on step 0 and on 32, 40, 48...
 			spawnOnlyBombs = gameProgressStep % 8 >= 6 && gameProgressStep > 25;
 			spawnCoinRow = gameProgressStep % 8 == 0 && (gameProgressStep == 0 || gameProgressStep > 25);
-			bool flag = onlyBombsActive;
+			bool wasOnlyBombsActive = onlyBombsActive;
 			onlyBombsActive = onlyBombs.Count > 0;
 			// The alarm plays only when the stretch starts, not every frame.
-			if (onlyBombsActive && onlyBombsActive != flag)
+			if (onlyBombsActive && onlyBombsActive != wasOnlyBombsActive)
 			{
 				Core.Instance.AudioManager.PlaySfxGameplay(SfxCollectionID.PhoneSfx, AudioClipID.BombEater_Alarm_Final, 0f);
 			}
