@@ -52,8 +52,8 @@ namespace Reptile
 			else
 				trickName = "Wallride";
 
-			bool flag = p.UseColliderInCombo(wallrunLine.GetComponent<Collider>());
-			p.DoTrick(Player.TrickType.WALLRUN, trickName + (flag ? " (New!)" : ""), 0);
+			bool newInCombo = p.UseColliderInCombo(wallrunLine.GetComponent<Collider>());
+			p.DoTrick(Player.TrickType.WALLRUN, trickName + (newInCombo ? " (New!)" : ""), 0);
 
 			betweenLines = false;
 			SetNewNodes(wallrunLine.node0, wallrunLine.node1, wallrunFaceNormal, false);
@@ -88,9 +88,9 @@ namespace Reptile
 		public void SetNewNodes(Transform node0, Transform node1, Vector3 wallNormal, bool lineTransition)
 		{
 			this.wallrunFaceNormal = wallNormal;
-			Vector3 lhs = Vector3.Cross(this.wallrunFaceNormal, Vector3.up);
-			Vector3 b = (Vector3.Dot(lhs, p.dir) > 0f) ? lhs : (-lhs);
-			if (Vector3.Dot(node1.position - node0.position, b) > 0f)
+			Vector3 alongWall = Vector3.Cross(this.wallrunFaceNormal, Vector3.up);
+			Vector3 forwardAlongWall = (Vector3.Dot(alongWall, p.dir) > 0f) ? alongWall : (-alongWall);
+			if (Vector3.Dot(node1.position - node0.position, forwardAlongWall) > 0f)
 			{
 				this.prevNode = node0;
 				this.nextNode = node1;
@@ -140,10 +140,10 @@ namespace Reptile
 			// This resets to the current line's normal every tick, so an averaged transition
 			// normal only affects node ordering.
 			this.wallrunFaceNormal = this.wallrunLine.transform.forward;
-			float d = -p.motor.GetCapsule().height * 1f;
+			float capsuleBelowLine = -p.motor.GetCapsule().height * 1f;
 			// More than one capsule height below the line forces climbing at the max vertical
 			// speed. Otherwise vertical speed decays toward zero at 5 per second.
-			if (this.wallrunHeight > d)
+			if (this.wallrunHeight > capsuleBelowLine)
 			{
 				if (this.wallRunUpDownSpeed > 0f)
 				{
@@ -159,21 +159,21 @@ namespace Reptile
 				this.wallRunUpDownSpeed = this.wallRunUpDownMaxSpeed;
 			}
 			this.wallrunHeight += this.wallRunUpDownSpeed * Core.dt;
-			Vector3 vector = this.wallrunPos + this.wallrunHeight * Vector3.up + this.wallrunFaceNormal * p.motor.GetCapsule().radius;
+			Vector3 targetPos = this.wallrunPos + this.wallrunHeight * Vector3.up + this.wallrunFaceNormal * p.motor.GetCapsule().radius;
 			// The target is on the line, at the current height, offset one capsule radius out from
 			// the wall. Dividing by dt reaches it in one tick.
-			this.customVelocity = (vector - p.tf.position) / Core.dt;
+			this.customVelocity = (targetPos - p.tf.position) / Core.dt;
 			this.lastSpeed = this.customVelocity.magnitude;
-			p.lastElevationForSlideBoost = vector.y;
-			Vector3 vector2 = Vector3.RotateTowards(p.dir, this.dirToNextNode, this.rotSpeed * Core.dt, 1000f);
-			vector2 = vector2.normalized;
+			p.lastElevationForSlideBoost = targetPos.y;
+			Vector3 turnedDir = Vector3.RotateTowards(p.dir, this.dirToNextNode, this.rotSpeed * Core.dt, 1000f);
+			turnedDir = turnedDir.normalized;
 			if (p.smoothRotation)
 			{
-				p.SetRotation(vector2);
+				p.SetRotation(turnedDir);
 			}
 			else
 			{
-				p.SetRotHard(vector2);
+				p.SetRotHard(turnedDir);
 			}
 			// A jump wins over the line end. Players must have wallrun for more than 0.06 s first;
 			// AI skips that wait.
@@ -194,13 +194,13 @@ namespace Reptile
 		private void AtEndOfWallrunLine()
 		{
 			WallrunLine wallrunLine;
-			Transform node;
-			Transform node2;
+			Transform firstNode;
+			Transform secondNode;
 			if (betweenLines)
 			{
 				wallrunLine = this.wallrunLine;
-				node = wallrunLine.node0;
-				node2 = wallrunLine.node1;
+				firstNode = wallrunLine.node0;
+				secondNode = wallrunLine.node1;
 				betweenLines = false;
 			}
 			else
@@ -213,28 +213,28 @@ namespace Reptile
 					return;
 				}
 				Vector3 position = p.tf.position;
-				Vector3 position2 = wallrunLine.node0.position;
-				Vector3 vector = wallrunLine.node1.position - position2;
-				Vector3 b = position2 + Vector3.Project(position - position2, vector);
-				float num;
-				if (b == position2)
+				Vector3 nextLineStart = wallrunLine.node0.position;
+				Vector3 nextLineSpan = wallrunLine.node1.position - nextLineStart;
+				Vector3 projectedPos = nextLineStart + Vector3.Project(position - nextLineStart, nextLineSpan);
+				float fractionOnNextLine;
+				if (projectedPos == nextLineStart)
 				{
-					num = 0f;
+					fractionOnNextLine = 0f;
 				}
 				else
 				{
-					num = (b - position2).magnitude / vector.magnitude;
+					fractionOnNextLine = (projectedPos - nextLineStart).magnitude / nextLineSpan.magnitude;
 				}
-				if (num > 0f && num < 1f)
+				if (fractionOnNextLine > 0f && fractionOnNextLine < 1f)
 				{
-					node = wallrunLine.node0;
-					node2 = wallrunLine.node1;
+					firstNode = wallrunLine.node0;
+					secondNode = wallrunLine.node1;
 					betweenLines = false;
 				}
 				else
 				{
-					node = nextNode;
-					node2 = wallrunLine.NearestNode(position);
+					firstNode = nextNode;
+					secondNode = wallrunLine.NearestNode(position);
 					betweenLines = true;
 				}
 			}
@@ -249,7 +249,7 @@ namespace Reptile
 			// This is the average of the old and new normals. It is read before `this.wallrunLine`
 			// is reassigned below.
 			Vector3 wallNormal = (wallrunLine.transform.forward + this.wallrunLine.transform.forward) / 2f;
-			SetNewNodes(node, node2, wallNormal, true);
+			SetNewNodes(firstNode, secondNode, wallNormal, true);
 			this.wallrunLine = wallrunLine;
 		}
 
@@ -259,10 +259,10 @@ namespace Reptile
 		/// </summary>
 		private void SetHeightLimits(WallrunLine newLine)
 		{
-			float num = newLine.GetComponent<BoxCollider>().size.y * newLine.transform.localScale.y;
-			num *= 0.5f;
-			this.maxHeight = num - 1.5f;
-			this.minHeight = -num - 1.5f;
+			float lineHeight = newLine.GetComponent<BoxCollider>().size.y * newLine.transform.localScale.y;
+			lineHeight *= 0.5f;
+			this.maxHeight = lineHeight - 1.5f;
+			this.minHeight = -lineHeight - 1.5f;
 			this.wallrunHeight = Mathf.Clamp(this.wallrunHeight, this.minHeight, this.maxHeight);
 		}
 
@@ -330,8 +330,8 @@ namespace Reptile
 			p.AudioManager.PlayVoice(ref p.currentVoicePriority, p.character, AudioClipID.VoiceJump, p.playerGameplayVoicesAudioSource, VoicePriority.MOVEMENT);
 			p.AudioManager.PlaySfxGameplay(p.moveStyle, AudioClipID.jump, p.playerOneShotAudioSource, 0f);
 			p.PlayAnim(jumpHash, false, false, -1f);
-			Vector3 normalized = Vector3.ProjectOnPlane(this.dirToNextNode, Vector3.up);
-			float num = p.jumpSpeed + p.bonusJumpSpeedWallrun;
+			Vector3 flatDir = Vector3.ProjectOnPlane(this.dirToNextNode, Vector3.up);
+			float jumpUpSpeed = p.jumpSpeed + p.bonusJumpSpeedWallrun;
 			if (p.boosting)
 			{
 				p.ActivateAbility(p.boostAbility);
@@ -339,7 +339,7 @@ namespace Reptile
 			}
 			else if (p.slideButtonHeld)
 			{
-				num *= p.abilityShorthopFactor;
+				jumpUpSpeed *= p.abilityShorthopFactor;
 				p.StopCurrentAbility();
 				p.maintainSpeedJump = true;
 			}
@@ -348,7 +348,7 @@ namespace Reptile
 				p.maintainSpeedJump = false;
 				p.StopCurrentAbility();
 			}
-			Vector3 velocity = normalized * this.lastSpeed + num * Vector3.up + this.wallrunFaceNormal * 1f;
+			Vector3 velocity = flatDir * this.lastSpeed + jumpUpSpeed * Vector3.up + this.wallrunFaceNormal * 1f;
 			p.jumpedThisFrame = true;
 			p.timeSinceLastJump = 0f;
 			p.isJumping = true;
@@ -393,8 +393,8 @@ namespace Reptile
 
 		public float GetRelativePosOnLine(Vector3 pos)
 		{
-			Vector3 vector;
-			return this.GetRelativePosOnLine(pos, out vector);
+			Vector3 linePos;
+			return this.GetRelativePosOnLine(pos, out linePos);
 		}
 
 		/// <summary>
@@ -404,21 +404,21 @@ namespace Reptile
 		public float GetRelativePosOnLine(Vector3 pos, out Vector3 posOnLine)
 		{
 			posOnLine = this.ProjectOnLine(pos);
-			Vector3 vector = this.nextNode.position - this.prevNode.position;
-			float num;
+			Vector3 lineSpan = this.nextNode.position - this.prevNode.position;
+			float fraction;
 			if (posOnLine == this.prevNode.position)
 			{
-				num = 0f;
+				fraction = 0f;
 			}
 			else
 			{
-				num = (posOnLine - this.prevNode.position).magnitude / vector.magnitude;
+				fraction = (posOnLine - this.prevNode.position).magnitude / lineSpan.magnitude;
 			}
-			if (Vector3.Dot(posOnLine - this.prevNode.position, vector) < 0f)
+			if (Vector3.Dot(posOnLine - this.prevNode.position, lineSpan) < 0f)
 			{
-				num *= -1f;
+				fraction *= -1f;
 			}
-			return num;
+			return fraction;
 		}
 
 		public override void UpdateAbilityJumpStatus()
