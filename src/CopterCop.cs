@@ -111,21 +111,21 @@ public class CopterCop : BasicEnemy
 
 	protected override void UpdateSpawning()
 	{
-		Vector3 vector = spawnDestination - tf.position;
+		Vector3 toDestination = spawnDestination - tf.position;
 		// 0.25 is a squared distance, so arrival means within 0.5 units; the same test below hands
 		// over to ACTIVE.
-		if (vector.sqrMagnitude > 0.25f)
+		if (toDestination.sqrMagnitude > 0.25f)
 		{
 			// Speed is 10 - clamp(5 - sqrDist, 0, 10), so it slows only in the last ~2.24 units:
 			// at sqrDist 5 or more it is 10, at sqrDist 1 it is 6, near arrival about 5.25.
-			tf.position += vector.normalized * Core.dt * (10f - Mathf.Clamp(5f - vector.sqrMagnitude, 0f, 10f));
+			tf.position += toDestination.normalized * Core.dt * (10f - Mathf.Clamp(5f - toDestination.sqrMagnitude, 0f, 10f));
 			tf.forward = positioningInfo.FlatDirToPlayer;
 			animations.PlayAnim(CopterMovementHash);
-			Vector3 vector2 = tf.InverseTransformDirection(vector.normalized);
-			animations.SetFloatParameter(MovementXHash, Mathf.Lerp(animations.GetFloatParameter(MovementXHash), vector2.x, Core.dt));
-			animations.SetFloatParameter(MovementYHash, Mathf.Lerp(animations.GetFloatParameter(MovementYHash), vector2.z, Core.dt));
+			Vector3 localMoveDir = tf.InverseTransformDirection(toDestination.normalized);
+			animations.SetFloatParameter(MovementXHash, Mathf.Lerp(animations.GetFloatParameter(MovementXHash), localMoveDir.x, Core.dt));
+			animations.SetFloatParameter(MovementYHash, Mathf.Lerp(animations.GetFloatParameter(MovementYHash), localMoveDir.z, Core.dt));
 		}
-		if (!(vector.sqrMagnitude > 0.25f))
+		if (!(toDestination.sqrMagnitude > 0.25f))
 		{
 			SetBasicState(BasicEnemyState.ACTIVE);
 		}
@@ -211,14 +211,14 @@ public class CopterCop : BasicEnemy
 				WorldHandler.instance.AddCombatBlocker();
 				WantedManager.instance.CrimePerpetrated(WantedManager.Crime.OFFICER_DOWN);
 				player.tf.position = extension.GSpot.GetGraffitiSpotPlayerPos();
-				Vector3 a = -player.tf.forward;
-				player.DoJumpEffects(a);
+				Vector3 backward = -player.tf.forward;
+				player.DoJumpEffects(backward);
 				// Flattened so LookRotation gets a horizontal forward.
-				Vector3 normalized = Vector3.ProjectOnPlane(a, Vector3.up).normalized;
-				player.SetRotHard(Quaternion.LookRotation(normalized));
+				Vector3 flatBackward = Vector3.ProjectOnPlane(backward, Vector3.up).normalized;
+				player.SetRotHard(Quaternion.LookRotation(flatBackward));
 				float y = player.jumpSpeed * 1f;
-				float num = player.maxMoveSpeed * 1f;
-				player.SetVelocity(y * Vector3.up + normalized * num);
+				float awaySpeed = player.maxMoveSpeed * 1f;
+				player.SetVelocity(y * Vector3.up + flatBackward * awaySpeed);
 				player.ActivateAbility(player.flipOutJumpAbility);
 			}
 			navmeshMovement.Deactivate();
@@ -477,18 +477,18 @@ public class CopterCop : BasicEnemy
 
 	private bool DieIfDead()
 	{
-		bool flag = HP <= 0;
-		if (flag)
+		bool dead = HP <= 0;
+		if (dead)
 		{
 			SetState(CopterCopState.DIE);
 		}
-		return flag;
+		return dead;
 	}
 
 	private bool AttackIfInRangeAndAble()
 	{
-		bool flag = firearm.IsInRangeFlat() && firearm.CanShoot;
-		if (flag)
+		bool attacking = firearm.IsInRangeFlat() && firearm.CanShoot;
+		if (attacking)
 		{
 			RequestAttack(6f);
 			if (receivedAttackPermission)
@@ -502,15 +502,15 @@ public class CopterCop : BasicEnemy
 				else
 				{
 					ReleaseAttack();
-					flag = false;
+					attacking = false;
 				}
 			}
 			else
 			{
-				flag = false;
+				attacking = false;
 			}
 		}
-		return flag;
+		return attacking;
 	}
 
 	private bool ReloadIfNecessary()
@@ -525,21 +525,21 @@ public class CopterCop : BasicEnemy
 
 	private bool MoveCloserIfNecessary()
 	{
-		bool flag = positioningInfo.SqrFlatDistToPlayer > firearm.MaxAttackRange * firearm.MaxAttackRange;
-		if (flag)
+		bool tooFar = positioningInfo.SqrFlatDistToPlayer > firearm.MaxAttackRange * firearm.MaxAttackRange;
+		if (tooFar)
 		{
 			SetState(CopterCopState.MOVETORANGE);
 		}
-		return flag;
+		return tooFar;
 	}
 
 	private bool MoveBackIfNecessary()
 	{
-		bool flag = positioningInfo.SqrFlatDistToPlayer < firearm.MinAttackRange * firearm.MinAttackRange;
-		if (flag)
+		bool tooClose = positioningInfo.SqrFlatDistToPlayer < firearm.MinAttackRange * firearm.MinAttackRange;
+		if (tooClose)
 		{
 			SetState(CopterCopState.BACKOFTORANGE);
 		}
-		return flag;
+		return tooClose;
 	}
 }
