@@ -103,11 +103,11 @@ namespace Reptile
 		/// </summary>
 		public int ApplyBackupVideoSettings(int qualityPresetIndex)
 		{
-			int num = (qualityPresetIndex == -1) ? this.customQualityPresetInAvailableOptionsIndex : qualityPresetIndex;
-			VideoSettingsManager.VideoOptionPair<int> videoOptionPair = this.availableVideoOptions.qualityPresets[num];
+			int presetIndex = (qualityPresetIndex == -1) ? this.customQualityPresetInAvailableOptionsIndex : qualityPresetIndex;
+			VideoSettingsManager.VideoOptionPair<int> videoOptionPair = this.availableVideoOptions.qualityPresets[presetIndex];
 			this.CopyVideoSettings(this.tempVideoSettings, this.cachedVideoSettings);
 			this.ApplyVideoSettings(this.cachedVideoSettings);
-			return num;
+			return presetIndex;
 		}
 
 		public void ApplyScreenResolution(Resolution resolution)
@@ -225,10 +225,10 @@ namespace Reptile
 		private void SetVideoSettingInfo<T>(ref VideoSettingsManager.VideoSettingInfo<T> infoToSet, T currentValue, VideoSettingsManager.VideoOptionPair<T>[] videoOptionPairs)
 		{
 			VideoSettingsManager.VideoSettingInfo<T> videoSettingInfo;
-			int num = this.FindCurrentIndexOf<T>(currentValue, videoOptionPairs);
-			videoSettingInfo.currentIndex = num;
+			int foundIndex = this.FindCurrentIndexOf<T>(currentValue, videoOptionPairs);
+			videoSettingInfo.currentIndex = foundIndex;
 			videoSettingInfo.maxOptions = videoOptionPairs.Length;
-			videoSettingInfo.name = videoOptionPairs[num].name;
+			videoSettingInfo.name = videoOptionPairs[foundIndex].name;
 			infoToSet = videoSettingInfo;
 		}
 
@@ -412,15 +412,15 @@ namespace Reptile
 		private void RetrieveAvailableScreenOptions(ref VideoSettingsManager.AvailableVideoOptions availableVideoOptions)
 		{
 			Resolution[] resolutions = Screen.resolutions;
-			int num = resolutions.Length;
-			VideoSettingsManager.VideoOptionPair<Resolution>[] array = new VideoSettingsManager.VideoOptionPair<Resolution>[num];
-			for (int i = 0; i < num; i++)
+			int resolutionCount = resolutions.Length;
+			VideoSettingsManager.VideoOptionPair<Resolution>[] resolutionPairs = new VideoSettingsManager.VideoOptionPair<Resolution>[resolutionCount];
+			for (int i = 0; i < resolutionCount; i++)
 			{
 				Resolution resolution = resolutions[i];
-				array[i].option = resolution;
-				array[i].name = string.Format("{0}x{1}", resolution.width, resolution.height);
+				resolutionPairs[i].option = resolution;
+				resolutionPairs[i].name = string.Format("{0}x{1}", resolution.width, resolution.height);
 			}
-			availableVideoOptions.resolutions = array;
+			availableVideoOptions.resolutions = resolutionPairs;
 		}
 
 		/// <summary>
@@ -440,23 +440,23 @@ namespace Reptile
 		/// </summary>
 		private void RetrieveAvailableOptionsFromPresets(ref VideoSettingsManager.AvailableVideoOptions availableVideoOptions)
 		{
-			VideoSettingsManager.AvailableVideoOptions availableVideoOptions2 = availableVideoOptions;
-			for (int i = availableVideoOptions2.qualityPresets.Length - 1; i >= 0; i--)
+			VideoSettingsManager.AvailableVideoOptions optionsCopy = availableVideoOptions;
+			for (int i = optionsCopy.qualityPresets.Length - 1; i >= 0; i--)
 			{
 				if (i != this.customQualityPresetInAvailableOptionsIndex)
 				{
-					QualitySettings.SetQualityLevel(availableVideoOptions2.qualityPresets[i].option, false);
+					QualitySettings.SetQualityLevel(optionsCopy.qualityPresets[i].option, false);
 					// vSync, anti-aliasing and filtering entries are named by their raw value; for
 					// example, anti-aliasing 4 is named "4". LOD and shadow entries are renamed by
 					// position.
-					this.CheckAndAddOption<int>(ref availableVideoOptions2.vSync, QualitySettings.vSyncCount, new VideoSettingsManager.CompareOptions<int>(this.CompareIntegerOptionsForSmaller), false, "VS_GENERIC_");
-					this.CheckAndAddOption<int>(ref availableVideoOptions2.antiAliasing, QualitySettings.antiAliasing, new VideoSettingsManager.CompareOptions<int>(this.CompareIntegerOptionsForSmaller), false, "VS_GENERIC_");
-					this.CheckAndAddOption<AnisotropicFiltering>(ref availableVideoOptions2.anisotropicFiltering, QualitySettings.anisotropicFiltering, new VideoSettingsManager.CompareOptions<AnisotropicFiltering>(this.CompareAnisotropicFilteringOptionsForSmaller), false, "VS_GENERIC_");
-					this.CheckAndAddOption<float>(ref availableVideoOptions2.lodDistances, QualitySettings.lodBias, new VideoSettingsManager.CompareOptions<float>(this.CompareFloatOptionsForSmaller), true, "VS_DISTANCE_");
-					this.CheckAndAddOption<VideoSettings.ShadowsQualityPreset>(ref availableVideoOptions2.shadows, this.GetShadowPresetFromQualitySettings(), new VideoSettingsManager.CompareOptions<VideoSettings.ShadowsQualityPreset>(this.CompareShadowQualityOptionsForSmaller), true, "VS_GENERIC_");
+					this.CheckAndAddOption<int>(ref optionsCopy.vSync, QualitySettings.vSyncCount, new VideoSettingsManager.CompareOptions<int>(this.CompareIntegerOptionsForSmaller), false, "VS_GENERIC_");
+					this.CheckAndAddOption<int>(ref optionsCopy.antiAliasing, QualitySettings.antiAliasing, new VideoSettingsManager.CompareOptions<int>(this.CompareIntegerOptionsForSmaller), false, "VS_GENERIC_");
+					this.CheckAndAddOption<AnisotropicFiltering>(ref optionsCopy.anisotropicFiltering, QualitySettings.anisotropicFiltering, new VideoSettingsManager.CompareOptions<AnisotropicFiltering>(this.CompareAnisotropicFilteringOptionsForSmaller), false, "VS_GENERIC_");
+					this.CheckAndAddOption<float>(ref optionsCopy.lodDistances, QualitySettings.lodBias, new VideoSettingsManager.CompareOptions<float>(this.CompareFloatOptionsForSmaller), true, "VS_DISTANCE_");
+					this.CheckAndAddOption<VideoSettings.ShadowsQualityPreset>(ref optionsCopy.shadows, this.GetShadowPresetFromQualitySettings(), new VideoSettingsManager.CompareOptions<VideoSettings.ShadowsQualityPreset>(this.CompareShadowQualityOptionsForSmaller), true, "VS_GENERIC_");
 				}
 			}
-			availableVideoOptions = availableVideoOptions2;
+			availableVideoOptions = optionsCopy;
 		}
 
 		/// <summary>
@@ -465,12 +465,12 @@ namespace Reptile
 		/// </summary>
 		private void CheckAndAddOption<T>(ref VideoSettingsManager.VideoOptionPair<T>[] videoOptionPairs, T optionToCheckAndAdd, VideoSettingsManager.CompareOptions<T> CompareOptionsForSmallerFunction, bool setGenericName = false, string genericNamePrefix = "VS_GENERIC_")
 		{
-			bool flag = false;
+			bool alreadyListed = false;
 			for (int i = 0; i < videoOptionPairs.Length; i++)
 			{
-				flag |= videoOptionPairs[i].option.Equals(optionToCheckAndAdd);
+				alreadyListed |= videoOptionPairs[i].option.Equals(optionToCheckAndAdd);
 			}
-			if (!flag)
+			if (!alreadyListed)
 			{
 				videoOptionPairs = this.AddToArray<T>(videoOptionPairs, optionToCheckAndAdd, CompareOptionsForSmallerFunction, setGenericName, genericNamePrefix);
 			}
@@ -484,37 +484,37 @@ namespace Reptile
 		/// </summary>
 		private VideoSettingsManager.VideoOptionPair<T>[] AddToArray<T>(VideoSettingsManager.VideoOptionPair<T>[] optionPairs, T optionToAdd, VideoSettingsManager.CompareOptions<T> CompareOptionsForSmallerFunction, bool setGenericName, string genericNamePrefix)
 		{
-			int num = optionPairs.Length;
-			VideoSettingsManager.VideoOptionPair<T>[] array = new VideoSettingsManager.VideoOptionPair<T>[num + 1];
-			VideoSettingsManager.VideoOptionPair<T> videoOptionPair = new VideoSettingsManager.VideoOptionPair<T>(optionToAdd, optionToAdd.ToString());
+			int oldLength = optionPairs.Length;
+			VideoSettingsManager.VideoOptionPair<T>[] grownPairs = new VideoSettingsManager.VideoOptionPair<T>[oldLength + 1];
+			VideoSettingsManager.VideoOptionPair<T> carriedPair = new VideoSettingsManager.VideoOptionPair<T>(optionToAdd, optionToAdd.ToString());
 			if (!setGenericName)
 			{
-				videoOptionPair.name = optionToAdd.ToString();
+				carriedPair.name = optionToAdd.ToString();
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < oldLength; i++)
 			{
-				VideoSettingsManager.VideoOptionPair<T> videoOptionPair2 = optionPairs[i];
-				if (CompareOptionsForSmallerFunction(videoOptionPair.option, videoOptionPair2.option))
+				VideoSettingsManager.VideoOptionPair<T> existingPair = optionPairs[i];
+				if (CompareOptionsForSmallerFunction(carriedPair.option, existingPair.option))
 				{
-					array[i] = videoOptionPair;
-					videoOptionPair = videoOptionPair2;
+					grownPairs[i] = carriedPair;
+					carriedPair = existingPair;
 				}
 				else
 				{
-					array[i] = videoOptionPair2;
+					grownPairs[i] = existingPair;
 				}
 			}
-			array[num] = videoOptionPair;
+			grownPairs[oldLength] = carriedPair;
 			// Renumbers every entry after the insert, so names follow position: a new lowest LOD
 			// turns the old "VS_DISTANCE_0" into "VS_DISTANCE_1".
 			if (setGenericName)
 			{
-				for (int j = num + 1, k = 0; k < j; k++)
+				for (int j = oldLength + 1, k = 0; k < j; k++)
 				{
-					array[k].name = genericNamePrefix + k.ToString();
+					grownPairs[k].name = genericNamePrefix + k.ToString();
 				}
 			}
-			return array;
+			return grownPairs;
 		}
 
 		public bool CompareIntegerOptionsForSmaller(int option1, int option2)
