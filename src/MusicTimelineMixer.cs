@@ -76,24 +76,24 @@ namespace Reptile
 		internal static void BlendClipOnAvailableSource(AudioSource source0, AudioSource source1, float volume, MusicTrack musicTrack, MusicTrack currentMainTrack, int playbackSamples = 0)
 		{
 			AudioSource audioSource = null;
-			bool flag = false;
+			bool needsStart = false;
 			if (MusicTimelineMixer.IsPlayingOnSource(source0, musicTrack.AudioClip))
 			{
 				audioSource = source0;
-				flag = !audioSource.isPlaying;
+				needsStart = !audioSource.isPlaying;
 			}
 			else if (MusicTimelineMixer.IsPlayingOnSource(source1, musicTrack.AudioClip))
 			{
 				audioSource = source1;
-				flag = !audioSource.isPlaying;
+				needsStart = !audioSource.isPlaying;
 			}
 			else
 			{
 				// Never takes over source0 while it plays the main track.
 				audioSource = ((source0.isPlaying && source0.clip == currentMainTrack.AudioClip) ? source1 : source0);
-				flag = true;
+				needsStart = true;
 			}
-			if (flag)
+			if (needsStart)
 			{
 				MusicTimelineMixer.PlayClipOnAudioSource(audioSource, musicTrack.AudioClip, playbackSamples);
 			}
@@ -125,12 +125,12 @@ namespace Reptile
 
 		public override void ProcessFrame(Playable playable, FrameData info, object playerData)
 		{
-			// num sums the weights of clips that replace the stage music; a clip on the current
+			// coveringWeight sums the weights of clips that replace the stage music; a clip on the current
 			// stage track adds nothing, because its weight is subtracted and then added.
 			int inputCount = playable.GetInputCount<Playable>();
 			IMusicPlayer musicPlayer = Core.Instance.AudioManager.MusicPlayer;
 			MusicTrack musicTrack = musicPlayer.GetMusicTrack(musicPlayer.CurrentTrackIndex);
-			float num = 0f;
+			float coveringWeight = 0f;
 			for (int i = 0; i < inputCount; i++)
 			{
 				float inputWeight = playable.GetInputWeight<Playable>(i);
@@ -144,29 +144,29 @@ namespace Reptile
 				{
 					if (musicTrack == behaviour.clip.musicTrack)
 					{
-						num -= inputWeight;
+						coveringWeight -= inputWeight;
 					}
 					MusicTimelineMixer.BlendClipOnAvailableSource(Core.Instance.musicAudioSource, Core.Instance.musicBlendingAudioSource, inputWeight, behaviour.clip.musicTrack, this.currentMainTrack, behaviour.clip.playbackSamples);
 				}
-				num += inputWeight;
+				coveringWeight += inputWeight;
 			}
 			// Read again, because a full-weight clip may have made its track the current one.
 			musicTrack = musicPlayer.GetMusicTrack(musicPlayer.CurrentTrackIndex);
 			// No covering clip this frame, so the stage music becomes main again.
-			if (num == 0f)
+			if (coveringWeight == 0f)
 			{
 				MusicTimelineMixer.RevertToCurrentStageMusic(musicTrack, ref this.currentMainTrack, ref this.stagePlaybackSamples);
 				return;
 			}
 			// The rest of the weight goes to the stage music, e.g. a clip at 0.3 leaves 0.7,
 			// resuming at the stored position.
-			if (num < 1f)
+			if (coveringWeight < 1f)
 			{
-				float num2 = 1f - num;
+				float stageWeight = 1f - coveringWeight;
 				AudioSource musicAudioSource = Core.Instance.musicAudioSource;
 				if (!musicAudioSource.isPlaying || !MusicTimelineMixer.IsPlayingOnSource(musicAudioSource, musicTrack.AudioClip))
 				{
-					MusicTimelineMixer.BlendClipOnAvailableSource(musicAudioSource, Core.Instance.musicBlendingAudioSource, num2, musicTrack, this.currentMainTrack, this.stagePlaybackSamples);
+					MusicTimelineMixer.BlendClipOnAvailableSource(musicAudioSource, Core.Instance.musicBlendingAudioSource, stageWeight, musicTrack, this.currentMainTrack, this.stagePlaybackSamples);
 				}
 			}
 		}
@@ -191,13 +191,13 @@ namespace Reptile
 			base.OnGraphStop(playable);
 			IMusicPlayer musicPlayer = Core.Instance.AudioManager.MusicPlayer;
 			MusicTrack musicTrack = musicPlayer.GetMusicTrack(musicPlayer.CurrentTrackIndex);
-			bool flag = false;
+			bool usedEndClip = false;
 			if (musicTrack != null)
 			{
 				if (this.clipToUseAsstageMusicAtEnd != null)
 				{
 					musicTrack = this.clipToUseAsstageMusicAtEnd.musicTrack;
-					flag = true;
+					usedEndClip = true;
 					if (this.currentMainTrack != musicTrack)
 					{
 						this.stagePlaybackSamples = this.clipToUseAsstageMusicAtEnd.playbackSamples;
@@ -206,7 +206,7 @@ namespace Reptile
 				MusicTimelineMixer.RevertToCurrentStageMusic(musicTrack, ref this.currentMainTrack, ref this.stagePlaybackSamples);
 			}
 			// The stage queue is rebuilt unless that clip turned refreshing off.
-			if (!flag || (flag && this.clipToUseAsstageMusicAtEnd.refreshMusicQueue))
+			if (!usedEndClip || (usedEndClip && this.clipToUseAsstageMusicAtEnd.refreshMusicQueue))
 			{
 				musicPlayer.RefreshMusicQueueForStage(Core.Instance.chapterMusic, musicTrack, Core.Instance.BaseModule.CurrentStage);
 			}
