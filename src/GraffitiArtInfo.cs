@@ -61,11 +61,11 @@ namespace Reptile
         /// </summary>
         public int GetAvailableTargets(List<GraffitiArt> unlockedGraffitiArt, List<int> targetSequence, GraffitiSize grafSize)
         {
-            int num = 0;
-            int num2 = (int)(grafSize + 3);
+            int availableMask = 0;
+            int digitCount = (int)(grafSize + 3);
             int count = targetSequence.Count;
 
-            if (grafSize == GraffitiSize.SML || count == num2)
+            if (grafSize == GraffitiSize.SML || count == digitCount)
             {
                 return int.MaxValue;
             }
@@ -74,23 +74,23 @@ namespace Reptile
             {
                 // For example, with 5 digits, combos 31422 and sequence [3, 1], the first two
                 // digits match. The next digit is 31422 / 100 % 10 = 4, so bit 4 is set.
-                int num3 = (int)unlockedGraffitiArt[i].combos;
-                int num4 = (int)Mathf.Pow(10f, (float)(num2 - 1 - count));
-                int num5 = num3 / num4 % 10;
-                int num6 = 1;
+                int pieceCombos = (int)unlockedGraffitiArt[i].combos;
+                int digitPlace = (int)Mathf.Pow(10f, (float)(digitCount - 1 - count));
+                int nextDigit = pieceCombos / digitPlace % 10;
+                int pieceMatches = 1;
                 for (int j = 0; j < count; j++)
                 {
-                    num4 = (int)Mathf.Pow(10f, (float)(num2 - 1 - (count - j - 1)));
-                    int num7 = num3 / num4 % 10;
-                    // Any mismatch with an entered input leaves num6 at 0, so that piece sets no
+                    digitPlace = (int)Mathf.Pow(10f, (float)(digitCount - 1 - (count - j - 1)));
+                    int enteredDigit = pieceCombos / digitPlace % 10;
+                    // Any mismatch with an entered input leaves pieceMatches at 0, so that piece sets no
                     // bit.
-                    num6 &= Convert.ToInt32(num7 == targetSequence[count - j - 1]);
+                    pieceMatches &= Convert.ToInt32(enteredDigit == targetSequence[count - j - 1]);
                 }
 
-                num |= num6 << num5;
+                availableMask |= pieceMatches << nextDigit;
             }
 
-            return num;
+            return availableMask;
         }
 
         /// <summary>
@@ -121,18 +121,18 @@ namespace Reptile
         /// </summary>
         public GraffitiArt FindBySequence(List<int> graffitiGameHitSequence)
         {
-            int num = 0;
+            int sequenceNumber = 0;
             int count = graffitiGameHitSequence.Count;
             for (int i = 0; i < count; i++)
             {
-                num += graffitiGameHitSequence[i] * (int)Mathf.Pow(10f, (float)(count - i - 1));
+                sequenceNumber += graffitiGameHitSequence[i] * (int)Mathf.Pow(10f, (float)(count - i - 1));
             }
 
             GraffitiSize size = (GraffitiSize)(count % 4 + 1);
 
-            List<GraffitiArt> list = FindBySize(size);
-            GraffitiArt.Combos seq = (GraffitiArt.Combos)num;
-            return list.Where(x => x.combos == seq && (Core.Instance.Platform.User.GetUnlockableSaveDataFor(x.unlockable).IsUnlocked)).FirstOrDefault();
+            List<GraffitiArt> sizeArts = FindBySize(size);
+            GraffitiArt.Combos seq = (GraffitiArt.Combos)sequenceNumber;
+            return sizeArts.Where(x => x.combos == seq && (Core.Instance.Platform.User.GetUnlockableSaveDataFor(x.unlockable).IsUnlocked)).FirstOrDefault();
         }
 
         /// <summary>
@@ -221,32 +221,32 @@ namespace Reptile
         /// </summary>
         public GraffitiArt FindCrewArt(Crew crew, GraffitiSize size)
         {
-            string text = "";
+            string materialName = "";
             if (crew == Crew.FRANKS)
             {
-                text = "franksGraf_" + size.ToString();
+                materialName = "franksGraf_" + size.ToString();
             }
             else if (crew == Crew.ROBOTS)
             {
-                text = "DOTEXEGraf_" + size.ToString();
+                materialName = "DOTEXEGraf_" + size.ToString();
             }
             else if (crew == Crew.MEDUSAS)
             {
-                text = "EclipseGraf_" + size.ToString();
+                materialName = "EclipseGraf_" + size.ToString();
             }
             else if (crew == Crew.PLAYERS || crew == Crew.ROGUE)
             {
-                text = "playersGraf_" + size.ToString() + "0";
+                materialName = "playersGraf_" + size.ToString() + "0";
             }
             else if (crew == Crew.SAMURAIS)
             {
-                text = "DevilTheoryGraf_" + size.ToString();
+                materialName = "DevilTheoryGraf_" + size.ToString();
             }
             else if (crew == Crew.FUTURES)
             {
-                text = "FUTURISMGraf_" + size.ToString();
+                materialName = "FUTURISMGraf_" + size.ToString();
             }
-            return FindByMaterialName(text);
+            return FindByMaterialName(materialName);
         }
 
         [SerializeField]
