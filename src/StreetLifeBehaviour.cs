@@ -51,8 +51,8 @@ namespace Reptile
 		/// </summary>
 		public virtual void Move(StreetLifeCluster cluster, StreetLife life, ref StreetLifeHot streetLifeHot, Transform otherTransform)
 		{
-			Vector3 vector = Vector3.ProjectOnPlane(streetLifeHot.transform.position - otherTransform.position, Vector3.up).normalized;
-			Vector3 a = vector * -1f;
+			Vector3 awayDir = Vector3.ProjectOnPlane(streetLifeHot.transform.position - otherTransform.position, Vector3.up).normalized;
+			Vector3 towardOther = awayDir * -1f;
 			streetLifeHot.curSpeed = streetLifeHot.moveAwaySpeed;
 			if (streetLifeHot.moveAlongPoints != null)
 			{
@@ -71,14 +71,14 @@ namespace Reptile
 			}
 			else
 			{
-				bool flag = otherTransform.gameObject.layer == 18 || otherTransform.gameObject.layer == 9;
-				if (flag && WorldHandler.instance.currentEncounter != null && life.GetType() == typeof(Pedestrian))
+				bool countsAsJostle = otherTransform.gameObject.layer == 18 || otherTransform.gameObject.layer == 9;
+				if (countsAsJostle && WorldHandler.instance.currentEncounter != null && life.GetType() == typeof(Pedestrian))
 				{
 					WorldHandler.instance.currentEncounter.JostleStreetlifeSignal();
 				}
 				// Crime reports are limited to one per 2 seconds per StreetLife. Sounds are gated
 				// the same way by lastAudioTime.
-				if (life.reportJostleAsCrime && life.lastJostleTime + 2f < Time.time && flag)
+				if (life.reportJostleAsCrime && life.lastJostleTime + 2f < Time.time && countsAsJostle)
 				{
 					WantedManager.instance.CrimePerpetrated(WantedManager.Crime.PEDESTRIAN_JOSTLE, false);
 					life.lastJostleTime = Time.time;
@@ -91,8 +91,8 @@ namespace Reptile
 				// already stands; a positive dot means it is on the right.
 				if (otherTransform.gameObject.layer == 9)
 				{
-					float num = Vector3.Dot(otherTransform.right, vector);
-					if (num > 0f)
+					float sideDot = Vector3.Dot(otherTransform.right, awayDir);
+					if (sideDot > 0f)
 					{
 						streetLifeHot.moveDir = Vector3.ProjectOnPlane(otherTransform.right, Vector3.up).normalized;
 					}
@@ -104,9 +104,9 @@ namespace Reptile
 				else
 				{
 					streetLifeHot.moveDir = Vector3.ProjectOnPlane(UnityEngine.Random.insideUnitSphere, Vector3.up).normalized;
-					// a points back toward otherTransform, so the random direction is flipped
+					// towardOther points back toward otherTransform, so the random direction is flipped
 					// whenever it would lead there.
-					if (Vector3.Dot(streetLifeHot.moveDir, a) > 0f)
+					if (Vector3.Dot(streetLifeHot.moveDir, towardOther) > 0f)
 					{
 						streetLifeHot.moveDir *= -1f;
 					}
@@ -125,12 +125,12 @@ namespace Reptile
 		{
 			if (streetLifeHot.verticalDir.y < 0f)
 			{
-				float num = 0.5f;
-				Vector3 origin = streetLifeHot.transform.position + Vector3.up * num;
-				num += 0.1f;
+				float probeDistance = 0.5f;
+				Vector3 origin = streetLifeHot.transform.position + Vector3.up * probeDistance;
+				probeDistance += 0.1f;
 				int layerMask = 1;
 				RaycastHit raycastHit;
-				if (Physics.Raycast(origin, Vector3.down, out raycastHit, num, layerMask))
+				if (Physics.Raycast(origin, Vector3.down, out raycastHit, probeDistance, layerMask))
 				{
 					streetLifeHot.verticalSpeed = 0f;
 					streetLifeHot.isGrounded = true;
@@ -153,16 +153,16 @@ namespace Reptile
 		/// </summary>
 		public void FlatSpeed(ref StreetLifeHot streetLifeHot, float coreDeltaTime)
 		{
-			float num = 0.4f + streetLifeHot.curSpeed * coreDeltaTime;
-			float num2 = 0.4f;
-			Vector3 origin = streetLifeHot.transform.position + Vector3.up * num2;
+			float rayLength = 0.4f + streetLifeHot.curSpeed * coreDeltaTime;
+			float rayHeight = 0.4f;
+			Vector3 origin = streetLifeHot.transform.position + Vector3.up * rayHeight;
 			int layerMask = 1041;
 			RaycastHit raycastHit;
-			if (Physics.Raycast(origin, streetLifeHot.moveDir, out raycastHit, num, layerMask))
+			if (Physics.Raycast(origin, streetLifeHot.moveDir, out raycastHit, rayLength, layerMask))
 			{
 				streetLifeHot.collided = true;
 				streetLifeHot.curSpeed = 0f;
-				streetLifeHot.transform.position = raycastHit.point - 0.4f * streetLifeHot.moveDir * 1.05f - Vector3.up * num2;
+				streetLifeHot.transform.position = raycastHit.point - 0.4f * streetLifeHot.moveDir * 1.05f - Vector3.up * rayHeight;
 				return;
 			}
 			streetLifeHot.transform.position += streetLifeHot.moveDir * streetLifeHot.curSpeed * coreDeltaTime;
