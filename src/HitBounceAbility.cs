@@ -87,26 +87,26 @@ public class HitBounceAbility : Ability
 	{
 		bool result = false;
 		Vector3 position = p.transform.position;
-		Vector3 normalized = (hitObjectPosition + hitCollider.center - position).normalized;
-		Ray ray = new Ray(position, normalized);
+		Vector3 toBox = (hitObjectPosition + hitCollider.center - position).normalized;
+		Ray ray = new Ray(position, toBox);
 		if (hitCollider.Raycast(ray, out var hitInfo, 5f))
 		{
 			Vector3 normal = hitInfo.normal;
 			if (!(normal == hitInfo.transform.up) && !(normal == -hitInfo.transform.up))
 			{
-				Vector3 vector = normal * 0.7f;
-				vector.y = 0f;
+				Vector3 faceOffset = normal * 0.7f;
+				faceOffset.y = 0f;
 				// Only the horizontal part of the normal is used, so the contact height is kept.
-				Vector3 vector2 = hitInfo.point + vector;
+				Vector3 bouncePos = hitInfo.point + faceOffset;
 				int layerMask = 8389649;
 				// The two sphere centres sit radius + 0.01 and height - radius + 0.01 above the
 				// base point, so the test capsule spans 0.01 to height + 0.01. With height 2 and
 				// radius 0.5, the centres are at 0.51 and 1.51.
-				Vector3 position2 = vector2 + p.motor.GetCapsule().radius * Vector3.up + Vector3.up * 0.01f;
-				Vector3 point = position2 + Vector3.up * (p.motor.GetCapsule().height - p.motor.GetCapsule().radius * 2f);
-				if (!Physics.CheckCapsule(position2, point, p.motor.GetCapsule().radius, layerMask))
+				Vector3 lowerSphere = bouncePos + p.motor.GetCapsule().radius * Vector3.up + Vector3.up * 0.01f;
+				Vector3 upperSphere = lowerSphere + Vector3.up * (p.motor.GetCapsule().height - p.motor.GetCapsule().radius * 2f);
+				if (!Physics.CheckCapsule(lowerSphere, upperSphere, p.motor.GetCapsule().radius, layerMask))
 				{
-					p.transform.position = vector2;
+					p.transform.position = bouncePos;
 					p.SetRotHard(Quaternion.LookRotation(-normal));
 					// bounceType must be assigned after ActivateAbility, because OnStartAbility
 					// resets it to PLAIN_BOUNCE.
@@ -136,39 +136,39 @@ public class HitBounceAbility : Ability
 			{
 				collider = ob.GetComponent<Collider>();
 			}
-			Vector3 a;
+			Vector3 contactPoint;
 			if (collider.Raycast(new Ray(position, forward), out var hitInfo, 5f))
 			{
-				a = hitInfo.point;
+				contactPoint = hitInfo.point;
 			}
 			else
 			{
-				a = collider.ClosestPointOnBounds(position);
+				contactPoint = collider.ClosestPointOnBounds(position);
 			}
 			int layerMask = 8389649;
-			Vector3 vector = a - Vector3.up * 0.5f;
-			Vector3 position2 = vector + p.motor.GetCapsule().radius * Vector3.up + Vector3.up * 0.01f;
-			Vector3 point = position2 + Vector3.up * (p.motor.GetCapsule().height - p.motor.GetCapsule().radius * 2f);
+			Vector3 loweredContact = contactPoint - Vector3.up * 0.5f;
+			Vector3 lowerSphere = loweredContact + p.motor.GetCapsule().radius * Vector3.up + Vector3.up * 0.01f;
+			Vector3 upperSphere = lowerSphere + Vector3.up * (p.motor.GetCapsule().height - p.motor.GetCapsule().radius * 2f);
 			// Turret bounces skip the free-space test and always reposition.
-			if (bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_AIR || bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_AIR_GRAF || bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_GROUND || bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_GROUND_GRAF || !Physics.CheckCapsule(position2, point, p.motor.GetCapsule().radius, layerMask))
+			if (bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_AIR || bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_AIR_GRAF || bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_GROUND || bounceType == HitBounceAbility.BounceType.TURRET_BOUNCE_FROM_GROUND_GRAF || !Physics.CheckCapsule(lowerSphere, upperSphere, p.motor.GetCapsule().radius, layerMask))
 			{
 				// Only the horizontal offset is applied, so the player's height never changes
 				// here.
-				Vector3 vector2 = vector - position;
-				vector2.y = 0f;
-				Vector3 vector3 = ob.transform.position - a;
-				vector3.y = 0f;
+				Vector3 flatOffset = loweredContact - position;
+				flatOffset.y = 0f;
+				Vector3 towardObject = ob.transform.position - contactPoint;
+				towardObject.y = 0f;
 				if (wallAxis != Vector3.zero)
 				{
 					// A non-zero wallAxis removes movement along the wall, so the player faces
 					// straight off it.
-					vector3 = Vector3.ProjectOnPlane(vector3, wallAxis);
+					towardObject = Vector3.ProjectOnPlane(towardObject, wallAxis);
 				}
-				vector3.Normalize();
+				towardObject.Normalize();
 				// Ends 0.7 back from the contact point, on the side away from the object's centre.
-				vector2 -= vector3 * 0.7f;
-				p.transform.position += vector2;
-				p.SetRotHard(Quaternion.LookRotation(vector3));
+				flatOffset -= towardObject * 0.7f;
+				p.transform.position += flatOffset;
+				p.SetRotHard(Quaternion.LookRotation(towardObject));
 				result = true;
 				p.ActivateAbility(this);
 				this.bounceType = bounceType;
@@ -201,9 +201,9 @@ public class HitBounceAbility : Ability
 		Vector3 point = position + Vector3.up * (p.motor.GetCapsule().height - p.motor.GetCapsule().radius * 2f);
 		if (!Physics.CheckCapsule(position, point, p.motor.GetCapsule().radius, layerMask))
 		{
-			Vector3 b = targetPos + normal * (radius + 0.7f) - p.transform.position;
-			b.y = 0f;
-			p.transform.position += b;
+			Vector3 flatOffset = targetPos + normal * (radius + 0.7f) - p.transform.position;
+			flatOffset.y = 0f;
+			p.transform.position += flatOffset;
 			p.SetRotHard(Quaternion.LookRotation(-normal));
 			p.ActivateAbility(this);
 			this.bounceType = bounceType;
