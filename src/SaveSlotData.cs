@@ -114,10 +114,10 @@ namespace Reptile
 			writer.Write(this.lastFortune);
 			// Entries are count-prefixed so Read knows how many key/value pairs follow.
 			writer.Write(this.emailIndexTable.Count);
-			foreach (KeyValuePair<string, int> keyValuePair in this.emailIndexTable)
+			foreach (KeyValuePair<string, int> emailIndexEntry in this.emailIndexTable)
 			{
-				writer.Write(keyValuePair.Key);
-				writer.Write(keyValuePair.Value);
+				writer.Write(emailIndexEntry.Key);
+				writer.Write(emailIndexEntry.Value);
 			}
 			
 			writer.Write(this.totalStageProgress.Length);
@@ -190,8 +190,8 @@ namespace Reptile
 				// Enum.Parse throws if the stored name is not a member of the enum.
 				this.currentCharacter = (Characters)Enum.Parse(typeof(Characters), name);
 				
-				string text = reader.ReadString();
-				this.currentStoryObjective = (Story.ObjectiveID)Enum.Parse(typeof(Story.ObjectiveID), text);
+				string objectiveName = reader.ReadString();
+				this.currentStoryObjective = (Story.ObjectiveID)Enum.Parse(typeof(Story.ObjectiveID), objectiveName);
 				
 				this.characterSelectLocked = reader.ReadBoolean();
 				this.boostAbilityLocked = reader.ReadBoolean();
@@ -215,10 +215,10 @@ namespace Reptile
 					this.emailIndexTable.Add(key, value);
 				}
 
-				// num is kept because the version 1 and version 3 blocks hold one record per stage
+				// stageRecordCount is kept because the version 1 and version 3 blocks hold one record per stage
 				// entry written here.
-				int num = reader.ReadInt32();
-				for (int i = 0; i < num; i++)
+				int stageRecordCount = reader.ReadInt32();
+				for (int i = 0; i < stageRecordCount; i++)
 				{
 					StageProgress readStageProgressFromReader = new StageProgress();
 					readStageProgressFromReader.Read(reader);
@@ -235,16 +235,16 @@ namespace Reptile
 					}
 				}
 
-				int num2 = reader.ReadInt32();
-				for (int i = 0; i < num2; i++)
+				int unlockableCount = reader.ReadInt32();
+				for (int i = 0; i < unlockableCount; i++)
 				{
 					UnlockableSaveData unlockableSaveData = new UnlockableSaveData(string.Empty);
 					unlockableSaveData.Read(reader);
 					this.unlockables.Add(unlockableSaveData);
 				}
 
-				int num4 = reader.ReadInt32();
-				for (int i = 0; i < num4; i++)
+				int characterRecordCount = reader.ReadInt32();
+				for (int i = 0; i < characterRecordCount; i++)
 				{
 					CharacterProgress readCharacterProgress = new CharacterProgress();
 					readCharacterProgress.Read(reader);
@@ -271,7 +271,7 @@ namespace Reptile
 
 				if (version >= 1)
 				{
-					for (int i = 0; i < num; i++)
+					for (int i = 0; i < stageRecordCount; i++)
 					{
 						StageProgress stageProgress = this.ReadStageProgress(reader);
 
@@ -297,7 +297,7 @@ namespace Reptile
 
 				if (version >= 3)
 				{
-					for (int i = 0; i < num; i++)
+					for (int i = 0; i < stageRecordCount; i++)
 					{
 						StageProgress stageProgress = this.ReadStageProgress(reader);
 
