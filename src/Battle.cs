@@ -214,7 +214,7 @@ namespace Reptile
 			{
 				case BattleState.MAIN:
 					{
-						int num = 0;
+						int requiredLeft = 0;
 						for (int i = 0; i < spawnedEnemies.Count; i++)
 						{
 							// Only living required enemies that are not standing down block
@@ -222,10 +222,10 @@ namespace Reptile
 							// empty list succeeds on the first MAIN update.
 							if (spawnedEnemies[i].enemy != null && !spawnedEnemies[i].enemy.IsDead() && spawnedEnemies[i].enemy.BasicState != BasicEnemy.BasicEnemyState.STAND_DOWN && spawnedEnemies[i].requiredForCompletion)
 							{
-								num++;
+								requiredLeft++;
 							}
 						}
-						if (num == 0)
+						if (requiredLeft == 0)
 						{
 							SetState(BattleState.SUCCESS);
 							break;
@@ -328,12 +328,12 @@ namespace Reptile
 				// One enemy spawns per child of spawnHolder, at that child's position and
 				// rotation. Each is listed before InitFromSpawn and parented to the battle after
 				// it.
-				foreach (Transform item in enemySpawnSets[i].spawnHolder)
+				foreach (Transform spawnPoint in enemySpawnSets[i].spawnHolder)
 				{
 					SpawnedEnemy spawnedEnemy = new SpawnedEnemy();
 					spawnedEnemy.requiredForCompletion = enemySpawnSets[i].requiredForCompletion;
 					spawnedEnemy.spawnSet = enemySpawnSets[i];
-					spawnedEnemy.enemy = UnityEngine.Object.Instantiate(enemySpawnSets[i].enemyType, item.position, item.rotation).GetComponent<BasicEnemy>();
+					spawnedEnemy.enemy = UnityEngine.Object.Instantiate(enemySpawnSets[i].enemyType, spawnPoint.position, spawnPoint.rotation).GetComponent<BasicEnemy>();
 					spawnedEnemies.Add(spawnedEnemy);
 					spawnedEnemy.enemy.InitFromSpawn(this, true);
 					spawnedEnemy.enemy.tf.parent = this.transform;
@@ -394,68 +394,68 @@ namespace Reptile
 
 		public void SpawnAddsFromGroup(int group, bool requiredForCompletion, int maxAdds = int.MaxValue)
 		{
-			List<EnemyType> list = new List<EnemyType>();
-			BasicEnemySpawner[] componentsInChildren = addSpawnerGroups[group].GetComponentsInChildren<BasicEnemySpawner>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			List<EnemyType> addTypes = new List<EnemyType>();
+			BasicEnemySpawner[] addSpawners = addSpawnerGroups[group].GetComponentsInChildren<BasicEnemySpawner>();
+			for (int i = 0; i < addSpawners.Length; i++)
 			{
 				// Only each spawner's first spawnable type is considered.
-				if (!list.Contains(componentsInChildren[i].SpawnableEnemyTypes[0]))
+				if (!addTypes.Contains(addSpawners[i].SpawnableEnemyTypes[0]))
 				{
-					list.Add(componentsInChildren[i].SpawnableEnemyTypes[0]);
+					addTypes.Add(addSpawners[i].SpawnableEnemyTypes[0]);
 				}
 			}
-			int num = 0;
+			int livingAdds = 0;
 			for (int j = 0; j < spawnedEnemies.Count; j++)
 			{
 				// Unlike SpawnedEmeiesOfType, standing-down enemies are counted here.
-				if (spawnedEnemies[j].enemy != null && !spawnedEnemies[j].enemy.IsDead() && list.Contains(spawnedEnemies[j].enemy.EnemyType))
+				if (spawnedEnemies[j].enemy != null && !spawnedEnemies[j].enemy.IsDead() && addTypes.Contains(spawnedEnemies[j].enemy.EnemyType))
 				{
-					num++;
+					livingAdds++;
 				}
 			}
 			Vector3 position = WorldHandler.instance.GetCurrentPlayer().transform.position;
 			// Example: maxAdds 4, 1 living match and 5 spawners, so the first 3 spawners are
-			// tried. Failed spawns still use up their slot. If num is at least maxAdds, nothing
+			// tried. Failed spawns still use up their slot. If livingAdds is at least maxAdds, nothing
 			// spawns.
-			for (int k = 0; k < Mathf.Min(maxAdds - num, componentsInChildren.Length); k++)
+			for (int k = 0; k < Mathf.Min(maxAdds - livingAdds, addSpawners.Length); k++)
 			{
-				if (componentsInChildren[k].SpawnEnemy(componentsInChildren[k].SpawnableEnemyTypes[0], position, true))
+				if (addSpawners[k].SpawnEnemy(addSpawners[k].SpawnableEnemyTypes[0], position, true))
 				{
-					componentsInChildren[k].SpawnedEnemy.battle = this;
-					AddEnemy(componentsInChildren[k].SpawnedEnemy, requiredForCompletion);
+					addSpawners[k].SpawnedEnemy.battle = this;
+					AddEnemy(addSpawners[k].SpawnedEnemy, requiredForCompletion);
 				}
 			}
 		}
 
 		public void ClearAddsFromGroup(int group)
 		{
-			BasicEnemySpawner[] componentsInChildren = addSpawnerGroups[group].GetComponentsInChildren<BasicEnemySpawner>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			BasicEnemySpawner[] addSpawners = addSpawnerGroups[group].GetComponentsInChildren<BasicEnemySpawner>();
+			for (int i = 0; i < addSpawners.Length; i++)
 			{
 				// Destroyed adds stay in spawnedEnemies and become null, which the null checks
 				// there skip.
-				if (componentsInChildren[i].SpawnedEnemy != null)
+				if (addSpawners[i].SpawnedEnemy != null)
 				{
-					componentsInChildren[i].SpawnedEnemy.StandDown(true);
-					UnityEngine.Object.Destroy(componentsInChildren[i].SpawnedEnemy.gameObject);
+					addSpawners[i].SpawnedEnemy.StandDown(true);
+					UnityEngine.Object.Destroy(addSpawners[i].SpawnedEnemy.gameObject);
 				}
 			}
 		}
 
 		public int SpawnedEmeiesOfType(EnemyType targetType)
 		{
-			int num = 0;
+			int livingCount = 0;
 			if (spawnedEnemies.Count > 0)
 			{
 				for (int i = 0; i < spawnedEnemies.Count; i++)
 				{
 					if (spawnedEnemies[i].enemy != null && spawnedEnemies[i].enemy.EnemyType == targetType && !spawnedEnemies[i].enemy.IsDead() && spawnedEnemies[i].enemy.BasicState != BasicEnemy.BasicEnemyState.STAND_DOWN)
 					{
-						num++;
+						livingCount++;
 					}
 				}
 			}
-			return num;
+			return livingCount;
 		}
 
 		public EnemyType EnemyTypeOfSpawnGroup(int spawnGroup)
