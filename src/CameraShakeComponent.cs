@@ -80,23 +80,23 @@ namespace Reptile
 				return;
 			}
 			// Decay falls from 1 to 0 over the duration, following the profile's ease.
-			float num = SimpleEasing.SimpleEase(this.shakeDecayEase, this.screenShakeTime, 1f, -1f, this.screenShakeDuration);
+			float decay = SimpleEasing.SimpleEase(this.shakeDecayEase, this.screenShakeTime, 1f, -1f, this.screenShakeDuration);
 			// Roll of the shake direction swings ±15 degrees; speed 150 gives 67.5 radians per
 			// second.
-			float num2 = 15f * Mathf.Sin(Time.time * (this.shakePosSpeed * 0.45f));
-			Matrix4x4 matrix4x = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(new Vector3(0f, 0f, num2)), Vector3.one);
+			float roll = 15f * Mathf.Sin(Time.time * (this.shakePosSpeed * 0.45f));
+			Matrix4x4 rollMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(new Vector3(0f, 0f, roll)), Vector3.one);
 			// The direction with y flipped, rolled, then scaled by magnitude, a cosine of the
 			// shake time and the decay.
-			Vector3 vector = matrix4x.MultiplyPoint(Vector3.Reflect(this.screenShakeDir, Vector3.up)) * this.shakePosMagnitude * (Mathf.Cos(this.screenShakeTime * this.shakePosSpeed) * num);
+			Vector3 shakeOffset = rollMatrix.MultiplyPoint(Vector3.Reflect(this.screenShakeDir, Vector3.up)) * this.shakePosMagnitude * (Mathf.Cos(this.screenShakeTime * this.shakePosSpeed) * decay);
 			// The counter cycles 0, 1, 2; every third frame repeats the last offset instead of a
 			// new one.
 			if (this.screenShakeFrameCounter == 0)
 			{
-				vector = this.lastScreenShakeLocalPos;
+				shakeOffset = this.lastScreenShakeLocalPos;
 			}
 			else
 			{
-				this.lastScreenShakeLocalPos = vector;
+				this.lastScreenShakeLocalPos = shakeOffset;
 			}
 			this.screenShakeFrameCounter++;
 			if (this.screenShakeFrameCounter >= 3)
@@ -105,22 +105,22 @@ namespace Reptile
 			}
 			// Perlin noise of about 0..1 centred on zero, e.g. magnitude 2 gives about ±1 degree;
 			// rows 6 and 7 keep x and y apart.
-			Vector3 vector2 = new Vector3
+			Vector3 shakeRotation = new Vector3
 			{
-				x = (this.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * this.shakeRotSpeed, 6f) * this.shakeRotMagnitude) * num,
-				y = (this.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * this.shakeRotSpeed, 7f) * this.shakeRotMagnitude) * num,
+				x = (this.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * this.shakeRotSpeed, 6f) * this.shakeRotMagnitude) * decay,
+				y = (this.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * this.shakeRotSpeed, 7f) * this.shakeRotMagnitude) * decay,
 				z = 0f
 			};
 			// An animated camera takes the shake added to its current pose; a static one is set
 			// from the stored origin, so nothing builds up.
 			if (this.animatedCamera)
 			{
-				this.cameraT.position += this.cameraT.TransformVector(vector);
-				this.cameraT.localRotation = Quaternion.Euler(this.cameraT.localEulerAngles + vector2);
+				this.cameraT.position += this.cameraT.TransformVector(shakeOffset);
+				this.cameraT.localRotation = Quaternion.Euler(this.cameraT.localEulerAngles + shakeRotation);
 				return;
 			}
-			this.cameraT.position = this.screenShakeOriginPos + this.cameraT.TransformVector(vector);
-			this.cameraT.localRotation = Quaternion.Euler(this.screenShakeLocalOriginRot + vector2);
+			this.cameraT.position = this.screenShakeOriginPos + this.cameraT.TransformVector(shakeOffset);
+			this.cameraT.localRotation = Quaternion.Euler(this.screenShakeLocalOriginRot + shakeRotation);
 		}
 
 		public GameplayCamera.ScreenShake screenShakeProfileExtraLight;
