@@ -125,20 +125,20 @@ public class ScoreEncounter : Encounter
 
     private string NiceTimerString(float timer)
     {
-        string text = timer.ToString();
+        string timerText = timer.ToString();
         // This keeps the integer digits, the decimal separator and two decimals, truncating rather
         // than rounding. For example, 12.3456 becomes "12.34".
-        int num = $"{(int)timer}".Length + 3;
-        if (text.Length > num)
+        int keptLength = $"{(int)timer}".Length + 3;
+        if (timerText.Length > keptLength)
         {
-            text = text.Remove(num);
+            timerText = timerText.Remove(keptLength);
         }
         // Zero would otherwise print as "0".
         if ((double)timer == 0.0)
         {
-            text = "0.00";
+            timerText = "0.00";
         }
-        return text;
+        return timerText;
     }
 
     public override void TriggerDetectPlayer(Collider trigger, Player player)
@@ -243,15 +243,15 @@ public class ScoreEncounter : Encounter
         }
     }
 
-    private bool CheckCharacterTeammateDuplicate(int num)
+    private bool CheckCharacterTeammateDuplicate(int contestantIndex)
     {
-        if (contestants[num].character == player.character)
+        if (contestants[contestantIndex].character == player.character)
         {
             return true;
         }
         for (int i = 0; i < contestants.Length; i++)
         {
-            if (contestants[i].crew == Crew.PLAYERS && i != num && contestants[num].character == contestants[i].character)
+            if (contestants[i].crew == Crew.PLAYERS && i != contestantIndex && contestants[contestantIndex].character == contestants[i].character)
             {
                 return true;
             }
@@ -342,10 +342,10 @@ public class ScoreEncounter : Encounter
 
     public void SetScoreUI()
     {
-        string text = NiceTimerString(timeLimitTimer);
+        string timeLimitText = NiceTimerString(timeLimitTimer);
         GameplayUI gameplay = Core.Instance.UIManager.gameplay;
         gameplay.challengeGroup.SetActive(true);
-        gameplay.timeLimitLabel.text = text;
+        gameplay.timeLimitLabel.text = timeLimitText;
         gameplay.targetScoreLabel.text = FormattingUtility.FormatPlayerScore(cultureInfo, opponentsScore);
         gameplay.totalScoreLabel.text = FormattingUtility.FormatPlayerScore(cultureInfo, ScoreGot);
         gameplay.targetScoreTitleLabel.text = string.Format(SCORE_LABEL_FORMAT, targetScoreName);
