@@ -288,9 +288,9 @@ namespace Reptile
 					{
 						this.targets.SetOnTargetVisuals();
 						this.targets.targetVisualTf.position = raycastHit.point;
-						Vector3 zero = base.transform.position - raycastHit.point;
-						zero.y = 0f;
-						this.targets.targetVisualTf.rotation = Quaternion.LookRotation(zero);
+						Vector3 toSniper = base.transform.position - raycastHit.point;
+						toSniper.y = 0f;
+						this.targets.targetVisualTf.rotation = Quaternion.LookRotation(toSniper);
 					}
 					else
 					{
@@ -578,11 +578,11 @@ namespace Reptile
 					// All three points lie on one line. The middle one sits at 75% of the length,
 					// for example 15 units along a 20-unit laser.
 					this.line.positionCount = 3;
-					Vector3 vector = targets.targetVisualTf.position + this.CalculateAimOffset() - this.laserPointerStart.position;
-					float magnitude = vector.magnitude;
+					Vector3 laserSpan = targets.targetVisualTf.position + this.CalculateAimOffset() - this.laserPointerStart.position;
+					float magnitude = laserSpan.magnitude;
 					this.line.SetPosition(0, this.laserPointerStart.position);
-					this.line.SetPosition(1, this.laserPointerStart.position + vector.normalized * (magnitude * 0.75f));
-					this.line.SetPosition(2, this.laserPointerStart.position + vector.normalized * magnitude);
+					this.line.SetPosition(1, this.laserPointerStart.position + laserSpan.normalized * (magnitude * 0.75f));
+					this.line.SetPosition(2, this.laserPointerStart.position + laserSpan.normalized * magnitude);
 				}
 			}
 			else if (this.lineObject.activeSelf)
@@ -593,24 +593,24 @@ namespace Reptile
 
 		private Vector3 CalculateAimOffset()
 		{
-			Vector3 vector = Vector3.zero;
+			Vector3 aimOffset = Vector3.zero;
 			// Aims 1.2 units higher when locked on or when the player is within 8 units (64
 			// squared).
 			if (this.aiming.LockOn || this.positioningInfo.SqrDistToPlayer < 64f)
 			{
-				vector = Vector3.up * 1.2f;
+				aimOffset = Vector3.up * 1.2f;
 			}
-			return vector;
+			return aimOffset;
 		}
 
 		private void SetAimAngle()
 		{
-			Vector3 vector = (this.aiming.GetTargetPos() + this.CalculateAimOffset() - this.aimReferenceTransform.position - this.aimReferenceTransform.right * 0.5f + this.aimReferenceTransform.right * 0.5f).normalized;
+			Vector3 aimDir = (this.aiming.GetTargetPos() + this.CalculateAimOffset() - this.aimReferenceTransform.position - this.aimReferenceTransform.right * 0.5f + this.aimReferenceTransform.right * 0.5f).normalized;
 			// Elevation angle divided by 45 and signed by up or down. 45° up gives 1 and 22.5°
 			// down gives -0.5, within -2 to 2.
-			float num = Vector3.Angle(new Vector3(vector.x, 0f, vector.z).normalized, vector);
-			float num2 = (vector.y > 0f) ? 1f : -1f;
-			this.animations.SetFloatParameter(this.aimAngleHash, num2 * (num / 45f));
+			float elevation = Vector3.Angle(new Vector3(aimDir.x, 0f, aimDir.z).normalized, aimDir);
+			float upSign = (aimDir.y > 0f) ? 1f : -1f;
+			this.animations.SetFloatParameter(this.aimAngleHash, upSign * (elevation / 45f));
 		}
 
 		public bool LineOfSight(Transform gunTf, Vector3 dir, float length)
@@ -657,8 +657,8 @@ namespace Reptile
 			{
 				if (this.firearm.CanShoot)
 				{
-					float num = this.positioningInfo.SqrDistToPlayer / 2.25f;
-					if (UnityEngine.Random.value > num)
+					float sqrDistFraction = this.positioningInfo.SqrDistToPlayer / 2.25f;
+					if (UnityEngine.Random.value > sqrDistFraction)
 					{
 						if (this.navmeshMovement.BackOffIfPossible(5f, 2f))
 						{
