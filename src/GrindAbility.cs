@@ -152,17 +152,17 @@ namespace Reptile {
 			grindTrickHashes 		= new int[trickStates];
 			grindTrickHoldHashes 	= new int[trickStates];
 			for (int i = 0; i < trickStates; i++) {
-				string num				= i.ToString();
-				grindTrickHashes[i] 	= Animator.StringToHash("grindTrick" + num);
-				grindTrickHoldHashes[i] = Animator.StringToHash("grindTrick" + num + "Hold");
+				string indexText				= i.ToString();
+				grindTrickHashes[i] 	= Animator.StringToHash("grindTrick" + indexText);
+				grindTrickHoldHashes[i] = Animator.StringToHash("grindTrick" + indexText + "Hold");
 			}
 
 			grindBoostTrickHashes	= new int[trickStates];
 			grindBoostTrickHoldHashes 	= new int[trickStates];
 			for (int i = 0; i < trickStates; i++) {
-				string num					= i.ToString();
-				grindBoostTrickHashes[i] 	= Animator.StringToHash("grindBoostTrick" + num);
-				grindBoostTrickHoldHashes[i] = Animator.StringToHash("grindBoostTrick" + num + "Hold");
+				string indexText					= i.ToString();
+				grindBoostTrickHashes[i] 	= Animator.StringToHash("grindBoostTrick" + indexText);
+				grindBoostTrickHoldHashes[i] = Animator.StringToHash("grindBoostTrick" + indexText + "Hold");
 			}
 
 			customCameraMode = new CameraModeGrind(this);
@@ -327,10 +327,10 @@ namespace Reptile {
 			}
 
 			// set sounds
-			AudioManager a = p.AudioManager;
+			AudioManager audioManager = p.AudioManager;
 
-			a.PlaySfxGameplay(setGrindLine.sfxCollection, AudioClipID.railStart, p.playerOneShotAudioSource);
-			a.PlaySfxGameplayLooping(setGrindLine.sfxCollection, AudioClipID.grindLoop, p.playerGrindLoopAudioSource);
+			audioManager.PlaySfxGameplay(setGrindLine.sfxCollection, AudioClipID.railStart, p.playerOneShotAudioSource);
+			audioManager.PlaySfxGameplayLooping(setGrindLine.sfxCollection, AudioClipID.grindLoop, p.playerGrindLoopAudioSource);
 
 			// set animation
 			p.anim.SetFloat(grindBoostHash, 0f);
@@ -975,12 +975,12 @@ namespace Reptile {
 			p.hitbox.SetActive(false);
 
 			// sounds
-			AudioManager a = p.AudioManager;
-			a.StopLoopingSfx(p.playerUltraBoostLoopAudioSource);
-			a.StopLoopingSfx(p.playerGrindLoopAudioSource);
+			AudioManager audioManager = p.AudioManager;
+			audioManager.StopLoopingSfx(p.playerUltraBoostLoopAudioSource);
+			audioManager.StopLoopingSfx(p.playerGrindLoopAudioSource);
 
 			if (grindLine.sfxCollection != SfxCollectionID.NONE) {
-				a.PlaySfxGameplay(grindLine.sfxCollection, AudioClipID.railStop, p.playerOneShotAudioSource);
+				audioManager.PlaySfxGameplay(grindLine.sfxCollection, AudioClipID.railStop, p.playerOneShotAudioSource);
 			}
 
 			base.OnStopAbility();
