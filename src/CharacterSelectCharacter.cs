@@ -129,12 +129,12 @@ namespace Reptile
 		/// </summary>
 		private Vector3 FindNearestPointOnLine(Vector3 origin, Vector3 end, Vector3 point)
 		{
-			Vector3 vector = end - origin;
-			float magnitude = vector.magnitude;
-			vector.Normalize();
-			float num = Vector3.Dot(point - origin, vector);
-			num = Mathf.Clamp(num, 0f, magnitude);
-			return origin + vector * num;
+			Vector3 segmentDir = end - origin;
+			float magnitude = segmentDir.magnitude;
+			segmentDir.Normalize();
+			float distanceAlong = Vector3.Dot(point - origin, segmentDir);
+			distanceAlong = Mathf.Clamp(distanceAlong, 0f, magnitude);
+			return origin + segmentDir * distanceAlong;
 		}
 
 		public Vector3 GetLookAtPos()
@@ -153,7 +153,7 @@ namespace Reptile
 			this.state = setState;
 			// Coin flip used by the bounce crossfades to start the loop at either 0 or half a
 			// cycle.
-			bool flag = UnityEngine.Random.value > 0.5f;
+			bool offsetHalfBounce = UnityEngine.Random.value > 0.5f;
 			switch (this.state)
 			{
 			case CharacterSelectCharacter.CharSelectCharState.JOINING:
@@ -164,7 +164,7 @@ namespace Reptile
 				base.transform.rotation = this.startRot;
 				// A normalized time offset of 0 or 0.5, jittered by ±0.03, keeps neighbouring
 				// characters from bouncing in step.
-				this.visual.anim.CrossFadeInFixedTime(this.visual.bounceAnimHash, 0.5f, -1, UnityEngine.Random.Range(-0.03f, 0.03f) + ((!flag) ? 0f : 0.5f));
+				this.visual.anim.CrossFadeInFixedTime(this.visual.bounceAnimHash, 0.5f, -1, UnityEngine.Random.Range(-0.03f, 0.03f) + ((!offsetHalfBounce) ? 0f : 0.5f));
 				this.colliderObj.transform.position = this.tf.position;
 				// The collider is wider while bouncing and returns to 1×1×1 when going in, going
 				// out or talking.
@@ -195,7 +195,7 @@ namespace Reptile
 				// Faces away from the circle's centre, along the direction from the centre to the
 				// character.
 				base.transform.rotation = Quaternion.LookRotation(-(this.centerPos - this.tf.position).normalized);
-				this.visual.anim.CrossFadeInFixedTime(this.visual.bounceAnimHash, 0.5f, -1, UnityEngine.Random.Range(-0.03f, 0.03f) + ((!flag) ? 0f : 0.5f));
+				this.visual.anim.CrossFadeInFixedTime(this.visual.bounceAnimHash, 0.5f, -1, UnityEngine.Random.Range(-0.03f, 0.03f) + ((!offsetHalfBounce) ? 0f : 0.5f));
 				break;
 			}
 		}
