@@ -66,9 +66,9 @@ public class LedgeClimbAbility : Ability
 		}
 		// The player needs input within 60° of facing (dot above 0.5) or horizontal speed above
 		// 0.4.
-		bool flag = p.moveInput != Vector3.zero && Vector3.Dot(p.moveInput.normalized, p.dir) > 0.5f;
-		bool flag2 = Vector3.ProjectOnPlane(p.GetVelocity(), Vector3.up).magnitude > 0.4f;
-		if (!flag && !flag2)
+		bool inputTowardFacing = p.moveInput != Vector3.zero && Vector3.Dot(p.moveInput.normalized, p.dir) > 0.5f;
+		bool movingFlat = Vector3.ProjectOnPlane(p.GetVelocity(), Vector3.up).magnitude > 0.4f;
+		if (!inputTowardFacing && !movingFlat)
 		{
 			return false;
 		}
@@ -82,17 +82,17 @@ public class LedgeClimbAbility : Ability
 			targetLedgeClimbPoint = hitInfo.point;
 			Vector3 position = targetLedgeClimbPoint + p.motor.GetCapsule().radius * Vector3.up + Vector3.up * 0.01f;
 			Vector3 point = position + Vector3.up * (height - p.motor.GetCapsule().radius * 2f);
-			int layerMask2 = layerMask | 0x410 | 0x800000 | 0x200000 | 0x10;
+			int fitMask = layerMask | 0x410 | 0x800000 | 0x200000 | 0x10;
 			// The capsule must fit on the ledge top and the surface must be flatter than the
 			// ground limit.
-			if (!Physics.CheckCapsule(position, point, p.motor.GetCapsule().radius, layerMask2) && Vector3.Angle(hitInfo.normal, Vector3.up) < p.motor.groundDetection.groundLimit)
+			if (!Physics.CheckCapsule(position, point, p.motor.GetCapsule().radius, fitMask) && Vector3.Angle(hitInfo.normal, Vector3.up) < p.motor.groundDetection.groundLimit)
 			{
-				RaycastHit hitInfo2;
-				bool flag3 = Physics.Raycast(p.tf.position + Vector3.up * 0.001f, Vector3.down, out hitInfo2, height + 0.001f, layerMask);
+				RaycastHit groundHit;
+				bool groundBelow = Physics.Raycast(p.tf.position + Vector3.up * 0.001f, Vector3.down, out groundHit, height + 0.001f, layerMask);
 				// Unless air dashing, there must be no ground within a capsule height below, or
 				// the ledge must sit more than a capsule height above it. With height 1.8 and a
 				// ledge 0.5 above the feet, the player must be over 1.3 above the ground.
-				if (p.ability == p.airDashAbility || !flag3 || targetLedgeClimbPoint.y - hitInfo2.point.y > height)
+				if (p.ability == p.airDashAbility || !groundBelow || targetLedgeClimbPoint.y - groundHit.point.y > height)
 				{
 					if (!p.isAI)
 					{
