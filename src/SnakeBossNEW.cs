@@ -221,11 +221,11 @@ namespace Reptile
             animationEventRelay.Init(this);
 
             // Mortar target spots are all scene objects tagged EnemyMovementTargetA.
-            GameObject[] temp = GameObject.FindGameObjectsWithTag("EnemyMovementTargetA");
-            missileLocations = new Transform[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            GameObject[] missileTargetObjects = GameObject.FindGameObjectsWithTag("EnemyMovementTargetA");
+            missileLocations = new Transform[missileTargetObjects.Length];
+            for (int i = 0; i < missileTargetObjects.Length; i++)
             {
-                missileLocations[i] = temp[i].transform;
+                missileLocations[i] = missileTargetObjects[i].transform;
             }
             // Spawn heading; the boss turns back to it while venting, aiming the mortar and
             // starting rail riders.
@@ -234,11 +234,11 @@ namespace Reptile
             teleporterLow = GameObject.Find("TeleporterLow");
 
             // Replaces the serialized grind paths with the scene's InnerGrind and OuterGrind.
-            GameObject go = GameObject.Find("InnerGrind");
-            path = go.GetComponent<GrindPath>();
+            GameObject grindPathObject = GameObject.Find("InnerGrind");
+            path = grindPathObject.GetComponent<GrindPath>();
 
-            go = GameObject.Find("OuterGrind");
-            path2 = go.GetComponent<GrindPath>();
+            grindPathObject = GameObject.Find("OuterGrind");
+            path2 = grindPathObject.GetComponent<GrindPath>();
 
             audioManager = Core.Instance.AudioManager;
 
@@ -431,11 +431,11 @@ namespace Reptile
                     int minDistInt = 0;
                     for (int i = 0; i < missileLocations.Length; i++)
                     {
-                        float num = (player.tf.position - missileLocations[i].position).sqrMagnitude;
-                        if (num < minDist)
+                        float sqrDist = (player.tf.position - missileLocations[i].position).sqrMagnitude;
+                        if (sqrDist < minDist)
                         {
                             minDistInt = i;
-                            minDist = num;
+                            minDist = sqrDist;
                         }
                     }
 
@@ -449,11 +449,11 @@ namespace Reptile
                     {
                         if (!enemyTargets.TargetVisuals[i].off && !setNextTargetDir)
                         {
-                            Vector3 vec1 = enemyTargets.TargetVisuals[i].pos;
-                            vec1.y = 0;
-                            Vector3 vec2 = tf.position;
-                            vec2.y = 0;
-                            Vector3 dirTo = Quaternion.LookRotation((vec1 - vec2).normalized).eulerAngles;
+                            Vector3 flatTargetPos = enemyTargets.TargetVisuals[i].pos;
+                            flatTargetPos.y = 0;
+                            Vector3 flatBossPos = tf.position;
+                            flatBossPos.y = 0;
+                            Vector3 dirTo = Quaternion.LookRotation((flatTargetPos - flatBossPos).normalized).eulerAngles;
                             // Turns the flat yaw to the target into a heading snapped to 0, 90,
                             // 180 or 270 for the animator. For example, yaw 200 → 110 → rounds to
                             // 90. Yaw 30 → -60 → rounds to -90 → wrapped to 270.
@@ -1424,11 +1424,11 @@ namespace Reptile
                                 // lands, so only the first active target is chosen per shot.
                                 if(!setNextTargetDir && mortar.RemainingTimeBetweenShots <= 1)
                                 {
-                                    Vector3 vec1 = enemyTargets.TargetVisuals[i].pos;
-                                    vec1.y = 0;
-                                    Vector3 vec2 = tf.position;
-                                    vec2.y = 0;
-                                    Vector3 dirTo = Quaternion.LookRotation((vec1 - vec2).normalized).eulerAngles;
+                                    Vector3 flatTargetPos = enemyTargets.TargetVisuals[i].pos;
+                                    flatTargetPos.y = 0;
+                                    Vector3 flatBossPos = tf.position;
+                                    flatBossPos.y = 0;
+                                    Vector3 dirTo = Quaternion.LookRotation((flatTargetPos - flatBossPos).normalized).eulerAngles;
                                     dirTo.y = dirTo.y - 90;
                                     dirTo.y = Mathf.RoundToInt(dirTo.y / 90) * 90;
                                     if (dirTo.y < 0)
@@ -1597,8 +1597,8 @@ namespace Reptile
                 {
                     // Each mesh renderer is copied separately, so the copy's children are
                     // destroyed to avoid duplicating meshes that get their own copy.
-                    GameObject go = Instantiate(meshBits[i].gameObject);
-                    Transform[] allChildren = go.transform.GetAllChildren();
+                    GameObject meshCopy = Instantiate(meshBits[i].gameObject);
+                    Transform[] allChildren = meshCopy.transform.GetAllChildren();
                     if(allChildren.Length > 0)
                     {
                         for (int j = allChildren.Length - 1; j > -1; j--)
@@ -1607,13 +1607,13 @@ namespace Reptile
                         }
                     }
                     
-                    go.transform.position = meshBits[i].transform.position;
-                    go.transform.rotation = meshBits[i].transform.rotation;
+                    meshCopy.transform.position = meshBits[i].transform.position;
+                    meshCopy.transform.rotation = meshBits[i].transform.rotation;
                     // The debris parent has unit scale, so this keeps each piece at unit world
                     // scale.
-                    go.transform.localScale = Vector3.one;
-                    go.transform.parent = armBits.transform;
-                    go.layer = 21;
+                    meshCopy.transform.localScale = Vector3.one;
+                    meshCopy.transform.parent = armBits.transform;
+                    meshCopy.layer = 21;
                 }
                 
                 GameObject hand = Instantiate(armData.handStandIn, armData.handStandIn.transform.position, armData.handStandIn.transform.rotation, armBits.transform);
