@@ -51,7 +51,7 @@ namespace Reptile
 
 		private void UpdateMoveTransform()
 		{
-			float num = Core.dt;
+			float frameTime = Core.dt;
 			// lookAt overrides rotateVelocity. LocalRotation chooses local or world Euler angles.
 			if (lookAt != null)
 			{
@@ -61,16 +61,16 @@ namespace Reptile
 			{
 				if (rotateVelocity.sqrMagnitude > 0f)
 				{
-					tf.localEulerAngles += rotateVelocity * num;
+					tf.localEulerAngles += rotateVelocity * frameTime;
 				}
 			}
 			else if (rotateVelocity.sqrMagnitude > 0f)
 			{
-				tf.eulerAngles += rotateVelocity * num;
+				tf.eulerAngles += rotateVelocity * frameTime;
 			}
 			if (moveVelocity.sqrMagnitude > 0f)
 			{
-				tf.position += moveVelocity * num;
+				tf.position += moveVelocity * frameTime;
 			}
 		}
 
@@ -80,14 +80,14 @@ namespace Reptile
 		/// </summary>
 		private void UpdateMoveBody()
 		{
-			float d = Core.dt;
+			float frameTime = Core.dt;
 			if (moveVelocity.sqrMagnitude > 0f)
 			{
-				body.MovePosition(tf.position + moveVelocity * d);
+				body.MovePosition(tf.position + moveVelocity * frameTime);
 			}
 			if (rotateVelocity.sqrMagnitude > 0f)
 			{
-				body.MoveRotation(Quaternion.Euler(tf.eulerAngles + rotateVelocity * d));
+				body.MoveRotation(Quaternion.Euler(tf.eulerAngles + rotateVelocity * frameTime));
 			}
 		}
 	}
