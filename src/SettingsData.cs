@@ -27,18 +27,18 @@ namespace Reptile
 
 		public void Read(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
+			int version = reader.ReadInt32();
 			// Cleared whenever a file is read, even one with a negative version that loads
 			// nothing.
 			this.isNew = false;
-			if (num >= 0)
+			if (version >= 0)
 			{
 				this.gameplaySettings.Read(reader);
 				this.videoSettings.Read(reader);
 				this.audioSettings.Read(reader);
 				this.inputSettings.Read(reader);
 			}
-			if (num >= 1)
+			if (version >= 1)
 			{
 				this.inputSettings.ReadVersionOne(reader);
 			}
