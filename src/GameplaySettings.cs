@@ -18,8 +18,8 @@ namespace Reptile
 
 		public void Read(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			if (num >= 0)
+			int version = reader.ReadInt32();
+			if (version >= 0)
 			{
 				if (Enum.TryParse<SystemLanguage>(reader.ReadString(), out SystemLanguage language))
 				{
@@ -29,7 +29,7 @@ namespace Reptile
 
 			// Version 0 files carry only the language, so invertY, sensitivity and rumble keep
 			// their defaults.
-			if (num >= 1)
+			if (version >= 1)
 			{
 				this.invertY = reader.ReadBoolean();
 
