@@ -225,8 +225,8 @@ namespace Reptile
 		public override bool CheckActivation()
 		{
 			// Blocks a new dance while the dance menu is open or still transitioning.
-			bool flag = uIManager.IsMenuTransitioning(danceUI) || danceUI.IsEnabled;
-			if (p.danceButtonNew && p.IsGrounded() && !flag && !locked)
+			bool danceMenuBusy = uIManager.IsMenuTransitioning(danceUI) || danceUI.IsEnabled;
+			if (p.danceButtonNew && p.IsGrounded() && !danceMenuBusy && !locked)
 			{
 				// With a joystick, an active phone blocks dancing. Other controller types can
 				// dance regardless.
