@@ -170,9 +170,9 @@ namespace Reptile
             var textLocalized   = localizer.GetUserInterfaceText(FILLED_SLOT_LOCALIZATION_KEY);
             // This shows the localized text, a space, then the chapter number. With text T and
             // chapter 3 it gives "T 3".
-            var text            = FormatFilledSlotText(textLocalized, (int) objective.chapter);
+            var slotText            = FormatFilledSlotText(textLocalized, (int) objective.chapter);
 
-            textField.SetText(text);
+            textField.SetText(slotText);
         }
 
         private void StartGameFromSlot(int slotId)
