@@ -229,9 +229,9 @@ namespace Reptile
         public int GetAssignedPlayerIDForController(Controller controller)
         {
             // Returns the first player in Rewired's order that holds the controller.
-            int num = ReInput.players.allPlayerCount;
+            int playerCount = ReInput.players.allPlayerCount;
             var allPlayers = ReInput.players.AllPlayers;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < playerCount; i++)
             {
                 if (allPlayers[i].controllers.ContainsController(controller)) return allPlayers[i].id;
             }
