@@ -29,9 +29,9 @@ public class CuffMissileLauncher : EnemyFirearm
 		IPoolable poolable = GetPoolableFromPoolOrInstantiate(bullet);
 		poolable.InitPoolable(startPosition, Quaternion.LookRotation(shootDirection) * Quaternion.Euler(GetSpread(spread)));
 		// The bullet pool must yield CuffMissileEnemy, or the cast throws.
-		CuffMissileEnemy component = (CuffMissileEnemy)poolable;
-		component.Init(this, muzzle);
-		activeMissiles.Add(component.transform);
+		CuffMissileEnemy missile = (CuffMissileEnemy)poolable;
+		missile.Init(this, muzzle);
+		activeMissiles.Add(missile.transform);
 		if ((bool)audioSourceGunFire && gunfireAudioClipID != AudioClipID.NONE)
 		{
 			audioManager.PlaySfxGameplay(SfxCollectionID.CombatSfx, gunfireAudioClipID, audioSourceGunFire, 0.05f);
@@ -60,9 +60,9 @@ public class CuffMissileLauncher : EnemyFirearm
 		{
 			// Walked from the end so that indices stay valid if an entry is removed during the
 			// loop.
-			for (int num = activeMissiles.Count - 1; num >= 0; num--)
+			for (int missileIndex = activeMissiles.Count - 1; missileIndex >= 0; missileIndex--)
 			{
-				activeMissiles[num].GetComponent<CuffMissileEnemy>().SetState(CuffMissileEnemy.CuffMissileState.RETURNING);
+				activeMissiles[missileIndex].GetComponent<CuffMissileEnemy>().SetState(CuffMissileEnemy.CuffMissileState.RETURNING);
 			}
 		}
 		// Cuffs are removed from the player even when the list is empty.
