@@ -12,13 +12,13 @@ namespace Reptile
 			// trackSetup must hold children named startTrigger, spawner, checkpointTrigger and
 			// failTrigger. The track stays hidden until the main event starts.
 			startTrigger = trackSetup.transform.FindRecursive("startTrigger").GetComponent<Collider>();
-			foreach (Transform transform in trackSetup.transform.FindChilden("checkpointTrigger"))
+			foreach (Transform checkpointChild in trackSetup.transform.FindChilden("checkpointTrigger"))
 			{
-				checkpointTriggers.Add(transform.GetComponent<Collider>());
+				checkpointTriggers.Add(checkpointChild.GetComponent<Collider>());
 			}
-			foreach (Transform transform2 in trackSetup.transform.FindChilden("failTrigger"))
+			foreach (Transform failChild in trackSetup.transform.FindChilden("failTrigger"))
 			{
-				failTriggers.Add(transform2.GetComponent<Collider>());
+				failTriggers.Add(failChild.GetComponent<Collider>());
 			}
 			playerSpawner = trackSetup.transform.FindRecursive("spawner");
 			playerSpawner.gameObject.SetActive(false);
@@ -118,10 +118,10 @@ namespace Reptile
 			Player currentPlayer = WorldHandler.instance.GetCurrentPlayer();
 			currentPlayer.cam.ResetCameraPositionRotation();
 			WorldHandler.instance.PlaceCurrentPlayerAt(playerSpawner, true);
-			PlayerSpawner component = playerSpawner.GetComponent<PlayerSpawner>();
-			if (component != null)
+			PlayerSpawner spawnerComponent = playerSpawner.GetComponent<PlayerSpawner>();
+			if (spawnerComponent != null)
 			{
-				component.SetReached();
+				spawnerComponent.SetReached();
 			}
 			// Clears the last attempt's progress and combo stats so stale values cannot satisfy
 			// the success check.
