@@ -38,9 +38,9 @@ namespace Reptile
 			{
 				return;
 			}
-			Player componentInParent = other.gameObject.GetComponentInParent<Player>();
+			Player touchingPlayer = other.gameObject.GetComponentInParent<Player>();
 			// AI players never count; the player must be comboing or using the air trick ability.
-			if (!componentInParent.isAI && (componentInParent.IsComboing() || componentInParent.ability == componentInParent.airTrickAbility))
+			if (!touchingPlayer.isAI && (touchingPlayer.IsComboing() || touchingPlayer.ability == touchingPlayer.airTrickAbility))
 			{
 				SetState(State.HIT);
 			}
