@@ -105,7 +105,7 @@ namespace Reptile.Phone
 
 			// Dot product of the XZ parts of the player's forward and the camera's left. It is
 			// positive when the player faces toward the camera's left.
-			float x = Vector2.Dot(
+			float facingLeftDot = Vector2.Dot(
 				new Vector2(
 					player.forward.x, 
 					player.forward.z
@@ -116,13 +116,13 @@ namespace Reptile.Phone
 				)
 			);
 
-			float y = player.cam.cam.transform.eulerAngles.x;
+			float cameraPitch = player.cam.cam.transform.eulerAngles.x;
 
 			// eulerAngles.x runs from 0 to 360, so looking up comes out near 360. Mapping it to
 			// -180..180 turns 350 into -10, which gives a hand y of 0.25; 20 gives -0.5.
-			if(y > 180f) y -= 360f;
+			if(cameraPitch > 180f) cameraPitch -= 360f;
 
-			player.PhoneHand = new Vector2(x, -(y / 40f));
+			player.PhoneHand = new Vector2(facingLeftDot, -(cameraPitch / 40f));
 		}
 
 		public override void OnPressDown()
