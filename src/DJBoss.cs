@@ -465,8 +465,8 @@ namespace Reptile
                         if ((tf.position - lastMinePosition).sqrMagnitude > 3f * 3f)
                         {
                             // alternate x position
-                            float num = Random.Range(-5, 5);
-                            if (num < 0)
+                            float sideOffset = Random.Range(-5, 5);
+                            if (sideOffset < 0)
                             {
                                 // The side is mirrored on the ceiling because the boss is upside
                                 // down there.
@@ -490,11 +490,11 @@ namespace Reptile
                                     spiderShooter.SetMuzzle(muzzleLeft);
                                 }
                             }
-                            // The ray starts 5 units along tf.back() and num units sideways from
+                            // The ray starts 5 units along tf.back() and sideOffset units sideways from
                             // the muzzle and looks 20 units down for ground. On a miss nothing is
                             // fired and lastMinePosition stays put, so the drop is retried on the
                             // next frame.
-                            if (Physics.Raycast(spiderShooter.Muzzle.position + tf.back() * 5f + tf.right * num, -Vector3.up, out RaycastHit raycastHit, 20f, layerMask, QueryTriggerInteraction.Ignore))
+                            if (Physics.Raycast(spiderShooter.Muzzle.position + tf.back() * 5f + tf.right * sideOffset, -Vector3.up, out RaycastHit raycastHit, 20f, layerMask, QueryTriggerInteraction.Ignore))
                             {
                                 spiderShooter.Shoot(spiderShooter.Muzzle.position, (raycastHit.point - spiderShooter.Muzzle.position).normalized, 0f);
                                 lastMinePosition = tf.position;
@@ -717,14 +717,14 @@ namespace Reptile
         private void CalcPlayerDirection()
         {
             lastClosestNode = closestNode;
-            float num = float.MaxValue;
+            float closestDistance = float.MaxValue;
             for (int i = 0; i < route.Count; i++)
             {
-                float num2 = Vector3.Distance(player.tf.position, route[i].position);
-                if (num2 < num)
+                float distance = Vector3.Distance(player.tf.position, route[i].position);
+                if (distance < closestDistance)
                 {
                     closestNode = i;
-                    num = num2;
+                    closestDistance = distance;
                 }
             }
             if (closestNode > lastClosestNode || (lastClosestNode == route.Count - 1 && closestNode == 0))
@@ -740,42 +740,42 @@ namespace Reptile
 
         /// <summary>
         /// Counts the steps around the loop from the player's nearest node to the boss's next node,
-        /// first in the player's travel direction (num) and then against it (num2). The escape
+        /// first in the player's travel direction (stepsWithPlayer) and then against it (stepsAgainstPlayer). The escape
         /// direction is set to whichever way is shorter, and a tie leaves it unchanged. Both loops
         /// end because nextRouteNode is always a valid index.
         /// </summary>
         private void CalcForwardDist()
         {
-            int num = 0;
-            int num2 = 0;
+            int stepsWithPlayer = 0;
+            int stepsAgainstPlayer = 0;
             if (movingForward)
             {
-                int num3 = closestNode;
-                while (num3 != nextRouteNode)
+                int stepNode = closestNode;
+                while (stepNode != nextRouteNode)
                 {
-                    num3++;
-                    if (num3 == route.Count)
+                    stepNode++;
+                    if (stepNode == route.Count)
                     {
-                        num3 = 0;
+                        stepNode = 0;
                     }
-                    num++;
+                    stepsWithPlayer++;
                 }
-                num3 = closestNode;
-                while (num3 != nextRouteNode)
+                stepNode = closestNode;
+                while (stepNode != nextRouteNode)
                 {
-                    num3--;
-                    if (num3 == -1)
+                    stepNode--;
+                    if (stepNode == -1)
                     {
-                        num3 = route.Count - 1;
+                        stepNode = route.Count - 1;
                     }
-                    num2++;
+                    stepsAgainstPlayer++;
                 }
-                if (num2 < num && escapeDirForward)
+                if (stepsAgainstPlayer < stepsWithPlayer && escapeDirForward)
                 {
                     escapeDirForward = false;
                     return;
                 }
-                if (num2 > num && !escapeDirForward)
+                if (stepsAgainstPlayer > stepsWithPlayer && !escapeDirForward)
                 {
                     escapeDirForward = true;
                     return;
@@ -783,32 +783,32 @@ namespace Reptile
             }
             else
             {
-                int num4 = closestNode;
-                while (num4 != nextRouteNode)
+                int stepNode = closestNode;
+                while (stepNode != nextRouteNode)
                 {
-                    num4--;
-                    if (num4 == -1)
+                    stepNode--;
+                    if (stepNode == -1)
                     {
-                        num4 = route.Count - 1;
+                        stepNode = route.Count - 1;
                     }
-                    num++;
+                    stepsWithPlayer++;
                 }
-                num4 = closestNode;
-                while (num4 != nextRouteNode)
+                stepNode = closestNode;
+                while (stepNode != nextRouteNode)
                 {
-                    num4++;
-                    if (num4 == route.Count)
+                    stepNode++;
+                    if (stepNode == route.Count)
                     {
-                        num4 = 0;
+                        stepNode = 0;
                     }
-                    num2++;
+                    stepsAgainstPlayer++;
                 }
-                if (num2 < num && !escapeDirForward)
+                if (stepsAgainstPlayer < stepsWithPlayer && !escapeDirForward)
                 {
                     escapeDirForward = true;
                     return;
                 }
-                if (num2 > num && escapeDirForward)
+                if (stepsAgainstPlayer > stepsWithPlayer && escapeDirForward)
                 {
                     escapeDirForward = false;
                 }
@@ -824,12 +824,12 @@ namespace Reptile
         {
             CalcPlayerDirection();
             CalcForwardDist();
-            Vector3 a = route[nextRouteNode].position - tf.position;
-            a.y = 0f;
+            Vector3 toNextRouteNode = route[nextRouteNode].position - tf.position;
+            toNextRouteNode.y = 0f;
             int nextNode = GetNextNode(nextRouteNode);
-            Vector3 a2 = route[nextNode].position - tf.position;
-            a2.y = 0f;
-            if (a.magnitude < 2f)
+            Vector3 toFollowingNode = route[nextNode].position - tf.position;
+            toFollowingNode.y = 0f;
+            if (toNextRouteNode.magnitude < 2f)
             {
                 currentRouteNode = nextRouteNode;
                 nextRouteNode = nextNode;
@@ -841,24 +841,24 @@ namespace Reptile
         /// </summary>
         private int GetNextNode(int curNode)
         {
-            int num = curNode;
+            int node = curNode;
             if (escapeDirForward)
             {
-                num++;
+                node++;
             }
             else
             {
-                num--;
+                node--;
             }
-            if (num >= route.Count)
+            if (node >= route.Count)
             {
-                num = 0;
+                node = 0;
             }
-            if (num < 0)
+            if (node < 0)
             {
-                num = route.Count - 1;
+                node = route.Count - 1;
             }
-            return num;
+            return node;
         }
 
         /// <summary>
@@ -976,36 +976,36 @@ namespace Reptile
         /// </summary>
         private bool MoveAwayOnGround()
         {
-            bool flag = false;
+            bool changedState = false;
             if (currentMovementPosition == MovementPosition.GROUND && targetMovementPosition == MovementPosition.GROUND && djState != DJState.MINEATTACK)
             {
                 SetState(DJState.MINEATTACK);
-                flag = true;
+                changedState = true;
             }
             if (currentMovementPosition == MovementPosition.CEILING && targetMovementPosition == MovementPosition.GROUND)
             {
                 SetState(DJState.JUMPDOWN);
                 nextState = DJState.MINEATTACK;
-                flag = true;
+                changedState = true;
             }
-            return flag;
+            return changedState;
         }
 
         private bool MoveAwayOnCeiling()
         {
-            bool flag = false;
+            bool changedState = false;
             if (currentMovementPosition == MovementPosition.CEILING && targetMovementPosition == MovementPosition.CEILING && djState != DJState.MINEATTACK)
             {
                 SetState(DJState.MINEATTACK);
-                flag = true;
+                changedState = true;
             }
             if (currentMovementPosition == MovementPosition.GROUND && targetMovementPosition == MovementPosition.CEILING)
             {
                 SetState(DJState.JUMPUP);
                 nextState = DJState.MINEATTACK;
-                flag = true;
+                changedState = true;
             }
-            return flag;
+            return changedState;
         }
 
         public void HitByVinyl()
