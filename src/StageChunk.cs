@@ -90,54 +90,54 @@ namespace Reptile
         {
             // The child-owned count sizes the result array. For example, 10 items with 3 owned by
             // children leave 7 slots.
-            int num = 0;
+            int moveObjectsOwnedByChildren = 0;
             for (int i = 0; i < childChunks.Length; i++)
             {
                 if (childChunks[i] != this)
                 {
-                    num += childChunks[i].moveObjects.Length;
+                    moveObjectsOwnedByChildren += childChunks[i].moveObjects.Length;
                 }
             }
-            FilterTypeArray(childChunks, allMoveObjectsInChunk, out resultMoveObjectsArray, num,
+            FilterTypeArray(childChunks, allMoveObjectsInChunk, out resultMoveObjectsArray, moveObjectsOwnedByChildren,
                 FilterMoveObjectsChecker);
         }
 
         private void FilterStreetLifeCluster(StageChunk[] childChunks,
             StreetLifeCluster[] allClustersInChunk, out StreetLifeCluster[] resultClustersArray)
         {
-            int num = 0;
+            int clustersOwnedByChildren = 0;
             for (int i = 0; i < childChunks.Length; i++)
             {
                 if (childChunks[i] != this)
                 {
-                    num += childChunks[i].streetLifeClusters.Length;
+                    clustersOwnedByChildren += childChunks[i].streetLifeClusters.Length;
                 }
             }
-            FilterTypeArray(childChunks, allClustersInChunk, out resultClustersArray, num,
+            FilterTypeArray(childChunks, allClustersInChunk, out resultClustersArray, clustersOwnedByChildren,
                 FilterStreetlifeClusterChecker);
         }
 
         private void FilterJunk(StageChunk[] childChunks, Junk[] allJunkInChunk,
             out Junk[] resultJunkArray)
         {
-            int num = 0;
+            int junkOwnedByChildren = 0;
             for (int i = 0; i < childChunks.Length; i++)
             {
                 if (childChunks[i] != this)
                 {
-                    num += childChunks[i].junkOnlyInThisChunk.Length;
+                    junkOwnedByChildren += childChunks[i].junkOnlyInThisChunk.Length;
                 }
             }
-            FilterTypeArray(childChunks, allJunkInChunk, out resultJunkArray, num, FilterJunkChecker);
+            FilterTypeArray(childChunks, allJunkInChunk, out resultJunkArray, junkOwnedByChildren, FilterJunkChecker);
         }
 
         private bool FilterJunkChecker(StageChunk childChunk, Junk junkToCheck)
         {
             bool result = false;
-            Junk[] array = childChunk.junkOnlyInThisChunk;
-            for (int i = 0; i < array.Length; i++)
+            Junk[] childJunk = childChunk.junkOnlyInThisChunk;
+            for (int i = 0; i < childJunk.Length; i++)
             {
-                if (array[i] == junkToCheck)
+                if (childJunk[i] == junkToCheck)
                 {
                     result = true;
                     break;
@@ -149,10 +149,10 @@ namespace Reptile
         private bool FilterStreetlifeClusterChecker(StageChunk childChunk, StreetLifeCluster streetLifeClusterToCheck)
         {
             bool result = false;
-            StreetLifeCluster[] array = childChunk.streetLifeClusters;
-            for (int i = 0; i < array.Length; i++)
+            StreetLifeCluster[] childClusters = childChunk.streetLifeClusters;
+            for (int i = 0; i < childClusters.Length; i++)
             {
-                if (array[i] == streetLifeClusterToCheck)
+                if (childClusters[i] == streetLifeClusterToCheck)
                 {
                     result = true;
                     break;
@@ -164,10 +164,10 @@ namespace Reptile
         private bool FilterMoveObjectsChecker(StageChunk childChunk, MoveObject moveObjectToCheck)
         {
             bool result = false;
-            MoveObject[] array = childChunk.moveObjects;
-            for (int i = 0; i < array.Length; i++)
+            MoveObject[] childMoveObjects = childChunk.moveObjects;
+            for (int i = 0; i < childMoveObjects.Length; i++)
             {
-                if (array[i] == moveObjectToCheck)
+                if (childMoveObjects[i] == moveObjectToCheck)
                 {
                     result = true;
                     break;
@@ -179,25 +179,25 @@ namespace Reptile
         private void FilterTypeArray<T>(StageChunk[] childChunks, T[] allJunkInChunk,
             out T[] resultJunkArray, int totalJunkInChildren, StageChunk.FilterCheckTypeFunction<T> checkFunction)
         {
-            int num = 0;
+            int nextSlot = 0;
             // Filling relies on every child-owned item also appearing in the unfiltered array, so
             // that the kept items exactly fill the slots.
             resultJunkArray = new T[allJunkInChunk.Length - totalJunkInChildren];
             for (int i = 0; i < allJunkInChunk.Length; i++)
             {
-                bool flag = false;
-                T arg = allJunkInChunk[i];
+                bool ownedByChild = false;
+                T entry = allJunkInChunk[i];
                 for (int j = 0; j < childChunks.Length; j++)
                 {
-                    if (childChunks[j] != this && checkFunction(childChunks[j], arg))
+                    if (childChunks[j] != this && checkFunction(childChunks[j], entry))
                     {
-                        flag = true;
+                        ownedByChild = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!ownedByChild)
                 {
-                    resultJunkArray[num++] = arg;
+                    resultJunkArray[nextSlot++] = entry;
                 }
             }
         }
@@ -208,12 +208,12 @@ namespace Reptile
             // The point is moved into the box's local space, so rotation and scale are handled,
             // then compared against the half extents.
             point = box.transform.InverseTransformPoint(point) - box.center;
-            float num = size.x * 0.5f;
-            float num2 = size.y * 0.5f;
-            float num3 = size.z * 0.5f;
+            float halfX = size.x * 0.5f;
+            float halfY = size.y * 0.5f;
+            float halfZ = size.z * 0.5f;
             // Strict comparisons mean a point lying exactly on a face counts as outside.
-            return point.x < num && point.x > -num && point.y < num2 && point.y > -num2 && point.z < num3 &&
-                   point.z > -num3;
+            return point.x < halfX && point.x > -halfX && point.y < halfY && point.y > -halfY && point.z < halfZ &&
+                   point.z > -halfZ;
         }
 
         /// <summary>
@@ -225,16 +225,16 @@ namespace Reptile
         {
             if (!chunk.isActive)
             {
-                int num = chunk.colliders.Length;
-                bool flag = false;
-                for (int i = 0; i < num && !flag; i++)
+                int colliderCount = chunk.colliders.Length;
+                bool pointInside = false;
+                for (int i = 0; i < colliderCount && !pointInside; i++)
                 {
-                    flag = StageChunk.PointInOBB(position, chunk.colliders[i]);
+                    pointInside = StageChunk.PointInOBB(position, chunk.colliders[i]);
                 }
-                if (flag != chunk.camIsInChunk)
+                if (pointInside != chunk.camIsInChunk)
                 {
-                    chunk.camIsInChunk = flag;
-                    if (flag)
+                    chunk.camIsInChunk = pointInside;
+                    if (pointInside)
                     {
                         chunk.timer = 1f;
                         chunk.ActivateChunk(true);
@@ -244,11 +244,11 @@ namespace Reptile
             if (chunk.isActive)
             {
                 int wantedStars = WantedManager.instance.WantedStars;
-                bool flag2 = WorldHandler.instance.currentEncounter is CombatEncounter;
-                int num2 = chunk.streetLifeClusters.Length;
-                for (int j = 0; j < num2; j++)
+                bool inCombat = WorldHandler.instance.currentEncounter is CombatEncounter;
+                int clusterCount = chunk.streetLifeClusters.Length;
+                for (int j = 0; j < clusterCount; j++)
                 {
-                    StreetLifeCluster.SetClusterActiveIfAllowed(chunk.streetLifeClusters[j], wantedStars, flag2);
+                    StreetLifeCluster.SetClusterActiveIfAllowed(chunk.streetLifeClusters[j], wantedStars, inCombat);
                     StreetLifeCluster.ForceStreetlifeResetWhenInRange(chunk.streetLifeClusters[j], position);
                 }
             }
@@ -280,9 +280,9 @@ namespace Reptile
             }
             else
             {
-                Vector3 currentCameraPosition2 = WorldHandler.instance.CurrentCameraPosition;
-                UpdateStreetLife(currentCameraPosition2);
-                UpdateMoveObjects(currentCameraPosition2);
+                Vector3 cameraPosition = WorldHandler.instance.CurrentCameraPosition;
+                UpdateStreetLife(cameraPosition);
+                UpdateMoveObjects(cameraPosition);
                 JunkBehaviour.JunkUpdate(junkBehaviour, Core.dt);
                 if (!camIsInChunk)
                 {
@@ -307,8 +307,8 @@ namespace Reptile
                 JunkBehaviour.RestoreAll(junkBehaviour);
                 return;
             }
-            int num = streetLifeClusters.Length;
-            for (int i = 0; i < num; i++)
+            int clusterCount = streetLifeClusters.Length;
+            for (int i = 0; i < clusterCount; i++)
             {
                 streetLifeClusters[i].SetClusterActive(false);
             }
@@ -317,8 +317,8 @@ namespace Reptile
         private void UpdateStreetLife(Vector3 currentCameraPosition)
         {
             int wantedStars = WantedManager.instance.WantedStars;
-            int num = streetLifeClusters.Length;
-            for (int i = 0; i < num; i++)
+            int clusterCount = streetLifeClusters.Length;
+            for (int i = 0; i < clusterCount; i++)
             {
                 streetLifeClusters[i].UpdateStreetLifeCluster(currentCameraPosition, wantedStars);
             }
