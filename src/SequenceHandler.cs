@@ -40,10 +40,10 @@ namespace Reptile
                 DialogueUI dialogueUI = uIManager.dialogueUI;
                 // Advancing needs a fresh press of button 2, not a hold, and is blocked while
                 // disabledExit is set.
-                bool flag = IsEnabled && !disabledExit && gameInput.GetButtonNew(2, 0);
+                bool advancePressed = IsEnabled && !disabledExit && gameInput.GetButtonNew(2, 0);
                 // A yes/no prompt is answered through the AnswerYesNo methods, not through this
                 // press.
-                if (flag && dialogueUI.CanBeSkipped && !dialogueUI.isYesNoPromptEnabled)
+                if (advancePressed && dialogueUI.CanBeSkipped && !dialogueUI.isYesNoPromptEnabled)
                 {
                     // The first press shows the whole line. A second press, once the line is
                     // complete, resumes the timeline and closes the dialogue.
@@ -69,7 +69,7 @@ namespace Reptile
                 {
                     EffectsUI effects = uIManager.effects;
                     float deltaTime = Core.dt;
-                    bool flag2 = IsEnabled && gameInput.GetButtonHeld(64, 0);
+                    bool skipHeld = IsEnabled && gameInput.GetButtonHeld(64, 0);
                     // The prompt cannot appear during the first 0.5 s after the timeline starts;
                     // SetFullyInSequence zeroes skipStartTimer.
                     if (skipStartTimer >= 0.5f)
@@ -89,7 +89,7 @@ namespace Reptile
                                 skipTextTimer = 0f;
                             }
                         }
-                        else if (skipTextActiveState == SkipState.IDLE && !flag)
+                        else if (skipTextActiveState == SkipState.IDLE && !advancePressed)
                         {
                             // Reached only when no advance press came this frame. Holding either
                             // button 64 or button 4 brings the prompt up.
@@ -107,7 +107,7 @@ namespace Reptile
                     skipStartTimer += deltaTime;
                     // skipTimer counts only a continuous hold, because releasing zeroes it. A skip
                     // therefore needs skipThreshold (0.4 s) of uninterrupted holding.
-                    if (flag2 && skipStartTimer >= 0.5f)
+                    if (skipHeld && skipStartTimer >= 0.5f)
                     {
                         skipTimer += deltaTime;
                         skipTextTimer = 0f;
@@ -151,10 +151,10 @@ namespace Reptile
         {
             if (sequence != null && !uIManager.dialogueUI.isYesNoPromptEnabled && !disabledExit)
             {
-                FixedFramerateSequence component = sequence.GetComponent<FixedFramerateSequence>();
-                if (component != null)
+                FixedFramerateSequence framerateSequence = sequence.GetComponent<FixedFramerateSequence>();
+                if (framerateSequence != null)
                 {
-                    component.Pause();
+                    framerateSequence.Pause();
                     return;
                 }
 
@@ -169,10 +169,10 @@ namespace Reptile
         {
             if (sequence != null && !uIManager.dialogueUI.isYesNoPromptEnabled && !disabledExit)
             {
-                FixedFramerateSequence component = sequence.GetComponent<FixedFramerateSequence>();
-                if (component != null)
+                FixedFramerateSequence framerateSequence = sequence.GetComponent<FixedFramerateSequence>();
+                if (framerateSequence != null)
                 {
-                    component.Resume();
+                    framerateSequence.Resume();
                     return;
                 }
 
@@ -183,8 +183,8 @@ namespace Reptile
                     DialogueUI dialogueUI = uIManager.dialogueUI;
                     if (dialogueUI != null)
                     {
-                        bool flag = dialogueUI.IsDialogueUIActive();
-                        if (!flag || (flag && !dialogueUI.CanBeSkipped))
+                        bool dialogueActive = dialogueUI.IsDialogueUIActive();
+                        if (!dialogueActive || (dialogueActive && !dialogueUI.CanBeSkipped))
                         {
                             sequence.playableGraph.GetRootPlayable(0).SetSpeed(1.0);
                         }
@@ -412,18 +412,18 @@ namespace Reptile
             Transform sequenceCharacters = sequence.transform.FindRecursive("CutscenePlayerVisuals");
             if (sequenceCharacters != null)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(WorldHandler.instance.GetCurrentPlayer().visualTf.gameObject);
-                CharacterVisual component = gameObject.GetComponent<CharacterVisual>();
-                component.SetMoveStyleVisualAnim(player, MoveStyle.ON_FOOT, null);
-                component.SetMoveStyleVisualProps(player, MoveStyle.ON_FOOT, false);
-                GameObject characterObject = component.characterObject;
-                GameObject gameObject2 = sequenceCharacters.gameObject;
-                gameObject.name = gameObject2.name;
-                characterObject.name = gameObject2.GetComponent<CharacterVisual>().characterObject.name;
-                gameObject.transform.parent = gameObject2.transform.parent;
-                gameObject.transform.position = gameObject2.transform.position;
-                gameObject.transform.rotation = gameObject2.transform.rotation;
-                RuntimeAnimatorController controller = gameObject2.GetComponent<CharacterVisual>().characterObject.GetComponent<Animator>().runtimeAnimatorController;
+                GameObject playerVisualsCopy = UnityEngine.Object.Instantiate<GameObject>(WorldHandler.instance.GetCurrentPlayer().visualTf.gameObject);
+                CharacterVisual copyVisual = playerVisualsCopy.GetComponent<CharacterVisual>();
+                copyVisual.SetMoveStyleVisualAnim(player, MoveStyle.ON_FOOT, null);
+                copyVisual.SetMoveStyleVisualProps(player, MoveStyle.ON_FOOT, false);
+                GameObject characterObject = copyVisual.characterObject;
+                GameObject placeholderObject = sequenceCharacters.gameObject;
+                playerVisualsCopy.name = placeholderObject.name;
+                characterObject.name = placeholderObject.GetComponent<CharacterVisual>().characterObject.name;
+                playerVisualsCopy.transform.parent = placeholderObject.transform.parent;
+                playerVisualsCopy.transform.position = placeholderObject.transform.position;
+                playerVisualsCopy.transform.rotation = placeholderObject.transform.rotation;
+                RuntimeAnimatorController controller = placeholderObject.GetComponent<CharacterVisual>().characterObject.GetComponent<Animator>().runtimeAnimatorController;
                 Animator cutscenePlayerAnimator = characterObject.GetComponent<Animator>();
                 cutscenePlayerAnimator.runtimeAnimatorController = controller;
                 // AlwaysAnimate keeps the animation running even when the renderer is off screen.
@@ -460,20 +460,20 @@ namespace Reptile
                             // is added only when the output expects one.
                             if (typeof(Animator).IsAssignableFrom(enumerator.Current.outputTargetType))
                             {
-                                Animator component2 = gameObject.AddComponent<Animator>();
-                                component2.cullingMode = AnimatorCullingMode.AlwaysAnimate;
-                                sequence.SetGenericBinding(allRetargets, component2);
+                                Animator addedAnimator = playerVisualsCopy.AddComponent<Animator>();
+                                addedAnimator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
+                                sequence.SetGenericBinding(allRetargets, addedAnimator);
                             }
                             else
                             {
-                                sequence.SetGenericBinding(allRetargets, gameObject);
+                                sequence.SetGenericBinding(allRetargets, playerVisualsCopy);
                             }
                         }
                     }
                 }
 
                 // The placeholder is destroyed only after all bindings point at the copy.
-                GameObject.Destroy(gameObject2);
+                GameObject.Destroy(placeholderObject);
             }
         }
 
@@ -507,9 +507,9 @@ namespace Reptile
             double deltaTime = (double)Time.deltaTime;
             // For example, duration 10, time 9.8 and a 0.02 frame give a 0.18 s fade and 0.22 s of
             // black. A skip at time 3 clamps to a 0.4 s fade with no hold.
-            float num = Mathf.Clamp((float)(sequence.duration - (sequence.time + deltaTime)), 0f, fadeDuration);
-            float stayBlackSeconds = fadeDuration - num;
-            Tween fadeOutTween = effectsUI.FadeToBlack(num);
+            float fadeSeconds = Mathf.Clamp((float)(sequence.duration - (sequence.time + deltaTime)), 0f, fadeDuration);
+            float stayBlackSeconds = fadeDuration - fadeSeconds;
+            Tween fadeOutTween = effectsUI.FadeToBlack(fadeSeconds);
             yield return fadeOutTween.WaitForCompletion();
             yield return new WaitForSeconds(stayBlackSeconds);
             SetExitSequence();
