@@ -71,7 +71,7 @@ namespace Reptile
 		{
 			for (int i = 0; i < outfitUnlockables.Length; i++)
 			{
-				bool flag = false;
+				bool swapped = false;
 				for (int j = 0; j < outfitUnlockables.Length - 1; j++)
 				{
 					if (outfitUnlockables[j].character > outfitUnlockables[j + 1].character)
@@ -79,17 +79,17 @@ namespace Reptile
 						OutfitUnlockable outfitUnlockable = outfitUnlockables[j];
 						outfitUnlockables[j] = outfitUnlockables[j + 1];
 						outfitUnlockables[j + 1] = outfitUnlockable;
-						flag = true;
+						swapped = true;
 					}
 					else if (outfitUnlockables[j].character == outfitUnlockables[j + 1].character && outfitUnlockables[j].outfitIndex > outfitUnlockables[j + 1].outfitIndex)
 					{
 						OutfitUnlockable outfitUnlockable2 = outfitUnlockables[j];
 						outfitUnlockables[j] = outfitUnlockables[j + 1];
 						outfitUnlockables[j + 1] = outfitUnlockable2;
-						flag = true;
+						swapped = true;
 					}
 				}
-				if (!flag)
+				if (!swapped)
 				{
 					break;
 				}
@@ -101,38 +101,38 @@ namespace Reptile
 		/// </summary>
 		private static OutfitUnlockable GetOutfitUnlockable(OutfitUnlockable[] outfitUnlockables, int[] characterIndexMap, int characterIndex, int outfitIndex)
 		{
-			int num = characterIndexMap[characterIndex];
-			return outfitUnlockables[num + outfitIndex];
+			int blockStart = characterIndexMap[characterIndex];
+			return outfitUnlockables[blockStart + outfitIndex];
 		}
 		public void Init()
 		{
 			base.gameObject.SetActive(false);
 			// Always four buttons. The scene's first button is the template, and the other three
 			// are clones under the same parent.
-			int num = 4;
-			this.buttons = new MenuTimelineButton[num];
-			this.texts = new TMProLocalizationAddOn[num];
+			int buttonCount = 4;
+			this.buttons = new MenuTimelineButton[buttonCount];
+			this.texts = new TMProLocalizationAddOn[buttonCount];
 			this.buttons[0] = this.firstButton.GetComponent<MenuTimelineButton>();
 			this.texts[0] = this.firstButton.GetComponentInChildren<TMProLocalizationAddOn>();
 			Transform parent = this.firstButton.transform.parent;
-			for (int i = 1; i < num; i++)
+			for (int i = 1; i < buttonCount; i++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.firstButton, parent);
-				MenuTimelineButton component = gameObject.GetComponent<MenuTimelineButton>();
-				TMProLocalizationAddOn componentInChildren = gameObject.GetComponentInChildren<TMProLocalizationAddOn>();
-				this.buttons[i] = component;
-				this.texts[i] = componentInChildren;
+				GameObject clonedObject = UnityEngine.Object.Instantiate<GameObject>(this.firstButton, parent);
+				MenuTimelineButton clonedButton = clonedObject.GetComponent<MenuTimelineButton>();
+				TMProLocalizationAddOn clonedText = clonedObject.GetComponentInChildren<TMProLocalizationAddOn>();
+				this.buttons[i] = clonedButton;
+				this.texts[i] = clonedText;
 			}
 			OutfitSwitchMenu.SortUnlockables(this.outfitUnlockables);
 			// Sized for character values 0 to 25. A larger value would index past the map.
-			int num2 = 26;
-			this.characterIndexMap = new int[num2];
+			int characterCount = 26;
+			this.characterIndexMap = new int[characterCount];
 			// Assumes each character has exactly four unlockables after sorting, so every block
 			// starts at a multiple of four. Characters with no entries keep slot 0.
 			for (int j = 0; j < this.outfitUnlockables.Length; j += 4)
 			{
-				int num3 = (int)this.outfitUnlockables[j].character;
-				this.characterIndexMap[num3] = j;
+				int characterIndex = (int)this.outfitUnlockables[j].character;
+				this.characterIndexMap[characterIndex] = j;
 			}
 		}
 		/// <summary>
@@ -152,7 +152,7 @@ namespace Reptile
 		}
 		public void Activate()
 		{
-			int num = (int)this.player.character;
+			int characterIndex = (int)this.player.character;
 			CharacterProgress characterProgress = Core.Instance.SaveManager.CurrentSaveSlot.GetCharacterProgress(this.player.character);
 			CharacterConstructor characterConstructor = this.player.CharacterConstructor;
 			AUser user = Core.Instance.Platform.User;
@@ -163,16 +163,16 @@ namespace Reptile
 				// The loop variable is shared by all closures, so each button's delegates capture
 				// this per-iteration copy.
 				int index = i;
-				OutfitUnlockable outfitUnlockable = OutfitSwitchMenu.GetOutfitUnlockable(this.outfitUnlockables, this.characterIndexMap, num, i);
+				OutfitUnlockable outfitUnlockable = OutfitSwitchMenu.GetOutfitUnlockable(this.outfitUnlockables, this.characterIndexMap, characterIndex, i);
 				UnlockableSaveData unlockableSaveDataFor = user.GetUnlockableSaveDataFor(outfitUnlockable);
 				if (unlockableSaveDataFor.IsUnlocked)
 				{
-					string text = null;
+					string currentOutfitTag = null;
 					if (characterProgress.outfit == index)
 					{
-						text = "<u>";
+						currentOutfitTag = "<u>";
 					}
-					this.texts[i].AssignAndUpdateTextWithTags(outfitUnlockable.outfitName, GroupOptions.Skin, text, null, new string[0]);
+					this.texts[i].AssignAndUpdateTextWithTags(outfitUnlockable.outfitName, GroupOptions.Skin, currentOutfitTag, null, new string[0]);
 				}
 				else
 				{
@@ -242,8 +242,8 @@ namespace Reptile
 		{
 			if (!this.IsTransitioning && !(this.buttonClicked != null))
 			{
-				int num = (int)this.player.character;
-				Material material = this.player.CharacterConstructor.GetCharacterMaterials()[num, skinIndex];
+				int characterIndex = (int)this.player.character;
+				Material material = this.player.CharacterConstructor.GetCharacterMaterials()[characterIndex, skinIndex];
 				if (material != null)
 				{
 					this.previewCharacterVisual.mainRenderer.material = material;
@@ -262,8 +262,8 @@ namespace Reptile
 				{
 					this.buttonClicked = clickedButton;
 					Core.Instance.AudioManager.PlaySfxUI(SfxCollectionID.MenuSfx, AudioClipID.confirm, 0f);
-					int num = (int)this.player.character;
-					Material material = this.player.CharacterConstructor.GetCharacterMaterials()[num, skinIndex];
+					int characterIndex = (int)this.player.character;
+					Material material = this.player.CharacterConstructor.GetCharacterMaterials()[characterIndex, skinIndex];
 					if (material != null)
 					{
 						// The outfit is applied to the player and the NPC copy and wanted status
@@ -299,11 +299,11 @@ namespace Reptile
 			float maxOffset = 300f;
 			for (;;)
 			{
-				float num = Mathf.Lerp(maxOffset, 0f, passedTime / duration);
+				float decayedOffset = Mathf.Lerp(maxOffset, 0f, passedTime / duration);
 				// Triangle wave: PingPong over 0.0625 s minus half of it, times 300. The button
 				// swings between +9.375 and -9.375 units every 0.125 s for 0.25 s.
-				float d = maxOffset * (times * 0.5f - Mathf.PingPong(passedTime, times));
-				buttonRectTransform.localPosition = new Vector3(originalX + d, buttonRectTransform.localPosition.y, buttonRectTransform.localPosition.z);
+				float swingOffset = maxOffset * (times * 0.5f - Mathf.PingPong(passedTime, times));
+				buttonRectTransform.localPosition = new Vector3(originalX + swingOffset, buttonRectTransform.localPosition.y, buttonRectTransform.localPosition.z);
 				yield return null;
 				passedTime += Core.dt;
 				if (passedTime >= duration)
