@@ -18,18 +18,18 @@ namespace Reptile
 		{
 			// Three tricks per style. InputToTrickNumber must return 0..2, because both hash
 			// arrays are indexed by curTrick.
-			int num = 3;
-			this.groundTrickHashes = new int[num];
-			for (int i = 0; i < num; i++)
+			int tricksPerStyle = 3;
+			this.groundTrickHashes = new int[tricksPerStyle];
+			for (int i = 0; i < tricksPerStyle; i++)
 			{
-				string str = i.ToString();
-				this.groundTrickHashes[i] = Animator.StringToHash("groundTrick" + str);
+				string trickNumber = i.ToString();
+				this.groundTrickHashes[i] = Animator.StringToHash("groundTrick" + trickNumber);
 			}
-			this.groundBoostTrickHashes = new int[num];
-			for (int j = 0; j < num; j++)
+			this.groundBoostTrickHashes = new int[tricksPerStyle];
+			for (int j = 0; j < tricksPerStyle; j++)
 			{
-				string str2 = j.ToString();
-				this.groundBoostTrickHashes[j] = Animator.StringToHash("groundBoostTrick" + str2);
+				string trickNumber = j.ToString();
+				this.groundBoostTrickHashes[j] = Animator.StringToHash("groundBoostTrick" + trickNumber);
 			}
 		}
 
@@ -138,11 +138,11 @@ namespace Reptile
 			}
 			// Hitting an enemy caps speed at 35% of maxMoveSpeed. It only lowers speed, never
 			// raises it.
-			float num = this.p.maxMoveSpeed * 0.35f;
-			this.targetSpeed = num;
-			if (this.p.GetForwardSpeed() > num)
+			float cappedSpeed = this.p.maxMoveSpeed * 0.35f;
+			this.targetSpeed = cappedSpeed;
+			if (this.p.GetForwardSpeed() > cappedSpeed)
 			{
-				this.p.SetForwardSpeed(num);
+				this.p.SetForwardSpeed(cappedSpeed);
 			}
 		}
 
@@ -295,9 +295,9 @@ namespace Reptile
 		{
 			// trickCount is read before reactivation and written after it, because OnStartAbility
 			// sets it to 1. It is capped at 3.
-			int num = this.trickCount;
+			int previousTrickCount = this.trickCount;
 			this.p.ActivateAbility(this, false);
-			this.trickCount = num + 1;
+			this.trickCount = previousTrickCount + 1;
 			this.trickCount = ((this.trickCount > 3) ? 3 : this.trickCount);
 		}
 
