@@ -54,14 +54,14 @@ namespace Reptile
 				new Vector2(1000f, 500f),
 				new Vector2(1024f, 256f)
 			};
-			int num = 7;
-			Transform transform = base.transform.Find("Stripes");
-			stripes = new AnimatedStripe[num];
+			int stripeCount = 7;
+			Transform stripesParent = base.transform.Find("Stripes");
+			stripes = new AnimatedStripe[stripeCount];
 			for (int j = 0; j < stripes.Length; j++)
 			{
-				GameObject obj = Object.Instantiate(m_StripePrefab, transform);
-				obj.SetActive(value: false);
-				stripes[j] = obj.GetComponent<AnimatedStripe>();
+				GameObject stripeObject = Object.Instantiate(m_StripePrefab, stripesParent);
+				stripeObject.SetActive(value: false);
+				stripes[j] = stripeObject.GetComponent<AnimatedStripe>();
 			}
 		}
 
@@ -105,41 +105,41 @@ namespace Reptile
 					}
 			}
 			m_GraffitiImage.texture = content.GraffitiTexture;
-			int num = (int)content.Size;
-			m_GraffitiImage.rectTransform.sizeDelta = imageSizes[num];
+			int sizeIndex = (int)content.Size;
+			m_GraffitiImage.rectTransform.sizeDelta = imageSizes[sizeIndex];
 			// (int)Size must be 1 to 3. Target sets start at size 1, and size 3 already uses all 7
 			// stripes.
-			int num2 = num - 1;
-			if (lastActiveSet != num2 && lastActiveSet != -1)
+			int targetSetIndex = sizeIndex - 1;
+			if (lastActiveSet != targetSetIndex && lastActiveSet != -1)
 			{
 				targetSets[lastActiveSet].gameObject.SetActive(value: false);
 			}
-			targetSets[num2].gameObject.SetActive(value: true);
-			lastActiveSet = num2;
+			targetSets[targetSetIndex].gameObject.SetActive(value: true);
+			lastActiveSet = targetSetIndex;
 			// Combo length is 4 + size. For example, size 2 uses 6 stripes and hides stripe 6.
-			int num3 = stripes.Length - (3 - num);
-			for (int num4 = stripes.Length - 1; num4 >= num3; num4--)
+			int usedStripeCount = stripes.Length - (3 - sizeIndex);
+			for (int stripeIndex = stripes.Length - 1; stripeIndex >= usedStripeCount; stripeIndex--)
 			{
-				stripes[num4].gameObject.SetActive(false);
+				stripes[stripeIndex].gameObject.SetActive(false);
 			}
-			targetSets[num2].gameObject.SetActive(value: true);
+			targetSets[targetSetIndex].gameObject.SetActive(value: true);
 			if (content.Combos != GraffitiArt.Combos.NONE)
 			{
-				ShowCombo(content, num3);
+				ShowCombo(content, usedStripeCount);
 			}
 			transform.DOScale(1f, 0.15f).SetEase(Ease.OutBack);
 		}
 
 		public void ShowCombo(GraffitiAppEntry currentEntry, int currentTargetsLength)
 		{
-			int num = (int)currentEntry.Combos;
+			int comboDigits = (int)currentEntry.Combos;
 			// Combos is read as decimal digits, most significant first, and each digit is a target
 			// index. For example, 1234 over 5 targets gives 0,1,2,3,4.
-			int[] array = new int[currentTargetsLength];
-			for (int num2 = currentTargetsLength - 1; num2 >= 0; num2--)
+			int[] targetOrder = new int[currentTargetsLength];
+			for (int digitIndex = currentTargetsLength - 1; digitIndex >= 0; digitIndex--)
 			{
-				array[num2] = num % 10;
-				num /= 10;
+				targetOrder[digitIndex] = comboDigits % 10;
+				comboDigits /= 10;
 			}
 			// Only one sequence may drive the stripes, so the previous one is killed first.
 			if (comboAnimation != null && comboAnimation.active)
@@ -152,21 +152,21 @@ namespace Reptile
 			Image[] targets = targetSets[(int)(currentEntry.Size - 1)].Targets;
 			for (int i = 0; i < currentTargetsLength; i++)
 			{
-				Vector2 anchoredPosition = targets[array[i]].rectTransform.anchoredPosition;
+				Vector2 fromPosition = targets[targetOrder[i]].rectTransform.anchoredPosition;
 				// The modulo closes the path, so the last stripe runs back to the first target.
-				Vector2 anchoredPosition2 = targets[array[(i + 1) % currentTargetsLength]].rectTransform.anchoredPosition;
-				RectTransform rectTransform = stripes[i].RectTransform();
-				rectTransform.anchoredPosition = anchoredPosition;
-				rectTransform.localScale = Vector3.one;
+				Vector2 toPosition = targets[targetOrder[(i + 1) % currentTargetsLength]].rectTransform.anchoredPosition;
+				RectTransform stripeRect = stripes[i].RectTransform();
+				stripeRect.anchoredPosition = fromPosition;
+				stripeRect.localScale = Vector3.one;
 				// Width starts at 0 so each stripe grows out from its start target.
-				rectTransform.sizeDelta = new Vector2(0f, rectTransform.sizeDelta.y);
+				stripeRect.sizeDelta = new Vector2(0f, stripeRect.sizeDelta.y);
 				// Up is the segment turned 90°, which points the stripe's local x along the
 				// segment.
-				rectTransform.rotation = Quaternion.LookRotation(Vector3.forward, Quaternion.Euler(0f, 0f, 90f) * (anchoredPosition2 - anchoredPosition));
-				Vector2 vector = new Vector2(Vector2.Distance(anchoredPosition, anchoredPosition2), rectTransform.sizeDelta.y);
+				stripeRect.rotation = Quaternion.LookRotation(Vector3.forward, Quaternion.Euler(0f, 0f, 90f) * (toPosition - fromPosition));
+				Vector2 stripeSize = new Vector2(Vector2.Distance(fromPosition, toPosition), stripeRect.sizeDelta.y);
 				stripes[i].gameObject.SetActive(true);
-				stripes[i].UpdateStripeSize(vector);
-				comboAnimation.Append(rectTransform.DOSizeDelta(vector, 0.25f));
+				stripes[i].UpdateStripeSize(stripeSize);
+				comboAnimation.Append(stripeRect.DOSizeDelta(stripeSize, 0.25f));
 				comboAnimation.AppendInterval(0.25f);
 			}
 		}
