@@ -120,11 +120,11 @@ namespace Reptile
 			}
 			if (this.screwPoleMode)
 			{
-				float num = 0f;
+				float fastSpinBonus = 0f;
 				if (this.p.transform.position.y + Mathf.Epsilon < this.screwPole.maxPoint.position.y)
 				{
-					int num2 = 6;
-					float num3 = 1f;
+					int fastPressThreshold = 6;
+					float maxFastSpinBonus = 1f;
 					// A tap refreshes the spin timer to 0.5 s only once it has dropped below 0.25
 					// s. Taps within 0.25 s of each other chain. More than 6 chained taps add 1 to
 					// the top speed.
@@ -137,7 +137,7 @@ namespace Reptile
 						if (this.screwFastSpinTimer > 0f)
 						{
 							this.screwFastPressCount++;
-							num = ((this.screwFastPressCount > num2) ? num3 : 0f);
+							fastSpinBonus = ((this.screwFastPressCount > fastPressThreshold) ? maxFastSpinBonus : 0f);
 						}
 						else
 						{
@@ -150,26 +150,26 @@ namespace Reptile
 						this.screwFastSpinTimer -= Core.dt;
 						// Without taps the bonus fades linearly over 0.25 s. With the timer at
 						// 0.125 it is 0.5.
-						num = Mathf.Lerp(0f, num3, (float)Convert.ToInt32(this.screwFastPressCount > num2) * this.screwFastSpinTimer * 4f);
+						fastSpinBonus = Mathf.Lerp(0f, maxFastSpinBonus, (float)Convert.ToInt32(this.screwFastPressCount > fastPressThreshold) * this.screwFastSpinTimer * 4f);
 					}
 				}
-				float num4;
+				float climbSpeed;
 				if (this.screwSpinTimer > 0f)
 				{
 					this.screwSpinTimer -= Core.dt;
 					// Rises at 2 per second up to 1.5 plus the bonus, at most 2.5. When idle it
 					// falls at 1 per second down to 0.
-					num4 = Mathf.Min(this.customVelocity.y + this.screwAcc * Core.dt, this.maxScrewSpeed + num);
+					climbSpeed = Mathf.Min(this.customVelocity.y + this.screwAcc * Core.dt, this.maxScrewSpeed + fastSpinBonus);
 				}
 				else
 				{
-					num4 = Mathf.Max(this.customVelocity.y - this.screwDecc * Core.dt, 0f);
+					climbSpeed = Mathf.Max(this.customVelocity.y - this.screwDecc * Core.dt, 0f);
 				}
 				if (this.p.transform.position.y + Mathf.Epsilon < this.screwPole.maxPoint.position.y)
 				{
-					this.customVelocity.y = num4;
-					this.screwPole.Move(num4);
-					this.p.rotLean = Mathf.Min(num4, this.screwSpinTimer * 2f);
+					this.customVelocity.y = climbSpeed;
+					this.screwPole.Move(climbSpeed);
+					this.p.rotLean = Mathf.Min(climbSpeed, this.screwSpinTimer * 2f);
 				}
 				else
 				{
@@ -189,41 +189,41 @@ namespace Reptile
 			{
 				if (this.p.jumpButtonNew || this.p.isAI)
 				{
-					float num5 = this.p.maxMoveSpeed;
+					float horizontalSpeed = this.p.maxMoveSpeed;
 					if (this.screwPoleMode)
 					{
 						// Leaving a screw pole uses half the horizontal speed.
-						num5 = this.p.maxMoveSpeed / 2f;
+						horizontalSpeed = this.p.maxMoveSpeed / 2f;
 					}
-					Vector3 a;
+					Vector3 jumpVelocity;
 					if (this.p.isAI)
 					{
 						this.p.AI.HandplantJump();
 						if (this.p.AI.nextWaypoint != null)
 						{
-							a = this.p.AI.dirToWaypoint;
-							a.y = 0f;
-							a = a.normalized;
-							this.p.SetRotHard(Vector3.ProjectOnPlane(a, Vector3.up));
-							a *= num5;
+							jumpVelocity = this.p.AI.dirToWaypoint;
+							jumpVelocity.y = 0f;
+							jumpVelocity = jumpVelocity.normalized;
+							this.p.SetRotHard(Vector3.ProjectOnPlane(jumpVelocity, Vector3.up));
+							jumpVelocity *= horizontalSpeed;
 						}
 						else
 						{
-							a = this.p.dir * num5;
+							jumpVelocity = this.p.dir * horizontalSpeed;
 						}
 					}
 					else
 					{
-						a = this.p.cam.realTf.forward;
-						a.y = 0f;
-						a = a.normalized;
-						this.p.SetRotHard(Vector3.ProjectOnPlane(a, Vector3.up));
-						a *= num5;
+						jumpVelocity = this.p.cam.realTf.forward;
+						jumpVelocity.y = 0f;
+						jumpVelocity = jumpVelocity.normalized;
+						this.p.SetRotHard(Vector3.ProjectOnPlane(jumpVelocity, Vector3.up));
+						jumpVelocity *= horizontalSpeed;
 					}
 					this.p.AudioManager.PlayVoice(ref this.p.currentVoicePriority, this.p.character, AudioClipID.VoiceJump, this.p.playerGameplayVoicesAudioSource, VoicePriority.MOVEMENT);
 					// Vertical speed is set after horizontal scaling, so it is not scaled.
-					a.y = this.p.jumpSpeed + this.p.bonusJumpSpeedHandplantJump;
-					this.p.SetVelocity(a);
+					jumpVelocity.y = this.p.jumpSpeed + this.p.bonusJumpSpeedHandplantJump;
+					this.p.SetVelocity(jumpVelocity);
 					this.p.CreateHighJumpDustEffect(Vector3.up);
 					this.p.PlayAnim(Animator.StringToHash("jump"), false, false, -1f);
 					this.p.StopCurrentAbility();
