@@ -58,23 +58,23 @@ namespace Reptile
 		{
 			this.hitbox.SetActive(true);
 			this.path = path;
-			GrindLine[] componentsInChildren = path.GetComponentsInChildren<GrindLine>();
-			float num = float.MaxValue;
-			int num2 = -1;
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			GrindLine[] grindLines = path.GetComponentsInChildren<GrindLine>();
+			float closestDistance = float.MaxValue;
+			int closestIndex = -1;
+			for (int i = 0; i < grindLines.Length; i++)
 			{
-				Vector3 vector = componentsInChildren[i].SnapPosToLine(this.tf.position) - this.tf.position;
+				Vector3 toLine = grindLines[i].SnapPosToLine(this.tf.position) - this.tf.position;
 				// Doubling the vertical gap favours rails near the projectile's own height over
 				// ones above or below it.
-				vector.y *= 2f;
-				float magnitude = vector.magnitude;
-				if (magnitude < num)
+				toLine.y *= 2f;
+				float weightedDistance = toLine.magnitude;
+				if (weightedDistance < closestDistance)
 				{
-					num = magnitude;
-					num2 = i;
+					closestDistance = weightedDistance;
+					closestIndex = i;
 				}
 			}
-			this.grindLine = componentsInChildren[num2];
+			this.grindLine = grindLines[closestIndex];
 			this.tf.position = this.grindLine.SnapPosToLine(this.tf.position);
 			this.tf.forward = this.grindLine.GetLineDir(this.tf.forward);
 			this.sign = this.tf.localRotation.eulerAngles.x;
@@ -83,8 +83,8 @@ namespace Reptile
 
 		private void UpdateRailRider()
 		{
-			Vector3 vector = this.tf.position;
-			Vector3 vector2 = this.tf.forward;
+			Vector3 railPosition = this.tf.position;
+			Vector3 travelDir = this.tf.forward;
 			this.lastSign = this.sign;
 			this.sign = this.tf.localRotation.eulerAngles.x;
 			this.lifeTime += Core.dt;
@@ -95,33 +95,33 @@ namespace Reptile
 				this.ReturnToPool();
 				return;
 			}
-			this.nextNode = this.grindLine.GetNextNode(vector2);
-			vector = this.grindLine.SnapPosToLine(vector);
-			vector += (this.nextNode - vector).normalized * this.speed * Core.dt;
-			this.posOnLine = this.grindLine.GetRelativePosOnLine(vector, vector2);
-			this.grindLine.GetAbsoluteLinePos(vector, vector2);
+			this.nextNode = this.grindLine.GetNextNode(travelDir);
+			railPosition = this.grindLine.SnapPosToLine(railPosition);
+			railPosition += (this.nextNode - railPosition).normalized * this.speed * Core.dt;
+			this.posOnLine = this.grindLine.GetRelativePosOnLine(railPosition, travelDir);
+			this.grindLine.GetAbsoluteLinePos(railPosition, travelDir);
 			if (this.posOnLine >= 1f)
 			{
 				// Distance past the end of the line, carried onto the next line. Example:
 				// posOnLine 1.1 on a 10-unit line gives 1 unit.
-				float num = this.posOnLine * this.grindLine.Length() - this.grindLine.Length();
+				float overshoot = this.posOnLine * this.grindLine.Length() - this.grindLine.Length();
 				if (this.nextNode.IsEndpoint)
 				{
 					this.ReturnToPool();
 					return;
 				}
-				GrindLine nextLine = this.grindLine.GetNextLine(vector2, null);
-				Vector3 normalized = (nextLine.GetOtherNode(this.nextNode) - this.nextNode).normalized;
-				vector2 = normalized;
-				vector = this.nextNode.position + num * normalized;
+				GrindLine nextLine = this.grindLine.GetNextLine(travelDir, null);
+				Vector3 nextLineDir = (nextLine.GetOtherNode(this.nextNode) - this.nextNode).normalized;
+				travelDir = nextLineDir;
+				railPosition = this.nextNode.position + overshoot * nextLineDir;
 				this.grindLine = nextLine;
-				this.nextNode = this.grindLine.GetNextNode(normalized);
-				this.posOnLine = this.grindLine.GetRelativePosOnLine(vector, normalized);
-				this.grindLine.GetAbsoluteLinePos(vector, vector2);
-				this.normal = this.grindLine.GetNormalAtPos(vector);
-				this.tf.rotation = Quaternion.LookRotation(normalized, this.normal);
+				this.nextNode = this.grindLine.GetNextNode(nextLineDir);
+				this.posOnLine = this.grindLine.GetRelativePosOnLine(railPosition, nextLineDir);
+				this.grindLine.GetAbsoluteLinePos(railPosition, travelDir);
+				this.normal = this.grindLine.GetNormalAtPos(railPosition);
+				this.tf.rotation = Quaternion.LookRotation(nextLineDir, this.normal);
 			}
-			this.tf.position = vector;
+			this.tf.position = railPosition;
 		}
 
 		public virtual void ReturnToPool()
