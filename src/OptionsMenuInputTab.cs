@@ -161,8 +161,8 @@ namespace Reptile
 		private IEnumerator DelayListening()
 		{
 			yield return null;
-			int[] array = GetAllCurrentBindableCategories();
-			inputUIActionBinder.StartAttemptMappingAction(rewiredPlayerId, array);
+			int[] bindableCategories = GetAllCurrentBindableCategories();
+			inputUIActionBinder.StartAttemptMappingAction(rewiredPlayerId, bindableCategories);
 			yield break;
 		}
 
@@ -392,32 +392,32 @@ namespace Reptile
 		/// </summary>
 		private void SetInputSelectionRowsConflictStates(ControllerType controllerType, List<RewiredRemappingHandler.ConflictInfo> conflicts)
 		{
-			bool flag = false;
+			bool anyRowConflicts = false;
 			for (int i = 0; i < inputSelectionRowControllers.Length; i++)
 			{
-				bool flag2 = false;
+				bool rowConflicts = false;
 				if (inputSelectionRowControllers[i].IsMovementAxis)
 				{
-					flag2 = DetermineAxisConflict(conflicts, inputSelectionRowControllers[i].InputActionId, inputSelectionRowControllers[i].AxisContribution);
+					rowConflicts = DetermineAxisConflict(conflicts, inputSelectionRowControllers[i].InputActionId, inputSelectionRowControllers[i].AxisContribution);
 				}
 				else
 				{
-					flag2 = DetermineConflict(conflicts, inputSelectionRowControllers[i].InputActionId);
+					rowConflicts = DetermineConflict(conflicts, inputSelectionRowControllers[i].InputActionId);
 				}
-				SetConflictState(controllerType, inputSelectionRowControllers[i], flag2);
-				if (flag2)
+				SetConflictState(controllerType, inputSelectionRowControllers[i], rowConflicts);
+				if (rowConflicts)
 				{
-					flag = true;
+					anyRowConflicts = true;
 				}
 			}
 			if (controllerType == ControllerType.Joystick)
 			{
-				hasConflictedGamepadBindings = flag;
+				hasConflictedGamepadBindings = anyRowConflicts;
 				return;
 			}
 			if (controllerType == ControllerType.Keyboard || controllerType == ControllerType.Mouse)
 			{
-				hasConflictedKeyboardMouseBindings = flag;
+				hasConflictedKeyboardMouseBindings = anyRowConflicts;
 			}
 		}
 
@@ -650,16 +650,16 @@ namespace Reptile
 		/// </summary>
 		private int[] GetAllCurrentBindableCategories()
 		{
-			List<int> list = new List<int>();
+			List<int> categoryIds = new List<int>();
 			for (int i = 0; i < inputSelectionRowControllers.Length; i++)
 			{
 				int bindableControllerMapCategoryId = inputSelectionRowControllers[i].GetBindableControllerMapCategoryId();
-				if (bindableControllerMapCategoryId != -1 && !list.Contains(bindableControllerMapCategoryId))
+				if (bindableControllerMapCategoryId != -1 && !categoryIds.Contains(bindableControllerMapCategoryId))
 				{
-					list.Add(bindableControllerMapCategoryId);
+					categoryIds.Add(bindableControllerMapCategoryId);
 				}
 			}
-			return list.ToArray();
+			return categoryIds.ToArray();
 		}
 
 		[SerializeField]
