@@ -134,13 +134,13 @@ public class DJBossJumper : BasicEnemy
 		oneShotAudioSource = animationEventRelay.oneShotAudioSource;
 		// Find returns null if the path object is absent, and the next line would then throw.
 		// GetComponentsInChildren also returns the root's own transform, which the loop skips.
-		GameObject gameObject = GameObject.Find("PathDJJumperVehicle");
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		GameObject routeObject = GameObject.Find("PathDJJumperVehicle");
+		Transform[] routeTransforms = routeObject.GetComponentsInChildren<Transform>();
+		for (int i = 0; i < routeTransforms.Length; i++)
 		{
-			if (componentsInChildren[i] != gameObject.transform)
+			if (routeTransforms[i] != routeObject.transform)
 			{
-				route.Add(componentsInChildren[i]);
+				route.Add(routeTransforms[i]);
 			}
 		}
 	}
@@ -367,14 +367,14 @@ public class DJBossJumper : BasicEnemy
 	private void CalcPlayerDirection()
 	{
 		lastClosestNode = closestNode;
-		float num = float.MaxValue;
+		float closestDistance = float.MaxValue;
 		for (int i = 0; i < route.Count; i++)
 		{
-			float num2 = Vector3.Distance(player.tf.position, route[i].position);
-			if (num2 < num)
+			float distance = Vector3.Distance(player.tf.position, route[i].position);
+			if (distance < closestDistance)
 			{
 				closestNode = i;
-				num = num2;
+				closestDistance = distance;
 			}
 		}
 		if (closestNode > lastClosestNode || (lastClosestNode == route.Count - 1 && closestNode == 0))
@@ -394,8 +394,8 @@ public class DJBossJumper : BasicEnemy
 	/// </summary>
 	private void CalcForwardDist()
 	{
-		int num = 0;
-		int num2 = 0;
+		int stepsWithPlayer = 0;
+		int stepsAgainstPlayer = 0;
 		if (movingForward)
 		{
 			int i = closestNode;
@@ -406,7 +406,7 @@ public class DJBossJumper : BasicEnemy
 				{
 					i = 0;
 				}
-				num++;
+				stepsWithPlayer++;
 			}
 			i = closestNode;
 			while (i != nextRouteNode)
@@ -416,9 +416,9 @@ public class DJBossJumper : BasicEnemy
 				{
 					i = route.Count - 1;
 				}
-				num2++;
+				stepsAgainstPlayer++;
 			}
-			if (num2 < num)
+			if (stepsAgainstPlayer < stepsWithPlayer)
 			{
 				escapeDirForward = false;
 			}
@@ -432,7 +432,7 @@ public class DJBossJumper : BasicEnemy
 			{
 				j = route.Count - 1;
 			}
-			num++;
+			stepsWithPlayer++;
 		}
 		j = closestNode;
 		while (j != nextRouteNode)
@@ -442,9 +442,9 @@ public class DJBossJumper : BasicEnemy
 			{
 				j = 0;
 			}
-			num2++;
+			stepsAgainstPlayer++;
 		}
-		if (num2 < num)
+		if (stepsAgainstPlayer < stepsWithPlayer)
 		{
 			escapeDirForward = true;
 		}
