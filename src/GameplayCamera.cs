@@ -301,9 +301,9 @@ namespace Reptile
         {
             float aimSensitivity = Core.Instance.SaveManager.Settings.gameplaySettings.aimSensitivity;
             // Sensitivity 0..1 maps to a factor of 0.75..1.8. For example, 0.5 gives 1.275.
-            float num = Mathf.Lerp(0.75f, 1.8f, aimSensitivity);
+            float sensitivityFactor = Mathf.Lerp(0.75f, 1.8f, aimSensitivity);
             bool invertY = Core.Instance.SaveManager.Settings.gameplaySettings.invertY;
-            return new Vector2(camXInput * num, camYInput * num * ((!invertY) ? 1 : -1));
+            return new Vector2(camXInput * sensitivityFactor, camYInput * sensitivityFactor * ((!invertY) ? 1 : -1));
         }
 
         public void StartHitpause(float duration)
@@ -382,31 +382,31 @@ namespace Reptile
                 screenShake = instance.screenShakeProfileHeavy;
 
             // Decay eases from 1 toward 0 over the duration.
-            float num = SimpleEasing.SimpleEase(screenShake.shakeDecayEase, shakeTime, 1f, -1f, shakeduration);
+            float decay = SimpleEasing.SimpleEase(screenShake.shakeDecayEase, shakeTime, 1f, -1f, shakeduration);
             // The shake direction is rolled by an angle swinging between -15 and 15 degrees.
-            float num2 = 15f * Mathf.Sin(Time.time * (screenShake.shakePosSpeed * 0.45f));
-            Matrix4x4 matrix4x = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(new Vector3(0f, 0f, num2)), Vector3.one);
-            Vector3 a = matrix4x.MultiplyPoint(Vector3.Reflect(instance.screenShakeDir, Vector3.up));
-            float num3 = Time.time * screenShake.shakePosSpeed;
+            float rollAngle = 15f * Mathf.Sin(Time.time * (screenShake.shakePosSpeed * 0.45f));
+            Matrix4x4 rollMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(new Vector3(0f, 0f, rollAngle)), Vector3.one);
+            Vector3 shakeDir = rollMatrix.MultiplyPoint(Vector3.Reflect(instance.screenShakeDir, Vector3.up));
+            float wave = Time.time * screenShake.shakePosSpeed;
             // A continuous shake uses a 0..1 sawtooth. A one-off shake uses a cosine in -1..1.
             if (continuous)
             {
-                num3 -= (int)num3;
+                wave -= (int)wave;
             }
             else
             {
-                num3 = Mathf.Cos(num3);
+                wave = Mathf.Cos(wave);
             }
-            Vector3 vector = a * screenShake.shakePosMagnitude * (num3 * num);
+            Vector3 shakeOffset = shakeDir * screenShake.shakePosMagnitude * (wave * decay);
             // The counter runs 1, 2, 0 from the start of a shake, so two frames get a fresh offset
             // and every third frame repeats the last one.
             if (instance.screenShakeFrameCounter == 0)
             {
-                vector = instance.lastScreenShakeLocalPos;
+                shakeOffset = instance.lastScreenShakeLocalPos;
             }
             else
             {
-                instance.lastScreenShakeLocalPos = vector;
+                instance.lastScreenShakeLocalPos = shakeOffset;
             }
             instance.screenShakeFrameCounter++;
             if (instance.screenShakeFrameCounter >= 3)
@@ -415,15 +415,15 @@ namespace Reptile
             }
             // Perlin output is shifted by half the magnitude, so the default 2 gives roughly ±1
             // degree before decay. Different noise rows keep the x and y rotations apart.
-            Vector3 a2 = new Vector3
+            Vector3 shakeEuler = new Vector3
             {
-                x = (screenShake.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * screenShake.shakeRotSpeed, 6f) * screenShake.shakeRotMagnitude) * num,
-                y = (screenShake.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * screenShake.shakeRotSpeed, 7f) * screenShake.shakeRotMagnitude) * num,
+                x = (screenShake.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * screenShake.shakeRotSpeed, 6f) * screenShake.shakeRotMagnitude) * decay,
+                y = (screenShake.shakeRotMagnitude * -0.5f + Mathf.PerlinNoise(Time.time * screenShake.shakeRotSpeed, 7f) * screenShake.shakeRotMagnitude) * decay,
                 z = 0f
             };
             // TransformVector puts the offset in shakeTf's local axes, including its scale.
-            shakeTf.position = shakeTf.position + shakeTf.TransformVector(vector);
-            shakeTf.localRotation = Quaternion.Euler(shakeTf.localEulerAngles + a2);
+            shakeTf.position = shakeTf.position + shakeTf.TransformVector(shakeOffset);
+            shakeTf.localRotation = Quaternion.Euler(shakeTf.localEulerAngles + shakeEuler);
         }
         
         private static GameplayCamera instance;
