@@ -77,8 +77,8 @@ namespace Reptile
 				
 				this.reputation = reader.ReadInt32();
 				this.alreadyVisited = reader.ReadBoolean();
-				int num = reader.ReadInt32();
-				for (int i = 0; i < num; i++)
+				int progressableCount = reader.ReadInt32();
+				for (int i = 0; i < progressableCount; i++)
 				{
 					ProgressableData progressableData = ProgressableDataFactory.Create((ProgressableType)reader.ReadInt32());
 					progressableData.Read(reader);
@@ -159,28 +159,28 @@ namespace Reptile
 
 		public int GetCollectableCount()
 		{
-			int num = 0;
+			int collectableCount = 0;
 			for (int i = 0; i < this.progressables.Count; i++)
 			{
 				if (progressables[i].ProgressableType == ProgressableType.COLLECTABLE_PROGRESS)
 				{
-					num++;
+					collectableCount++;
 				}
 			}
-			return num;
+			return collectableCount;
 		}
 
 		public int GetCollectableFoundCount()
 		{
-			int num = 0;
+			int foundCount = 0;
 			for (int i = 0; i < this.progressables.Count; i++)
 			{
 				if (this.progressables[i].ProgressableType == ProgressableType.COLLECTABLE_PROGRESS && ((CollectableProgress)this.progressables[i]).pickedUp)
 				{
-					num++;
+					foundCount++;
 				}
 			}
-			return num;
+			return foundCount;
 		}
 
 		public ProgressableData CreateProgressableData(string uid, ProgressableType progressableType)
@@ -216,15 +216,15 @@ namespace Reptile
 		/// </summary>
 		public ProgressableData[] GetProgressablesOfType(Type type)
 		{
-			List<ProgressableData> list = new List<ProgressableData>();
+			List<ProgressableData> matches = new List<ProgressableData>();
 			for (int i = 0; i < this.progressables.Count; i++)
 			{
 				if (this.progressables[i].GetType() == type)
 				{
-					list.Add(this.progressables[i]);
+					matches.Add(this.progressables[i]);
 				}
 			}
-			return list.ToArray();
+			return matches.ToArray();
 		}
 
 		/// <summary>
