@@ -111,26 +111,26 @@ namespace Reptile
 
 		private void MakeFrequencyBands()
 		{
-			int num = 0;
+			int sampleIndex = 0;
 			for (int i = 0; i < 8; i++)
 			{
-				float num2 = 0f;
+				float bandLevel = 0f;
 				// Band sizes are 2, 4, 8 … 256 bins, plus 2 on the last, covering all 512:
 				// 2+4+…+256 = 510, +2 = 512.
-				int num3 = (int)Mathf.Pow(2f, i) * 2;
+				int bandSize = (int)Mathf.Pow(2f, i) * 2;
 				if (i == 7)
 				{
-					num3 += 2;
+					bandSize += 2;
 				}
-				for (int j = 0; j < num3; j++)
+				for (int j = 0; j < bandSize; j++)
 				{
 					// Later bins weigh more (index + 1). The sum is divided by the count of all
 					// bins so far, not this band's own: band 0 by 2, band 1 by 6.
-					num2 += m_Samples[num] * (float)(num + 1);
-					num++;
+					bandLevel += m_Samples[sampleIndex] * (float)(sampleIndex + 1);
+					sampleIndex++;
 				}
-				num2 /= (float)num;
-				m__FreqBand[i] = num2 * 10f;
+				bandLevel /= (float)sampleIndex;
+				m__FreqBand[i] = bandLevel * 10f;
 			}
 		}
 	}
