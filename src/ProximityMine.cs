@@ -137,9 +137,9 @@ namespace Reptile
                             prevPos = tf.position;
                             // Flight lasts dist/speed, e.g. 20 units at speed 10 take 2 s.
                             // Horizontal motion is linear while height follows the sine ease.
-                            Vector3 position = Vector3.Lerp(startPos, targetPos, stateTime / (dist / speed));
-                            Vector3 a3 = EaseInSine(startPos, targetPos, stateTime / (dist / speed));
-                            tf.position = new Vector3(position.x, a3.y, position.z);
+                            Vector3 linearPosition = Vector3.Lerp(startPos, targetPos, stateTime / (dist / speed));
+                            Vector3 easedPosition = EaseInSine(startPos, targetPos, stateTime / (dist / speed));
+                            tf.position = new Vector3(linearPosition.x, easedPosition.y, linearPosition.z);
                             // Up points back along the last step, opposite the direction of
                             // travel.
                             tf.up = (prevPos - tf.position).normalized;
@@ -157,12 +157,12 @@ namespace Reptile
                             // The ring grows from 0 to 4 times scale over the first 0.5 s, since
                             // Lerp clamps.
                             proximityRenderer.transform.localScale = Vector3.Lerp(Vector3.zero, Vector3.one * 4f, stateTime * 2f);
-                            bool enabled = proximityRenderer.enabled;
+                            bool wasLit = proximityRenderer.enabled;
                             // Blinks every 0.5 s, lit for 0.35 s. The sound plays only on an
                             // off-to-on change, once per blink.
-                            bool flag2 = stateTime % 0.5f < 0.35f;
-                            proximityRenderer.enabled = flag2;
-                            if (audioSource && flag2 && enabled != flag2)
+                            bool lit = stateTime % 0.5f < 0.35f;
+                            proximityRenderer.enabled = lit;
+                            if (audioSource && lit && wasLit != lit)
                             {
                                 audioManager.PlaySfxGameplay(proximitySound, audioSource, 0f);
                             }
@@ -188,11 +188,11 @@ namespace Reptile
                         }
                     case MineState.DELAYEDTRIGGER:
                         {
-                            bool enabled2 = proximityRenderer.enabled;
+                            bool wasLit = proximityRenderer.enabled;
                             // Faster blink: every 0.15 s, lit half the time.
-                            bool flag3 = stateTime % 0.15f < 0.075f;
-                            proximityRenderer.enabled = flag3;
-                            if (audioSource && flag3 && enabled2 != flag3)
+                            bool lit = stateTime % 0.15f < 0.075f;
+                            proximityRenderer.enabled = lit;
+                            if (audioSource && lit && wasLit != lit)
                             {
                                 audioManager.PlaySfxGameplay(proximitySound, audioSource, 0f);
                             }
@@ -232,12 +232,12 @@ namespace Reptile
             }
             // Screen shake reaches up to twice the radius; damage applies only within it, knocking
             // the player directly away from the mine.
-            float a = Vector3.Distance(tf.position, player.tf.position);
-            if (a < distanceFromPlayer * 2f)
+            float playerDistance = Vector3.Distance(tf.position, player.tf.position);
+            if (playerDistance < distanceFromPlayer * 2f)
             {
                 GameplayCamera.StartScreenShake(ScreenShakeType.HEAVY, 0.3f, false);
             }
-            if (a < distanceFromPlayer)
+            if (playerDistance < distanceFromPlayer)
             {
                 player.GetHit(playerDamage, (player.tf.position - tf.position).normalized, KnockbackAbility.KnockbackType.BIG);
             }
