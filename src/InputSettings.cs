@@ -85,19 +85,19 @@ namespace Reptile
 				writer.Write(mapSaveData[i].controller.id);
 				writer.Write(mapSaveData[i].categoryId);
 				writer.Write(mapSaveData[i].map.playerId);
-				List<GameInput.ControllerActionElementSaveMap> list = 
+				List<GameInput.ControllerActionElementSaveMap> actionElementMaps = 
 					RewiredStructUtility.CreateControllerActionElementSaveMapList(mapSaveData[i].map.AllMaps);
-				this.WriteActionElementMaps(writer, list);
-				GameInput.ControllerSaveMap item = new GameInput.ControllerSaveMap(
+				this.WriteActionElementMaps(writer, actionElementMaps);
+				GameInput.ControllerSaveMap saveMap = new GameInput.ControllerSaveMap(
 					mapSaveData[i].controllerType, 
 					mapSaveData[i].controller.id, 
 					mapSaveData[i].map.playerId, 
-					list, 
+					actionElementMaps, 
 					mapSaveData[i].categoryId, 
 					mapSaveData[i].controller.hardwareTypeGuid.ToString()
 				);
 
-				this.savedMaps.Add(item);
+				this.savedMaps.Add(saveMap);
 			}
 		}
 
@@ -134,29 +134,29 @@ namespace Reptile
 
 		private void ReadMap(BinaryReader reader, ControllerType controllerType)
 		{
-			int num = reader.ReadInt32();
-			for (int i = 0; i < num; i++)
+			int mapCount = reader.ReadInt32();
+			for (int i = 0; i < mapCount; i++)
 			{
 				int controllerId = reader.ReadInt32();
 				int categoryId = reader.ReadInt32();
 				int playerId = reader.ReadInt32();
 				List<GameInput.ControllerActionElementSaveMap> maps = this.ReadControllerActionElementMaps(reader);
 				// The GUID stays empty until ReadMapExtension fills it.
-				GameInput.ControllerSaveMap item = new GameInput.ControllerSaveMap(controllerType, controllerId, playerId, maps, categoryId, string.Empty);
-				this.savedMaps.Add(item);
+				GameInput.ControllerSaveMap saveMap = new GameInput.ControllerSaveMap(controllerType, controllerId, playerId, maps, categoryId, string.Empty);
+				this.savedMaps.Add(saveMap);
 			}
 		}
 
 		private List<GameInput.ControllerActionElementSaveMap> ReadControllerActionElementMaps(BinaryReader reader)
 		{
-			List<GameInput.ControllerActionElementSaveMap> list = new List<GameInput.ControllerActionElementSaveMap>();
-			int num = reader.ReadInt32();
-			for (int i = 0; i < num; i++)
+			List<GameInput.ControllerActionElementSaveMap> elementMaps = new List<GameInput.ControllerActionElementSaveMap>();
+			int elementCount = reader.ReadInt32();
+			for (int i = 0; i < elementCount; i++)
 			{
 				GameInput.ControllerActionElementSaveMap controllerActionElementSaveMap = this.ReadActionElementSaveMap(reader);
-				list.Add(controllerActionElementSaveMap);
+				elementMaps.Add(controllerActionElementSaveMap);
 			}
-			return list;
+			return elementMaps;
 		}
 
 		/// <summary>
@@ -179,14 +179,14 @@ namespace Reptile
 		/// </summary>
 		private void ReadMapExtension(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			for (int i = 0; i < num; i++)
+			int guidCount = reader.ReadInt32();
+			for (int i = 0; i < guidCount; i++)
 			{
 				string hardwareTypeGuid = reader.ReadString();
-				GameInput.ControllerSaveMap value = this.savedMaps[i];
-				value.hardwareTypeGuid = hardwareTypeGuid;
+				GameInput.ControllerSaveMap saveMap = this.savedMaps[i];
+				saveMap.hardwareTypeGuid = hardwareTypeGuid;
 				this.savedMaps.RemoveAt(i);
-				this.savedMaps.Insert(i, value);
+				this.savedMaps.Insert(i, saveMap);
 			}
 		}
 
