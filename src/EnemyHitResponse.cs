@@ -534,16 +534,16 @@ namespace Reptile
 					return;
 				}
 				this.lastHitCollider = other;
-				// |num| is the sine of the angle between the player's facing and -DirToPlayer, so
+				// |sideOnFactor| is the sine of the angle between the player's facing and -DirToPlayer, so
 				// 0 when head-on and 1 when perpendicular.
-				float num = Vector3.Dot(Vector3.Cross(this.player.tf.forward, -this.positioningInfo.DirToPlayer.normalized), Vector3.up);
-				Vector3 a = this.enemy.tf.position - this.player.tf.position;
-				a.y = 0f;
-				Vector3 vector = this.player.GetPracticalVelocity();
-				vector.y = 0f;
+				float sideOnFactor = Vector3.Dot(Vector3.Cross(this.player.tf.forward, -this.positioningInfo.DirToPlayer.normalized), Vector3.up);
+				Vector3 playerToEnemy = this.enemy.tf.position - this.player.tf.position;
+				playerToEnemy.y = 0f;
+				Vector3 playerVelocity = this.player.GetPracticalVelocity();
+				playerVelocity.y = 0f;
 				// The push follows the player's horizontal velocity, bent toward the
 				// player-to-enemy line by up to 25% on a side-on hit.
-				this.incomingHitDirection = Vector3.Lerp(vector.normalized, a.normalized, Mathf.Abs(num) * 0.25f);
+				this.incomingHitDirection = Vector3.Lerp(playerVelocity.normalized, playerToEnemy.normalized, Mathf.Abs(sideOnFactor) * 0.25f);
 				this.incomingHitDist = 0f;
 				this.incomingHitPosition = other.transform.position - other.transform.right * 0.5f;
 				// Defaults for a player contact that matches no branch below: type NONE, damage 1,
@@ -586,14 +586,14 @@ namespace Reptile
 					this.incomingHitDamage = this.specialAirHitDamage;
 					// Adds up to 1 extra unit when the enemy is closer than 1 unit. The upper
 					// bound is float.MaxValue.
-					this.incomingHitDist = Vector3.ProjectOnPlane(this.player.GetPracticalVelocity(), Vector3.up).magnitude * this.incomingHitDuration + Mathf.Clamp(1f - a.magnitude, 0f, 3.40282347E+38f);
+					this.incomingHitDist = Vector3.ProjectOnPlane(this.player.GetPracticalVelocity(), Vector3.up).magnitude * this.incomingHitDuration + Mathf.Clamp(1f - playerToEnemy.magnitude, 0f, 3.40282347E+38f);
 				}
 				else if (this.player.boosting)
 				{
 					this.incomingHitType = EnemyHitResponse.HitType.PLAYER_BOOST;
 					this.incomingHitHeight = 3.5f;
 					this.incomingHitDuration = 0.9f;
-					this.incomingHitDist = this.player.GetPracticalVelocity().magnitude * 1f * this.incomingHitDuration + Mathf.Clamp(1f - a.magnitude, 0f, 3.40282347E+38f);
+					this.incomingHitDist = this.player.GetPracticalVelocity().magnitude * 1f * this.incomingHitDuration + Mathf.Clamp(1f - playerToEnemy.magnitude, 0f, 3.40282347E+38f);
 					this.incomingHitDamage = 3;
 				}
 				else if (this.player.ability == this.player.slideAbility && !this.navmeshMovement.AirBorne())
@@ -602,13 +602,13 @@ namespace Reptile
 					this.incomingHitDamage = 1;
 					this.incomingHitHeight = ((this.responseState != EnemyHitResponse.HitResponseState.KNOCKDOWN || this.lyingDown) ? 0.5f : 0f);
 					this.incomingHitDuration = 0.4f;
-					this.incomingHitDist = this.player.GetPracticalVelocity().magnitude * 1.3f * this.incomingHitDuration + Mathf.Clamp(1f - a.magnitude, 0f, 3.40282347E+38f);
+					this.incomingHitDist = this.player.GetPracticalVelocity().magnitude * 1.3f * this.incomingHitDuration + Mathf.Clamp(1f - playerToEnemy.magnitude, 0f, 3.40282347E+38f);
 					this.incomingHitDamage = 1;
 				}
 				// Adds 2 - distance within 2 units. Example: 0.5 away adds 1.5. This applies to
 				// every player contact, including type NONE.
-				float num2 = Mathf.Abs(Mathf.Clamp(a.magnitude - 2f, -100f, 0f));
-				this.incomingHitDist += num2;
+				float closeRangeBonus = Mathf.Abs(Mathf.Clamp(playerToEnemy.magnitude - 2f, -100f, 0f));
+				this.incomingHitDist += closeRangeBonus;
 				// A repeat of the same hit type counts only once the cooldown opens, or during an
 				// air trick when the trick has changed.
 				if (this.currentHitType != this.incomingHitType || (this.currentHitType == EnemyHitResponse.HitType.PLAYER_AIRTRICK && this.player.airTrickAbility.curTrick != this.lastAirTrick) || this.hitCooldownFinished)
@@ -630,13 +630,13 @@ namespace Reptile
 			{
 				// Only a tank walker's contact counts as an explosion. Other enemies on this layer
 				// are ignored.
-				BasicEnemy componentInParent = other.transform.parent.GetComponent<BasicEnemy>();
-				if (componentInParent != null && componentInParent.EnemyType == EnemyType.TANKWALKER)
+				BasicEnemy contactEnemy = other.transform.parent.GetComponent<BasicEnemy>();
+				if (contactEnemy != null && contactEnemy.EnemyType == EnemyType.TANKWALKER)
 				{
 					this.lastHitCollider = other;
-					Vector3 a = this.enemy.tf.position - other.transform.position;
-					a.y = 0f;
-					this.incomingHitDirection = a;
+					Vector3 pushDirection = this.enemy.tf.position - other.transform.position;
+					pushDirection.y = 0f;
+					this.incomingHitDirection = pushDirection;
 					this.incomingHitDist = 5f;
 					this.incomingHitHeight = 3f;
 					this.incomingHitDuration = 2f;
@@ -652,9 +652,9 @@ namespace Reptile
 				if (this.canBeSprayed && !this.hasBeenSprayed && this.player.sprayHitbox == other.gameObject && (this.currentHitType != EnemyHitResponse.HitType.SPRAY || this.hitCooldownFinished))
 				{
 					this.lastHitCollider = other;
-					Vector3 a = this.enemy.tf.position - other.transform.position;
-					a.y = 0f;
-					this.incomingHitDirection = a;
+					Vector3 pushDirection = this.enemy.tf.position - other.transform.position;
+					pushDirection.y = 0f;
+					this.incomingHitDirection = pushDirection;
 					this.incomingHitDist = 0.001f;
 					this.incomingHitHeight = 0f;
 					this.incomingHitDuration = this.sprayedHitDuration;
