@@ -25,11 +25,11 @@ public class PlayerSpawner : MonoBehaviour
         {
             GetComponentInChildren<Collider>().gameObject.SetActive(value: false);
         }
-        Transform transform = base.transform;
+        Transform spawnerTransform = base.transform;
         // saveManager is set only by the register callback, so this must run after registration.
         StageProgress stageProgress = saveManager.CurrentSaveSlot.GetCurrentStageProgress();
-        stageProgress.respawnPos = transform.position;
-        stageProgress.respawnRot = transform.rotation.eulerAngles;
+        stageProgress.respawnPos = spawnerTransform.position;
+        stageProgress.respawnRot = spawnerTransform.rotation.eulerAngles;
         saveManager.SaveCurrentSaveSlot();
     }
 
@@ -42,8 +42,8 @@ public class PlayerSpawner : MonoBehaviour
     {
         // Inactive colliders are included, because reaching the checkpoint deactivates its
         // collider.
-        BoxCollider componentInChildren = GetComponentInChildren<BoxCollider>(includeInactive: true);
-        return componentInChildren != null && PositionIsInside(position, componentInChildren);
+        BoxCollider boundsBox = GetComponentInChildren<BoxCollider>(includeInactive: true);
+        return boundsBox != null && PositionIsInside(position, boundsBox);
     }
 
     private bool PositionIsInside(Vector3 p_Point, BoxCollider p_Box)
@@ -51,12 +51,12 @@ public class PlayerSpawner : MonoBehaviour
         // Converting to box-local space accounts for rotation and scale. Comparisons are strict,
         // so a point on a face counts as outside.
         p_Point = p_Box.transform.InverseTransformPoint(p_Point) - p_Box.center;
-        float num = p_Box.size.x * 0.5f;
-        float num2 = p_Box.size.y * 0.5f;
-        float num3 = p_Box.size.z * 0.5f;
-        if (p_Point.x < num && p_Point.x > 0f - num && p_Point.y < num2 && p_Point.y > 0f - num2 && p_Point.z < num3)
+        float halfX = p_Box.size.x * 0.5f;
+        float halfY = p_Box.size.y * 0.5f;
+        float halfZ = p_Box.size.z * 0.5f;
+        if (p_Point.x < halfX && p_Point.x > 0f - halfX && p_Point.y < halfY && p_Point.y > 0f - halfY && p_Point.z < halfZ)
         {
-            return p_Point.z > 0f - num3;
+            return p_Point.z > 0f - halfZ;
         }
         return false;
     }
