@@ -8,32 +8,32 @@ namespace Reptile
 	{
 		public static string GetRootDirectoryRelative(string directory)
 		{
-			string[] array = directory.Split(new char[]
+			string[] pathParts = directory.Split(new char[]
 			{
 				Path.DirectorySeparatorChar,
 				Path.AltDirectorySeparatorChar
 			}, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length != 0)
+			if (pathParts.Length != 0)
 			{
-				return array[0];
+				return pathParts[0];
 			}
 			return string.Empty;
 		}
 
 		public static string GenerateUniqueNewFilePath(string currentFilePath, bool fileExists)
 		{
-			int num = 0;
-			string text = currentFilePath;
+			int suffix = 0;
+			string candidatePath = currentFilePath;
 			string directoryName = Path.GetDirectoryName(currentFilePath);
-			string text2 = Path.GetFileNameWithoutExtension(currentFilePath);
+			string fileName = Path.GetFileNameWithoutExtension(currentFilePath);
 			string extension = Path.GetExtension(currentFilePath);
-			while (fileExists && num < 1000)
+			while (fileExists && suffix < 1000)
 			{
-				text = Path.Combine(directoryName, text2 + num.ToString() + extension);
-				fileExists = File.Exists(text);
-				num++;
+				candidatePath = Path.Combine(directoryName, fileName + suffix.ToString() + extension);
+				fileExists = File.Exists(candidatePath);
+				suffix++;
 			}
-			return text;
+			return candidatePath;
 		}
 	}
 }
