@@ -54,17 +54,17 @@ namespace Reptile
 
             // Three animation variants each, so curTrick must be 0–2. It indexes these arrays and,
             // offset by 3, the name tables.
-            int num = 3;
+            int tricksPerStyle = 3;
 
-            airTrickHashes = new int[num];
-            for (int i = 0; i < num; i++)
+            airTrickHashes = new int[tricksPerStyle];
+            for (int i = 0; i < tricksPerStyle; i++)
             {
                 string index = i.ToString();
                 airTrickHashes[i] = Animator.StringToHash("airTrick" + index);
             }
 
-            airBoostTrickHashes = new int[num];
-            for (int i = 0; i < num; i++)
+            airBoostTrickHashes = new int[tricksPerStyle];
+            for (int i = 0; i < tricksPerStyle; i++)
             {
                 string index = i.ToString();
                 airBoostTrickHashes[i] = Animator.StringToHash("airBoostTrick" + index);
