@@ -19,19 +19,19 @@ namespace Reptile
 			ScriptPlayable<MusicTimelineMixer> scriptPlayable = ScriptPlayable<MusicTimelineMixer>.Create(graph, inputCount);
 			MusicTimelineMixer behaviour = scriptPlayable.GetBehaviour();
 			MusicTimelineClip musicTimelineClip = null;
-			double num = 0.0;
+			double latestEnd = 0.0;
 			foreach (TimelineClip timelineClip in base.GetClips())
 			{
-				MusicTimelineClip musicTimelineClip2 = timelineClip.asset as MusicTimelineClip;
+				MusicTimelineClip candidateClip = timelineClip.asset as MusicTimelineClip;
 				// Strict comparison: on equal ends the earlier clip in the list is kept.
-				if (musicTimelineClip2.playAsStageMusic && num < timelineClip.end)
+				if (candidateClip.playAsStageMusic && latestEnd < timelineClip.end)
 				{
-					num = timelineClip.end;
-					musicTimelineClip = musicTimelineClip2;
+					latestEnd = timelineClip.end;
+					musicTimelineClip = candidateClip;
 				}
 			}
 			// Still zero means no such clip was found, and the field stays null.
-			if (num != 0.0)
+			if (latestEnd != 0.0)
 			{
 				behaviour.clipToUseAsstageMusicAtEnd = musicTimelineClip;
 			}
