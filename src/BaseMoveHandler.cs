@@ -41,10 +41,10 @@ namespace Reptile
 		{
 			// point + 1 is read below, so point must leave a following position on the path, and a
 			// path needs at least two positions.
-			int num = point;
-			moverHot.lastPoint = num;
-			moverHot.lastPointPos = moverHot.pathPositions[num];
-			moverHot.nextPointPos = moverHot.pathPositions[num + 1];
+			int startPoint = point;
+			moverHot.lastPoint = startPoint;
+			moverHot.lastPointPos = moverHot.pathPositions[startPoint];
+			moverHot.nextPointPos = moverHot.pathPositions[startPoint + 1];
 			this.SetPosToPoint(moverHot);
 			moverHot.journeyLength = Vector3.Distance(moverHot.lastPointPos, moverHot.nextPointPos);
 			// A negative timer holds the start back, e.g. delay 2 times multiplier 0.5 gives -1.
