@@ -56,11 +56,11 @@ namespace Reptile
 			p.phone.TurnOff(false);
 			p.ui.TurnOn(false);
 			Core core = Core.Instance;
-			int num = 32768;
+			int cullingLayers = 32768;
 			p.cam.cam.clearFlags = CameraClearFlags.SolidColor;
 			p.cam.cam.backgroundColor = EffectsUI.niceBlack;
-			// The camera draws only the layers in num, over a solid background.
-			p.cam.cam.cullingMask = num;
+			// The camera draws only the layers in cullingLayers, over a solid background.
+			p.cam.cam.cullingMask = cullingLayers;
 			core.BaseModule.PauseGame(PauseType.GameOver);
 			p.anim.speed = 1f;
 			timer = 0f;
