@@ -17,13 +17,13 @@ namespace Reptile
 
 		public static string RemoveDiacritics(this string text)
 		{
-			string text2 = text.Normalize(NormalizationForm.FormD);
+			string decomposed = text.Normalize(NormalizationForm.FormD);
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (char value in text2)
+			foreach (char character in decomposed)
 			{
-				if (CharUnicodeInfo.GetUnicodeCategory(value) != UnicodeCategory.NonSpacingMark)
+				if (CharUnicodeInfo.GetUnicodeCategory(character) != UnicodeCategory.NonSpacingMark)
 				{
-					stringBuilder.Append(value);
+					stringBuilder.Append(character);
 				}
 			}
 			return stringBuilder.ToString().Normalize(NormalizationForm.FormC);
