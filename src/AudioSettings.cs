@@ -19,8 +19,8 @@ namespace Reptile
 
 		public void Read(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			if (num >= 0)
+			int version = reader.ReadInt32();
+			if (version >= 0)
 			{
 				this.masterVolume = reader.ReadSingle();
 				this.musicVolume = reader.ReadSingle();
