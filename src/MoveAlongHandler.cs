@@ -68,77 +68,77 @@ public class MoveAlongHandler : BaseMoveHandler
         }
         // Every child mover starts as a spare. Movers are then taken from the spares as they are
         // placed along the path.
-        MoveAlongPoints[] componentsInChildren = GetComponentsInChildren<MoveAlongPoints>();
-        moversToSpareHot = new List<MoveAlongPoints_Hot>(componentsInChildren.Length);
-        moversToSpareCold = componentsInChildren.ToList();
+        MoveAlongPoints[] childMovers = GetComponentsInChildren<MoveAlongPoints>();
+        moversToSpareHot = new List<MoveAlongPoints_Hot>(childMovers.Length);
+        moversToSpareCold = childMovers.ToList();
         int count = moversToSpareCold.Count;
         for (int j = 0; j < count; j++)
         {
             MoveAlongPoints_Hot mover = default(MoveAlongPoints_Hot);
             mover = SetPath(mover, path, pathPositions);
-            moversToSpareHot.Add(componentsInChildren[j].InitHotData(this, mover));
+            moversToSpareHot.Add(childMovers[j].InitHotData(this, mover));
         }
         int index = UnityEngine.Random.Range(0, count);
-        float num = 0f;
-        float num2 = CalculateLengthOfPath();
-        int num3 = count;
+        float distanceSinceLastPlaced = 0f;
+        float pathLength = CalculateLengthOfPath();
+        int moverCount = count;
         // This is the even spacing target. For example, a path length of 100 with 5 movers gives
         // 25.
-        float num4 = num2 / (float)(count - 1);
-        Vector3 vector = pathPositions[childCount - 1];
-        float num5 = 0f;
-        int num6 = 0;
+        float evenSpacing = pathLength / (float)(count - 1);
+        Vector3 previousPoint = pathPositions[childCount - 1];
+        float distanceWalked = 0f;
+        int placedCount = 0;
         // The path is walked backwards from its last point, so the first mover placed sits nearest
         // the end.
-        for (int num7 = childCount - 2; num7 >= 0; num7--)
+        for (int pointIndex = childCount - 2; pointIndex >= 0; pointIndex--)
         {
-            Vector3 vector2 = pathPositions[num7];
-            float magnitude = (vector2 - vector).magnitude;
-            num5 += magnitude;
-            num += magnitude;
+            Vector3 currentPoint = pathPositions[pointIndex];
+            float segmentLength = (currentPoint - previousPoint).magnitude;
+            distanceWalked += segmentLength;
+            distanceSinceLastPlaced += segmentLength;
             // This is the share of the path covered minus the share of movers already placed, so a
             // positive value means placement is behind schedule.
-            float num8 = num5 / num2 - (float)num6 / (float)num3;
-            float num9 = 0f;
+            float behindSchedule = distanceWalked / pathLength - (float)placedCount / (float)moverCount;
+            float requiredGap = 0f;
             if (moversHot.Count > 0)
             {
-                int index2 = moversHot.Count - 1;
-                float num10 = num8 * (float)num3;
+                int lastPlacedIndex = moversHot.Count - 1;
+                float moversBehind = behindSchedule * (float)moverCount;
                 // Lerp clamps t to 0..1. When placement is ahead, the gap is at least the even
                 // spacing; when it is a full mover behind, the gap shrinks to extents plus buffer.
-                num9 = Mathf.Lerp(Mathf.Max(moversHot[index2].collisionExtents + placementSpacingBuffer, num4), moversHot[index2].collisionExtents + placementSpacingBuffer, num10);
+                requiredGap = Mathf.Lerp(Mathf.Max(moversHot[lastPlacedIndex].collisionExtents + placementSpacingBuffer, evenSpacing), moversHot[lastPlacedIndex].collisionExtents + placementSpacingBuffer, moversBehind);
             }
             else
             {
-                num9 = Mathf.Max(moversToSpareHot[index].collisionExtents, num4);
+                requiredGap = Mathf.Max(moversToSpareHot[index].collisionExtents, evenSpacing);
             }
             // Point 0 always receives a mover, even if the spacing has not been reached.
-            if (num > num9 || num7 == 0)
+            if (distanceSinceLastPlaced > requiredGap || pointIndex == 0)
             {
-                num = 0f;
-                SetMoverToMove(moversToSpareHot[index], index, num7);
-                num6++;
-                int count2 = moversToSpareHot.Count;
-                if (count2 == 0)
+                distanceSinceLastPlaced = 0f;
+                SetMoverToMove(moversToSpareHot[index], index, pointIndex);
+                placedCount++;
+                int spareCount = moversToSpareHot.Count;
+                if (spareCount == 0)
                 {
                     break;
                 }
-                index = UnityEngine.Random.Range(0, count2);
+                index = UnityEngine.Random.Range(0, spareCount);
             }
-            vector = vector2;
+            previousPoint = currentPoint;
         }
         if (loopingPath)
         {
             // On a looping path, the mover nearest the end follows the last mover placed, which
             // closes the ring.
-            MoveAlongPoints_Hot value = moversHot[0];
-            value.moverInFront = moversHot.Count - 1;
-            moversHot[0] = value;
+            MoveAlongPoints_Hot firstPlaced = moversHot[0];
+            firstPlaced.moverInFront = moversHot.Count - 1;
+            moversHot[0] = firstPlaced;
         }
         count = moversToSpareCold.Count;
-        for (int num11 = 0; num11 < count; num11++)
+        for (int spareIndex = 0; spareIndex < count; spareIndex++)
         {
-            moversToSpareCold[num11].gameObject.SetActive(value: false);
+            moversToSpareCold[spareIndex].gameObject.SetActive(value: false);
         }
     }
 
@@ -159,18 +159,18 @@ public class MoveAlongHandler : BaseMoveHandler
                 queuedUp--;
             }
         }
-        Vector3 position = GetCurrentPlayer().tf.position;
-        float num = Core.dt;
+        Vector3 playerPosition = GetCurrentPlayer().tf.position;
+        float deltaTime = Core.dt;
         bool isBusy = SequenceHandler.instance.isBusy;
-        UpdateMovingObject(num, position, isBusy);
+        UpdateMovingObject(deltaTime, playerPosition, isBusy);
     }
 
     public void UpdateMovingObject(float deltaTime, Vector3 playerPosition, bool sequenceHandlerIsBusy)
     {
         // The loop runs backwards, so indices stay valid when movers are queued for spare.
-        for (int num = moversHot.Count - 1; num >= 0; num--)
+        for (int moverIndex = moversHot.Count - 1; moverIndex >= 0; moverIndex--)
         {
-            MoveAlongPoints_Hot mover = moversHot[num];
+            MoveAlongPoints_Hot mover = moversHot[moverIndex];
             Vector3 position = mover.tf.position;
             if (mover.turnedOff)
             {
@@ -201,7 +201,7 @@ public class MoveAlongHandler : BaseMoveHandler
                     {
                         // The wait at the start must be written back before skipping, or the timer
                         // never grows.
-                        moversHot[num] = mover;
+                        moversHot[moverIndex] = mover;
                         continue;
                     }
                 }
@@ -230,13 +230,13 @@ public class MoveAlongHandler : BaseMoveHandler
                 mover.timeSpeed = Mathf.Min(mover.timeSpeed + mover.acc * deltaTime, 1f);
             }
             mover.timer += deltaTime * mover.timeSpeed;
-            float num2 = mover.timer * mover.speed;
-            mover.fracJourney = mover.journeyLength > 0f ? num2 / mover.journeyLength + mover.leftOver : 1f;
+            float distanceCovered = mover.timer * mover.speed;
+            mover.fracJourney = mover.journeyLength > 0f ? distanceCovered / mover.journeyLength + mover.leftOver : 1f;
             if (mover.fracJourney >= 1f || mover.journeyLength <= 0f)
             {
                 // This is the overshoot in distance. For example, a length of 10 with fracJourney
                 // 1.2 gives 2; on a next segment of length 4, leftOver becomes 0.5.
-                float num3 = (mover.fracJourney - 1f) * mover.journeyLength;
+                float overshoot = (mover.fracJourney - 1f) * mover.journeyLength;
                 if (mover.posCount + 1 >= mover.pathPositions.Length - 1)
                 {
                     mover.fracJourney = 1f;
@@ -245,34 +245,34 @@ public class MoveAlongHandler : BaseMoveHandler
                     // a new target.
                     if (mover.waitAtEndTimer > mover.waitAtEnd)
                     {
-                        mover = NewTarget(mover, num);
+                        mover = NewTarget(mover, moverIndex);
                         mover.fracJourney = 0f;
                         mover.leftOver = 0f;
                     }
                 }
                 else
                 {
-                    mover = NewTarget(mover, num);
-                    mover.leftOver = mover.journeyLength > 0f ? num3 / mover.journeyLength : 0f;
+                    mover = NewTarget(mover, moverIndex);
+                    mover.leftOver = mover.journeyLength > 0f ? overshoot / mover.journeyLength : 0f;
                     mover.fracJourney = mover.leftOver;
                 }
             }
             mover = UpdateMoverLODWithBody(mover, playerPosition, position);
-            Vector3 position2 = mover.body.position;
+            Vector3 bodyPosition = mover.body.position;
             Quaternion rotation = mover.body.rotation;
-            Vector3 vector = mover.nextPointPos - position2;
+            Vector3 toNextPoint = mover.nextPointPos - bodyPosition;
             // LookRotation needs a non-zero vector, so the body keeps its current facing.
-            if (vector == Vector3.zero)
+            if (toNextPoint == Vector3.zero)
             {
-                vector = rotation * Vector3.forward;
+                toNextPoint = rotation * Vector3.forward;
             }
-            Vector3 vector3;
+            Vector3 lerpedPosition;
             // While the timer is negative, the body is not moved along the path; only its facing
             // toward the next point is set.
             if (mover.timer < 0f)
             {
-                Vector3 vector2 = mover.lastPointPos - vectorUpTenThousand;
-                position2 = vector2;
+                Vector3 hiddenPosition = mover.lastPointPos - vectorUpTenThousand;
+                bodyPosition = hiddenPosition;
                 if (!mover.doNotRotate)
                 {
                     mover.body.rotation = Quaternion.LookRotation(mover.nextPointPos - mover.lastPointPos);
@@ -280,51 +280,51 @@ public class MoveAlongHandler : BaseMoveHandler
             }
             else
             {
-                vector3 = (position2 = Vector3.Lerp(mover.lastPointPos, mover.nextPointPos, mover.fracJourney));
+                lerpedPosition = (bodyPosition = Vector3.Lerp(mover.lastPointPos, mover.nextPointPos, mover.fracJourney));
                 // MovePosition and MoveRotation keep the motion inside the physics step.
-                mover.body.MovePosition(vector3);
+                mover.body.MovePosition(lerpedPosition);
                 if (!mover.doNotRotate)
                 {
-                    mover.body.MoveRotation(Quaternion.Lerp(rotation, Quaternion.LookRotation(vector), deltaTime * mover.turnSpeed * mover.timeSpeed));
+                    mover.body.MoveRotation(Quaternion.Lerp(rotation, Quaternion.LookRotation(toNextPoint), deltaTime * mover.turnSpeed * mover.timeSpeed));
                 }
             }
-            mover.lastPos = position2;
-            moversHot[num] = mover;
+            mover.lastPos = bodyPosition;
+            moversHot[moverIndex] = mover;
         }
-        int count = moversHot.Count;
-        for (int num4 = indexToMoveToSpare.Count - 1; num4 >= 0; num4--)
+        int shiftFrom = moversHot.Count;
+        for (int queueIndex = indexToMoveToSpare.Count - 1; queueIndex >= 0; queueIndex--)
         {
-            int num5 = indexToMoveToSpare[num4];
-            SetMoverToSpare(moversHot[num5], num5);
-            indexToMoveToSpare.RemoveAt(num4);
-            count = num5;
+            int removedIndex = indexToMoveToSpare[queueIndex];
+            SetMoverToSpare(moversHot[removedIndex], removedIndex);
+            indexToMoveToSpare.RemoveAt(queueIndex);
+            shiftFrom = removedIndex;
         }
         // Movers at or after the removed slot shift their moverInFront index down to match the
         // removal.
-        for (int num6 = moversHot.Count - 1; num6 >= count; num6--)
+        for (int laterIndex = moversHot.Count - 1; laterIndex >= shiftFrom; laterIndex--)
         {
-            MoveAlongPoints_Hot value = moversHot[num6];
-            value.moverInFront--;
-            moversHot[num6] = value;
+            MoveAlongPoints_Hot shiftedMover = moversHot[laterIndex];
+            shiftedMover.moverInFront--;
+            moversHot[laterIndex] = shiftedMover;
         }
     }
 
     private float CalculateLengthOfPath()
     {
-        float num = 0f;
-        int num2 = pathPositions.Length;
-        for (int i = 0; i < num2 - 1; i++)
+        float totalLength = 0f;
+        int pointCount = pathPositions.Length;
+        for (int i = 0; i < pointCount - 1; i++)
         {
-            int num3 = i + 1;
-            num += (pathPositions[num3] - pathPositions[i]).magnitude;
+            int nextIndex = i + 1;
+            totalLength += (pathPositions[nextIndex] - pathPositions[i]).magnitude;
         }
-        return num;
+        return totalLength;
     }
 
     public bool IsRoomAtStart(float moverLookingForRoomCollisionExtents)
     {
         int index = -1;
-        int num = int.MaxValue;
+        int lowestPosCount = int.MaxValue;
         int count = moversHot.Count;
         // An empty path always has room.
         if (count == 0)
@@ -334,18 +334,18 @@ public class MoveAlongHandler : BaseMoveHandler
         for (int i = 0; i < count; i++)
         {
             int posCount = moversHot[i].posCount;
-            if (posCount < num)
+            if (posCount < lowestPosCount)
             {
-                num = posCount;
+                lowestPosCount = posCount;
                 index = i;
             }
         }
-        MoveAlongPoints_Hot moveAlongPoints_Hot = moversHot[index];
-        float magnitude = (moveAlongPoints_Hot.tf.position - pathPositions[0]).magnitude;
-        float num2 = ((index != -1) ? moveAlongPoints_Hot.collisionExtents : 0f);
+        MoveAlongPoints_Hot nearestStartMover = moversHot[index];
+        float distanceFromStart = (nearestStartMover.tf.position - pathPositions[0]).magnitude;
+        float nearestExtents = ((index != -1) ? nearestStartMover.collisionExtents : 0f);
         // Room exists when the mover nearest the start has cleared point 0 by twice its extents
         // plus the buffer. With extents 1.5 and buffer 2, it needs a distance of at least 5.
-        return !(magnitude - num2 - placementSpacingBuffer < num2);
+        return !(distanceFromStart - nearestExtents - placementSpacingBuffer < nearestExtents);
     }
 
     protected virtual void SetMoverToMove(MoveAlongPoints_Hot moverSpareHot, int indexOfData, int fromPoint)
@@ -364,63 +364,63 @@ public class MoveAlongHandler : BaseMoveHandler
 
     protected virtual void SetMoverToSpare(MoveAlongPoints_Hot moverHot, int indexOfData)
     {
-        MoveAlongPoints moveAlongPoints = moversCold[indexOfData];
-        moveAlongPoints.gameObject.SetActive(value: false);
+        MoveAlongPoints cold = moversCold[indexOfData];
+        cold.gameObject.SetActive(value: false);
         moversHot.RemoveAt(indexOfData);
         moversCold.RemoveAt(indexOfData);
         moversToSpareHot.Add(moverHot);
-        moversToSpareCold.Add(moveAlongPoints);
+        moversToSpareCold.Add(cold);
         // Every mover sent to spare is queued to come back at the start of the path.
         queuedUp++;
     }
 
     public override void HitboxHitPlayer(Player player, MoveAlongPoints hitMover)
     {
-        int num = moversCold.FindIndexOf(hitMover);
-        if (num != -1)
+        int hitIndex = moversCold.FindIndexOf(hitMover);
+        if (hitIndex != -1)
         {
-            MoveAlongPoints_Hot moveAlongPoints_Hot = moversHot[num];
+            MoveAlongPoints_Hot hitHot = moversHot[hitIndex];
             // Stopped or slowing movers deal no hit.
-            if (moveAlongPoints_Hot.activelyMoving)
+            if (hitHot.activelyMoving)
             {
-                player.GetHit(1, (moveAlongPoints_Hot.tf.position - player.tf.position).normalized, KnockbackAbility.KnockbackType.FAR);
+                player.GetHit(1, (hitHot.tf.position - player.tf.position).normalized, KnockbackAbility.KnockbackType.FAR);
             }
         }
     }
 
     public override void TriggerDetectLayer(int layer, MoveAlongPoints hitMover)
     {
-        int num = moversCold.FindIndexOf(hitMover);
-        if (num == -1)
+        int hitIndex = moversCold.FindIndexOf(hitMover);
+        if (hitIndex == -1)
         {
             return;
         }
-        MoveAlongPoints_Hot moveAlongPoints_Hot = moversHot[num];
-        if (!moveAlongPoints_Hot.turnedOff)
+        MoveAlongPoints_Hot hitHot = moversHot[hitIndex];
+        if (!hitHot.turnedOff)
         {
             // Each layer is paired with its own stop flag, and all three stop the mover the same
             // way. Each contact resets stopTimer to 1, so the mover stays stopped while contact
             // repeats.
             if (layer == 9 && hitMover.stopForPlayer)
             {
-                moveAlongPoints_Hot.activelyMoving = false;
-                moveAlongPoints_Hot.stopTimer = 1f;
-                moveAlongPoints_Hot.stoppedForPlayer = true;
-                moversHot[num] = moveAlongPoints_Hot;
+                hitHot.activelyMoving = false;
+                hitHot.stopTimer = 1f;
+                hitHot.stoppedForPlayer = true;
+                moversHot[hitIndex] = hitHot;
             }
             else if (layer == 25 && hitMover.stopForStreetLife)
             {
-                moveAlongPoints_Hot.activelyMoving = false;
-                moveAlongPoints_Hot.stopTimer = 1f;
-                moveAlongPoints_Hot.stoppedForPlayer = true;
-                moversHot[num] = moveAlongPoints_Hot;
+                hitHot.activelyMoving = false;
+                hitHot.stopTimer = 1f;
+                hitHot.stoppedForPlayer = true;
+                moversHot[hitIndex] = hitHot;
             }
             else if (layer == 17 && hitMover.stopForEnemies)
             {
-                moveAlongPoints_Hot.activelyMoving = false;
-                moveAlongPoints_Hot.stopTimer = 1f;
-                moveAlongPoints_Hot.stoppedForPlayer = true;
-                moversHot[num] = moveAlongPoints_Hot;
+                hitHot.activelyMoving = false;
+                hitHot.stopTimer = 1f;
+                hitHot.stoppedForPlayer = true;
+                moversHot[hitIndex] = hitHot;
             }
         }
     }
