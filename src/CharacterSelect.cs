@@ -106,15 +106,15 @@ namespace Reptile
 				CreateCharacterSelectCharacter(selectableCharacters[i], i, CharacterSelectCharacter.CharSelectCharState.BOUNCING);
 			}
 
-			// At most three characters do the intro, one per intro shot. (num + j) % 5 gives them
-			// distinct start sequences from 0–4, beginning at a random one. For example, num 3
+			// At most three characters do the intro, one per intro shot. (firstSequence + j) % 5 gives them
+			// distinct start sequences from 0–4, beginning at a random one. For example, firstSequence 3
 			// gives 3, 4, 0.
 			charactersDoingIntroCount = Mathf.Min(charactersToPlaceInCircleCount, 3);
-			int num = UnityEngine.Random.Range(0, 5);
+			int firstSequence = UnityEngine.Random.Range(0, 5);
 			for (int j = 0; j < charactersDoingIntroCount; j++)
 			{
 				charactersInCircle[j].startOffset = 1.0f * (float)j;
-				charactersInCircle[j].startSequence = (num + j) % 5;
+				charactersInCircle[j].startSequence = (firstSequence + j) % 5;
 				charactersInCircle[j].SetState(CharacterSelectCharacter.CharSelectCharState.JOINING);
 			}
 
@@ -471,16 +471,16 @@ namespace Reptile
 					// skipped, but its turn is still used up.
 					if (stateTimer > 1f && NobodyIsInTheCypher())
 					{
-						int num = characterNumGoingIn;
-						num++;
-						if (num > charactersToPlaceInCircleCount - 1)
+						int nextSlot = characterNumGoingIn;
+						nextSlot++;
+						if (nextSlot > charactersToPlaceInCircleCount - 1)
 						{
-							num = 0;
+							nextSlot = 0;
 						}
-						characterNumGoingIn = num;
-						if (charactersInCircle[num].state != CharacterSelectCharacter.CharSelectCharState.TALKING)
+						characterNumGoingIn = nextSlot;
+						if (charactersInCircle[nextSlot].state != CharacterSelectCharacter.CharSelectCharState.TALKING)
 						{
-							charactersInCircle[num].SetState(CharacterSelectCharacter.CharSelectCharState.GOING_IN);
+							charactersInCircle[nextSlot].SetState(CharacterSelectCharacter.CharSelectCharState.GOING_IN);
 						}
 					}
 					UpdateCharacterSelectCharacters();
@@ -538,29 +538,29 @@ namespace Reptile
 
 		public void MoveSelection(float move)
 		{
-			int num = 0;
+			int step = 0;
 			if (move >= 1f)
-				num = 1; // right/forward
+				step = 1; // right/forward
 			else if (move <= -1f)
-				num = -1; // left/backwards
+				step = -1; // left/backwards
 
 			// Indexes move opposite to the input: a push to +1 decreases both. The slot index
 			// wraps over the circle count and the list index over the list count, independently,
 			// since the list can be longer than the circle.
-			this.selectionInCircle -= num;
+			this.selectionInCircle -= step;
 
 			if (this.selectionInCircle >= this.charactersToPlaceInCircleCount)
 				this.selectionInCircle = 0;
 			if (this.selectionInCircle < 0)
 				this.selectionInCircle = this.charactersToPlaceInCircleCount - 1;
 
-			int num2 = this.selection - num;
-			if (num2 >= this.selectableCharacters.Count)
-				num2 = 0;
-			if (num2 < 0)
-				num2 = this.selectableCharacters.Count - 1;
+			int newSelection = this.selection - step;
+			if (newSelection >= this.selectableCharacters.Count)
+				newSelection = 0;
+			if (newSelection < 0)
+				newSelection = this.selectableCharacters.Count - 1;
 
-			this.selection = num2;
+			this.selection = newSelection;
 
 			characterSelectUI.SetSelectedCharacterIndexReversed(this.selection);
 			characterSelectUI.SetCharacterInformation(this.selectableCharacters[this.selection]);
@@ -576,29 +576,29 @@ namespace Reptile
 			// window over the list.
 			if (forward)
 			{
-				int num = this.selectionInCircle + 1;
-				if (num >= this.charactersToPlaceInCircleCount)
+				int nextSlot = this.selectionInCircle + 1;
+				if (nextSlot >= this.charactersToPlaceInCircleCount)
 				{
-					num = 0;
+					nextSlot = 0;
 				}
-				if (num < 0)
+				if (nextSlot < 0)
 				{
-					num = this.charactersToPlaceInCircleCount + num;
+					nextSlot = this.charactersToPlaceInCircleCount + nextSlot;
 				}
-				int num2 = this.selection + 1;
-				if (num2 >= this.selectableCharacters.Count)
+				int nextCharacterIndex = this.selection + 1;
+				if (nextCharacterIndex >= this.selectableCharacters.Count)
 				{
-					num2 = 0;
+					nextCharacterIndex = 0;
 				}
-				if (num2 < 0)
+				if (nextCharacterIndex < 0)
 				{
-					num2 = this.selectableCharacters.Count + num2;
+					nextCharacterIndex = this.selectableCharacters.Count + nextCharacterIndex;
 				}
-				if (this.charactersInCircle[num] == null || this.charactersInCircle[num].character != this.selectableCharacters[num2])
+				if (this.charactersInCircle[nextSlot] == null || this.charactersInCircle[nextSlot].character != this.selectableCharacters[nextCharacterIndex])
 				{
-					if (this.charactersInCircle[num] != null)
-						UnityEngine.Object.Destroy(this.charactersInCircle[num].gameObject);
-					CreateCharacterSelectCharacter(this.selectableCharacters[num2], num, CharacterSelectCharacter.CharSelectCharState.BOUNCING);
+					if (this.charactersInCircle[nextSlot] != null)
+						UnityEngine.Object.Destroy(this.charactersInCircle[nextSlot].gameObject);
+					CreateCharacterSelectCharacter(this.selectableCharacters[nextCharacterIndex], nextSlot, CharacterSelectCharacter.CharSelectCharState.BOUNCING);
 					return;
 				}
 			}
