@@ -141,11 +141,11 @@ public class PlayerAI : MonoBehaviour
 		// teleporting to its first waypoint. If there is none, park in the standby ability.
 		if (!standby && state != PlayerAIState.WAIT_TO_START && !path.ChunkIsActive())
 		{
-			PlayerAIPath playerAIPath = FindNextActiveAIPath(path);
-			if (playerAIPath != null)
+			PlayerAIPath nextActivePath = FindNextActiveAIPath(path);
+			if (nextActivePath != null)
 			{
 				self.StopCurrentAbility();
-				SetPath(playerAIPath, setWaypointAlso: true, teleport: true);
+				SetPath(nextActivePath, setWaypointAlso: true, teleport: true);
 			}
 			else
 			{
@@ -211,13 +211,13 @@ public class PlayerAI : MonoBehaviour
 			self.stats.groundAcc = (self.stats.airAcc = 0f);
 			self.SetVelocity(Vector3.zero);
 		}
-		Transform transform = linkedNPC.transform;
-		alignToNPCTimer += (((self.tf.position - transform.position).magnitude > 0.2f) ? Core.dt : (Core.dt * 0.5f));
+		Transform npcTransform = linkedNPC.transform;
+		alignToNPCTimer += (((self.tf.position - npcTransform.position).magnitude > 0.2f) ? Core.dt : (Core.dt * 0.5f));
 		// Progress as if walking at walkSpeed: starting 4 m away with walkSpeed 2, t reaches 1
 		// after 2 s.
-		float t = alignToNPCTimer * self.stats.walkSpeed / (alignToNPCStartPos - transform.position).magnitude;
-		Vector3 position = Vector3.Lerp(alignToNPCStartPos, transform.position, t);
-		Quaternion rotation = Quaternion.Lerp(alignToNPCStartRot, transform.rotation, t);
+		float t = alignToNPCTimer * self.stats.walkSpeed / (alignToNPCStartPos - npcTransform.position).magnitude;
+		Vector3 position = Vector3.Lerp(alignToNPCStartPos, npcTransform.position, t);
+		Quaternion rotation = Quaternion.Lerp(alignToNPCStartRot, npcTransform.rotation, t);
 		self.SetPosAndRotHard(position, rotation);
 		if (t >= 1f)
 		{
@@ -235,8 +235,8 @@ public class PlayerAI : MonoBehaviour
 		else
 		{
 			input.walkButtonHeld = true;
-			input.moveAxisX = transform.forward.x;
-			input.moveAxisY = transform.forward.z;
+			input.moveAxisX = npcTransform.forward.x;
+			input.moveAxisY = npcTransform.forward.z;
 		}
 	}
 
@@ -356,19 +356,19 @@ public class PlayerAI : MonoBehaviour
 	/// </summary>
 	public void UpdateJumping()
 	{
-		Vector3 vector = comingFromWaypoint.jumpPosition - self.tf.position;
-		Vector3 vector2 = Vector3.ProjectOnPlane(vector, Vector3.up);
-		Vector3 normalized = vector2.normalized;
-		float num = Vector3.Dot(self.dir, normalized);
-		bool flag = self.CanJump();
+		Vector3 toJumpPoint = comingFromWaypoint.jumpPosition - self.tf.position;
+		Vector3 flatToJumpPoint = Vector3.ProjectOnPlane(toJumpPoint, Vector3.up);
+		Vector3 flatJumpDir = flatToJumpPoint.normalized;
+		float facingDot = Vector3.Dot(self.dir, flatJumpDir);
+		bool canJump = self.CanJump();
 		// Passed means facing away (dot below -0.3) or within half the jump point's scale of it.
-		bool flag2 = num < -0.3f || vector.magnitude < 0.5f * comingFromWaypoint.jumpPointScale;
+		bool passedJumpPoint = facingDot < -0.3f || toJumpPoint.magnitude < 0.5f * comingFromWaypoint.jumpPointScale;
 		if (preparingToJump)
 		{
-			input.moveAxisX = normalized.x;
-			input.moveAxisY = normalized.z;
+			input.moveAxisX = flatJumpDir.x;
+			input.moveAxisY = flatJumpDir.z;
 			// Take off only when facing the point (dot above 0.8), grinding or wall running.
-			if (self.CanJump() && (num > 0.8f || self.IsGrinding() || self.ability == self.wallrunAbility))
+			if (self.CanJump() && (facingDot > 0.8f || self.IsGrinding() || self.ability == self.wallrunAbility))
 			{
 				preparingToJump = false;
 				input.jumpButtonHeld = true;
@@ -376,13 +376,13 @@ public class PlayerAI : MonoBehaviour
 			}
 			return;
 		}
-		if (vector.y > 0f || vector2.magnitude > 7.5f)
+		if (toJumpPoint.y > 0f || flatToJumpPoint.magnitude > 7.5f)
 		{
 			input.jumpButtonHeld = true;
 		}
 		if (comingFromWaypoint.jumpPointBehavoir == PlayerAIWaypoint.JumpPointBehavoir.TRICK_AT_JUMP_POINT)
 		{
-			if (flag2)
+			if (passedJumpPoint)
 			{
 				input.trick1ButtonNew = true;
 			}
@@ -393,18 +393,18 @@ public class PlayerAI : MonoBehaviour
 			// threshold is 3.
 			input.trick1ButtonNew = true;
 		}
-		if (!(flag2 || flag))
+		if (!(passedJumpPoint || canJump))
 		{
-			input.moveAxisX = vector.normalized.x;
-			input.moveAxisY = vector.normalized.z;
-			if (comingFromWaypoint.jumpPointBehavoir == PlayerAIWaypoint.JumpPointBehavoir.AIRDASH_AT_JUMP_POINT && vel.y < 0f && vector2.magnitude > 6f && self.airDashAbility.haveAirDash)
+			input.moveAxisX = toJumpPoint.normalized.x;
+			input.moveAxisY = toJumpPoint.normalized.z;
+			if (comingFromWaypoint.jumpPointBehavoir == PlayerAIWaypoint.JumpPointBehavoir.AIRDASH_AT_JUMP_POINT && vel.y < 0f && flatToJumpPoint.magnitude > 6f && self.airDashAbility.haveAirDash)
 			{
 				input.jumpButtonNew = true;
 			}
 		}
 		else
 		{
-			if (flag2 && !flag && comingFromWaypoint.jumpPointBehavoir == PlayerAIWaypoint.JumpPointBehavoir.AIRDASH_AT_JUMP_POINT && self.airDashAbility.haveAirDash)
+			if (passedJumpPoint && !canJump && comingFromWaypoint.jumpPointBehavoir == PlayerAIWaypoint.JumpPointBehavoir.AIRDASH_AT_JUMP_POINT && self.airDashAbility.haveAirDash)
 			{
 				input.moveAxisX = dirToWaypoint.normalized.x;
 				input.moveAxisY = dirToWaypoint.normalized.z;
@@ -432,17 +432,17 @@ public class PlayerAI : MonoBehaviour
 			return;
 		}
 		PlayerAIWaypoint closestWaypoint = GetClosestWaypoint(path, humanPlayer.tf.position);
-		PlayerAIWaypoint playerAIWaypoint = comingFromWaypoint;
-		if (playerAIWaypoint == null || distToWaypointSqrd < (comingFromWaypoint.position - self.tf.position).sqrMagnitude)
+		PlayerAIWaypoint aiWaypoint = comingFromWaypoint;
+		if (aiWaypoint == null || distToWaypointSqrd < (comingFromWaypoint.position - self.tf.position).sqrMagnitude)
 		{
-			playerAIWaypoint = nextWaypoint;
+			aiWaypoint = nextWaypoint;
 		}
-		float magnitude = (self.tf.position - humanPlayer.tf.position).magnitude;
+		float distanceToHuman = (self.tf.position - humanPlayer.tf.position).magnitude;
 		modifierTimer += Core.dt;
 		// Sibling index stands for progress, so waypoints must be direct children of the path in
 		// route order.
 		int siblingIndex = closestWaypoint.transform.GetSiblingIndex();
-		if (playerAIWaypoint.transform.GetSiblingIndex() > siblingIndex && magnitude > 10f)
+		if (aiWaypoint.transform.GetSiblingIndex() > siblingIndex && distanceToHuman > 10f)
 		{
 			if (targetModifier != -2.2f)
 			{
@@ -450,22 +450,22 @@ public class PlayerAI : MonoBehaviour
 			}
 			targetModifier = -2.2f;
 		}
-		else if (playerAIWaypoint.transform.GetSiblingIndex() < siblingIndex && magnitude > 6f)
+		else if (aiWaypoint.transform.GetSiblingIndex() < siblingIndex && distanceToHuman > 6f)
 		{
 			// After 0.5 s more than 12 m behind, teleport one waypoint ahead. This happens only if
 			// that waypoint is still behind the human's, allows it, and neither spot is on screen.
-			if (magnitude > 12f)
+			if (distanceToHuman > 12f)
 			{
 				teleportToNextWaypointCheatTimer += Core.dt;
 				if (teleportToNextWaypointCheatTimer > 0.5f)
 				{
-					int num = playerAIWaypoint.transform.GetSiblingIndex() + 1;
-					if (path.transform.childCount > num && num < siblingIndex)
+					int nextSiblingIndex = aiWaypoint.transform.GetSiblingIndex() + 1;
+					if (path.transform.childCount > nextSiblingIndex && nextSiblingIndex < siblingIndex)
 					{
-						PlayerAIWaypoint component = path.transform.GetChild(num).GetComponent<PlayerAIWaypoint>();
-						if (!component.dontCheatTeleportTo && !WorldHandler.instance.IsReallyInScreen(component.position + Vector3.up) && !WorldHandler.instance.IsReallyInScreen(self.tf.position + Vector3.up))
+						PlayerAIWaypoint cheatTarget = path.transform.GetChild(nextSiblingIndex).GetComponent<PlayerAIWaypoint>();
+						if (!cheatTarget.dontCheatTeleportTo && !WorldHandler.instance.IsReallyInScreen(cheatTarget.position + Vector3.up) && !WorldHandler.instance.IsReallyInScreen(self.tf.position + Vector3.up))
 						{
-							TeleportToWaypoint(playerAIWaypoint, component);
+							TeleportToWaypoint(aiWaypoint, cheatTarget);
 						}
 					}
 					teleportToNextWaypointCheatTimer = 0f;
@@ -492,12 +492,12 @@ public class PlayerAI : MonoBehaviour
 
 	private void TeleportToWaypoint(PlayerAIWaypoint from, PlayerAIWaypoint to)
 	{
-		Vector3 normalized = (to.position - from.transform.position).normalized;
-		normalized.y = 0f;
+		Vector3 teleportDir = (to.position - from.transform.position).normalized;
+		teleportDir.y = 0f;
 		self.StopCurrentAbility();
 		// SetNextWaypoint makes the old nextWaypoint the new comingFromWaypoint, not from.
 		SetNextWaypoint(to);
-		self.SetPosAndRotHard(to.position, Quaternion.LookRotation(normalized));
+		self.SetPosAndRotHard(to.position, Quaternion.LookRotation(teleportDir));
 	}
 
 	private void CheckNextTarget()
@@ -634,66 +634,66 @@ public class PlayerAI : MonoBehaviour
 		// This local shadows the field, so this.path below reads what SetPath stored. The search
 		// includes inactive paths and needs at least one path in the scene.
 		PlayerAIPath path = null;
-		float num = float.MaxValue;
-		Vector3 normalized;
+		float closestSqrDistance = float.MaxValue;
+		Vector3 flatDirToFirst;
 		foreach (PlayerAIPath item in new List<PlayerAIPath>(UnityEngine.Object.FindObjectsOfType<PlayerAIPath>(includeInactive: true)))
 		{
 			Vector3 position = item.firstWaypoint.position;
-			if ((self.tf.position - position).sqrMagnitude < num)
+			if ((self.tf.position - position).sqrMagnitude < closestSqrDistance)
 			{
 				path = item;
-				num = (self.tf.position - position).sqrMagnitude;
+				closestSqrDistance = (self.tf.position - position).sqrMagnitude;
 			}
 		}
 		SetPath(path, setWaypointAlso: false);
 		nextWaypoint = GetClosestWaypoint(this.path, self.tf.position);
-		normalized = Vector3.ProjectOnPlane(path.waypoints[0].position - self.tf.position, Vector3.up).normalized;
-		self.SetRotation(normalized);
+		flatDirToFirst = Vector3.ProjectOnPlane(path.waypoints[0].position - self.tf.position, Vector3.up).normalized;
+		self.SetRotation(flatDirToFirst);
 		state = PlayerAIState.NORMAL_MOVE;
 	}
 
 	public void StartClosestTargetOnAnyPath()
 	{
-		List<PlayerAIPath> list = new List<PlayerAIPath>(UnityEngine.Object.FindObjectsOfType<PlayerAIPath>(includeInactive: true));
+		List<PlayerAIPath> allPaths = new List<PlayerAIPath>(UnityEngine.Object.FindObjectsOfType<PlayerAIPath>(includeInactive: true));
 		PlayerAIPath path = null;
-		float num = float.MaxValue;
-		Vector3 normalized;
-		foreach (PlayerAIPath item in list)
+		float closestSqrDistance = float.MaxValue;
+		Vector3 flatDirToFirst;
+		foreach (PlayerAIPath item in allPaths)
 		{
 			for (int i = 0; i < item.waypoints.Count; i++)
 			{
-				if ((self.tf.position - item.waypoints[i].position).sqrMagnitude < num)
+				if ((self.tf.position - item.waypoints[i].position).sqrMagnitude < closestSqrDistance)
 				{
 					path = item;
 					nextWaypoint = item.waypoints[i];
-					num = (self.tf.position - item.waypoints[i].position).sqrMagnitude;
+					closestSqrDistance = (self.tf.position - item.waypoints[i].position).sqrMagnitude;
 				}
 			}
 		}
 		SetPath(path, setWaypointAlso: false);
-		normalized = Vector3.ProjectOnPlane(path.waypoints[0].position - self.tf.position, Vector3.up).normalized;
-		self.SetRotation(normalized);
+		flatDirToFirst = Vector3.ProjectOnPlane(path.waypoints[0].position - self.tf.position, Vector3.up).normalized;
+		self.SetRotation(flatDirToFirst);
 		state = PlayerAIState.NORMAL_MOVE;
 	}
 
 	public void StartOnPath(PlayerAIPath path, bool teleport = false)
 	{
 		SetPath(path, setWaypointAlso: true, teleport);
-		Vector3 normalized = Vector3.ProjectOnPlane(path.waypoints[0].position - self.tf.position, Vector3.up).normalized;
-		self.SetRotation(normalized);
+		Vector3 flatDirToFirst = Vector3.ProjectOnPlane(path.waypoints[0].position - self.tf.position, Vector3.up).normalized;
+		self.SetRotation(flatDirToFirst);
 		state = PlayerAIState.NORMAL_MOVE;
 	}
 
 	public PlayerAIWaypoint GetClosestWaypoint(PlayerAIPath onPath, Vector3 pos)
 	{
 		PlayerAIWaypoint result = null;
-		float num = float.MaxValue;
+		float closestSqrDistance = float.MaxValue;
 		for (int i = 0; i < onPath.waypoints.Count; i++)
 		{
-			if ((pos - onPath.waypoints[i].position).sqrMagnitude < num)
+			if ((pos - onPath.waypoints[i].position).sqrMagnitude < closestSqrDistance)
 			{
 				result = onPath.waypoints[i];
-				num = (pos - onPath.waypoints[i].position).sqrMagnitude;
+				closestSqrDistance = (pos - onPath.waypoints[i].position).sqrMagnitude;
 			}
 		}
 		return result;
