@@ -87,8 +87,8 @@ namespace Reptile
             this.newTargetOffsetTimer += Core.dt;
             // Uses the target from the previous update, since the switch below overwrites
             // targetPos. This is the facing check used for deployment.
-            Vector3 a = this.targetPos - base.transform.position;
-            a = a.normalized;
+            Vector3 toTarget = this.targetPos - base.transform.position;
+            toTarget = toTarget.normalized;
             // Recorded before moving so UpdateChain, which runs in late update, measures only this
             // frame's travel.
             this.prePos = base.transform.position;
@@ -110,7 +110,7 @@ namespace Reptile
                     // Deploys only after staying within deploymentDistance and roughly facing the
                     // target (dot above 0.2) for more than deployDuration without a break. Any
                     // frame that fails resets the timer.
-                    if (Vector3.Distance(base.transform.position, this.targetPos) < this.deploymentDistance && Vector3.Dot(a, base.transform.forward) > 0.2f)
+                    if (Vector3.Distance(base.transform.position, this.targetPos) < this.deploymentDistance && Vector3.Dot(toTarget, base.transform.forward) > 0.2f)
                     {
                         this.deployTimer += Core.dt;
                         if (this.deployTimer > this.deployDuration)
@@ -139,7 +139,7 @@ namespace Reptile
                         this.SetNewTargetOffset();
                     }
                     this.MoveToTarget();
-                    if (Vector3.Distance(base.transform.position, this.targetPos) < this.deploymentDistance && Vector3.Dot(a, base.transform.forward) > 0.2f)
+                    if (Vector3.Distance(base.transform.position, this.targetPos) < this.deploymentDistance && Vector3.Dot(toTarget, base.transform.forward) > 0.2f)
                     {
                         this.deployTimer += Core.dt;
                         if (this.deployTimer > this.deployDuration)
@@ -227,8 +227,8 @@ namespace Reptile
             {
                 return;
             }
-            float num = (transform.position - this.prePos).magnitude;
-            this.linePointDist += num;
+            float movedDistance = (transform.position - this.prePos).magnitude;
+            this.linePointDist += movedDistance;
             if (this.linePointDist > this.linePointInterval)
             {
                 this.linePointDist = 0f;
@@ -240,37 +240,37 @@ namespace Reptile
                 }
                 this.AddPositionAtEnd(transform.position);
             }
-            Vector3 a = transform.position - this.chainOriginTf.position;
-            float magnitude = a.magnitude;
-            Vector3 normalized = a.normalized;
+            Vector3 originToMissile = transform.position - this.chainOriginTf.position;
+            float chainLength = originToMissile.magnitude;
+            Vector3 chainDir = originToMissile.normalized;
             // Spacing the points would have if spread evenly from origin to missile. When it falls
             // below linePointInterval, at most one point is dropped per frame, so the chain
             // shortens gradually as the missile comes back.
-            float num2 = magnitude / (float)(this.currentLastIndex + 1);
-            if (num2 < this.linePointInterval && this.currentLastIndex > 0)
+            float evenSpacing = chainLength / (float)(this.currentLastIndex + 1);
+            if (evenSpacing < this.linePointInterval && this.currentLastIndex > 0)
             {
                 this.RemovePosition(false);
-                num2 = magnitude / (float)(this.currentLastIndex + 1);
+                evenSpacing = chainLength / (float)(this.currentLastIndex + 1);
             }
             // Per-frame blend toward the straight line: 0.01 lets the chain trail and sag in
             // flight, 0.1 tightens it once attached, and 0.3 snaps it straight when returning or
             // when the array is full.
-            float num3 = 0.01f;
+            float blend = 0.01f;
             if (this.state == CuffMissileEnemy.CuffMissileState.ATTACHED)
             {
-                num3 = 0.1f;
+                blend = 0.1f;
             }
             if (this.state == CuffMissileEnemy.CuffMissileState.RETURNING || this.currentLastIndex >= this.chainPointArray.Length - 1)
             {
-                num3 = 0.3f;
+                blend = 0.3f;
             }
             this.totalDist = 0f;
             // The last index is excluded here and pinned to the missile below, so totalDist covers
             // every segment except the final one.
             for (int i = 0; i < this.currentLastIndex; i++)
             {
-                Vector3 b = this.chainOriginTf.position + num2 * (float)i * normalized;
-                this.chainPointArray[i] = Vector3.Lerp(this.chainPointArray[i], b, num3);
+                Vector3 straightPoint = this.chainOriginTf.position + evenSpacing * (float)i * chainDir;
+                this.chainPointArray[i] = Vector3.Lerp(this.chainPointArray[i], straightPoint, blend);
                 if (i > 0)
                 {
 					this.totalDist += Vector3.Distance(this.chainPointArray[i], this.chainPointArray[i - 1]);
@@ -295,23 +295,23 @@ namespace Reptile
         private void RemovePosition(bool straighten)
         {
             // Picks the middle index, clamped to at least 1; for example, currentLastIndex 199
-            // gives 100. Callers only call this when currentLastIndex is above 0, so num - 1 is
+            // gives 100. Callers only call this when currentLastIndex is above 0, so middleIndex - 1 is
             // never negative.
-            int num = Mathf.Clamp((this.currentLastIndex + 1) / 2, 1, this.currentLastIndex);
+            int middleIndex = Mathf.Clamp((this.currentLastIndex + 1) / 2, 1, this.currentLastIndex);
             if (straighten)
             {
-                if (num > 0)
+                if (middleIndex > 0)
                 {
-                    this.chainPointArray[num - 1] = Vector3.Lerp(this.chainPointArray[num - 1], this.chainPointArray[num], 0.5f);
+                    this.chainPointArray[middleIndex - 1] = Vector3.Lerp(this.chainPointArray[middleIndex - 1], this.chainPointArray[middleIndex], 0.5f);
                 }
-                if (num < this.currentLastIndex - 1)
+                if (middleIndex < this.currentLastIndex - 1)
                 {
-                    this.chainPointArray[num + 1] = Vector3.Lerp(this.chainPointArray[num + 1], this.chainPointArray[num], 0.5f);
+                    this.chainPointArray[middleIndex + 1] = Vector3.Lerp(this.chainPointArray[middleIndex + 1], this.chainPointArray[middleIndex], 0.5f);
                 }
             }
-            // Shifts later points down one slot, dropping the point at num - 1. The stale last
+            // Shifts later points down one slot, dropping the point at middleIndex - 1. The stale last
             // slot is overwritten with the missile position by UpdateChain in the same frame.
-            for (int i = num; i < this.currentLastIndex; i++)
+            for (int i = middleIndex; i < this.currentLastIndex; i++)
             {
 				this.chainPointArray[i - 1] = this.chainPointArray[i];
             }
@@ -347,10 +347,10 @@ namespace Reptile
             // Gravity itself ramps 6 per second to a cap of 10, so the fall starts gently.
             this.gravitySpeed = Mathf.Min(this.gravitySpeed + 6f * Core.dt, 10f);
             this.dropVelocity += Vector3.down * this.gravitySpeed * Core.dt;
-            Transform transform = base.transform;
-            transform.position += this.dropVelocity * Core.dt;
+            Transform missileTf = base.transform;
+            missileTf.position += this.dropVelocity * Core.dt;
             this.targetRotation = Quaternion.LookRotation(this.dropVelocity.normalized);
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, this.targetRotation, this.rotSpeed * Core.dt);
+            missileTf.rotation = Quaternion.RotateTowards(missileTf.rotation, this.targetRotation, this.rotSpeed * Core.dt);
         }
         public void MoveToTarget()
         {
@@ -360,8 +360,8 @@ namespace Reptile
             // Offset weight grows with the square of the player's speed fraction. A standing
             // player gets a direct hit course; at half of max speed, t is 0.25.
             float t = Mathf.Clamp01(this.player.GetPracticalVelocity().sqrMagnitude / (this.player.maxMoveSpeed * this.player.maxMoveSpeed));
-            Vector3 vector = (this.targetPos + this.targetOffset * t * this.targetOffsetFactor - base.transform.position).normalized;
-            this.targetRotation = Quaternion.LookRotation(vector);
+            Vector3 aimDir = (this.targetPos + this.targetOffset * t * this.targetOffsetFactor - base.transform.position).normalized;
+            this.targetRotation = Quaternion.LookRotation(aimDir);
             base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, this.targetRotation, this.rotSpeed * Core.dt);
         }
         public void SetState(CuffMissileEnemy.CuffMissileState setState)
@@ -460,9 +460,9 @@ namespace Reptile
 
         private void DeployCanister()
         {
-            IPoolable poolableFromPoolOrInstantiate = this.GetPoolableFromPoolOrInstantiate(this.canisterDeploySmoke);
+            IPoolable smoke = this.GetPoolableFromPoolOrInstantiate(this.canisterDeploySmoke);
             // Placed 0.2 units behind the missile, facing its heading.
-            poolableFromPoolOrInstantiate.InitPoolable(transform.position - transform.forward * 0.2f, Quaternion.LookRotation(transform.forward));
+            smoke.InitPoolable(transform.position - transform.forward * 0.2f, Quaternion.LookRotation(transform.forward));
         }
         public CuffMissileEnemy.CuffMissileState MissileState
         {
@@ -491,10 +491,10 @@ namespace Reptile
             }
             if (other.gameObject.layer == 9)
             {
-                Player componentInParent = other.gameObject.GetComponentInParent<Player>();
-                if (componentInParent != null && !componentInParent.isAI && this.state != CuffMissileEnemy.CuffMissileState.RETURNING)
+                Player hitPlayer = other.gameObject.GetComponentInParent<Player>();
+                if (hitPlayer != null && !hitPlayer.isAI && this.state != CuffMissileEnemy.CuffMissileState.RETURNING)
                 {
-                    this.Attach(componentInParent);
+                    this.Attach(hitPlayer);
                 }
             }
             else
