@@ -118,10 +118,10 @@ namespace Reptile
 			{
 				aiming.Init(this, player);
 			}
-			GameObject[] array = GameObject.FindGameObjectsWithTag(movementTargetTag);
-			for (int i = 0; i < array.Length; i++)
+			GameObject[] centerObjects = GameObject.FindGameObjectsWithTag(movementTargetTag);
+			for (int i = 0; i < centerObjects.Length; i++)
 			{
-				centers.Add(array[i].transform);
+				centers.Add(centerObjects[i].transform);
 			}
 			if (addSpawner != null)
 			{
@@ -396,15 +396,15 @@ namespace Reptile
 				{
 					successiveHits = 0;
 				}
-				Vector3 vector = currentCenter.position - tf.position;
-				vector.y = 0f;
+				Vector3 toCenter = currentCenter.position - tf.position;
+				toCenter.y = 0f;
 				// Farther than 2 units flat from the center, the timer is reset, so the 2-second
 				// wait only counts after arriving.
-				if (vector.sqrMagnitude > 4f)
+				if (toCenter.sqrMagnitude > 4f)
 				{
 					stateTime = 0f;
 				}
-				if (!DoKnockbackIfHit() && vector.sqrMagnitude <= 4f && stateTime > 2f && !AttackIfInRangeAndAble())
+				if (!DoKnockbackIfHit() && toCenter.sqrMagnitude <= 4f && stateTime > 2f && !AttackIfInRangeAndAble())
 				{
 					MoveToCircleOrCircleAround();
 				}
@@ -496,12 +496,12 @@ namespace Reptile
 
 		private void SetAimAngle()
 		{
-			Vector3 normalized = (aiming.GetTargetPos() + Vector3.up * 1.2f - aimReferenceTransform.position - aimReferenceTransform.right * 0.5f + aimReferenceTransform.right * 0.5f).normalized;
-			float f = Vector3.Angle(new Vector3(normalized.x, 0f, normalized.z).normalized, normalized);
-			float num = ((!(normalized.y > 0f)) ? (-1) : 1);
+			Vector3 aimDir = (aiming.GetTargetPos() + Vector3.up * 1.2f - aimReferenceTransform.position - aimReferenceTransform.right * 0.5f + aimReferenceTransform.right * 0.5f).normalized;
+			float elevation = Vector3.Angle(new Vector3(aimDir.x, 0f, aimDir.z).normalized, aimDir);
+			float aimSign = ((!(aimDir.y > 0f)) ? (-1) : 1);
 			// The aim angle is scaled so 45 degrees above horizontal gives 1 and 45 below gives
 			// -1. The target is raised 1.2 units first.
-			animations.SetFloatParameter(aimAngleHash, num * (f / 45f));
+			animations.SetFloatParameter(aimAngleHash, aimSign * (elevation / 45f));
 		}
 
 		public void OnTriggerStay(Collider other)
@@ -527,22 +527,22 @@ namespace Reptile
 		{
 			// Leaving the circle happens beyond 15 units but entering it happens within 10. The
 			// gap keeps the boss from flipping between the two states.
-			bool flag = !CheckIfInRangeFlat(15f);
-			if (flag)
+			bool tooFar = !CheckIfInRangeFlat(15f);
+			if (tooFar)
 			{
 				SetState(BasicCopState.MOVETOCIRCLE);
 			}
-			return flag;
+			return tooFar;
 		}
 
 		private bool CirclePlayerIfInRange()
 		{
-			bool flag = CheckIfInRangeFlat(10f);
-			if (flag)
+			bool inRange = CheckIfInRangeFlat(10f);
+			if (inRange)
 			{
 				SetState(BasicCopState.ROTATEAROUND);
 			}
-			return flag;
+			return inRange;
 		}
 
 		private bool MoveToCircleOrCircleAround()
@@ -569,8 +569,8 @@ namespace Reptile
 			{
 				return false;
 			}
-			bool flag = hitBoxResponse.RespondToHit();
-			if (flag)
+			bool hitResponded = hitBoxResponse.RespondToHit();
+			if (hitResponded)
 			{
 				successiveHits++;
 				if (firearm as CuffMissileLauncher != null)
@@ -578,17 +578,17 @@ namespace Reptile
 					(firearm as CuffMissileLauncher).ClearMissiles();
 				}
 				SetState(BasicCopState.HITRESPONSE);
-				flag = true;
+				hitResponded = true;
 			}
-			return flag;
+			return hitResponded;
 		}
 
 		private bool AttackIfInRangeAndAble()
 		{
 			// Melee also requires DiffToPlayer.y below 0. The priority passed is 2 for melee and 6
 			// for ranged.
-			bool flag = ((!melee) ? (firearm.IsInRangeFlat() && firearm.CanShoot) : (meleeWeapon.IsInRangeFlat() && meleeWeapon.CanAttack && positioningInfo.DiffToPlayer.y < 0f));
-			if (flag)
+			bool attacking = ((!melee) ? (firearm.IsInRangeFlat() && firearm.CanShoot) : (meleeWeapon.IsInRangeFlat() && meleeWeapon.CanAttack && positioningInfo.DiffToPlayer.y < 0f));
+			if (attacking)
 			{
 				RequestAttack((!melee) ? 6 : 2);
 				// If the combat arbiter refuses, this returns false so the caller falls through to
@@ -599,10 +599,10 @@ namespace Reptile
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfInRange(float range)
