@@ -596,39 +596,39 @@ namespace Reptile
 		{
 			// Circling starts inside 7.5 units but only ends beyond 9. The gap keeps him from
 			// flipping between the two states at the edge.
-			bool flag = !this.CheckIfInRange(9f);
-			if (flag)
+			bool tooFar = !this.CheckIfInRange(9f);
+			if (tooFar)
 			{
 				this.SetState(ShieldCop.ShieldCopState.MOVETOCIRCLE);
 			}
-			return flag;
+			return tooFar;
 		}
 
 		private bool CirclePlayerIfInRange()
 		{
-			bool flag = this.CheckIfInRange(7.5f);
-			if (flag)
+			bool inRange = this.CheckIfInRange(7.5f);
+			if (inRange)
 			{
 				this.SetState(ShieldCop.ShieldCopState.ROTATEAROUND);
 			}
-			return flag;
+			return inRange;
 		}
 
 		private bool MoveToCircleOrCircleAround()
 		{
-			bool flag = false;
+			bool stateChanged = false;
 			// This always changes state and always returns true.
 			if (this.CheckIfInRange(7.55f))
 			{
 				this.SetState(ShieldCop.ShieldCopState.ROTATEAROUND);
-				flag = true;
+				stateChanged = true;
 			}
 			else
 			{
 				this.SetState(ShieldCop.ShieldCopState.MOVETOCIRCLE);
-				flag = true;
+				stateChanged = true;
 			}
-			return flag;
+			return stateChanged;
 		}
 
 		private bool DoKnockBackIfNecessary()
@@ -662,8 +662,8 @@ namespace Reptile
 
 		private bool AttackIfInRangeAndAble()
 		{
-			bool flag = this.shieldWeapon.CanAttack && this.shieldWeapon.IsInRange();
-			if (flag)
+			bool attacking = this.shieldWeapon.CanAttack && this.shieldWeapon.IsInRange();
+			if (attacking)
 			{
 				this.RequestAttack(3f);
 				if (this.receivedAttackPermission)
@@ -672,10 +672,10 @@ namespace Reptile
 				}
 				else
 				{
-					flag = false;
+					attacking = false;
 				}
 			}
-			return flag;
+			return attacking;
 		}
 
 		private bool CheckIfInRange(float range)
