@@ -54,15 +54,15 @@ namespace Reptile
 
         public void UpdateSoloMover()
         {
-            Vector3 position = WorldHandler.instance.GetCurrentPlayer().tf.position;
+            Vector3 playerPosition = WorldHandler.instance.GetCurrentPlayer().tf.position;
             float dt = Core.dt;
             bool isBusy = SequenceHandler.instance.isBusy;
-            UpdateMovingObject(dt, position, isBusy);
+            UpdateMovingObject(dt, playerPosition, isBusy);
         }
 
         public void UpdateMovingObject(float deltaTime, Vector3 playerPosition, bool sequenceHandlerIsBusy)
         {
-            Vector3 zero = moverHot.tf.position;
+            Vector3 moverPosition = moverHot.tf.position;
             // Timers are frozen too, not just motion. A bodied mover pauses while a sequence runs,
             // and any mover pauses while inactive in the hierarchy.
             if (moverHot.turnedOff || (sequenceHandlerIsBusy && moverHot.hasBody) || !moverHot.gameObject.activeInHierarchy)
@@ -108,13 +108,13 @@ namespace Reptile
             // Fraction of the current segment is distance travelled over segment length plus any
             // carried overshoot. For example, speed 4 and timer 1.5 give 6 units, which is 0.6 of
             // a 10-unit segment.
-            float num = moverHot.timer * moverHot.speed;
-            moverHot.fracJourney = moverHot.journeyLength > 0f ? num / moverHot.journeyLength + moverHot.leftOver : 1f;
+            float distanceCovered = moverHot.timer * moverHot.speed;
+            moverHot.fracJourney = moverHot.journeyLength > 0f ? distanceCovered / moverHot.journeyLength + moverHot.leftOver : 1f;
             if (moverHot.fracJourney >= 1f || moverHot.journeyLength <= 0f)
             {
                 // The overshoot past the segment end is kept in world units. For example,
                 // fracJourney 1.2 on a 10-unit segment carries 2 units.
-                float num2 = (moverHot.fracJourney - 1f) * moverHot.journeyLength;
+                float overshoot = (moverHot.fracJourney - 1f) * moverHot.journeyLength;
                 // On the final segment the mover is held at the end for waitAtEnd seconds, then
                 // retargeted with no overshoot carried.
                 if (moverHot.posCount + 1 >= moverHot.pathPositions.Length - 1)
@@ -132,27 +132,27 @@ namespace Reptile
                     moverHot = NewTarget(moverHot, 0);
                     // The carried distance is rescaled to the new segment. For example, 2 units on
                     // an 8-unit segment start it at 0.25.
-                    moverHot.leftOver = moverHot.journeyLength > 0f ? num2 / moverHot.journeyLength : 0f;
+                    moverHot.leftOver = moverHot.journeyLength > 0f ? overshoot / moverHot.journeyLength : 0f;
                     moverHot.fracJourney = moverHot.leftOver;
                 }
             }
             if (moverHot.hasBody)
             {
-                moverHot = UpdateMoverLODWithBody(moverHot, playerPosition, zero);
-                Vector3 position = moverHot.body.position;
+                moverHot = UpdateMoverLODWithBody(moverHot, playerPosition, moverPosition);
+                Vector3 bodyPosition = moverHot.body.position;
                 Quaternion rotation = moverHot.body.rotation;
-                Vector3 vector = moverHot.nextPointPos - position;
+                Vector3 toNextPoint = moverHot.nextPointPos - bodyPosition;
                 // Quaternion.LookRotation needs a non-zero vector, so the current facing is used
                 // when the mover already sits on its target.
-                if (vector == Vector3.zero)
+                if (toNextPoint == Vector3.zero)
                 {
-                    vector = rotation * Vector3.forward;
+                    toNextPoint = rotation * Vector3.forward;
                 }
                 // While the timer is negative the mover is parked offset from its last point by
                 // vectorUpTenThousand, facing along the segment.
                 if (moverHot.timer < 0f)
                 {
-                    position = moverHot.lastPointPos - SoloMoveAlongUpdater.vectorUpTenThousand;
+                    bodyPosition = moverHot.lastPointPos - SoloMoveAlongUpdater.vectorUpTenThousand;
                     if (!moverHot.doNotRotate)
                     {
                         moverHot.body.rotation = Quaternion.LookRotation(moverHot.nextPointPos - moverHot.lastPointPos);
@@ -160,26 +160,26 @@ namespace Reptile
                 }
                 else
                 {
-                    position = Vector3.Lerp(moverHot.lastPointPos, moverHot.nextPointPos, moverHot.fracJourney);
+                    bodyPosition = Vector3.Lerp(moverHot.lastPointPos, moverHot.nextPointPos, moverHot.fracJourney);
                     // MovePosition and MoveRotation move the body through physics during the step
                     // instead of teleporting it.
-                    moverHot.body.MovePosition(position);
+                    moverHot.body.MovePosition(bodyPosition);
                     if (!moverHot.doNotRotate)
                     {
                         // Turn rate is scaled by timeSpeed, so turning slows and stops along with
                         // the mover.
-                        moverHot.body.MoveRotation(Quaternion.Lerp(rotation, Quaternion.LookRotation(vector),
+                        moverHot.body.MoveRotation(Quaternion.Lerp(rotation, Quaternion.LookRotation(toNextPoint),
                             deltaTime * moverHot.turnSpeed * moverHot.timeSpeed));
                     }
                 }
-                moverHot.lastPos = position;
+                moverHot.lastPos = bodyPosition;
             }
             else
             {
-                Vector3 vector2 = moverHot.nextPointPos - zero;
-                if (vector2 == Vector3.zero)
+                Vector3 toNextPoint = moverHot.nextPointPos - moverPosition;
+                if (toNextPoint == Vector3.zero)
                 {
-                    vector2 = moverHot.tf.forward;
+                    toNextPoint = moverHot.tf.forward;
                 }
                 if (moverHot.timer < 0f)
                 {
@@ -195,11 +195,11 @@ namespace Reptile
                         moverHot.fracJourney);
                     if (!moverHot.doNotRotate)
                     {
-                        moverHot.tf.rotation = Quaternion.Lerp(moverHot.tf.rotation, Quaternion.LookRotation(vector2),
+                        moverHot.tf.rotation = Quaternion.Lerp(moverHot.tf.rotation, Quaternion.LookRotation(toNextPoint),
                             deltaTime * moverHot.turnSpeed * moverHot.timeSpeed);
                     }
                 }
-                moverHot.lastPos = zero;
+                moverHot.lastPos = moverPosition;
             }
         }
 
@@ -254,19 +254,19 @@ namespace Reptile
         /// </summary>
         protected override void SetPosToPoint(MoveAlongPoints_Hot mover)
         {
-            Quaternion quaternion = Quaternion.LookRotation(mover.nextPointPos - mover.lastPointPos);
+            Quaternion facing = Quaternion.LookRotation(mover.nextPointPos - mover.lastPointPos);
             if (mover.hasBody)
             {
                 if (!mover.doNotRotate)
                 {
-                    mover.body.rotation = quaternion;
+                    mover.body.rotation = facing;
                 }
                 mover.body.position = mover.lastPointPos;
                 return;
             }
             if (!mover.doNotRotate)
             {
-                mover.tf.rotation = quaternion;
+                mover.tf.rotation = facing;
             }
             mover.tf.position = mover.lastPointPos;
         }
