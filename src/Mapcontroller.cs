@@ -202,16 +202,16 @@ namespace Reptile
 			if (m_MapAnchor.childCount != 0)
 			{
 				Transform[] allChildren = m_MapAnchor.GetAllChildren();
-				foreach (Transform transform in allChildren)
+				foreach (Transform child in allChildren)
 				{
-					UnityEngine.Object.Destroy(transform.gameObject);
+					UnityEngine.Object.Destroy(child.gameObject);
 				}
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate(map.MapObject, m_MapAnchor);
+			GameObject mapObject = UnityEngine.Object.Instantiate(map.MapObject, m_MapAnchor);
 			// Only the root is put on layer 27. Children keep the prefab's layers.
-			gameObject.layer = 27;
-			gameObject.transform.localPosition = map.PositionOffset;
-			gameObject.transform.localEulerAngles = map.EulerOffset;
+			mapObject.layer = 27;
+			mapObject.transform.localPosition = map.PositionOffset;
+			mapObject.transform.localEulerAngles = map.EulerOffset;
 			m_MapPins = new List<MapPin>();
 			CurrentCameraMode = CameraModes.Widget;
 			// StartCoroutine runs the first pass at once, so the player, story manager and pin
@@ -280,53 +280,53 @@ namespace Reptile
 			GraffitiSpot[] grafSpots = WorldHandler.instance.SceneObjectsRegister.grafSpots.ToArray();
 			foreach (GraffitiSpot graffitiSpot in grafSpots)
 			{
-				MapPin mapPin = CreatePin(MapPin.PinType.GraffitiPin);
-				mapPin.AssignGraffitiSpot(graffitiSpot);
-				mapPin.InitMapPin(MapPin.PinType.GraffitiPin);
+				MapPin graffitiPin = CreatePin(MapPin.PinType.GraffitiPin);
+				graffitiPin.AssignGraffitiSpot(graffitiSpot);
+				graffitiPin.InitMapPin(MapPin.PinType.GraffitiPin);
 				// Passing true includes inactive parents, so pins under a hidden chapter or
 				// progress object still record it.
-				ActiveOnChapter componentInParent = graffitiSpot.GetComponentInParent<ActiveOnChapter>(true);
-				if (componentInParent != null)
+				ActiveOnChapter activeOnChapter = graffitiSpot.GetComponentInParent<ActiveOnChapter>(true);
+				if (activeOnChapter != null)
 				{
-					mapPin.containingChapterObject = componentInParent.gameObject;
+					graffitiPin.containingChapterObject = activeOnChapter.gameObject;
 				}
-				ProgressObject componentInParent2 = graffitiSpot.GetComponentInParent<ProgressObject>(true);
-				if (componentInParent2 != null)
+				ProgressObject progressObject = graffitiSpot.GetComponentInParent<ProgressObject>(true);
+				if (progressObject != null)
 				{
-					mapPin.containingProgressObject = componentInParent2.gameObject;
+					graffitiPin.containingProgressObject = progressObject.gameObject;
 				}
-				mapPin.OnPinEnable();
+				graffitiPin.OnPinEnable();
 			}
 			// Every slot of storyObjectivePins is filled here. UpdateStoryObjectivePins relies on
 			// all 20 existing.
 			activeStoryPins = 20;
 			for (int j = 0; j < activeStoryPins; j++)
 			{
-				MapPin mapPin2 = CreatePin(MapPin.PinType.StoryObjectivePin);
-				mapPin2.InitMapPin(MapPin.PinType.StoryObjectivePin);
-				storyObjectivePins[j] = mapPin2;
+				MapPin storyPin = CreatePin(MapPin.PinType.StoryObjectivePin);
+				storyPin.InitMapPin(MapPin.PinType.StoryObjectivePin);
+				storyObjectivePins[j] = storyPin;
 			}
 			// FindObjectsOfType skips inactive objects, so taxis, toilets and spots disabled at
 			// this point get no pin.
 			foreach (Taxi item in UnityEngine.Object.FindObjectsOfType<Taxi>())
 			{
-				MapPin mapPin3 = CreatePin(MapPin.PinType.TaxiPin);
-				mapPin3.InitMapPin(MapPin.PinType.TaxiPin);
-				mapPin3.AssignTaxi(item.gameObject);
+				MapPin taxiPin = CreatePin(MapPin.PinType.TaxiPin);
+				taxiPin.InitMapPin(MapPin.PinType.TaxiPin);
+				taxiPin.AssignTaxi(item.gameObject);
 			}
-			PublicToilet[] array = UnityEngine.Object.FindObjectsOfType<PublicToilet>();
-			foreach (PublicToilet publicToilet in array)
+			PublicToilet[] toilets = UnityEngine.Object.FindObjectsOfType<PublicToilet>();
+			foreach (PublicToilet publicToilet in toilets)
 			{
-				MapPin mapPin4 = CreatePin(MapPin.PinType.ToiletPin);
-				mapPin4.InitMapPin(MapPin.PinType.ToiletPin);
-				mapPin4.AssignToilet(publicToilet);
+				MapPin toiletPin = CreatePin(MapPin.PinType.ToiletPin);
+				toiletPin.InitMapPin(MapPin.PinType.ToiletPin);
+				toiletPin.AssignToilet(publicToilet);
 			}
-			CharacterSelectSpot[] array2 = UnityEngine.Object.FindObjectsOfType<CharacterSelectSpot>();
-			foreach (CharacterSelectSpot characterSelectSpot in array2)
+			CharacterSelectSpot[] cypherSpots = UnityEngine.Object.FindObjectsOfType<CharacterSelectSpot>();
+			foreach (CharacterSelectSpot characterSelectSpot in cypherSpots)
 			{
-				MapPin mapPin5 = CreatePin(MapPin.PinType.CypherPin);
-				mapPin5.InitMapPin(MapPin.PinType.CypherPin);
-				mapPin5.AssignCypher(characterSelectSpot);
+				MapPin cypherPin = CreatePin(MapPin.PinType.CypherPin);
+				cypherPin.InitMapPin(MapPin.PinType.CypherPin);
+				cypherPin.AssignCypher(characterSelectSpot);
 			}
 		}
 
@@ -389,8 +389,8 @@ namespace Reptile
 			}
 			// eulerAngles.x lies in 0 to 360, so a camera tilted up (e.g. 350) clamps to 60, not
 			// 5.
-			float num = Mathf.Clamp(m_Player.cam.transform.eulerAngles.x, 5f, 60f);
-			CameraHeightAngle = (CameraRotateXOffset = num);
+			float heightAngle = Mathf.Clamp(m_Player.cam.transform.eulerAngles.x, 5f, 60f);
+			CameraHeightAngle = (CameraRotateXOffset = heightAngle);
 		}
 
 		private void Awake()
@@ -501,26 +501,26 @@ namespace Reptile
 
 		private MapPin CreatePin(MapPin.PinType pinType)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_PinPrefabs[pinType], m_PinsGroup.transform);
-			gameObject.layer = base.gameObject.layer;
-			MapPin component = gameObject.GetComponent<MapPin>();
+			GameObject pinObject = UnityEngine.Object.Instantiate(m_PinPrefabs[pinType], m_PinsGroup.transform);
+			pinObject.layer = base.gameObject.layer;
+			MapPin pin = pinObject.GetComponent<MapPin>();
 			// Story objective pins start hidden until UpdateStoryObjectivePins enables them.
 			if (pinType == MapPin.PinType.StoryObjectivePin)
 			{
-				component.gameObject.SetActive(value: false);
+				pin.gameObject.SetActive(value: false);
 			}
-			component.SetMapController(this);
-			m_MapPins.Add(component);
-			return component;
+			pin.SetMapController(this);
+			m_MapPins.Add(pin);
+			return pin;
 		}
 
 		private void UpdateStoryObjectivePins(GameObject[] objectiveObjects, int amountOfObjects)
 		{
 			// Pins from amountOfObjects upward are disabled. An amountOfObjects above 20 would
 			// overrun the pool.
-			for (int num2 = activeStoryPins - 1; num2 >= amountOfObjects; num2--)
+			for (int pinIndex = activeStoryPins - 1; pinIndex >= amountOfObjects; pinIndex--)
 			{
-				storyObjectivePins[num2].DisablePin();
+				storyObjectivePins[pinIndex].DisablePin();
 			}
 			for (int i = 0; i < amountOfObjects; i++)
 			{
@@ -580,8 +580,8 @@ namespace Reptile
 			{
 				CameraViewAngle = (CameraRotateYOffset = 360f);
 			}
-			float num = Mathf.Clamp(CameraRotateXOffset, 5f, 60f);
-			CameraHeightAngle = (CameraRotateXOffset = num);
+			float heightAngle = Mathf.Clamp(CameraRotateXOffset, 5f, 60f);
+			CameraHeightAngle = (CameraRotateXOffset = heightAngle);
 			// Zoom of 0.25 to 2 gives a distance of 75 to 600.
 			CameraDistance = 300f * CameraZoom;
 		}
