@@ -64,14 +64,14 @@ namespace Reptile
 
 		private void UpdateSpin()
 		{
-			float num = this.p.moveInputPlain.x - this.p.preMoveInputPlain.x;
-			float num2 = this.p.moveInputPlain.y - this.p.preMoveInputPlain.y;
-			if (Mathf.Abs(num) < this.MinRotSpd && Mathf.Abs(num2) < this.MinRotSpd)
+			float inputDeltaX = this.p.moveInputPlain.x - this.p.preMoveInputPlain.x;
+			float inputDeltaY = this.p.moveInputPlain.y - this.p.preMoveInputPlain.y;
+			if (Mathf.Abs(inputDeltaX) < this.MinRotSpd && Mathf.Abs(inputDeltaY) < this.MinRotSpd)
 			{
 				this.rotatecount = 0;
 				this.inputdirect = this.p.moveInputPlain;
 			}
-			if (Mathf.Abs(num) >= this.MinRotSpd || Mathf.Abs(num2) >= this.MinRotSpd)
+			if (Mathf.Abs(inputDeltaX) >= this.MinRotSpd || Mathf.Abs(inputDeltaY) >= this.MinRotSpd)
 			{
 				this.inputdirect = this.p.moveInputPlain;
 				if (this.p.moveInputPlain.x == this.inputdirect.x && this.p.moveInputPlain.y == this.inputdirect.y)
@@ -86,13 +86,13 @@ namespace Reptile
 			switch (this.state)
 			{
 			case HeadspinAbility.State.SPIN:
-				// Circling is checked only after 1.5 s. num is clamped to [-1, 1]. Spinning left
-				// keeps the timer at zero only while num ≤ -0.2, and spinning right only while num
+				// Circling is checked only after 1.5 s. turnAmount is clamped to [-1, 1]. Spinning left
+				// keeps the timer at zero only while turnAmount ≤ -0.2, and spinning right only while turnAmount
 				// ≥ 0.2.
 				if (this.p.abilityTimer > 1.5f)
 				{
-					float num = Mathf.Clamp(Vector3.Dot(new Vector3(this.p.moveInputPlain.x, 0f, this.p.moveInputPlain.y).normalized, Vector3.Cross(Vector3.up, new Vector3(this.p.preMoveInputPlain.x, 0f, this.p.preMoveInputPlain.y).normalized)) * this.p.rotLeanFactor, -1f, 1f);
-					if ((this.spinLeft && num > -0.2f) || (!this.spinLeft && num < 0.2f))
+					float turnAmount = Mathf.Clamp(Vector3.Dot(new Vector3(this.p.moveInputPlain.x, 0f, this.p.moveInputPlain.y).normalized, Vector3.Cross(Vector3.up, new Vector3(this.p.preMoveInputPlain.x, 0f, this.p.preMoveInputPlain.y).normalized)) * this.p.rotLeanFactor, -1f, 1f);
+					if ((this.spinLeft && turnAmount > -0.2f) || (!this.spinLeft && turnAmount < 0.2f))
 					{
 						this.holdTimer += Core.dt;
 					}
