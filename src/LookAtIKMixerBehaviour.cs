@@ -12,44 +12,44 @@ namespace Reptile
 		public override void ProcessFrame(Playable playable, FrameData info, object playerData)
 		{
 			LookAtIKComponent lookAtIKComponent = playerData as LookAtIKComponent;
-			Vector3 vector = Vector3.zero;
-			float num = 0f;
+			Vector3 blendedTarget = Vector3.zero;
+			float totalWeight = 0f;
 			if (lookAtIKComponent)
 			{
 				int inputCount = playable.GetInputCount();
 				playable.GetInputWeight(0);
 				// Input 0 must exist and hold a LookAtIKBehaviour. A clip without a target adds
 				// nothing; otherwise its target counts by its weight times IKWeight.
-				ScriptPlayable<LookAtIKBehaviour> input = (ScriptPlayable<LookAtIKBehaviour>)playable.GetInput(0);
-				LookAtIKBehaviour lookAtIKBehaviour = input.GetBehaviour();
-				if (lookAtIKBehaviour.target)
+				ScriptPlayable<LookAtIKBehaviour> firstInput = (ScriptPlayable<LookAtIKBehaviour>)playable.GetInput(0);
+				LookAtIKBehaviour firstClip = firstInput.GetBehaviour();
+				if (firstClip.target)
 				{
-					num = playable.GetInputWeight(0) * lookAtIKBehaviour.IKWeight;
-					vector = lookAtIKBehaviour.target.position * num;
+					totalWeight = playable.GetInputWeight(0) * firstClip.IKWeight;
+					blendedTarget = firstClip.target.position * totalWeight;
 				}
 				if (inputCount > 1)
 				{
 					for (int i = 1; i < inputCount; i++)
 					{
 						playable.GetInputWeight(i);
-						ScriptPlayable<LookAtIKBehaviour> input2 = (ScriptPlayable<LookAtIKBehaviour>)playable.GetInput(i);
-						LookAtIKBehaviour lookAtIKBehaviour2 = input2.GetBehaviour();
+						ScriptPlayable<LookAtIKBehaviour> laterInput = (ScriptPlayable<LookAtIKBehaviour>)playable.GetInput(i);
+						LookAtIKBehaviour laterClip = laterInput.GetBehaviour();
 						// Each later clip adds its target scaled by its weight times IKWeight.
 						// Example: two clips at weight 0.5 with IKWeight 0.75 give a
 						// share of 0.375 each and a total weight of 0.75.
-						if (lookAtIKBehaviour2.target)
+						if (laterClip.target)
 						{
-							vector += lookAtIKBehaviour2.target.position * (playable.GetInputWeight(i) * lookAtIKBehaviour2.IKWeight);
-							num += playable.GetInputWeight(i) * lookAtIKBehaviour2.IKWeight;
+							blendedTarget += laterClip.target.position * (playable.GetInputWeight(i) * laterClip.IKWeight);
+							totalWeight += playable.GetInputWeight(i) * laterClip.IKWeight;
 						}
 					}
 				}
-				if (num > 0f)
+				if (totalWeight > 0f)
 				{
-					vector /= num;
+					blendedTarget /= totalWeight;
 				}
-				lookAtIKComponent.targetPosition = vector;
-				lookAtIKComponent.weight = num;
+				lookAtIKComponent.targetPosition = blendedTarget;
+				lookAtIKComponent.weight = totalWeight;
 			}
 		}
 	}
