@@ -217,12 +217,7 @@ namespace Reptile
             // A press delay cut short by disabling leaves no idle state behind, so restore it here.
             if (isPressed)
             {
-                isBlinking = false;
-                textMeshProMenuButtonFont.ShowText();
-                textMeshProMenuButtonFont.ShowTextAlpha();
-                EnableInput();
-                EnableSelectableAsRaycastTarget();
-                isPressed = false;
+                EndButtonPress();
             }
         }
         #endregion
@@ -398,14 +393,7 @@ namespace Reptile
 
             yield return new WaitForSeconds(buttonPressTime);
 
-            // Blinking may end with alpha at 0, so both the active state and the alpha are
-            // restored before input comes back.
-            isBlinking = false;
-            textMeshProMenuButtonFont.ShowText();
-            textMeshProMenuButtonFont.ShowTextAlpha();
-            EnableInput();
-            EnableSelectableAsRaycastTarget();
-            isPressed = false;
+            EndButtonPress();
 
             // Raised last, once the button is idle and navigation is back on, so handlers can move
             // focus or press again.
@@ -413,6 +401,20 @@ namespace Reptile
             {
                 onDelayedButtonClick.Invoke();
             }
+        }
+
+        /// <summary>
+        /// Blinking may end with alpha at 0, so both the active state and the alpha are restored
+        /// before input comes back.
+        /// </summary>
+        private void EndButtonPress()
+        {
+            isBlinking = false;
+            textMeshProMenuButtonFont.ShowText();
+            textMeshProMenuButtonFont.ShowTextAlpha();
+            EnableInput();
+            EnableSelectableAsRaycastTarget();
+            isPressed = false;
         }
         #endregion
 
