@@ -131,11 +131,5 @@ namespace Reptile{
 				Core.Instance.Assets.LoadMusicAssetFromDisk(musicPlayerData);
 			}
 		}
-
-		private bool CanLoadData(MusicPlayerData musicPlayerData) {
-			return !musicPlayerData.IsLoaded &&
-					!musicPlayerData.IsLoading &&
-					!musicPlayerData.FailedLoading;
-		}
 	}
 }
