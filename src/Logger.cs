@@ -118,6 +118,7 @@ namespace Reptile
 
         public void LogTextEntry(LogEntry logEntry)
         {
+            textBuffer.AddElement(logEntry);
             hasNewLogMessages = true;
         }
 

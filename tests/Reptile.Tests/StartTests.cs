@@ -50,6 +50,8 @@ namespace Reptile.Tests
         {
             GameHost game = Boot(out _);
             Assert.True(Core.IsCoreInitialized);
+            // Core's logger keeps what the start logged.
+            Assert.Contains(Core.Logger.GetLastEntriesFromBuffer(60), entry => entry.Text.StartsWith("Core.Awake(): Version: "));
             Assert.Equal("intro", SceneManager.GetActiveScene().name);
             Assert.True(Core.Platform.Storage.IsAllowedToDoFileOperations);
             Assert.False(Core.Platform.User.IsLoggedIn);
