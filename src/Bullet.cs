@@ -67,8 +67,9 @@ namespace Reptile
                     environmentImpactEffect = new PoolableObjectToName(environmentImpactVFXPrefab, environmentImpactVFXPrefab.name);
                 }
 
-                HitScan();
+                // Set before the hit scan, which pools a bullet without a tracer at once.
                 state = PoolableState.Active;
+                HitScan();
             }
         }
 
