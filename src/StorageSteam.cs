@@ -123,6 +123,9 @@ namespace Reptile{
 		}
 
 		private void HandleSteamRemoteStorageFileWriteSuccess(){
+			RenameFileTransaction renameTransaction = currentSaveTransaction as RenameFileTransaction;
+			if(renameTransaction != null)
+				SteamRemoteStorage.FileDelete(renameTransaction.OldFileName);
 			currentSaveTransaction.ChangeStatus(ATransaction.TransactionStatus.SUCCESS);
 		}
 
@@ -344,9 +347,8 @@ namespace Reptile{
 		}
 
 		/// <summary>
-		/// Steam has no rename, so the file is read, deleted and written again under the new name.
-		/// The old file is deleted before the write is issued; until the write completes, the data
-		/// exists only in oldFileData.
+		/// Steam has no rename, so the file is read, written again under the new name and deleted
+		/// once that write succeeds. A short read ends as CORRUPTED_DATA and keeps the old file.
 		/// </summary>
 		private void MoveFileSteam(RenameFileTransaction renameTransaction){
 			if(SteamRemoteStorage.FileExists(renameTransaction.OldFileName) == false)
@@ -361,9 +363,11 @@ namespace Reptile{
 
 			int oldFileSize = SteamRemoteStorage.GetFileSize(renameTransaction.OldFileName);
 			byte[] oldFileData = new byte[oldFileSize];
-			SteamRemoteStorage.FileRead(renameTransaction.OldFileName, oldFileData, oldFileSize);
+			if(SteamRemoteStorage.FileRead(renameTransaction.OldFileName, oldFileData, oldFileSize) != oldFileSize){
+				renameTransaction.ChangeStatus(ATransaction.TransactionStatus.CORRUPTED_DATA);
+				return;
+			}
 
-			SteamRemoteStorage.FileDelete(renameTransaction.OldFileName);
 			WriteFileASync(renameTransaction, newFileName, oldFileData);
 
 		}
