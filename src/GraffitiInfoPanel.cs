@@ -107,14 +107,17 @@ namespace Reptile
 			m_GraffitiImage.texture = content.GraffitiTexture;
 			int sizeIndex = (int)content.Size;
 			m_GraffitiImage.rectTransform.sizeDelta = imageSizes[sizeIndex];
-			// (int)Size must be 1 to 3. Target sets start at size 1, and size 3 already uses all 7
-			// stripes.
+			// Target sets start at size 1, and size 3 already uses all 7 stripes. Size 0 (the tag)
+			// has no target set.
 			int targetSetIndex = sizeIndex - 1;
 			if (lastActiveSet != targetSetIndex && lastActiveSet != -1)
 			{
 				targetSets[lastActiveSet].gameObject.SetActive(value: false);
 			}
-			targetSets[targetSetIndex].gameObject.SetActive(value: true);
+			if (targetSetIndex >= 0)
+			{
+				targetSets[targetSetIndex].gameObject.SetActive(value: true);
+			}
 			lastActiveSet = targetSetIndex;
 			// Combo length is 4 + size. For example, size 2 uses 6 stripes and hides stripe 6.
 			int usedStripeCount = stripes.Length - (3 - sizeIndex);
@@ -122,7 +125,10 @@ namespace Reptile
 			{
 				stripes[stripeIndex].gameObject.SetActive(false);
 			}
-			targetSets[targetSetIndex].gameObject.SetActive(value: true);
+			if (targetSetIndex >= 0)
+			{
+				targetSets[targetSetIndex].gameObject.SetActive(value: true);
+			}
 			if (content.Combos != GraffitiArt.Combos.NONE)
 			{
 				ShowCombo(content, usedStripeCount);
