@@ -742,11 +742,11 @@ namespace Reptile
 				VFX.spraycan.transform.parent = rHand;
 				VFX.spraycan.transform.SetToIdentity();
 				VFX.spraycan.layer = 15;
+				VFX.spraypaint = Instantiate(prefabs.spraypaint);
+				VFX.spraypaint.transform.parent = VFX.spraycan.transform;
+				VFX.spraypaint.transform.SetToIdentity();
+				SetLayerRecursively(VFX.spraypaint, 15);
 			}
-			VFX.spraypaint = Instantiate(prefabs.spraypaint);
-			VFX.spraypaint.transform.parent = VFX.spraycan.transform;
-			VFX.spraypaint.transform.SetToIdentity();
-			SetLayerRecursively(VFX.spraypaint, 15);
 			
 			//phone
 			Transform lHand = root.FindRecursive("propl");
