@@ -93,12 +93,6 @@ namespace Reptile
 
         protected void OnDisable()
         {
-            // After this, a refresh before the next AssignAndUpdate call rebuilds the text with no
-            // inserts and no tags.
-            textsToInsert = null;
-            tagAtBegin = null;
-            tagAtEnd = null;
-
             if (localizer != null)
             {
                 localizer.OnLanguageChanged -= OnLanguageChanged;
