@@ -120,6 +120,10 @@ namespace Reptile
 		public void AddPlaylistByID(PlaylistID playlistID)
 		{
 			Playlist playlist = this.musicLibrary.GetPlaylist(playlistID);
+			if (playlist == null)
+			{
+				return;
+			}
 			this.AddPlaylist(playlist);
 		}
 
