@@ -192,9 +192,9 @@ public class CopterCop : BasicEnemy
 			Core.Instance.AudioManager.PlaySfxGameplay(SfxCollectionID.CombatSfx, AudioClipID.CockpitGetHit, audioSourceSingleShot);
 			DoHitPause();
 			player.hitBounceAbility.Trigger(extension.transform.position, 1.3f, tf.forward, HitBounceAbility.BounceType.PLAIN_BOUNCE);
-			// Set after Trigger; the copter bounce chosen depends on the vertical part of
-			// DirToPlayer.
-			if (positioningInfo.DirToPlayer.y < 1f)
+			// Set after Trigger; the copter bounce chosen depends on how far the player is above
+			// the copter.
+			if (positioningInfo.DiffToPlayer.y < 1f)
 			{
 				player.hitBounceAbility.bounceType = HitBounceAbility.BounceType.COPTER_BOUNCE_FROM_BELOW;
 			}
