@@ -125,10 +125,6 @@ namespace Reptile
 			{
 				stripes[stripeIndex].gameObject.SetActive(false);
 			}
-			if (targetSetIndex >= 0)
-			{
-				targetSets[targetSetIndex].gameObject.SetActive(value: true);
-			}
 			if (content.Combos != GraffitiArt.Combos.NONE)
 			{
 				ShowCombo(content, usedStripeCount);
